@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public enum AutoFocusMode
+{
+	ONE_SHOT,
+	CONTINUOUS,
+	DISABLED
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public enum ButtonState
+{
+	IDLE,
+	HOVER,
+	PRESSED
+}

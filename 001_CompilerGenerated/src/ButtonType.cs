@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public enum ButtonType
+{
+	PLAY,
+	SETUP,
+	FACEBOOK,
+	TWITTER,
+	RATE
+}

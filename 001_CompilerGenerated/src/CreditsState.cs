@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum CreditsState
+{
+	AUTO_SCROLL,
+	DRAG,
+	DRAG_STOP,
+	FADE_OUT
+}

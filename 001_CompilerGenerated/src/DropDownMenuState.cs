@@ -1,0 +1,13 @@
+using System;
+
+[Serializable]
+public enum DropDownMenuState
+{
+	DISABLED,
+	SHOW_INGAME_DROPDOWN,
+	WAIT_FOR_PAUSE,
+	PAUSED_DROP_DOWN_SHOW,
+	PAUSED_DROP_DOWN_HIDE,
+	DROP_DOWN_SHOW,
+	DROP_DOWN_HIDE
+}

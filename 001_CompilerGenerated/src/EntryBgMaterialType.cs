@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public enum EntryBgMaterialType
+{
+	BG_LIGHT,
+	BG_DARK,
+	COUNT
+}

@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum GoldButtonState
+{
+	UNAVAILABLE,
+	AVAILABLE,
+	READY,
+	DESTROYED
+}

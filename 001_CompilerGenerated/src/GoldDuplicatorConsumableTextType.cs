@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public enum GoldDuplicatorConsumableTextType
+{
+	CURRENT_COINS,
+	COUNT
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public enum GroundType
+{
+	GROUND_NORMAL,
+	GROUND_WALL,
+	GROUND_CHASM,
+	GROUND_JUMP
+}

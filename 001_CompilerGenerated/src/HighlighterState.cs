@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum HighlighterState
+{
+	NONE,
+	READY,
+	HIGHLIGHT,
+	COUNT
+}

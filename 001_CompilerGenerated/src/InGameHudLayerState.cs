@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public enum InGameHudLayerState
+{
+	NONE,
+	FADE_IN,
+	IN,
+	FADE_OUT,
+	OUT
+}

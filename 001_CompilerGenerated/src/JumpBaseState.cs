@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public enum JumpBaseState
+{
+	INIT,
+	JUMP,
+	PAUSE
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public enum LeaderboardMgrState
+{
+	NONE,
+	LOCAL,
+	GLOBAL,
+	FRIENDS,
+	COUNT
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public enum LeaderboardRoot
+{
+	LOCAL_ROOT,
+	ONLINE_ROOT,
+	COUNT
+}

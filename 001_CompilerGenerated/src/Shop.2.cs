@@ -1,0 +1,29 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// This enum has no COUNT member, so its size cannot be read from the enum.
+/// </summary>
+[Serializable]
+public enum ShopType
+{
+	ENDLESS_MODE_SHOP,
+	CAREER_MODE_SHOP,
+	STAGE_SELECT_SHOP,
+	LEVEL_SELECT_SHOP,
+	LOBBY_SHOP,
+}
+
+[Serializable]
+public enum ShopTextType
+{
+	CURRENT_COINS,
+	UPGRADE_COUNT,
+	PROJECTILE_COUNT,
+	BOOSTER_COUNT,
+	
+	/// <summary>
+	/// COUNT is 4, the number of shop texts before it.
+	/// </summary>
+	COUNT
+};
