@@ -855,7 +855,7 @@ public class Airborne : Character {
 			vikingCount = 0;
 			
 			DestroyCol();
-            SaveData.instance.CurrentProfile().AddKillCount(SwarmItem.KillType.DRAGON_RIDER);			
+            SaveData.instance.CurrentProfile().AddKillCount((int)Profile.Stat.CS_AIRBORNE_KILLED);			
 			StartCharDead();
 		}
 	}

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-[System.Serializable]
-public class AutumnScene : TutorialScene
+public partial class AutumnScene : TutorialScene
 {
 	public override IEnumerator Assault08()
 	{

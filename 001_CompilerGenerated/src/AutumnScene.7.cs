@@ -5,64 +5,64 @@ using System.Collections.Generic;
 
 public partial class AutumnScene : TutorialScene {
 
-  internal sealed partial class hx : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
-    internal sealed partial class hy : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
+  internal sealed partial class AssaultGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
+    internal sealed partial class AssaultEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
       public override bool MoveNext()
       {
         switch (_state)
         {
           case 0:
-            this.bez.InitTransientStats();
+            this.self.InitTransientStats();
             // The rock list plays in sequence and loops: four standard rocks, then a bell, then it
             // starts again.
-            this.bez.SetRockDataList(new RockData[] { new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.BELL, 0) }, ListChangeMode.SEQUENCE_LOOP);
+            this.self.SetRockDataList(new RockData[] { new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.BELL, 0) }, ListChangeMode.SEQUENCE_LOOP);
             VikingSpawnPoint.instance.pusherPickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_GOLD;
             VikingSpawnPoint.instance.SetupVehiclePrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(4, 2, 10f, (float) 0, false) });
             // Started as a separate coroutine and not waited on, so the timed next-wave trigger,
             // 35 to 39 seconds from now, runs alongside the waves set up below.
-            this.bez.StartCoroutine_Auto(this.bez.WaitSpawnNextWave((float) UnityEngine.Random.Range(35, 40), -1f, VikingSpawnPoint.VikingType.VIKING_COUNT, new UnityEngine.Vector3(-10f, 0f, 0f)));
-            this.bey = 0f;
+            this.self.StartCoroutine_Auto(this.self.WaitSpawnNextWave((float) UnityEngine.Random.Range(35, 40), -1f, VikingSpawnPoint.VikingType.VIKING_COUNT, new UnityEngine.Vector3(-10f, 0f, 0f)));
+            this.remainingTime = 0f;
             // Each enemy takes one of these three start positions at random; the last field falls
             // from 0.66666 to 0 in steps of one third.
             VikingSpawnPoint.instance.SetInitPosDataList(new VikingSpawnPoint.InitPosData[] { new VikingSpawnPoint.InitPosData(-1, 1, 1, 0.66666f), new VikingSpawnPoint.InitPosData(1, 1, 1, 0.33333f), new VikingSpawnPoint.InitPosData(2, 1, 1, 0f) }, ListChangeMode.RANDOM_FROM_LIST);
-            this.bey = 20f;
-            VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(8, 15, this.bey, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(9, 10, this.bey, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(0, 5, this.bey, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(2, 2, this.bey, 1.5f, false, 9), new VikingSpawnPoint.PrefabSetupData(3, 1, this.bey, 1.5f, false) });
-            this.bez.SetProgressBarTime(this.bey, 0.33f);
+            this.remainingTime = 20f;
+            VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(8, 15, this.remainingTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(9, 10, this.remainingTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(0, 5, this.remainingTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(2, 2, this.remainingTime, 1.5f, false, 9), new VikingSpawnPoint.PrefabSetupData(3, 1, this.remainingTime, 1.5f, false) });
+            this.self.SetProgressBarTime(this.remainingTime, 0.33f);
             // Resumes only when the threat condition is met with the 20-second wave timer as the
             // first argument; later waves pass different arguments to the same wait.
-            return Yield(2, this.bez.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(this.bey, (float) 0)));
+            return Yield(2, this.self.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(this.remainingTime, (float) 0)));
           case 2:
             // NO_CHANGE keeps this single start position for every enemy of this short wave.
             VikingSpawnPoint.instance.SetInitPosDataList(new VikingSpawnPoint.InitPosData[] { new VikingSpawnPoint.InitPosData(0, 1, 1, 0.666666f) }, ListChangeMode.NO_CHANGE);
-            this.bey = 2f;
-            VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(8, 4, this.bey, 1.5f, false) });
-            this.bez.SetProgressBarTime(this.bey, 0.4f);
+            this.remainingTime = 2f;
+            VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(8, 4, this.remainingTime, 1.5f, false) });
+            this.self.SetProgressBarTime(this.remainingTime, 0.4f);
             // Waits the same 2 seconds given to the wave and the bar, so the next wave follows at
             // once after this burst.
-            return Yield(3, new UnityEngine.WaitForSeconds(this.bey));
+            return Yield(3, new UnityEngine.WaitForSeconds(this.remainingTime));
           case 3:
             VikingSpawnPoint.instance.SetInitPosDataList(new VikingSpawnPoint.InitPosData[] { new VikingSpawnPoint.InitPosData(-1, 1, 1, 0.66666f), new VikingSpawnPoint.InitPosData(1, 1, 1, 0.33333f), new VikingSpawnPoint.InitPosData(2, 1, 1, 0f) }, ListChangeMode.RANDOM_FROM_LIST);
-            this.bey = 20f;
-            VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(10, 15, this.bey, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(1, 4, this.bey, 1.5f, false, 9), new VikingSpawnPoint.PrefabSetupData(2, 3, this.bey, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(3, 2, this.bey, 1.5f, false, 8) });
-            this.bez.SetProgressBarTime(this.bey, 0.66f);
+            this.remainingTime = 20f;
+            VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(10, 15, this.remainingTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(1, 4, this.remainingTime, 1.5f, false, 9), new VikingSpawnPoint.PrefabSetupData(2, 3, this.remainingTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(3, 2, this.remainingTime, 1.5f, false, 8) });
+            this.self.SetProgressBarTime(this.remainingTime, 0.66f);
             // Here the arguments are 0 and 4, unlike the first wave, so the box carrier goes out
             // only once this wave's wait condition is met.
-            return Yield(4, this.bez.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual((float) 0, 4f)));
+            return Yield(4, this.self.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual((float) 0, 4f)));
           case 4:
-            this.bez.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(0f, 1f), new Box.Reward[] { Box.Reward.GOLD_COIN }, this.bez.ComputeBoxCarrierSpeedMult()));
+            this.self.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(0f, 1f), new Box.Reward[] { Box.Reward.GOLD_COIN }, this.self.ComputeBoxCarrierSpeedMult()));
             // Gives the player the pick-up time plus 3 seconds to collect the coin box before the
             // last wave is set up.
             return Yield(5, new UnityEngine.WaitForSeconds(SceneDefs.g_WaitForPickTime + 3f));
           case 5:
             VikingSpawnPoint.instance.SetInitPosDataList(new VikingSpawnPoint.InitPosData[] { new VikingSpawnPoint.InitPosData(-1, 1, 1, 0f) }, ListChangeMode.NO_CHANGE);
-            this.bey = 20f;
-            VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(6, 3, this.bey, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(1, 3, this.bey, 1.5f, false, 9), new VikingSpawnPoint.PrefabSetupData(2, 2, this.bey, 1.5f, false, 9), new VikingSpawnPoint.PrefabSetupData(3, 2, this.bey, 1.5f, false, 8), new VikingSpawnPoint.PrefabSetupData(4, 1, this.bey, 1.5f, false, 8) });
+            this.remainingTime = 20f;
+            VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(6, 3, this.remainingTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(1, 3, this.remainingTime, 1.5f, false, 9), new VikingSpawnPoint.PrefabSetupData(2, 2, this.remainingTime, 1.5f, false, 9), new VikingSpawnPoint.PrefabSetupData(3, 2, this.remainingTime, 1.5f, false, 8), new VikingSpawnPoint.PrefabSetupData(4, 1, this.remainingTime, 1.5f, false, 8) });
             // The extra 2 seconds in the bar time cover the gap after the last spawn, and the fill
             // of 1 marks the end of the level.
-            this.bez.SetProgressBarTime(this.bey + 2f, 1f);
+            this.self.SetProgressBarTime(this.remainingTime + 2f, 1f);
             // Set after the last wave is configured; the generator then ends with no further
             // waits, so the level logic takes over from this state.
-            this.bez.assaultState = AssaultState.FINAL_WAVE;
+            this.self.assaultState = AssaultState.FINAL_WAVE;
             YieldDefault(1);
             return false;
         }
@@ -391,20 +391,4 @@ public partial class AutumnScene : TutorialScene {
     }
   }
 
-  [System.Serializable]
-  internal sealed partial class il : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
-    internal AutumnScene scene;
-    public il(AutumnScene self_) { this.scene = self_; }
-    public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
-    {
-      return new AutumnScene.il.im(this.scene);
-    }
-
-    [System.Serializable]
-    internal sealed partial class im : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
-      internal float bfr;
-      internal AutumnScene bfs;
-      public im(AutumnScene self_) { this.bfs = self_; }
-    }
-  }
 }

@@ -161,7 +161,7 @@ public class BurningRock : Rock {
 		
 		// Kills are tallied per frame into the profile and summed for the combo given when the
 		// wall ends.
-		SaveData.instance.CurrentProfile().AddKillCount(Defense.ItemCode.FIREWALL, explosionData.killCount);
+		SaveData.instance.CurrentProfile().AddKillCount((int)Profile.WeaponKillIndex.KILLER_EXPLOSION, explosionData.killCount);
 		fireKillCount += explosionData.killCount;
 	} // func
 	

@@ -312,10 +312,10 @@ public class CactusTutorialScene : SpringScene
 
         // The player's real range upgrade is saved here and put back after the shot, or in
         // CactusTutSkip. A value of -1 means nothing is saved, so it is never restored twice.
-        bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel((int)UpgradeMgr.Upgrade.SLINGSHOT_RANGE_MULT);
+        bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
         // Level 1 is the lowest range, so the pull to full length lands where the scripted wave
         // is.
-        SaveData.instance.CurrentProfile().SetLevel((int)UpgradeMgr.Upgrade.SLINGSHOT_RANGE_MULT, 1);//min range
+        SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 1);//min range
 
         hand.Press(0);        
         Vector3 slingshotPos = SlingShot.instance.vSlingshotCenter.transform.position;
@@ -375,7 +375,7 @@ public class CactusTutorialScene : SpringScene
 
         if (bakSlinshotRangeMult >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel((int)UpgradeMgr.Upgrade.SLINGSHOT_RANGE_MULT, bakSlinshotRangeMult);
+            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, bakSlinshotRangeMult);
             bakSlinshotRangeMult = -1;
         }
 
@@ -491,7 +491,7 @@ public class CactusTutorialScene : SpringScene
         // Restores the range upgrade if the skip came between lowering and restoring it.
         if (bakSlinshotRangeMult >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel((int)UpgradeMgr.Upgrade.SLINGSHOT_RANGE_MULT, bakSlinshotRangeMult);
+            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, bakSlinshotRangeMult);
             bakSlinshotRangeMult = -1;
         }
 	}//CactusTutSkip

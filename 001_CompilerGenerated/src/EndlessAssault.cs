@@ -456,7 +456,7 @@ public class EndlessAssault : SceneDefs
 		ConstData.StarType t = data.type;
 		if(t == ConstData.StarType.STAT)
 		{
-			if(data.stat < Profile.StatType.COUNT)
+			if(data.stat < Profile.Stat.COUNT)
 			{
 				if(Profile.IsComboStat(data.stat))
 					goalState = GlobalObj.StarCompare(GlobalObj.instance.sceneLocalStats[(int)data.stat], data.equation, data.count);
@@ -474,7 +474,7 @@ public class EndlessAssault : SceneDefs
 		}
 		else if(t == ConstData.StarType.ACCURACY)
 		{
-			int accShot 	= SaveData.instance.CurrentProfile().GetStat((int)Profile.StatType.ROCKS_SHOT) - GlobalObj.instance.initStats[(int)Profile.StatType.ROCKS_SHOT];
+			int accShot 	= SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.ROCKS_SHOT) - GlobalObj.instance.initStats[(int)Profile.Stat.ROCKS_SHOT];
 			// With no rocks shot since the backup, the goal counts as not met and no division by
 			// zero takes place.
 			if(accShot <= 0)
@@ -483,7 +483,7 @@ public class EndlessAssault : SceneDefs
 			}
 			else
 			{
-				int accHit 	= SaveData.instance.CurrentProfile().GetStat((int)Profile.StatType.ROCKS_HIT) - GlobalObj.instance.initStats[(int)Profile.StatType.ROCKS_HIT];
+				int accHit 	= SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.ROCKS_HIT) - GlobalObj.instance.initStats[(int)Profile.Stat.ROCKS_HIT];
 				// Accuracy is a truncated percentage, for example 7 hits from 9 shots gives 77.7,
 				// which is compared as 77.
 				float acc 	= 100.0f * accHit / accShot;

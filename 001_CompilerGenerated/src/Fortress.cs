@@ -312,9 +312,9 @@ public class Fortress : MonoBehaviour
 	public virtual void ResetSoldierCount()
 	{	
 		// int.Parse throws if a profile value is not a whole number.
-		archerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.ARCHERS));
-		runnerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.RUNNERS));
-		gunnerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.GUNNERS));
+		archerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.ARCHERS).ToString());
+		runnerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.RUNNERS).ToString());
+		gunnerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.GUNNERS).ToString());
 		
 		SetArcherCount(archerInitCount);
 		SetRunnerCount(runnerInitCount);
@@ -323,9 +323,9 @@ public class Fortress : MonoBehaviour
 	
 	public virtual void OnSceneReady()
 	{
-		archerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.ARCHERS));
-		runnerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.RUNNERS));
-		gunnerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.GUNNERS));
+		archerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.ARCHERS).ToString());
+		runnerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.RUNNERS).ToString());
+		gunnerInitCount   = int.Parse(Profile.GetData(Profile.Improvement.GUNNERS).ToString());
 		
 		// Runner
 		runnerSpawnPos.x	= SceneDefs.instance.vMaxScene.x + 12;

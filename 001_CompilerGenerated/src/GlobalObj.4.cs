@@ -4,7 +4,6 @@ using Boo.Lang;
 
 public partial class GlobalObj : MonoBehaviour
 {
-	private Renderer[] hudMsgRender;
 
 	public virtual void SetupInitialMsgState()
 	{

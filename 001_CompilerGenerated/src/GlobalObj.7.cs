@@ -314,8 +314,8 @@ public partial class GlobalObj : MonoBehaviour {
 		Profile profile;
 		profile = SaveData.instance.CurrentProfile();
 		int starsCount;
-		SaveData.instance.CurrentProfile().AddStat(PlayerStat.LEVELS_PLAYED, (int)(1));
-		if (win) SaveData.instance.CurrentProfile().AddStat(PlayerStat.LEVEL_WON, (int)(1));
+		SaveData.instance.CurrentProfile().AddStat(Profile.Stat.LEVELS_PLAYED, (int)(1));
+		if (win) SaveData.instance.CurrentProfile().AddStat(Profile.Stat.LEVEL_WON, (int)(1));
 		bool enableBoosterBtn;
 		enableBoosterBtn = (false);
 		ShowBoosterMgr(enableBoosterBtn);
@@ -409,7 +409,7 @@ public partial class GlobalObj : MonoBehaviour {
 		// save holds stats, coins and the level flag.
 		if (coinReward > 0) 
 			profile.AddCoins((int)(coinReward));
-		profile.SetProperty(GameValue.LEVEL_PASSED, (int)(1));
+		profile.SetProperty(Profile.Proper.LEVEL_PASSED, (int)(1));
 		if (!win && !IsChallenge()) CreateLevelEndShopShortcut();
 			OnSave();
 	}

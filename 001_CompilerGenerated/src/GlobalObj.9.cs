@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Mode = Profile.PlayMode;
 using Trophy = Profile.Trophy;
 
 public partial class GlobalObj : MonoBehaviour
@@ -419,7 +418,7 @@ public partial class GlobalObj : MonoBehaviour
 	public virtual void OnShopFadeComplete(System.Object obj)
 	{
 	}
-	public virtual IEnumerator OnCloseShop()
+	public virtual IEnumerator SyncOnShopClose()
 	{
 		ScreenGrab bg = ScreenGrab.FindGrabByObj(this);
 		if (bg == null)

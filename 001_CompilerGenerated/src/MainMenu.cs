@@ -1443,11 +1443,11 @@ public class MainMenu : MonoBehaviour
 						{
 							sd = profile.stageData[i];
 							
-							if(sd.state >= Profile.StageState.COMPLETED && sd.levelData != null)
+							if(sd.state >= Profile.PlayState.COMPLETED && sd.levelData != null)
 							{
 								modesVisible = false;
 								for(j = 0; j<sd.levelData.Length; j++)
-									if(sd.levelData[j].state  >= Profile.LevelStateInStage.COMPLETED)
+									if(sd.levelData[j].state  >= Profile.PlayState.COMPLETED)
 									{
 										stageGiven = true;
 										break;
@@ -1479,12 +1479,12 @@ public class MainMenu : MonoBehaviour
 						{
 							sd = profile.stageData[i];
 							
-							if(	sd.state >= Profile.StageState.COMPLETED &&
+							if(	sd.state >= Profile.PlayState.COMPLETED &&
 								sd.levelData != null)
 							{
 								modesVisible = false;
 								for(j = 0; j<sd.levelData.Length; j++)
-									if(sd.levelData[j].state  >= Profile.LevelStateInStage.COMPLETED)
+									if(sd.levelData[j].state  >= Profile.PlayState.COMPLETED)
 									{
 										modesVisible = true;
 										break;
@@ -1501,7 +1501,7 @@ public class MainMenu : MonoBehaviour
 									{
 										ld = sd.levelData[j];
 										
-										if(ld.state >= Profile.LevelStateInStage.COMPLETED)
+										if(ld.state >= Profile.PlayState.COMPLETED)
 										{
 											int n = j+1;
 											text = LocMgr.GetText("#STAGE");

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-public enum ButtonSoundType { REGULAR_SOUND, BIG_SOUND }
-
 [System.Serializable]
 public class ButtonEx : MonoBehaviour					// extended button functionality
 {

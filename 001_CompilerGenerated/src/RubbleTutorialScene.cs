@@ -203,8 +203,8 @@ public class RubbleTutorialScene : SpringScene {
 		// bakSlinshotRangeMult means nothing is saved. Both the normal path and RubbleTutSkip
 		// restore it only when the value is 0 or more, then set it back to -1, so a double restore
 		// cannot happen.
-		bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel(Upgrade.SLING_RANGE);
-		SaveData.instance.CurrentProfile().SetLevel(Upgrade.SLING_RANGE, 1);
+		bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
+		SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 1);
 		
 		hand.Press(0f);
 		Vector3 slingshotPos = SlingShot.instance.vSlingshotCenter.transform.position;
@@ -259,7 +259,7 @@ public class RubbleTutorialScene : SpringScene {
 		
 		if (bakSlinshotRangeMult >= 0)
 			{
-			SaveData.instance.CurrentProfile().SetLevel(Upgrade.SLING_RANGE, bakSlinshotRangeMult);
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, bakSlinshotRangeMult);
 			bakSlinshotRangeMult = -1;
 			}
 		
@@ -366,7 +366,7 @@ public class RubbleTutorialScene : SpringScene {
 		InputMgr.instance.SetIntroFinalCam(selectedCamData[5]);
 		if (bakSlinshotRangeMult >= 0)
 			{
-			SaveData.instance.CurrentProfile().SetLevel(Upgrade.SLING_RANGE, bakSlinshotRangeMult);
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, bakSlinshotRangeMult);
 			bakSlinshotRangeMult = -1;
 			}
 	}

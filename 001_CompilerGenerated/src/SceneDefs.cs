@@ -1062,7 +1062,7 @@ public class SceneDefs : MonoBehaviour{
 #region invasion the castle
 	public virtual void OnInvaded(){
 		// Publish the invasion stat
-		SaveData.instance.CurrentProfile ().AddStat ((int)Profile.StatIndex.INVASION_COUNT, 1);
+		SaveData.instance.CurrentProfile ().AddStat ((int)Profile.Stat.INVASION_COUNT, 1);
 
 		/////////////////////////////////
 		//Disable input, as the assault has ended when invaded

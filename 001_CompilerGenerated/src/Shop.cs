@@ -1936,7 +1936,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	public static bool ShowShopTut() {
 		Profile profile = SaveData.instance.CurrentProfile();
 	
-		if(profile.GetProperty((int)Profile.Property.PLAYER_LEVEL) <= 0 && !profile.GetTutorial(Profile.Tutorial.SHOP4) && CheckBuyableImprovement(Profile.Improvement.ROCK_SIZE)) return true;
+		if(profile.GetProperty((int)Profile.Proper.PLAYER_LEVEL) <= 0 && !profile.GetTutorial(Profile.Tutorial.SHOP4) && CheckBuyableImprovement(Profile.Improvement.ROCK_SIZE)) return true;
 		return false;
 
 	}

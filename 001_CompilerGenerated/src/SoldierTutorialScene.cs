@@ -638,13 +638,13 @@ public class SoldierTutorialScene : TutorialScene
 
     public override IEnumerator CheckArrowTutorial()
     {
-        int arrowInitHitCount = SaveData.instance.CurrentProfile().GetStat((int)Profile.Stats.ARROWHIT);
+        int arrowInitHitCount = SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.ARROWHIT);
 
         while (true)
         {
             // One arrow hit since this checker started, or an existing flag, marks the lesson as
             // done. This path passes true, unlike the full lesson at the end of OnArrowTut.
-            if (SaveData.instance.CurrentProfile().GetStat((int)Profile.Stats.ARROWHIT) >= (arrowInitHitCount + 1) ||
+            if (SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.ARROWHIT) >= (arrowInitHitCount + 1) ||
                 SaveData.instance.CurrentProfile().tutorial[(int)Profile.Tutorial.ARROW] >= 1)
             {
                 SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.ARROW, true);
@@ -663,7 +663,7 @@ public class SoldierTutorialScene : TutorialScene
 
     public override IEnumerator OnArrowTut()
     {
-        int arrowInitHitCount = SaveData.instance.CurrentProfile().GetStat((int)Profile.Stats.ARROWHIT);
+        int arrowInitHitCount = SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.ARROWHIT);
 
         StartSpeech(SoundType.PRINCESS_SPEECH);
         GlobalObj.instance.ShowInGameMsg(LocMgr.GetText("#ARROW_TUT_01"),
@@ -677,7 +677,7 @@ public class SoldierTutorialScene : TutorialScene
         ColObject colObject = Util.FindCharNearby(Fortress.instance.GetPos().x, 26, null);
         // The hand is shown only if no hit landed during the 0.5 s pause and a character is still
         // within range.
-        if (SaveData.instance.CurrentProfile().GetStat((int)Profile.Stats.ARROWHIT) <= arrowInitHitCount && colObject != null)
+        if (SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.ARROWHIT) <= arrowInitHitCount && colObject != null)
         {
             Viking character = colObject.gameObject.GetComponent(typeof(Viking)) as Viking;
             if (character)
@@ -715,7 +715,7 @@ public class SoldierTutorialScene : TutorialScene
 
                 while (true)
                 {
-                    if (SaveData.instance.CurrentProfile().GetStat((int)Profile.Stats.ARROWHIT) >= (arrowInitHitCount + 1))
+                    if (SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.ARROWHIT) >= (arrowInitHitCount + 1))
                         break;
 
                     // The lesson also ends if the target leaves range, for example by dying,

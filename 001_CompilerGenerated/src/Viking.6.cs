@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-[System.Serializable]
 public partial class Viking : Character
 {
 	[System.Serializable]
@@ -59,7 +58,7 @@ public partial class Viking : Character
 		DEAD_BURNT
 	};
 
-	public IEnumerator MeleeAttack()
+	public IEnumerator DoStartMeleeAttack()
 	{
 		// Clip names are zero-padded to two digits: type 0 plays "Attack_01", type 9 plays
 		// "Attack_10".
@@ -126,46 +125,8 @@ public partial class Viking : Character
 			StartTowerWait();
 	}
 
-	/// <summary>
-	/// Plays a step-back move to targetPos on the floor height there; with neither a ranged siege
-	/// manager nor a range obstacle it re-decides and moves nowhere.
-	/// </summary>
-	public IEnumerator CheckRangedStepBack( float targetPos )
-	{
-		CrossFade( "StepBack_Attack_01", 0.1f );
-		Vector2 pos = Vector2.zero;
-		if( rangedSiegeMgr )
-		{
-			pos = rangedSiegeMgr.transform.position;
-		}
-		else
-		{
-			RangeAttackObstacle rangeObstacle = obstacle as RangeAttackObstacle;
-			if( rangeObstacle )
-			{
-				pos = (Vector2)rangeObstacle.attackPoint;
-			}
-			else
-			{
-				Decide();
-				yield break;
-			}
-		}
-		pos.x = targetPos;
-		pos.y = SceneDefs.instance.GetFloorHeight( pos.x );
 
-		float moveTime = anim.animation["StepBack_Attack_01"].length;
-		Hashtable args = new Hashtable();
-		args.Add( "x", pos.x );
-		args.Add( "y", pos.y );
-		args.Add( "easeType", "linear" );
-		args.Add( "time", moveTime );
-		iTween.MoveTo( gameObject, args );
-		// The extra 0.1 s lets the tween finish before the caller checks the state again.
-		yield return new WaitForSeconds( moveTime + 0.1f );
-	}
-
-	public IEnumerator RangedAttack()
+	public IEnumerator DoStartRangedAttack()
 	{
 		System.Func<float, float> attack = null;
 		// Warriors with a vehicle always use the second ranged attack and skip the step-back.
@@ -224,24 +185,8 @@ public partial class Viking : Character
 		}
 	}
 
-	public IEnumerator CheckBombStepBack( float targetPos )
-	{
-		CrossFade( "StepBack_Attack_01", 0.1f );
-		Vector2 pos = bombSiegeMgr.transform.position;
-		pos.x = targetPos;
-		pos.y = SceneDefs.instance.GetFloorHeight( pos.x );
 
-		float moveTime = anim.animation["StepBack_Attack_01"].length;
-		Hashtable args = new Hashtable();
-		args.Add( "x", pos.x );
-		args.Add( "y", pos.y );
-		args.Add( "easeType", "linear" );
-		args.Add( "time", moveTime );
-		iTween.MoveTo( gameObject, args );
-		yield return new WaitForSeconds( moveTime + 0.1f );
-	}
-
-	public IEnumerator BombAttack()
+	public IEnumerator DoStartBombAttack()
 	{
 		System.Func<float, float> throwBomb = null;
 		switch( vikingType )

@@ -6,38 +6,6 @@ using UnityEngine;
 [Serializable]
 public partial class Viking : Character
 {
-	public enum VikingState
-	{
-		INNS_WAIT,
-		AIRBORNE,
-		AIRBORNE_HOLD,
-		RUNNING,
-		RUNNING_VEHICLE,
-		RUNNING_PATH,
-		JUMPING,
-		FALL,
-		STEP_BACK,
-		TOWER_WAIT,
-		BUILD_TOWER,
-		BUILD_TOWER_WAIT_HOLD,
-		BUILD_LARGE_TOWER,
-		BUILD_LARGE_TOWER_HOLD,
-		CLIMB_TOWER,
-		CLIMB_TOWER_HOLD,
-		MELEE_ATTACK,
-		RANGED_ATTACK,
-		BOMB_ATTACK,
-		CATAPULT_FLY,
-		CATAPULT_GLIDE,
-		DESTROY_DOORS,
-		LOOTING,
-		DESTROYING_OBJ,
-		PUSH_VEHICLE,
-		TAUNT,
-		MOVE_TO,
-		OBSTACLE_WAIT,
-		DEAD
-	}
 
 	public VikingSpawnPoint.VikingType vikingType = VikingSpawnPoint.VikingType.REGULAR_WARRIOR;
 	public VikingSpawnPoint.VikingPushType vikingPushType = VikingSpawnPoint.VikingPushType.PUSH_SMALL;
@@ -150,16 +118,6 @@ public partial class Viking : Character
 	public int bombAttackType;
 
 	DeadState deadState;
-	enum DeadState
-	{
-		VIKING_DEAD,
-		VIKING_REMOVED,
-		VIKING_FADE_OUT,
-
-		VIKING_FADE_DONE,
-		VIKING_KILLED,
-		VIKING_ALLDEAD,
-	}
 
 	float startGlideTime;
 	[HideInInspector] public Vector3 catapultTarget;
