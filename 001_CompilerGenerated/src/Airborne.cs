@@ -145,7 +145,7 @@ public class Airborne : Character {
 		sphereRadius = 1.33f  ;
     }
     
-    public override void   UpdateSpeed   ()  {
+    public virtual void   UpdateSpeed   ()  {
 		// Steps curveCurrentSpeed toward curveTargetSpeed by curveAccel per second and clamps at
 		// the target so a large step cannot overshoot it.
 		if ( curveTargetSpeed < curveCurrentSpeed ){
@@ -160,7 +160,7 @@ public class Airborne : Character {
 		}
 	}
 
-    public override void SetTargetSpeed(float targetSpeed, float time )
+    public virtual void SetTargetSpeed(float targetSpeed, float time )
     {
 		curveTargetSpeed =  targetSpeed ;
 		// Acceleration for UpdateSpeed, built from curveSpeed rather than curveCurrentSpeed.
@@ -169,7 +169,7 @@ public class Airborne : Character {
 	}
 
 
-    public override void   UpdateTargetSpeed   ()  {
+    public virtual void   UpdateTargetSpeed   ()  {
 		if ( meanVelocity.x!=0 ||  meanVelocity.y !=0) {
 		    // meanVelocity is old position minus new position, so it points against travel. Diving
 		    // makes dp negative and raises the target speed; climbing lowers it. Skipped while
@@ -183,7 +183,7 @@ public class Airborne : Character {
 		}
 	}
 	
-    public override void   UpdateRotation   ()  {
+    public virtual void   UpdateRotation   ()  {
         Vector2 vel = new Vector2();
         // Moves the right axis only 1% per frame toward -meanVelocity, which is the travel
         // direction, so turns are smoothed over many frames.
@@ -192,7 +192,7 @@ public class Airborne : Character {
 		trans. rotation = Quaternion. FromToRotation( Vector3. right,  vel );
 	}
 
-    public override void   InitTrans   ()  {
+    public virtual void   InitTrans   ()  {
         // Bones are looked up only once, while root is unset.
         if (root == null)
         {
@@ -237,7 +237,7 @@ public class Airborne : Character {
 	}
 
     
-    public override void   Initialize   ( Vector3 airbornePos  ){
+    public virtual void   Initialize   ( Vector3 airbornePos  ){
         InitTrans   ();
         InitializeAnim();
         InitMatMgr();
@@ -291,19 +291,19 @@ public class Airborne : Character {
 
         StartWait();
     }
-    public override void   SetStandardRock   ()  {
+    public virtual void   SetStandardRock   ()  {
 		ClearAlternativeRock();
 	}
 	
-    public override void   SetBombRock   ()  {
+    public virtual void   SetBombRock   ()  {
         SetAlternativeRock(Rock.RockType.ENEMY_BOMB);
 	}
-    public override void SetHiveRock()
+    public virtual void SetHiveRock()
     {
         SetAlternativeRock(Rock.RockType.HIVE_ROCK);
 	}
 	
-    public override void SetAlternativeRock(Rock.RockType  rockType )
+    public virtual void SetAlternativeRock(Rock.RockType  rockType )
     {
         if (rockTrans)
     {
@@ -349,7 +349,7 @@ public class Airborne : Character {
 		ClearAirborne();
 		
 	}
-    public override void   ClearAlternativeRock   ()  {
+    public virtual void   ClearAlternativeRock   ()  {
         
 		if( alternativeRock ){
 			alternativeRock.RequestKill();
@@ -357,7 +357,7 @@ public class Airborne : Character {
 		}
 	}
 	
-    public override void   ClearAirborne   ()  {
+    public virtual void   ClearAirborne   ()  {
         StopWingsLoop();
 
 		attackEnabled = true;
@@ -375,7 +375,7 @@ public class Airborne : Character {
 		DetachArrows ();
 		ResetCurveLocomotion();
 	}
-    public override void   AddViking   ( Viking viking   ){
+    public virtual void   AddViking   ( Viking viking   ){
  		// Extra vikings beyond maxAirborneVikings are ignored. The seat position comes from
  		// initPos in world space at the moment of adding.
  		if( vikingCount >= maxAirborneVikings ) return;
@@ -385,7 +385,7 @@ public class Airborne : Character {
 		viking.StartAirborne();
 		vikingCount ++;
 	}
-    public override void   RemoveViking   ( Viking viking   ){
+    public virtual void   RemoveViking   ( Viking viking   ){
  		// Swap-remove: the last carried viking moves into the freed slot and takes its index, so
  		// slot order is not kept.
  		if( viking.airborne == this && viking.airborneIndex >= 0 ){
@@ -419,7 +419,7 @@ public class Airborne : Character {
             }
 		}
 	}
-    public override void   ResetCurveLocomotion   ()  {
+    public virtual void   ResetCurveLocomotion   ()  {
 		finalLocomotionPos =  Vector3. zero;
 		srcLocomotionValue.x =  0;
 		srcLocomotionValue.y =  0;
@@ -428,7 +428,7 @@ public class Airborne : Character {
 		targetLocomotionValue.y =  0;
 		targetLocomotionTime =  0;
 	}
-    public override void   InitializeTrans   ( Vector3 newPos   ){
+    public virtual void   InitializeTrans   ( Vector3 newPos   ){
 		trans.position =  newPos ;
 		finalLocomotionPos = newPos;
 		trans. rotation =  Quaternion. identity;
@@ -474,20 +474,20 @@ public class Airborne : Character {
             rockTrans.localScale = new Vector3(0, 0, 0);
     }
 
-    public override void StartWait()
+    public virtual void StartWait()
     {
         state = AirborneState.WAIT;
         waitTimer = delay;
     }
 
-    public override void UpdateWait()
+    public virtual void UpdateWait()
     {
         waitTimer -= Time.deltaTime;
         if (waitTimer <= 0)
             StartFly();
     }
     
-    public override void StartFly()
+    public virtual void StartFly()
     {
         PlayWingsLoop();
 		InitializeAnim();
@@ -509,28 +509,28 @@ public class Airborne : Character {
         finalLocomotionPos = UpdateLocomotion(trans.position, 0);
     }
 
-    public override void   StartFlyStraight   ()  {
+    public virtual void   StartFlyStraight   ()  {
 		flyState = FlyState.FLY_STRAIGHT;
 		if( rock ) CrossFade( "Flying_Straight", ConstData.instance.flySateChangeBlendTime );
 		else  CrossFade( "Flying_NoStone", ConstData.instance.flySateChangeBlendTime );
 	}
 
-    public override void   StartFlyDown   ()  {
+    public virtual void   StartFlyDown   ()  {
 		flyState = FlyState.FLY_DOWN;
 		CrossFade( "Flying_Down", ConstData.instance.flySateChangeBlendTime );
 	}
 
-    public override void   StartFlyUp   ()  {
+    public virtual void   StartFlyUp   ()  {
 		flyState = FlyState.FLY_UP;
 		CrossFade( "Flying_Up", ConstData.instance.flySateChangeBlendTime );			
 	}
     
-    public override void   StartFlyIdle   ()  {
+    public virtual void   StartFlyIdle   ()  {
 		flyState = FlyState.FLY_IDLE;
 		CrossFade( "Flying_Idle", ConstData.instance.flySateChangeBlendTime );
 	}
 
-    public override void   StartFlyBack   ()  {
+    public virtual void   StartFlyBack   ()  {
 		flyState = FlyState.FLY_BACK;
 		CrossFade( "Flying_Up", ConstData.instance.flySateChangeBlendTime );
 	}
@@ -542,7 +542,7 @@ public class Airborne : Character {
     /// climbing, y &gt; 2 means diving. The order sets priority: no rock first, then back, then up,
     /// then down, then straight, else idle.
     /// </summary>
-    public override void   UpdateFlyAnimation   ()  {
+    public virtual void   UpdateFlyAnimation   ()  {
 		if( !rock ){
 			if( flyState != FlyState.FLY_STRAIGHT){
 				flyState = FlyState.FLY_STRAIGHT;
@@ -567,7 +567,7 @@ public class Airborne : Character {
 		else if( flyState != FlyState.FLY_IDLE ) StartFlyIdle();
 	}
 
-    public override void   UpdateFly   ()  {
+    public virtual void   UpdateFly   ()  {
 		finalLocomotionPos = UpdateLocomotion( finalLocomotionPos, curveSpeed * curveCurrentSpeed * Time.deltaTime );
         Vector2 pos = finalLocomotionPos + UpdateOffset();
         // May kill this enemy through OnCurveEnd; the rest of the frame still runs.
@@ -584,12 +584,12 @@ public class Airborne : Character {
         CheckAttack();
 	}
 
-    public override float GetAttackDistance()
+    public virtual float GetAttackDistance()
     {
 		return comboFormation ? ConstData.instance.comboFormationAirborneAttackDistance: ConstData.instance.airborneAttackDistance ;
 	}
 
-    public override void   CheckAttack   ()  {
+    public virtual void   CheckAttack   ()  {
 
         // Attacks only while a rock is held and attacks are enabled, within attack distance in x
         // of the fortress. Open doors block the attack except for a hive.
@@ -599,7 +599,7 @@ public class Airborne : Character {
                     StartAttack();
 	}
     
-    public override float   ComputeCurveFactor   (){
+    public virtual float   ComputeCurveFactor   (){
         return srcLocomotionTime / srcLocomotion.Length();
     }
     
@@ -608,7 +608,7 @@ public class Airborne : Character {
     /// only the change since then is added to newPos. A time delta of zero samples without
     /// advancing.
     /// </summary>
-    public override Vector3 UpdateLocomotion( Vector3 newPos, float timeDelta  ){
+    public virtual Vector3 UpdateLocomotion( Vector3 newPos, float timeDelta  ){
         float curveFactor =0;
         
         Vector2 loco;
@@ -664,7 +664,7 @@ public class Airborne : Character {
         return newPos;
     }
     
-    public override Vector3 UpdateOffset
+    public virtual Vector3 UpdateOffset
         ()
     {
         float csf;
@@ -697,20 +697,20 @@ public class Airborne : Character {
         return offset;
     }
 
-    public override void   EnableAttack   ( bool b   ){
+    public virtual void   EnableAttack   ( bool b   ){
         
 		attackEnabled  = b;
 	}
-    public override bool   GetAttackEnabled   (){
+    public virtual bool   GetAttackEnabled   (){
         
 		return attackEnabled;
 	}
-    public override void   StartAttack   ()  {
+    public virtual void   StartAttack   ()  {
 		state = AirborneState.ATTACK;
 		ThrowStone(0.1f);
 	}
 
-    public override void   UpdateAttack   ()  {
+    public virtual void   UpdateAttack   ()  {
 		// Unlike UpdateFly, there is no CheckAttack or UpdateTargetSpeed here. Speed follows the
 		// curveAccel ramp instead.
 		finalLocomotionPos = UpdateLocomotion( finalLocomotionPos, curveSpeed * curveCurrentSpeed * Time.deltaTime );
@@ -723,7 +723,7 @@ public class Airborne : Character {
         UpdateAirborneColSector();
 	}
     
-    public override void   OnThrowRock   (){
+    public virtual void   OnThrowRock   (){
 		if( rockTrans && rock ){
 			// Clearing rock makes this run at most once per carried rock and stops CheckAttack
 			// from firing again.
@@ -758,12 +758,12 @@ public class Airborne : Character {
 
 	}
     
-    public override void   OnAttackEnd   ()  {
+    public virtual void   OnAttackEnd   ()  {
 		state =  AirborneState.FLY;
 		StartFlyStraight();
 	}
     
-    public override bool   SpawnBox   (){
+    public virtual bool   SpawnBox   (){
 		if( boxRoot ){
             box = SceneDefs.instance.GetMgr(1).ActivateItem(0) as Box;
 			if( box ){
@@ -775,7 +775,7 @@ public class Airborne : Character {
 		return false;
 	}
 
-    public override void   DropBox   ()  {
+    public virtual void   DropBox   ()  {
 		
 		if( box ){
 			box.StartFalling();
@@ -839,7 +839,7 @@ public class Airborne : Character {
 		}
 	}
     
-    public override void   StartDead   ()  {
+    public virtual void   StartDead   ()  {
         
 		// Guard so death runs once. Hoop and box are let go first, and the dragon position is
 		// recorded for UpdateDead's delta.
@@ -860,7 +860,7 @@ public class Airborne : Character {
 		}
 	}
 
-    public override void   StartArrowDead   (Character.DamageType  damageType   ){
+    public virtual void   StartArrowDead   (Character.DamageType  damageType   ){
 		StartDead();
 			
 		switch( damageType ){
@@ -887,7 +887,7 @@ public class Airborne : Character {
 							- MaterialFadeMgr.fadeOutTime - 2.75f );
 	}
 
-    public override void   StartRockDead   ( Vector3 impactDir,  Character.DamageType damageType   ){
+    public virtual void   StartRockDead   ( Vector3 impactDir,  Character.DamageType damageType   ){
 		StartDead();
         DieByStone(0.1f);
 		SetTargetSpeed( 0, 0 );
@@ -914,7 +914,7 @@ public class Airborne : Character {
 							- MaterialFadeMgr.fadeOutTime - 1.0f );
 	}
 	
-    public override void   UpdateDead   ()  {
+    public virtual void   UpdateDead   ()  {
 		float delta = Time.deltaTime;
 		
 		if( fallingViking ) UpdateVikingFall();
@@ -941,7 +941,7 @@ public class Airborne : Character {
 		}
 	}
     
-    public override void   OnDropRock   (){
+    public virtual void   OnDropRock   (){
 		if( alternativeRock ){
 			alternativeRock.trans.parent = null;
 			alternativeRock.StartAirborneDrop( rockTrans.position  );
@@ -952,13 +952,13 @@ public class Airborne : Character {
 		}
 	}
 
-    public override void   StartDropDead   ()  {
+    public virtual void   StartDropDead   ()  {
 		state = AirborneState.DROP_DEAD;
 		dropDeadVel = new Vector3( -meanVelocity.x, -meanVelocity.y, 0 );
 		rootOffScreen = false;
 	}
 
-    public override void   UpdateDropDead   ()  {
+    public virtual void   UpdateDropDead   ()  {
 		float delta = Time.deltaTime;
 		// The enemy is killed only when both the mount and any falling rider have left the screen.
 		if( rootOffScreen ){
@@ -977,7 +977,7 @@ public class Airborne : Character {
 		if( fallingViking ) UpdateVikingFall();
 	}
     
-    public override void   UpdateVikingFall   ()  {
+    public virtual void   UpdateVikingFall   ()  {
 		// Once off screen, the rider is held at its last position every frame.
 		if( vikingOffScreen ){
 			vikingRoot.position = vikingFallOffset;
@@ -1008,7 +1008,7 @@ public class Airborne : Character {
         }
 	}
 	
-    public override void OnFallingVikingCrash()
+    public virtual void OnFallingVikingCrash()
     {
 
         SwarmItem vik = GlobalObj.instance.mgr[1].ActivateItem(3);
@@ -1026,7 +1026,7 @@ public class Airborne : Character {
             RequestKill();
     }
 
-    public override bool   UpdateDropDead   ( Transform transTarget, Vector3  targetVel   ){
+    public virtual bool   UpdateDropDead   ( Transform transTarget, Vector3  targetVel   ){
 		float delta = Time.deltaTime;
 		Vector3 p;
 		p.x = transTarget.position.x + targetVel.x*delta;
@@ -1042,7 +1042,7 @@ public class Airborne : Character {
 				|| ( transTarget.position.x < SceneDefs.instance.vMinScene.x - 10 || transTarget.position.x > SceneDefs.instance.vMaxScene.x + 10 );
 	}
     
-    public override void   StartAbortAttack   ()  {
+    public virtual void   StartAbortAttack   ()  {
 		state = AirborneState.ABORT_ATTACK;
 		// Aborting always heads upward, gaining 9.8 per second to at most 20, and is killed as
 		// soon as it leaves the screen.
@@ -1050,7 +1050,7 @@ public class Airborne : Character {
 		rootOffScreen = false;
 	}
     
-    public override void   UpdateAbortAttack   ()  {
+    public virtual void   UpdateAbortAttack   ()  {
 		float delta = Time.deltaTime;
 		if( !rootOffScreen ){
 			dropDeadVel.y += delta * 9.8f *1;
@@ -1063,12 +1063,12 @@ public class Airborne : Character {
 		
 	}
 
-    public override void OnAirborneDown()
+    public virtual void OnAirborneDown()
     {
 		StartDead();
 	}
 
-    public override void OnCurveEnd()
+    public virtual void OnCurveEnd()
     {
 		if (SceneDefs.instance != null)
 			SceneDefs.instance.AddTransientStat(Profile.TransientStat.AIRBORNE_ESCAPE, 1);
@@ -1191,7 +1191,7 @@ public class Airborne : Character {
     {
 		return armor >= 0;
 	}
-    public override void   OnDieOnDragonEnd   (){
+    public virtual void   OnDieOnDragonEnd   (){
 		if( fallingViking  ) {
 			CrossFade( "Flying_Away", 0.1f );
 			StartDropDead();
@@ -1200,11 +1200,11 @@ public class Airborne : Character {
 			SetTargetSpeed( 1, 2 );
 		}
 	}
-    public override void   UpdateAirborneColSector   ()  {
+    public virtual void   UpdateAirborneColSector   ()  {
         Vector3 projected = InputMgr.instance.GetProjectedPos(vikingTorso.position, 0);
         UpdateColSector(projected);
 	}
-    public override void   UpdateDragonWings   ()  {
+    public virtual void   UpdateDragonWings   ()  {
 		// just toggle between switching the bones's euler directly
 		wingTimer -= Time.deltaTime;
 		if( wingTimer <=0 ){
@@ -1245,11 +1245,11 @@ public class Airborne : Character {
     public override Vector3   GetAttackPos   (){
 		return InputMgr.instance. GetProjectedPos(vikingTorso.position,0);
 	}
-    public override Viking   GetViking   ( int   i    ){
+    public virtual Viking   GetViking   ( int   i    ){
 		
 		return vikings[i];
 	}
-    public override int   GetVikingCapacity   (){
+    public virtual int   GetVikingCapacity   (){
 		
 		return vikings.Length;
 	}
@@ -1303,21 +1303,21 @@ public class Airborne : Character {
     public override  bool   CanBeBurned   (){
         return false;
     }
-    public override void   DieByStone   ( float blend   ){
+    public virtual void   DieByStone   ( float blend   ){
 		AudioMgr.instance.PlayClip(SoundType.DRAGON_ROCK_KILL, trans.position.x);
 		CrossFade( "DieByStone", blend );
 		SetMainEvent( OnDieOnDragonEnd, currentAnimState.state.clip.length );
 	}
-    public override void   DieOnDragon   ( float blend   ){
+    public virtual void   DieOnDragon   ( float blend   ){
 		CrossFade( "DieOnDragon", blend );
 		// The rock drops 0.133 s into the clip; the end handler runs at 3.333 s.
-		SetMainEventData( new E[]{OnDropRock, OnDieOnDragonEnd}, new float[] { 0.133333f, 3.33333f } );
+		SetMainEventData( new IBltFunction[]{OnDropRock, OnDieOnDragonEnd}, new float[] { 0.133333f, 3.33333f } );
 	}
-    public override void   ThrowStone   ( float blend   ){
+    public virtual void   ThrowStone   ( float blend   ){
 		CrossFade( "ThrowStone", blend );
 		// The throw happens 0.533 s into the clip; the attack ends and flying resumes at the
 		// clip's end.
-		SetMainEventData( new E[]{OnThrowRock, OnAttackEnd}, new float[]{ 0.533333f, currentAnimState.state.clip.length } );
+		SetMainEventData( new IBltFunction[]{OnThrowRock, OnAttackEnd}, new float[]{ 0.533333f, currentAnimState.state.clip.length } );
 	}
     public override int   GetPoints   (){
         
@@ -1333,21 +1333,21 @@ public class Airborne : Character {
 		}
 	}
 	
-    public override void  SetHoop(Hoop  _hoop) {
+    public virtual void  SetHoop(Hoop  _hoop) {
 		if( _hoop!=hoop ){
 			// A replaced hoop is killed. ReleaseHoop lets it go without killing.
 			if( hoop ) hoop.Kill();
 			hoop = _hoop;
 		}
 	}
-    public override void  ReleaseHoop() {
+    public virtual void  ReleaseHoop() {
 		if( hoop ){
 			hoop.OnRelease();
 			hoop = null;
 		}
 	}
     
-    public override Rigidbody CreateHandleRigidbody (){
+    public virtual Rigidbody CreateHandleRigidbody (){
 		Rigidbody rb = GetHandleRigidbody();
 		if( rb == null ){
 				rb = gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody;
@@ -1363,10 +1363,10 @@ public class Airborne : Character {
 		return rb;
 	}
  	
-    public override Rigidbody   GetHandleRigidbody   (){
+    public virtual Rigidbody   GetHandleRigidbody   (){
 		return rigidbody;
 	}
-    public override void   OnHoop   (){
+    public virtual void   OnHoop   (){
 		ReleaseHoop();
 	}
     
@@ -1398,7 +1398,7 @@ public class Airborne : Character {
     /// A box carrier plays its own wing loop. Other mounts share one group loop counted by
     /// totalAirborneCount.
     /// </summary>
-    public override void   PlayWingsLoop   (){
+    public virtual void   PlayWingsLoop   (){
         if (IsBoxCarrier())
         {
 		    if ( loopIndex < 0 )
@@ -1407,7 +1407,7 @@ public class Airborne : Character {
         else
             AddAirborne ();
 	}
-    public override void   StopWingsLoop   (){
+    public virtual void   StopWingsLoop   (){
         if (!IsBoxCarrier())
             RemoveAirborne ();
 		if( loopIndex >= 0 ){
@@ -1457,13 +1457,13 @@ public class Airborne : Character {
         }
         return isValid;
     }
-    public override bool IsBoxCarrier()
+    public virtual bool IsBoxCarrier()
     {
         // Decided by the box bone, not by whether a box is currently held.
         return boxRoot != null;
     }
 
-    public override bool CheckCurveEnd(float newPosX)
+    public virtual bool CheckCurveEnd(float newPosX)
     {
         // The escape line is the farther of the scene's right edge plus 3.5 and the fortress plus
         // 20. Box carriers never escape this way.
@@ -1484,7 +1484,7 @@ public class Airborne : Character {
         OnHitCommon(damage, Vector3.left, Character.DamageType.FIRE);
         return false;
     }
-    public override bool StartBurningDeath()
+    public virtual bool StartBurningDeath()
     {
         if ((IsBoxCarrier()))   // no effect on box carrier
             return false;

@@ -57,7 +57,7 @@ public class AirborneWave : Wave {
 		ClearAirborneWave();
 	}
 	
-	public	override	void		ClearAirborneWave() {
+	public	virtual	void		ClearAirborneWave() {
 		initialized = false;
 	}
 	
@@ -68,7 +68,7 @@ public class AirborneWave : Wave {
 	public	override void	ReInit( Vector3 offset ) { base.ReInit( offset );	InitializeObjs( offset ); }
 
 	[ ContextMenu ("Apply values now") ]
-	public override void	InitializeObjs( Vector3 spawnOffset ) {
+	public virtual void	InitializeObjs( Vector3 spawnOffset ) {
 		if( initialized )
 			return;
 
@@ -180,7 +180,7 @@ public class AirborneWave : Wave {
 		}
 	}
 	
-	[ ContextMenu ("Replicate values") ] public override void ReplicateValues() {
+	[ ContextMenu ("Replicate values") ] public virtual void ReplicateValues() {
 		srcSinAmplitude2		= srcSinAmplitude1;
 		srcSinFrequency2		= srcSinFrequency1;
 		srcSinPhase2			= srcSinPhase1;
@@ -202,7 +202,7 @@ public class AirborneWave : Wave {
 	/// Member 0 stays put and the others are placed relative to it along the source blend, starting
 	/// at 1/N.
 	/// </summary>
-	[ ContextMenu ("Apply offset to objects") ] public override void ApplyOffsetToObjs() {
+	[ ContextMenu ("Apply offset to objects") ] public virtual void ApplyOffsetToObjs() {
 		if( objects.Length <= 0 || objects[ 0 ] == null )
 			return;
 		
@@ -219,7 +219,7 @@ public class AirborneWave : Wave {
 		}
 	}
 
-	[ ContextMenu ("Apply srcOffset to objects") ] public override void ApplySrcOffsetToObjs() {
+	[ ContextMenu ("Apply srcOffset to objects") ] public virtual void ApplySrcOffsetToObjs() {
 		if( objects.Length <= 0 || objects[ 0 ] == null )
 			return;
 		
@@ -234,7 +234,7 @@ public class AirborneWave : Wave {
 		}
 	}
 
-	[ ContextMenu ("Apply finalOffset to objects") ] public override void ApplyTargetOffsetToObjs() {
+	[ ContextMenu ("Apply finalOffset to objects") ] public virtual void ApplyTargetOffsetToObjs() {
 		if( objects.Length <= 0 || objects[ 0 ] == null )
 			return;
 		
@@ -254,7 +254,7 @@ public class AirborneWave : Wave {
 	/// A round trip therefore matches only when member 0 has no rotation or scale. Entry 0 is zero,
 	/// and missing members get zero.
 	/// </summary>
-	[ ContextMenu ("Compute offset from objects") ] public override void ComputeOffsetFromObjs() {
+	[ ContextMenu ("Compute offset from objects") ] public virtual void ComputeOffsetFromObjs() {
 		if( objects.Length <= 0 || objects[ 0 ] == null )
 			offset = null;
 		else {
@@ -270,7 +270,7 @@ public class AirborneWave : Wave {
 		}
 	}
 	
-	[ ContextMenu ("Compute TARGET offset from objects") ] public override void ComputeTargetOffsetFromObjs() {
+	[ ContextMenu ("Compute TARGET offset from objects") ] public virtual void ComputeTargetOffsetFromObjs() {
 		if( objects.Length <= 0 || objects[ 0 ] == null )
 			targetOffset = null;
 		else {

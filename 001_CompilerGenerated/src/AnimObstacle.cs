@@ -51,14 +51,14 @@ public class AnimObstacle : Obstacle {
         viking.StartKinematic();
     }
     
-    public override IEnumerator DoPlay()
+    public virtual IEnumerator DoPlay()
     {
         yield return new WaitForSeconds(audioDelay);
         int audioIndex = UnityEngine.Random.Range(0, audioClip.Length);
         audio.PlayOneShot(audioClip[audioIndex]);
     }
     
-    public override bool IsValidViking(Viking viking)
+    public virtual bool IsValidViking(Viking viking)
     {
         // Find the viking in the list of valid ones
         for (int i=0; i < validViking.Length; i++)

@@ -58,7 +58,7 @@ public class Archer : Soldier
         base.Start();
     }
 
-	public override void ReInit( Vector3 pos, RenderLayer layer )
+	public virtual void ReInit( Vector3 pos, RenderLayer layer )
 	{
 		InitializeAnim();
 
@@ -92,7 +92,7 @@ public class Archer : Soldier
 		}
 	}
 
-    public override bool IsReady()
+    public virtual bool IsReady()
     {
         bool ready = (state == ArcherState.READY);
 
@@ -106,7 +106,7 @@ public class Archer : Soldier
         return ready;
     }
 
-	public override void Attack( Vector3 targetPos, GameObject pTarget )
+	public virtual void Attack( Vector3 targetPos, GameObject pTarget )
 	{
         lastAttackTime = Time.time;
 		restoreRotation = false;
@@ -245,13 +245,13 @@ public class Archer : Soldier
 		}		
 	}
 
-	public override void StartReady()
+	public virtual void StartReady()
 	{
 		CrossFade( "Aimming", 0.1f );
 		state = ArcherState.READY;
 	}
 
-	public override void UpdateReady()
+	public virtual void UpdateReady()
 	{
         if (spine2rot != 0)
         {
@@ -295,7 +295,7 @@ public class Archer : Soldier
         }
     }
 
-	public override void StartInvaded()
+	public virtual void StartInvaded()
 	{
 		state = ArcherState.INVADED;
 		RequestKill();
@@ -309,7 +309,7 @@ public class Archer : Soldier
 		}
 	}
 
-	public override void StartShow()
+	public virtual void StartShow()
 	{
 		state = ArcherState.SHOW;
 		StartCoroutine(DoShow());
@@ -348,7 +348,7 @@ public class Archer : Soldier
 			StartReady();
 	}
 
-	public override void StartHide( float delayTime )
+	public virtual void StartHide( float delayTime )
 	{
 		// Calling this again while already hiding does nothing, so the first delay is the one that
 		// counts.
@@ -379,7 +379,7 @@ public class Archer : Soldier
 		StartInvaded();
 	}
 
-	public override void StartHideShow( float delayTime, float hideTime )
+	public virtual void StartHideShow( float delayTime, float hideTime )
 	{
 		if( state != ArcherState.HIDE_SHOW )
 		{
@@ -407,7 +407,7 @@ public class Archer : Soldier
 		StartShow();
 	}
 
-	public override void SetSlot( int newSlot, RenderLayer layer )
+	public virtual void SetSlot( int newSlot, RenderLayer layer )
 	{
 		SceneDefs.SetupLayer ( null, newSlot, (int)layer );
 		
@@ -424,38 +424,38 @@ public class Archer : Soldier
 		}
 	}
 
-	public override void OnInvaded( float delayTime )
+	public virtual void OnInvaded( float delayTime )
 	{
 		StartHide( delayTime );
 	}
 
-    public override void OnHiveHit(float delayTime, float hideTime)
+    public virtual void OnHiveHit(float delayTime, float hideTime)
     {
         StartHideShow(delayTime, hideTime);
     }
 
-    public override void OnRestoreRotation()
+    public virtual void OnRestoreRotation()
     {
         restoreRotation = true;
     }
 
-	public override bool ValidArcher()
+	public virtual bool ValidArcher()
 	{
 		// SHOW and HIDE_SHOW still count as valid, and only HIDE and INVADED are excluded.
 		return ( state != ArcherState.HIDE ) && ( state != ArcherState.INVADED );
 	}
 
-	public override bool CanHideShow()
+	public virtual bool CanHideShow()
 	{
 		return ( state == ArcherState.SHOW ) || ( state == ArcherState.READY );
 	}
 
-	public override void FaceRight()
+	public virtual void FaceRight()
 	{
 		transform.localScale = new Vector3( -1f, transform.localScale.y, transform.localScale.z );
 	}
 	
-	public override void FaceLeft()
+	public virtual void FaceLeft()
 	{
 		transform.localScale = new Vector3( 1f, transform.localScale.y, transform.localScale.z );
 	}

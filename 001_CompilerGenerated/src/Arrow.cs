@@ -30,6 +30,8 @@ public class Arrow : MatMgrObject
 		PRINCESS_CANDELABRA,
 		PRINCESS_GOBLET,
 		ARROW_COUNT,
+		// The first princess projectile, as PrincessProjectile names it.
+		TOMATO = PRINCESS_MIRROR,
 	};
 
 	[System.Serializable]
@@ -150,13 +152,13 @@ public class Arrow : MatMgrObject
 		trans			=	transform;
 	}
 
-	public override void InitArrowMaterial()
+	public virtual void InitArrowMaterial()
 	{
 		if( arrowMat == null )
 			arrowMat = ((Renderer)GetComponentInChildren(typeof(Renderer))).sharedMaterial;		
 	}
 
-	public override Material GetArrowMat()
+	public virtual Material GetArrowMat()
 	{
 		InitArrowMaterial();
 		return arrowMat;
@@ -203,7 +205,7 @@ public class Arrow : MatMgrObject
 		base.FrameUpdate();
 	}
 
-	public override void EnableTrail()
+	public virtual void EnableTrail()
 	{
 		trail.time		=	0.15f;
 	}
@@ -212,7 +214,7 @@ public class Arrow : MatMgrObject
 	/// Aims the arrow at a target position or transform, sets its launch velocity, caps that
 	/// velocity by range, plays the shot sound and starts flight.
 	/// </summary>
-	public override void Initialize(Vector3 _vTargetPos, Transform pTarget)
+	public virtual void Initialize(Vector3 _vTargetPos, Transform pTarget)
 	{
 		if( trail != null )
 		{
@@ -433,7 +435,7 @@ public class Arrow : MatMgrObject
 	}
 
 	// Controlled from pillars and walls
-	public override void StartFlying()
+	public virtual void StartFlying()
 	{
 		state				=	ArrowState.FLYING;
 		checkHit			=	true;
@@ -441,17 +443,17 @@ public class Arrow : MatMgrObject
 		UpdateFlying();
 	}
 	
-	public override bool CheckOutside()
+	public virtual bool CheckOutside()
 	{
 		return trans.position.x < (SceneDefs.instance.vMinScene.x - 1.0f) || trans.position.x > (SceneDefs.instance.vMaxScene.x + 1.0f);
 	}
 
-	public override void UpdateFlying()
+	public virtual void UpdateFlying()
 	{
 		UpdateFlying( InputMgr.instance.gravity.y );
 	}
 
-	public override void UpdateFlying(float gravity)
+	public virtual void UpdateFlying(float gravity)
 	{
 		Vector3 vPosition	=	trans.position;
 
@@ -632,7 +634,7 @@ public class Arrow : MatMgrObject
 						// Sweep length for this frame, also reused by the targeted-object raycast
 						// further down.
 						matchingDist	=	velocity.magnitude * fDeltaT;
-						bRayResult	=	ColSphereMgr.instance.colLayer[(int)ColSphereMgr.ColCharacterLayers.COLLAYER_CHARACTERS].Raycast(new Vector3(vCurrentPosition.x, vCurrentPosition.y, 0), velocity.normalized, rayHit, matchingDist, 0);
+						bRayResult	=	ColSphereMgr.instance.colLayer[(int)ColSphereMgr.ColLayer.CHAR_LAYER].Raycast(new Vector3(vCurrentPosition.x, vCurrentPosition.y, 0), velocity.normalized, rayHit, matchingDist, 0);
 						if( bRayResult )
 						{
 							state		=	ArrowState.HIT;
@@ -669,7 +671,7 @@ public class Arrow : MatMgrObject
 						else
 						{
 							// Projectile raycast
-							if( ColSphereMgr.instance.colLayer[(int)ColSphereMgr.ColCharacterLayers.COLLAYER_PROJECTILE].Raycast(new Vector3(vCurrentPosition.x, vCurrentPosition.y, 0), velocity.normalized, rayHit, matchingDist, ConstData.instance.arrowProjectileRaycastRadius ) )
+							if( ColSphereMgr.instance.colLayer[(int)ColSphereMgr.ColLayer.PROJECTILE_LAYER].Raycast(new Vector3(vCurrentPosition.x, vCurrentPosition.y, 0), velocity.normalized, rayHit, matchingDist, ConstData.instance.arrowProjectileRaycastRadius ) )
 							{
 								if( !ignoreProjectileLayer[(int)arrowType] )
 									state		=	ArrowState.HIT;
@@ -800,12 +802,12 @@ public class Arrow : MatMgrObject
 		}
 	}
 
-	public override void StartRicochet(Vector3 hitPos, Vector3 targetPos)
+	public virtual void StartRicochet(Vector3 hitPos, Vector3 targetPos)
 	{
 		StartRicochet(hitPos, targetPos, false);
 	}
 
-	public override void StartRicochet(Vector3 hitPos, Vector3 targetPos, bool ricochetBack)
+	public virtual void StartRicochet(Vector3 hitPos, Vector3 targetPos, bool ricochetBack)
 	{
 		StartRicochet(hitPos, targetPos, ricochetBack, (FX_Type)hitFx[(int)arrowType]);
 	}
@@ -814,7 +816,7 @@ public class Arrow : MatMgrObject
 	/// Ignored when already ricocheting, so repeated hits during a bounce do not re-randomise it or
 	/// spawn another effect.
 	/// </summary>
-	public override void StartRicochet(Vector3 hitPos, Vector3 targetPos, bool ricochetBack, FX_Type fxType)
+	public virtual void StartRicochet(Vector3 hitPos, Vector3 targetPos, bool ricochetBack, FX_Type fxType)
 	{
 		if( state != ArrowState.RICOCHET )
 		{
@@ -844,11 +846,11 @@ public class Arrow : MatMgrObject
 		}
 	}
 
-	public override void SpawnHitFx(FX_Type fxType, Vector3 hitPos)
+	public virtual void SpawnHitFx(FX_Type fxType, Vector3 hitPos)
 	{
 		if ((int)fxType >= 0)
 		{
-			SwarmItem si			=	GlobalObj.instance.mgr[(int)SwarmItemMgr.MgrType.FX].ActivateItem( (int)fxType );	// Ricochet
+			SwarmItem si			=	GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem( (int)fxType );	// Ricochet
 			if( si )
 			{
 				Vector3 vPos				=	si.transform.position;
@@ -871,7 +873,7 @@ public class Arrow : MatMgrObject
 	/// Bounces fall at a third of normal gravity. Hit checks and facing updates are off while
 	/// ricocheting, so only the spin changes the look.
 	/// </summary>
-	public override void UpdateRicochet()
+	public virtual void UpdateRicochet()
 	{
 		UpdateFlying( InputMgr.instance.gravity.y * 0.33f );
 
@@ -896,7 +898,7 @@ public class Arrow : MatMgrObject
 	/// = -10 and t = 1, vy = 5 and the arrow lands after 1 s. The time must be non-zero, because
 	/// both components divide by it.
 	/// </summary>
-	public override float ComputeThrowVel(Vector2 vTargetPos, float time)
+	public virtual float ComputeThrowVel(Vector2 vTargetPos, float time)
 	{
 		Vector2 trgPos	=	vTargetPos;
 		Vector2 pos		=	(Vector2)trans.position;
@@ -918,7 +920,7 @@ public class Arrow : MatMgrObject
 	/// Same solve, with the time taken as distance over the type's speed. A target exactly at the
 	/// arrow gives zero time.
 	/// </summary>
-	public override float ComputeThrowVel(Vector2 vTargetPos)
+	public virtual float ComputeThrowVel(Vector2 vTargetPos)
 	{
 		Vector2 trgPos	=	vTargetPos;
 		Vector2 pos		=	(Vector2)trans.position;
@@ -955,7 +957,7 @@ public class Arrow : MatMgrObject
 		return true;
 	}
 	
-	public override float PredictTime2XZ(Vector3 pEndPos, Vector3 pInitPos, Vector3 pVel)
+	public virtual float PredictTime2XZ(Vector3 pEndPos, Vector3 pInitPos, Vector3 pVel)
 	{
 		Vector3 vPosition	=	new Vector3(pEndPos.x - pInitPos.x, 0, pEndPos.z - pInitPos.z);
 		Vector3 vVelocity	=	new Vector3(pVel.x, 0, pVel.z);
@@ -964,7 +966,7 @@ public class Arrow : MatMgrObject
 		return vVelocity.magnitude == 0 ? -1 : vPosition.magnitude / vVelocity.magnitude;
 	}
 
-	public override float PredictTime2XY(Vector3 pEndPos, Vector3 pInitPos, Vector3 pVel)
+	public virtual float PredictTime2XY(Vector3 pEndPos, Vector3 pInitPos, Vector3 pVel)
 	{
 		Vector3 vPosition	=	new Vector3(pEndPos.x - pInitPos.x, pEndPos.y - pInitPos.y, 0);
 		Vector3 vVelocity	=	new Vector3(pVel.x, pVel.y, 0);
@@ -1011,7 +1013,7 @@ public class Arrow : MatMgrObject
 	/// Solves |v + preyVel*t| = hunterSpeed*t for t. Returns -1 when the two speeds are equal or no
 	/// real solution exists; otherwise it picks the root the same way PredictTime2Height does.
 	/// </summary>
-	public override float Intercept(Vector3 pHunter, float fHunterSpeed, Vector3 pPrey, Vector3 pPreyVel, bool bPreferMaxTime)
+	public virtual float Intercept(Vector3 pHunter, float fHunterSpeed, Vector3 pPrey, Vector3 pPreyVel, bool bPreferMaxTime)
 	{
 		Vector3	v			=	pPrey - pHunter;
 		float	a			=	Vector3.Dot(pPreyVel, pPreyVel);
@@ -1033,7 +1035,7 @@ public class Arrow : MatMgrObject
 				(bPreferMaxTime ? Mathf.Max(t1, t2) : Mathf.Min(t1, t2)));
 	}
 	
-	public override float InterceptXZ(Vector3 pHunter, float fHunterSpeed, Vector3 pPrey, Vector3 pPreyVel, bool bPreferMaxTime)
+	public virtual float InterceptXZ(Vector3 pHunter, float fHunterSpeed, Vector3 pPrey, Vector3 pPreyVel, bool bPreferMaxTime)
 	{
 		Vector3	pProjHunter		=	new Vector3(pHunter.x, 0, pHunter.z);
 		Vector3	pProjPrey		=	new Vector3(pPrey.x, 0, pPrey.z);
@@ -1042,7 +1044,7 @@ public class Arrow : MatMgrObject
 		return Intercept(pProjHunter, fHunterSpeed, pProjPrey, pProjPreyVel, bPreferMaxTime);
 	}
 
-	public override float InterceptXY(Vector3 pHunter, float fHunterSpeed, Vector3 pPrey, Vector3 pPreyVel, bool bPreferMaxTime)
+	public virtual float InterceptXY(Vector3 pHunter, float fHunterSpeed, Vector3 pPrey, Vector3 pPreyVel, bool bPreferMaxTime)
 	{
 		Vector3	pProjHunter		=	new Vector3(pHunter.x, pHunter.y, 0);
 		Vector3	pProjPrey		=	new Vector3(pPrey.x, pPrey.y, 0);
@@ -1052,7 +1054,7 @@ public class Arrow : MatMgrObject
 	}
 
 	// Tells where to aim for interception xy. Limited to linear movement!
-	public override Vector3 ComputeInterception(Vector3 pTarget, Vector3 pTargetVel, Vector3 pAccel, float fSpeed)
+	public virtual Vector3 ComputeInterception(Vector3 pTarget, Vector3 pTargetVel, Vector3 pAccel, float fSpeed)
 	{
 		// A negative speed means "use the arrow's current speed".
 		if( fSpeed < 0 )
@@ -1098,7 +1100,7 @@ public class Arrow : MatMgrObject
 	}
 
 	// Arrow normal impact.. it can do different noises
-	public override void OnHitCommon()
+	public virtual void OnHitCommon()
 	{
 		switch( onHitMode[(int)arrowType] )
 		{
@@ -1126,7 +1128,7 @@ public class Arrow : MatMgrObject
 		}
 	}
 
-	public override void OnArrowExplode()
+	public virtual void OnArrowExplode()
 	{
 		state				=	ArrowState.EXPLODED;
 
@@ -1141,9 +1143,9 @@ public class Arrow : MatMgrObject
 		}
 	}
 
-	public override void OnFlakArrowExplode()
+	public virtual void OnFlakArrowExplode()
 	{
-		SwarmItem si		=	GlobalObj.instance.mgr[(int)SwarmItemMgr.MgrType.FX].ActivateItem((int)FX_Type.FLAK_EXPLOSION);
+		SwarmItem si		=	GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.FLAK_EXPLOSION);
 		if( si )
 			si.transform.position	=	trans.position;
 		AudioMgr.instance.PlayClip(SoundType.FLAK_EXPLOSION);
@@ -1154,7 +1156,7 @@ public class Arrow : MatMgrObject
 	}
 
 	// Firecracker spawns small explosion in random places nearby
-	public override IEnumerator OnFirecrackerArrowExplode()
+	public virtual IEnumerator OnFirecrackerArrowExplode()
 	{
 		// Hidden at once, because the arrow object must stay alive to run this coroutine until
 		// RequestKill.
@@ -1162,7 +1164,7 @@ public class Arrow : MatMgrObject
 		
 		AudioMgr.instance.PlayClip(SoundType.FIRECRACKER_EXPLOSION);
 		
-		SwarmItem si		=	GlobalObj.instance.mgr[(int)SwarmItemMgr.MgrType.FX].ActivateItem((int)FX_Type.FIRECRACKER_EXPLOSION);
+		SwarmItem si		=	GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.FIRECRACKER_EXPLOSION);
 		if( si )	si.transform.position	=	trans.position;
 		
 		// Center
@@ -1175,7 +1177,7 @@ public class Arrow : MatMgrObject
 		for(int i=0;i<8;i++)
 		{
 			Vector2 newPosition	=	Random.insideUnitCircle * explosionRadius * 1.5f;
-			si				=	GlobalObj.instance.mgr[(int)SwarmItemMgr.MgrType.FX].ActivateItem((int)FX_Type.FIRECRACKER_EXPLOSION_MINI);
+			si				=	GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.FIRECRACKER_EXPLOSION_MINI);
 			Vector3 newPos	=	trans.position;
 			newPos.x		+=	newPosition.x;
 			newPos.y		+=	newPosition.y;
@@ -1195,21 +1197,21 @@ public class Arrow : MatMgrObject
 	}
 
 //////================================================================API
-	public override	bool IsFlak()					=>	arrowType == Arrow.ArrowType.FLAK;
+	public virtual	bool IsFlak()					=>	arrowType == Arrow.ArrowType.FLAK;
 
-	public override	bool IsFirecracker()			=>	arrowType == Arrow.ArrowType.FIRECRACKER;
+	public virtual	bool IsFirecracker()			=>	arrowType == Arrow.ArrowType.FIRECRACKER;
 
 	/// <summary>
 	/// Flak and firecracker arrows explode on a timer, and targeted arrows use the forced hit, so
 	/// both skip the character sweep.
 	/// </summary>
-	public override bool IgnoreCharacterCollision()	=>	(IsFlak() || IsFirecracker() || colObjTarget != null);
+	public virtual bool IgnoreCharacterCollision()	=>	(IsFlak() || IsFirecracker() || colObjTarget != null);
 
-	public override bool ExplodeOnHit()				=>	(IsFlak() || IsFirecracker());
+	public virtual bool ExplodeOnHit()				=>	(IsFlak() || IsFirecracker());
 	
-	public override	bool IsTimed()					=>	(IsFlak() || IsFirecracker());
+	public virtual	bool IsTimed()					=>	(IsFlak() || IsFirecracker());
 
-	public override Character.DamageType GetDamageType() { 
+	public virtual Character.DamageType GetDamageType() { 
 		Character.DamageType t;
 		switch(arrowType)
 		{
@@ -1223,12 +1225,12 @@ public class Arrow : MatMgrObject
 		return t;
 	}
 
-	public override bool Sticky()
+	public virtual bool Sticky()
 	{
 		return onHitMode[(int)arrowType] == OnHitMode.STICK;
 	}
 
-	public override void OnKill()
+	public virtual void OnKill()
 	{
 		// Types mapped to MAX_ARROW_RANGE record no kill.
 		if( onKillStat[(int)arrowType] != Profile.Stat.MAX_ARROW_RANGE )

@@ -78,7 +78,7 @@ public class AutoTransportVehicle : TowerVehicle
 		}
 	}
 
-	public override void StopCrew()
+	public virtual void StopCrew()
 	{
 		SetWheelSpeed(0);
 	}
@@ -171,7 +171,7 @@ public class Catapult : Vehicle
 		}
 	}
 
-	public override void InitializeSM()
+	public virtual void InitializeSM()
 	{
 	}
 
@@ -999,12 +999,12 @@ public class TankVehicle : RamVehicle
 		}
 	}
 
-	public override void StopCrew()
+	public virtual void StopCrew()
 	{
 		SetWheelSpeed(0);
 	}
 
-	public override void RestartCrew()
+	public virtual void RestartCrew()
 	{
 		StartRun();
 	}
@@ -1111,7 +1111,7 @@ public class TowerVehicle : PushVehicle
 		InitializeDoor();
 	}
 
-	public override void OnVikingPathEndInvade(Viking viking)
+	public virtual void OnVikingPathEndInvade(Viking viking)
 	{
 		if ((bool) viking && viking.vehicleIndex >= 0)
 		{
@@ -1119,7 +1119,7 @@ public class TowerVehicle : PushVehicle
 		}
 	}
 
-	public override void OnVikingPathEnd(Viking viking)
+	public virtual void OnVikingPathEnd(Viking viking)
 	{
 		if ((bool) viking && viking.vehicleIndex >= 0)
 		{

@@ -180,7 +180,7 @@ public partial class AutumnScene : TutorialScene
                         ((SceneDefs) bja). DefRockSetup ();
                         bja. StartCoroutine_Auto (bja. Assault33_Aux ());
 
-                        ((SceneDefs) bja) .SpawnNextWave (VikingSpawnPoint.VikingType.STRONG_AIRBORNE_WARRIOR,
+                        bja .SpawnNextWave (VikingSpawnPoint.VikingType.STRONG_AIRBORNE_WARRIOR,
                             new Vector3(0f, -6.5f, 0f));
 
                         // Unity's int Random.Range excludes the upper bound, so this carrier waits
@@ -274,7 +274,7 @@ public partial class AutumnScene : TutorialScene
                     case 2:
                         // The vehicle spawner starts 5 s into the assault and runs alongside this
                         // script.
-                        scene.StartCoroutine_Auto(((SceneDefs) scene).VehicleSpawner(vehicleTypes, 30f, 10f, 10f));
+                        scene.StartCoroutine_Auto(scene.VehicleSpawner(vehicleTypes, 30f, 10f, 10f));
                         // The value 15 is copied into each PrefabSetupData below when it is
                         // constructed. Changing waveTime to 2 further down does not affect these
                         // three reinforcement waves.
@@ -386,7 +386,7 @@ public partial class AutumnScene : TutorialScene
                             ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
 
                         ((SceneDefs) scene). DefRockSetup ();
-                        ((SceneDefs) scene). SpawnNextWave ();
+                        scene. SpawnNextWave ();
 
                         // Vehicles and the main waves start 5 s after the first wave.
                         return Yield(2, new WaitForSeconds(5f));
@@ -467,7 +467,7 @@ public partial class AutumnScene : TutorialScene
                                 10f)));
 
                     case 3:
-                        ((SceneDefs) scene). SpawnNextWave ();
+                        scene. SpawnNextWave ();
 
                         // After the extra wave, the script waits with a limit of 3 s and a
                         // threshold of 0 before moving to the final wave.
@@ -517,12 +517,12 @@ public partial class AutumnScene : TutorialScene
                             ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
 
                         ((SceneDefs) scene). DefRockSetup ();
-                        ((SceneDefs) scene). SpawnNextWave ();
+                        scene. SpawnNextWave ();
 
                         // The vehicle spawner receives three types, with the same timing pattern
                         // as kq except that its first value is 25 s instead of 30 s.
                         scene.StartCoroutine_Auto(
-                            ((SceneDefs) scene)
+                            scene
                                 .VehicleSpawner(
                                 new VikingSpawnPoint.VehicleType[]
                                 {
@@ -637,7 +637,7 @@ public partial class AutumnScene : TutorialScene
                         scene.StartCoroutine_Auto(((SceneDefs) scene). DefSpawnAllWaves ());
 
                         scene.StartCoroutine_Auto(
-                            ((SceneDefs) scene)
+                            scene
                                 .VehicleSpawner(
                                 new VikingSpawnPoint.VehicleType[]
                                 {
@@ -957,33 +957,4 @@ public partial class AutumnScene : TutorialScene
         }
     }
 
-    [Serializable]
-    internal sealed partial class kz : GenericGenerator<YieldInstruction>
-    {
-        internal AutumnScene bjs;
-
-        public kz(AutumnScene self_)
-        {
-            bjs = self_;
-        }
-
-        public override IEnumerator<YieldInstruction> GetEnumerator()
-        {
-            return new la(bjs);
-        }
-
-        [Serializable]
-        internal sealed partial class la : GenericGeneratorEnumerator<YieldInstruction>,
-            IEnumerator
-        {
-            internal float bjt;
-
-            internal AutumnScene bju;
-
-            public la(AutumnScene self_)
-            {
-                bju = self_;
-            }
-        }
-    }
 }

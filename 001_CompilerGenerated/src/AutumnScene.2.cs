@@ -3,7 +3,7 @@ using System.Collections;
 
 public partial class AutumnScene : TutorialScene
 {
-	public override IEnumerator Assault08()
+	public virtual IEnumerator Assault08()
 	{
 		float remainingTime = 0f;
 		DefRockSetup();
@@ -91,7 +91,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 	
-	public override IEnumerator Assault09()
+	public virtual IEnumerator Assault09()
 	{
 		float remainingTime = 0f;
 		DefRockSetup();
@@ -119,7 +119,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 
-	public override IEnumerator Assault10()
+	public virtual IEnumerator Assault10()
 	{
 		InitTransientStats();
 
@@ -203,7 +203,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 
-	public override IEnumerator Assault11()
+	public virtual IEnumerator Assault11()
 	{
 		SetProgressBarTime(50.0f, 1.0f);
 		SetWindDataList( new WindData[] {
@@ -248,7 +248,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 
-	public override IEnumerator Assault12()
+	public virtual IEnumerator Assault12()
 	{
 		SetProgressBarTime( 60.0f , 1.0f );
 
@@ -310,7 +310,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 
-	public override IEnumerator Assault13()
+	public virtual IEnumerator Assault13()
 	{
 		SetProgressBarTime(60.0f, 0.9f);
 
@@ -375,7 +375,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 
-	public override IEnumerator Assault14_ShieldSpawn()
+	public virtual IEnumerator Assault14_ShieldSpawn()
 	{
 		ShieldSpawn(VikingSpawnPoint.VehicleType.SHIELD, new VikingSpawnPoint.VikingType[]{VikingSpawnPoint.VikingType.FAST_WARRIOR , VikingSpawnPoint.VikingType.STRONG_WARRIOR , VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR});
 		// The shields are spaced 20 s apart and grow harder: SHIELD, then SHIELD_HARD, then
@@ -389,7 +389,7 @@ public partial class AutumnScene : TutorialScene
 		yield return new WaitForSeconds(20f);
 	}
 
-	public override IEnumerator Assault14()
+	public virtual IEnumerator Assault14()
 	{
 		float remainingTime = 0f;
 
@@ -425,7 +425,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 
-	public override IEnumerator Assault15()
+	public virtual IEnumerator Assault15()
 	{
 		SetProgressBarTime(90.0f, 1.0f);
 		float remainingTime = 0f;
@@ -473,7 +473,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 
-	public override IEnumerator Assault16()
+	public virtual IEnumerator Assault16()
 	{
 		SetProgressBarTime( 60.0f, 0.9f);
 

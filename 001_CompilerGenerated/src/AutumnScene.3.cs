@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 public partial class AutumnScene : TutorialScene
 {
-	public override IEnumerator Assault17_BaseJumperSpawn (JumpBase jumpBase)
+	public virtual IEnumerator Assault17_BaseJumperSpawn (JumpBase jumpBase)
 	{
 		int i = 0;
 		
@@ -46,7 +46,7 @@ public partial class AutumnScene : TutorialScene
 	}
 
 	//Assault 17 final
-	public override IEnumerator Assault17()
+	public virtual IEnumerator Assault17()
 	{
 		// The bar is set to 84 s, longer than the 70 s spawn window, which leaves room for the
 		// jumpers that keep spawning on their own schedule.
@@ -99,7 +99,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 	
-	public override IEnumerator Assault18_ShieldSpawn()
+	public virtual IEnumerator Assault18_ShieldSpawn()
 	{
 		ShieldSpawn(VikingSpawnPoint.VehicleType.SHIELD,
 				new VikingSpawnPoint.VikingType[] { 
@@ -136,7 +136,7 @@ public partial class AutumnScene : TutorialScene
 		VikingSpawnPoint.instance.SetupPrefabs(new VikingSpawnPoint.PrefabSetupData(8, 0, 4f, 5f));
 	}
 	//Assault 18 final
-	public override IEnumerator Assault18()
+	public virtual IEnumerator Assault18()
 	{
 		DefRockSetup();
 		StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(10.0f, 20.0f),
@@ -164,7 +164,7 @@ public partial class AutumnScene : TutorialScene
 		yield return StartCoroutine(Assault18_ShieldSpawn());
 		assaultState = AssaultState.FINAL_WAVE;
 	}
-	public override IEnumerator Assault19()
+	public virtual IEnumerator Assault19()
 	{
 		SetProgressBarTime(60, 1);
 		float remainingTime;
@@ -193,7 +193,7 @@ public partial class AutumnScene : TutorialScene
 		yield return StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(0, 0));
 		assaultState = AssaultState.FINAL_WAVE;
 	}
-	public override IEnumerator Assault20_ShieldSpawn()
+	public virtual IEnumerator Assault20_ShieldSpawn()
 	{
 		ShieldSpawn(VikingSpawnPoint.VehicleType.SHIELD,
 				new VikingSpawnPoint.VikingType[] { 
@@ -209,7 +209,7 @@ public partial class AutumnScene : TutorialScene
 	}
 
 	//assault 20
-	public override IEnumerator Assault20()
+	public virtual IEnumerator Assault20()
 	{
 		float remainingTime;
 		Box.Reward[] rewards = { Box.Reward.RUBY_COIN };
@@ -263,7 +263,7 @@ public partial class AutumnScene : TutorialScene
 		assaultState = AssaultState.FINAL_WAVE;
 	}
 	
-	public override IEnumerator Assault21()
+	public virtual IEnumerator Assault21()
 	{
 		SetProgressBarTime(101f, 1f);
 		InitTransientStats();
@@ -321,7 +321,7 @@ public partial class AutumnScene : TutorialScene
 			
 			assaultState = AssaultState.FINAL_WAVE;
 	}
-	public override IEnumerator Assault22 ()
+	public virtual IEnumerator Assault22 ()
 	{		
 		DefRockSetup();
 		float remainingTime;
@@ -370,7 +370,7 @@ public partial class AutumnScene : TutorialScene
 	}
 	
 	//Assault 23
-	public override IEnumerator Assault23()
+	public virtual IEnumerator Assault23()
 	{
 		SetProgressBarTime(85f, 1);
 		DefRockSetup();
@@ -425,7 +425,7 @@ public partial class AutumnScene : TutorialScene
 	}
 
 	//Assault 24 final
-	public override IEnumerator Assault24()
+	public virtual IEnumerator Assault24()
 	{
 		VikingSpawnPoint.VehicleType[] vehicleList = new VikingSpawnPoint.VehicleType[] { 
 				VikingSpawnPoint.VehicleType.RAM_MACHINE,

@@ -9,7 +9,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Assault25 execution.
 	/// </summary>
-	public override IEnumerator Assault25()
+	public virtual IEnumerator Assault25()
 	{
 		// The 60 s bar covers the opening phase and is replaced once the last prefab setup is
 		// made.
@@ -178,7 +178,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Support for Assault26.
 	/// </summary>
-	public override IEnumerator Assault26_ShieldSpawn()
+	public virtual IEnumerator Assault26_ShieldSpawn()
 	{
 		// Shields come at 0, 20 and 40 s after this coroutine starts. The third one uses a
 		// different mix, with REGULAR_WARRIOR and BOMB_STRONG_WARRIOR.
@@ -207,7 +207,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Assault26 execution.
 	/// </summary>
-	public override IEnumerator Assault26()
+	public virtual IEnumerator Assault26()
 	{	
 		// Set pusher pick object
 		VikingSpawnPoint.instance.pusherPickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_RUBY;
@@ -257,7 +257,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Assault27 execution.
 	/// </summary>
-	public override IEnumerator Assault27()
+	public virtual IEnumerator Assault27()
 	{
 		// The 0.95 second argument is also used by wave 4's bar.
 		SetProgressBarTime(60.0f, 0.95f);		
@@ -388,7 +388,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Assault28 execution.
 	/// </summary>
-	public override IEnumerator Assault28()
+	public virtual IEnumerator Assault28()
 	{
 		float remainingTime7 = 60.0f;		
 		VikingSpawnPoint.instance.SetType2Reward(VikingSpawnPoint.VikingType.STRONG_WARRIOR, PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_SILVER);
@@ -433,7 +433,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Assault29 execution.
 	/// </summary>
-	public override IEnumerator Assault29()
+	public virtual IEnumerator Assault29()
 	{
 		SetProgressBarTime(70.0f, 1.0f);	
 		
@@ -492,7 +492,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Assault30 execution.
 	/// </summary>
-	public override IEnumerator Assault30()
+	public virtual IEnumerator Assault30()
 	{
 		SetProgressBarTime(110f, 0.9f);	
 		
@@ -613,7 +613,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Assault31 execution.
 	/// </summary>
-	public override IEnumerator Assault31()
+	public virtual IEnumerator Assault31()
 	{
 		SetProgressBarTime(60.0f,0.9f);
 		
@@ -675,7 +675,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Assault32 execution.
 	/// </summary>
-	public override void Assault32()
+	public virtual void Assault32()
 	{
 		// This method is not a coroutine, so it returns in the same frame. The spawner and prefab
 		// coroutines started below keep running on their own, and the final-wave state is set
@@ -710,7 +710,7 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Aux for Assault33.
 	/// </summary>
-	public override IEnumerator Assault33_Aux()
+	public virtual IEnumerator Assault33_Aux()
 	{
 		// SpawnNextWave runs 47 s after this coroutine starts (25 + 22). The vehicle spawner
 		// started in between keeps running after this coroutine ends.

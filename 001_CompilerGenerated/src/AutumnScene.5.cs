@@ -3,7 +3,7 @@ using System.Collections;
 
 public partial class AutumnScene : TutorialScene
 {
-    public override IEnumerator Assault33()
+    public virtual IEnumerator Assault33()
     {
         SetProgressBarTime((float) 80, 0.8f);
         float remainingTime = default(float);
@@ -51,7 +51,7 @@ public partial class AutumnScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override IEnumerator Assault34()
+    public virtual IEnumerator Assault34()
     {
         VikingSpawnPoint.VehicleType[] vehicleList = new VikingSpawnPoint.VehicleType[] { VikingSpawnPoint.VehicleType.TOWER_MID_WEAK, VikingSpawnPoint.VehicleType.TOWER_LARGE_STRONG, VikingSpawnPoint.VehicleType.TRANSPORT_06_SHIP };
         ProgressBarStateData progressState = AddProgressBarState();
@@ -90,7 +90,7 @@ public partial class AutumnScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override IEnumerator Assault35()
+    public virtual IEnumerator Assault35()
     {
         SetProgressBarTime((float) 77, 1f);
         float remainingTime = default(float);
@@ -117,7 +117,7 @@ public partial class AutumnScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override IEnumerator Assault36()
+    public virtual IEnumerator Assault36()
     {
         SetProgressBarTime((float) 70, 1f);
         float remainingTime = default(float);
@@ -140,7 +140,7 @@ public partial class AutumnScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override IEnumerator Assault37_Aux()
+    public virtual IEnumerator Assault37_Aux()
     {
         // The three shields come about 30 seconds apart, at roughly 0, 30 and 60 seconds after
         // start. Each carries its own mix of warrior types.
@@ -163,7 +163,7 @@ public partial class AutumnScene : TutorialScene
         SetMaxProgressBar(1f);
     }
 
-    public override IEnumerator Assault37()
+    public virtual IEnumerator Assault37()
     {
         SetProgressBarTime((float) 70, 1f);
         float remainingTime = default(float);
@@ -210,7 +210,7 @@ public partial class AutumnScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override IEnumerator Assault38()
+    public virtual IEnumerator Assault38()
     {
         float remainingTime = default(float);
         SetProgressBarTime((float) 70, 0.7f);

@@ -9,7 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 public partial class AutumnScene : TutorialScene
 {
-	public override IEnumerator Assault39()
+	public virtual IEnumerator Assault39()
 	{
 		VikingSpawnPoint.VehicleType[] ramList = new VikingSpawnPoint.VehicleType[]{VikingSpawnPoint.VehicleType.RAM_MACHINE_03, VikingSpawnPoint.VehicleType.RAM_MACHINE_02, VikingSpawnPoint.VehicleType.RAM_MACHINE_02, VikingSpawnPoint.VehicleType.RHINO, VikingSpawnPoint.VehicleType.RAM_MACHINE, VikingSpawnPoint.VehicleType.RHINO};
 		VikingSpawnPoint.VehicleType[] transportList = new VikingSpawnPoint.VehicleType[]{VikingSpawnPoint.VehicleType.TRANSPORT_02, VikingSpawnPoint.VehicleType.TRANSPORT_08_SPIKY};
@@ -47,7 +47,7 @@ public partial class AutumnScene : TutorialScene
 		base.assaultState = AssaultState.FINAL_WAVE;
 	}
 
-	public override IEnumerator Assault40()
+	public virtual IEnumerator Assault40()
 	{
 		base.DefRockSetup();
 		base.SetWindDataList(new WindData[]{new WindData(WindType.TO_FORTRESS_STRONG, 6f, 8f), new WindData(WindType.TO_FORTRESS_HURICANE, 12f, 15f)}, ListChangeMode.RANDOM_FROM_LIST);

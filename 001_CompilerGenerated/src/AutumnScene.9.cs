@@ -638,32 +638,4 @@ public partial class AutumnScene : TutorialScene
 		}
 	}
 
-	[Serializable]
-	internal sealed partial class jp : Boo.Lang.GenericGenerator<Coroutine>
-	{
-		internal AutumnScene bhm;
-
-		public jp(AutumnScene self_)
-		{
-			bhm = self_;
-		}
-
-		public override IEnumerator<Coroutine> GetEnumerator()
-		{
-			return new AutumnScene.jp.jq(bhm);
-		}
-
-		[Serializable]
-		internal sealed partial class jq : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
-		{
-			internal float bhn;
-
-			internal AutumnScene bho;
-
-			public jq(AutumnScene self_)
-			{
-				bho = self_;
-			}
-		}
-	}
 }

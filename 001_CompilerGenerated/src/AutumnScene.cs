@@ -15,7 +15,7 @@ public partial class AutumnScene : TutorialScene
     /// Sets the camouflage pool and counters on the shared spawn point. The camouflage manager has
     /// to be initialised before the list is assigned to it.
     /// </summary>
-    public override void InitCamouflage(int counter)
+    public virtual void InitCamouflage(int counter)
     {
         SceneDefs.instance.InitializeCamouflageMgr();
         VikingSpawnPoint.instance.camouflageList = springCamouflage;
@@ -174,7 +174,7 @@ public partial class AutumnScene : TutorialScene
     /// First level: a timed opening mix, a top-up wave after 20 seconds, and a final 50-second wave
     /// once the field has been cleared.
     /// </summary>
-    public override IEnumerator Assault01()
+    public virtual IEnumerator Assault01()
     {
         DefRockSetup();
 
@@ -217,7 +217,7 @@ public partial class AutumnScene : TutorialScene
     /// Second level: the catapult obstacle gives a timed-destruction star, the wind follows a fixed
     /// sequence, and strong warriors drop gold.
     /// </summary>
-    public override IEnumerator Assault02()
+    public virtual IEnumerator Assault02()
     {
         SetProgressBarTime(70.0f, 1);
         DefRockSetup(false);
@@ -276,7 +276,7 @@ public partial class AutumnScene : TutorialScene
     /// Third level: a mixed opening wave, then alternating reward waves and spawn-position
     /// patterns. A large viking closes the level.
     /// </summary>
-    public override IEnumerator Assault03()
+    public virtual IEnumerator Assault03()
     {
         DefRockSetup();
         // The wind is drawn at random from the two entries. Each entry's two numbers bound the
@@ -366,7 +366,7 @@ public partial class AutumnScene : TutorialScene
     /// Fourth level: random-position waves, a fixed sequence of small vikings, and a closing wave
     /// that includes large vikings on their own positions.
     /// </summary>
-    public override IEnumerator Assault04()
+    public virtual IEnumerator Assault04()
     {
         DefRockSetup();
         SetWindDataList(new WindData[] { new WindData(WindType.SOFT_BREEZE, 20, 25),
@@ -448,7 +448,7 @@ public partial class AutumnScene : TutorialScene
     /// Fifth level: resets the transient stats, loops the rock types so every fifth rock is a bell,
     /// and sends a vehicle wave after a delay.
     /// </summary>
-    public override IEnumerator Assault05()
+    public virtual IEnumerator Assault05()
     {
         InitTransientStats();
         // SEQUENCE_LOOP cycles through the five entries: four standard rocks, then a bell,
@@ -540,7 +540,7 @@ public partial class AutumnScene : TutorialScene
     /// Sixth level: the type that drops rubies changes between phases. Each phase ends with one
     /// slow single unit before the field has to clear.
     /// </summary>
-    public override IEnumerator Assault06()
+    public virtual IEnumerator Assault06()
     {
         DefRockSetup();
         // Regular warriors drop rubies only during the first phase. This is reset to none below.
@@ -599,7 +599,7 @@ public partial class AutumnScene : TutorialScene
     /// <summary>
     /// Seventh level: everything is scheduled up front, with no waits, so this is a plain method.
     /// </summary>
-    public override void Assault07()
+    public virtual void Assault07()
     {
         // Strong wind towards the fortress lasts 6 to 8 seconds, and a soft breeze lasts 20 to 25.
         SetWindDataList(new WindData[] { new WindData(WindType.SOFT_BREEZE, 20, 25),

@@ -45,7 +45,7 @@ public class AxeTutorialScene : TutorialScene
         }
     }
 
-    public override IEnumerator AxeTutAssault01()
+    public virtual IEnumerator AxeTutAssault01()
     {
         // override SceneDefs version for special rock (off-screen)
         DefRockSetup();
@@ -110,7 +110,7 @@ public class AxeTutorialScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override IEnumerator OnAxeTutSoldiersProc(Viking viking)
+    public virtual IEnumerator OnAxeTutSoldiersProc(Viking viking)
     {
         yield return new WaitForSeconds(0.5f);
         // Every wait in this routine is followed by an INTRO check, so a skip or the end of the
@@ -150,7 +150,7 @@ public class AxeTutorialScene : TutorialScene
         }
     }
 
-    public override IEnumerator OnAxeTut(Viking viking)
+    public virtual IEnumerator OnAxeTut(Viking viking)
     {
         // Every path that finishes the tutorial or skips it calls RestoreStats, so the stats
         // touched here are put back.
@@ -372,7 +372,7 @@ public class AxeTutorialScene : TutorialScene
         RestoreStats();
     }
 
-    public override void AxeTutSkip()
+    public virtual void AxeTutSkip()
     {
         if (rangeAttackViking != null)
             rangeAttackViking.arrowProof = false;

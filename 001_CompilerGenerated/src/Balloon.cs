@@ -72,7 +72,7 @@ public class Balloon : ColObject {
         }
     }
     
-    public override bool OnTouch () {
+    public virtual bool OnTouch () {
         return Fortress.instance.OnBalloonTouch();
     }
     

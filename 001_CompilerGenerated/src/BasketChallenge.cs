@@ -42,7 +42,7 @@ public class BasketChallenge : ChallengeScene
         this.SetRockDataList(new RockData[] {new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.BALL, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.BALL, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.BALL, 0), new RockData(Rock.RockType.BURNING_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.BALL, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0)}, ListChangeMode.SEQUENCE);
         this.StartCoroutine(this.DoCheckChallengeSuceeded());
     }
-    public override  IEnumerator DoCheckChallengeSuceeded() {
+    public virtual  IEnumerator DoCheckChallengeSuceeded() {
         // The timer and the arrow only start once the first shot is released, so time spent aiming
         // is not counted.
         while (SlingShot.instance.slingshotState != SlingshotState.RELEASED) {
@@ -68,7 +68,7 @@ public class BasketChallenge : ChallengeScene
         if (this.AbortCheckEx()) yield break;
         GlobalObj.instance.OnLevelEnd(true);
     }
-    public override  IEnumerator DoCheckChallengeFailed() {
+    public virtual  IEnumerator DoCheckChallengeFailed() {
         // Fails only if the success loop has not already changed challengeState, since AbortCheck
         // returns true once the state leaves RUN.
         yield return new WaitForSeconds(this.maxTime);

@@ -41,19 +41,19 @@ public class Bees : ColObject {
 	/// Resets to the pooled state; the hive material goes back to the projectile layer because
 	/// SetCharLayer swapped it when an attack started.
 	/// </summary>
-	public override void ClearBees() {
+	public virtual void ClearBees() {
 		beeState		= BeeState.IN_HIVE;
 		hive			= null;
 		targetChar		= null;
 		angryBees		= false;
 		TTL 			= -1.0f;
 		if(BeesMgr.instance && hiveRender) {
-			hiveRender.sharedMaterial = BeesMgr.instance.projectileLayerMat[(int)BeesMgr.LayerMode.NORMAL];
+			hiveRender.sharedMaterial = BeesMgr.instance.projectileLayerMat[(int)BeesMgr.ProjectileMatType.PROJECTILE];
 		}
 	}
 	
 	public override void Recycle()			{ base.Recycle();	RecycleBees(); }
-	public override void RecycleBees()			{ InitOnce(); }
+	public virtual void RecycleBees()			{ InitOnce(); }
 	public override void InitOnce() {
 		InitMatMgr();
 		if(hiveRender == null) {
@@ -86,7 +86,7 @@ public class Bees : ColObject {
 		base.FrameUpdate();
 	}
 	
-	public override void UpdateAnim() {
+	public virtual void UpdateAnim() {
 		// Rotation runs only while the hive renderer is visible, so off-screen swarms cost
 		// nothing.
 		if(hiveRender.isVisible) { 
@@ -97,25 +97,25 @@ public class Bees : ColObject {
 		}
 	}
 	
-	public override void Spawn(bool angry) {
+	public virtual void Spawn(bool angry) {
 		angryBees					= angry;
 		// Starts at zero scale and grows to full size over 0.33 seconds.
 		trans.localScale			= Vector3.zero;
 		iTween.ScaleTo(gameObject, new Hashtable() {{"x", 1.0f}, {"y", 1.0f}, {"z", 1.0f}, {"time", 0.33f}});
 	}
 	
-	public override void StartInHive(Hive _hive) {
+	public virtual void StartInHive(Hive _hive) {
 		hive		= _hive;
 		beeState	= BeeState.IN_HIVE;
 	}
 	
 	
-	public override void UpdateInHive() {
+	public virtual void UpdateInHive() {
 		if(hive) SetPosition(hive.trans.position);
 	}
 	
 	
-	public override void StartIdle() {
+	public virtual void StartIdle() {
 		if(beeState != BeeState.IDLE) {
 			if(hive) {
 				hive.SetBees(null);
@@ -137,9 +137,9 @@ public class Bees : ColObject {
 		}
 	}
 	
-	public override bool ValidBeeTarget(Character target) { return target != null && target.validBeeTarget; }
+	public virtual bool ValidBeeTarget(Character target) { return target != null && target.validBeeTarget; }
 	
-	public override Character FindTargetChar() {
+	public virtual Character FindTargetChar() {
 		// Calm swarms never search.
 		if(!angryBees) return null;
 				
@@ -183,7 +183,7 @@ public class Bees : ColObject {
 		return null;
 	}
 	
-	public override void UpdateIdle() {
+	public virtual void UpdateIdle() {
 		FindTargetChar();
 		
 		float yPos = initIdleHeight + Mathf.Sin(Time.time * beeIdleSinFrequency) * beeIdleSinAmplitude;
@@ -191,18 +191,18 @@ public class Bees : ColObject {
 	}
 	
 	
-	public override void Attack(Character character) {
+	public virtual void Attack(Character character) {
 		
 		// A fresh swarm is pulled from the pool for each target, so this swarm stays idle and
 		// keeps searching.
-		Bees newBees	= SceneDefs.instance.GetMgr(SceneDefs.SwarmItemCode.BEES).ActivateItem((int)SwarmItem.BeesCode.BEES) as Bees;
+		Bees newBees	= SceneDefs.instance.GetMgr((int)MgrType.BEE_MGR).ActivateItem(0) as Bees;
 		if(newBees) {
 			newBees.StartAttack(character);
 			newBees.Spawn(true);
 		}
 	}
 	
-	public override void CloneTrans(Bees srcBees) {
+	public virtual void CloneTrans(Bees srcBees) {
 		int i;
 		
 		trans.position = srcBees.trans.position;
@@ -213,7 +213,7 @@ public class Bees : ColObject {
 		}
 	}
 	
-	public override void StartAttack(Character character) {
+	public virtual void StartAttack(Character character) {
 		
 		if(beeState != BeeState.ATTACK) {
 			beeState					= BeeState.ATTACK;
@@ -231,13 +231,13 @@ public class Bees : ColObject {
 		}
 	}
 	
-	public override void SetCharLayer() {
+	public virtual void SetCharLayer() {
 		if(BeesMgr.instance) {
-			hiveRender.sharedMaterial	= BeesMgr.instance.charLayerMat[(int)BeesMgr.LayerMode.NORMAL];
+			hiveRender.sharedMaterial	= BeesMgr.instance.charLayerMat[(int)BeesMgr.ProjectileMatType.PROJECTILE];
 		}
 	}
 	
-	public override void UpdateAttack() {
+	public virtual void UpdateAttack() {
 		
 		if(targetChar) {
 			Vector3 pos		= targetChar.GetAttackPos();
@@ -268,7 +268,7 @@ public class Bees : ColObject {
 	/// <summary>
 	/// Lingers 2.5 seconds on the dead target before fading.
 	/// </summary>
-	public override void OnTargetDead() { Invoke("FadeOut", 2.5f); }
+	public virtual void OnTargetDead() { Invoke("FadeOut", 2.5f); }
 	
 	public override void FadeOut() {
 		_lifeSpanLeft				= MaterialFadeMgr.fadeOutTime;
@@ -276,9 +276,9 @@ public class Bees : ColObject {
 		iTween.ScaleTo(gameObject, new Hashtable() {{"x", 0.0f}, {"y", 0.0f}, {"z", 0.0f}, {"time", 0.33f}});
 	}
 	
-	public override void StartTimeout() { TTL = defTTL; }
+	public virtual void StartTimeout() { TTL = defTTL; }
 
-	public override void UpdateTimeout() {
+	public virtual void UpdateTimeout() {
 		// A TTL at or below zero means no countdown, so FadeOut fires once.
 		if(TTL <= 0.0f) return;
 		
@@ -286,7 +286,7 @@ public class Bees : ColObject {
 		if(TTL <= 0.0f) FadeOut();
 	}
 	
-	public override void SetPosition(Vector3 pos) {
+	public virtual void SetPosition(Vector3 pos) {
 		
 		float floorHeight	= SceneDefs.instance.GetFloorHeight(pos.x);
 		// Keeps the swarm at least one attack radius above low floor.

@@ -7,6 +7,11 @@ using UnityEngine;
 /// </summary>
 [Serializable]
 public class Bolt : SwarmItem {
+    // The bolt manager's prefabs: a main bolt and the sub-bolts attached to it (ExtraData.MultiStrike).
+    public enum BoltMode {
+        STANDARD_BOLT,
+        SUB_BOLT,
+    }
     [Serializable]
     public enum BoltState {
         IDLE,

@@ -13,7 +13,7 @@ public class BoosterTutorial : HudTutorial
 	/// Coroutine for a booster earned in a level; the whole sequence runs on real time, so it keeps
 	/// pacing while the game is paused or time scale is zero.
 	/// </summary>
-	public override IEnumerator OnBoosterReward( GameObject booster )
+	public virtual IEnumerator OnBoosterReward( GameObject booster )
 	{
 		if( GlobalObj.instance.menuPlankData != null )
 			GlobalObj.instance.menuPlankData.planksDownPrefab.audio.Stop();
@@ -94,7 +94,7 @@ public class BoosterTutorial : HudTutorial
 	/// Lobby variant: same sequence with different messages, no audio handling and no initial
 	/// delay.
 	/// </summary>
-	public override IEnumerator OnBoosterLobbyReward( GameObject booster )
+	public virtual IEnumerator OnBoosterLobbyReward( GameObject booster )
 	{
 		yield return null;
 		

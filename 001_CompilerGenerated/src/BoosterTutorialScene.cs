@@ -43,7 +43,7 @@ public class BoosterTutorialScene : SpringScene
 		return UnityScript.Lang.UnityRuntimeServices.EmptyEnumerator;
 	}
 	
-	public override System.Collections.IEnumerator DoAssault03()
+	public virtual System.Collections.IEnumerator DoAssault03()
 	{
 		assaultState = AssaultState.RUN;
 		VikingSpawnPoint.instance.ComputeDefSpawnPos(true);
@@ -66,12 +66,12 @@ public class BoosterTutorialScene : SpringScene
 		StartCoroutine_Auto(base.Assault03());
 	}
 	
-	public override UnityEngine.Vector3 ComputeBoosterMgrPosition()
+	public virtual UnityEngine.Vector3 ComputeBoosterMgrPosition()
 	{
 		return GlobalObj.instance.boosterMgr.transform.position;
 	}
 	
-	public override System.Collections.IEnumerator OnBoosterTut()
+	public virtual System.Collections.IEnumerator OnBoosterTut()
 	{
 		currentTutorial = Profile.Tutorial.BOOSTER;
 		assaultState = AssaultState.INTRO;
@@ -156,7 +156,7 @@ public class BoosterTutorialScene : SpringScene
 		assaultState = AssaultState.RUN;
 	}
 	
-	public override void BoosterTutSkip()
+	public virtual void BoosterTutSkip()
 	{
 		SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.BOOSTER, true);
 		GlobalObj.instance.boosterMgr.StartSpreadIn();

@@ -94,7 +94,7 @@ public class Box : PickObject
 			Quaternion rotation = base.transform.rotation;
 			Vector3 localScale = base.transform.localScale;
 			Transform parent = base.transform.parent;
-			_swarmItemManager = SceneDefs.instance.GetMgr(SceneDefs.Layer.GROUND_1);
+			_swarmItemManager = SceneDefs.instance.GetMgr((int)MgrType.BOX_MGR);
 			_swarmItemManager.AddExternalItem(base.gameObject, 0);
 			base.transform.position = position;
 			base.transform.rotation = rotation;
@@ -115,7 +115,7 @@ public class Box : PickObject
 		}
 	}
 
-	public override int ComputeSpawnedPoints()
+	public virtual int ComputeSpawnedPoints()
 	{
 		int num = 0;
 		int i = 0;
@@ -164,7 +164,7 @@ public class Box : PickObject
 	/// The center of mass sits high (y 0.9) while falling and drops to y -0.1 on ground contact, so
 	/// the box tips less once landed.
 	/// </summary>
-	public override void SetupCoM(bool bottom)
+	public virtual void SetupCoM(bool bottom)
 	{
 		if ((bool)boxRigidBody)
 		{
@@ -187,7 +187,7 @@ public class Box : PickObject
 		}
 	}
 
-	public override void SetOpen(bool b)
+	public virtual void SetOpen(bool b)
 	{
 		closedBox.renderer.enabled = !b;
 		openBox.renderer.enabled = b;
@@ -225,13 +225,13 @@ public class Box : PickObject
 		}
 	}
 
-	public override void EnablePhysics(bool b)
+	public virtual void EnablePhysics(bool b)
 	{
 		boxRigidBody.isKinematic = !b;
 		boxRigidBody.detectCollisions = b;
 	}
 
-	public override void StartCarried(Transform boxRoot)
+	public virtual void StartCarried(Transform boxRoot)
 	{
 		InitOnce();
 		boxState = BoxState.CARRIED;
@@ -243,7 +243,7 @@ public class Box : PickObject
 		SetOpen(b: false);
 	}
 
-	public override void StartFalling()
+	public virtual void StartFalling()
 	{
 		InitOnce();
 		SetupCoM(bottom: false);
@@ -258,7 +258,7 @@ public class Box : PickObject
 		EnablePhysics(b: true);
 	}
 
-	public override void UpdateFalling()
+	public virtual void UpdateFalling()
 	{
 		// The box counts as settled once it moves at most 0.01 units per frame for long enough.
 		// That is 0.05 s while touching the ground, otherwise 0.15 s. boxOnGround is cleared on
@@ -290,7 +290,7 @@ public class Box : PickObject
 		lastPos = trans.position;
 	}
 
-	public override void StartIdle()
+	public virtual void StartIdle()
 	{
 		// A box that settles left of the runners' reach can never be collected, so it just fades
 		// out with state NONE. One that settles at or past the fortress opens at once with no
@@ -320,7 +320,7 @@ public class Box : PickObject
 		}
 	}
 
-	public override void UpdateIdle()
+	public virtual void UpdateIdle()
 	{
 		if (!(ttl <= 0f))
 		{
@@ -332,7 +332,7 @@ public class Box : PickObject
 		}
 	}
 
-	public override void AutoPickUp()
+	public virtual void AutoPickUp()
 	{
 		OpenBox(null, null, Vector2.zero, booster: false, autoPickUp: true);
 	}
@@ -347,7 +347,7 @@ public class Box : PickObject
 		OpenBox(picker, _target, dir, booster: true, autoPickUp: false);
 	}
 
-	public override void OpenBox(Runner picker, Transform _target, Vector2 dir, bool booster, bool autoPickUp)
+	public virtual void OpenBox(Runner picker, Transform _target, Vector2 dir, bool booster, bool autoPickUp)
 	{
 		// Opening is one-shot: OPEN, TIMEDOUT and CARRIED are refused, so a second pick or a pick
 		// after expiry does nothing. FALLING is let through because StartIdle opens a box that
@@ -381,7 +381,7 @@ public class Box : PickObject
 		}
 	}
 
-	public override void ProcessSpecialEvent()
+	public virtual void ProcessSpecialEvent()
 	{
 		// COUNT marks "no event yet". The first reinforcement reward found raises a single event 3
 		// units above the box, and the rest are ignored.
@@ -413,7 +413,7 @@ public class Box : PickObject
 		}
 	}
 
-	public override IEnumerator BoosterSpawnReward(Runner picker, Transform _target, Vector2 dir)
+	public virtual IEnumerator BoosterSpawnReward(Runner picker, Transform _target, Vector2 dir)
 	{
 		ProcessSpecialEvent();
 		for (int i = 0; i < reward.Length; i++)
@@ -431,7 +431,7 @@ public class Box : PickObject
 		FadeOut();
 	}
 
-	public override IEnumerator DoSpawnReward(bool autoPickUp)
+	public virtual IEnumerator DoSpawnReward(bool autoPickUp)
 	{
 		if (!autoPickUp)
 		{
@@ -448,7 +448,7 @@ public class Box : PickObject
 		FadeOut();
 	}
 
-	public override void LaunchCap()
+	public virtual void LaunchCap()
 	{
 		SimplePhysicObj simplePhysicObj = (SimplePhysicObj)openBoxCap.GetComponent(typeof(SimplePhysicObj));
 		if ((bool)simplePhysicObj)
@@ -463,7 +463,7 @@ public class Box : PickObject
 		}
 	}
 
-	public override PickObject SpawnReward(int i, bool autoPickUp)
+	public virtual PickObject SpawnReward(int i, bool autoPickUp)
 	{
 		PickObject pickObject = null;
 		Reward reward = this.reward[i];
@@ -561,7 +561,7 @@ public class Box : PickObject
 		return pickObject;
 	}
 
-	public override void SpawnWarrior(int i)
+	public virtual void SpawnWarrior(int i)
 	{
 		// The warrior rewards are consecutive in Reward, starting at REGULAR_WARRIOR = 12.
 		// Subtracting 12 turns the enum value into an index into the six-entry table below.
@@ -597,13 +597,13 @@ public class Box : PickObject
 		{
 			Vector3 position = trans.position;
 			position.z += UnityEngine.Random.Range(-1f, 1f);
-			Viking viking = VikingSpawnPoint.instance.WarriorSpawn((int)vikingType, createEx: false, null, immunityEnabled: true, position) as Viking;
+			Viking viking = VikingSpawnPoint.instance.WarriorSpawn((int)vikingType, false, null, true, position) as Viking;
 			if ((bool)viking)
 			{
 				viking.trans.position = position;
 				viking.InitMovSpeed(-1f, 1f);
 				viking.tauntAfterJump = true;
-				viking.StartJumping(forceJumping: true);
+				viking.StartJumping(true);
 				// i here is the table index from above, so each warrior type is placed on a slot
 				// offset from the box's own slot.
 				viking.SetSlot(slot - i);
@@ -611,9 +611,9 @@ public class Box : PickObject
 		}
 	}
 
-	public override void SpawnSoldier(int i, Runner.ReinforcementType type)
+	public virtual void SpawnSoldier(int i, Runner.ReinforcementType type)
 	{
-		SwarmItemManager mgr = SceneDefs.instance.GetMgr(SceneDefs.Layer.ENTITIES);
+		SwarmItemManager mgr = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR);
 		Runner runner = mgr.ActivateItem(2) as Runner;
 		if ((bool)runner)
 		{
@@ -628,7 +628,7 @@ public class Box : PickObject
 		}
 	}
 
-	public override PickObject SpawnPickItem(PickObjMgr.PickObjectPropType pickObj)
+	public virtual PickObject SpawnPickItem(PickObjMgr.PickObjectPropType pickObj)
 	{
 		// The manager's item index is one less than the prop type value.
 		PickObject pickObject = PickObjMgr.GetMgr().ActivateItem(UnityBuiltins.parseInt((int)pickObj) - 1) as PickObject;
@@ -674,17 +674,17 @@ public class Box : PickObject
 		}
 	}
 
-	public override void UpdateLace()
+	public virtual void UpdateLace()
 	{
 	}
 
-	public override void SetSlot(int newSlot)
+	public virtual void SetSlot(int newSlot)
 	{
 		// The box is re-layered only when the slot actually changes.
 		if (newSlot != slot)
 		{
 			slot = newSlot;
-			SceneDefs.SetupLayerTrans(base.transform, slot, SceneDefs.Layer.GROUND_2);
+			SceneDefs.SetupLayerTrans(base.transform, slot, (int)RenderLayer.CHARACTER);
 		}
 	}
 
@@ -710,7 +710,7 @@ public class Box : PickObject
 		OnWastedBox();
 	}
 
-	public override void OnWastedBox()
+	public virtual void OnWastedBox()
 	{
 		if ((bool)SceneDefs.instance)
 		{
@@ -745,7 +745,7 @@ public class Box : PickObject
 	/// Any warrior reward makes this a war box. That changes the opening sound and enforces a
 	/// minimum offset from the fortress.
 	/// </summary>
-	public override bool ContainsThreat()
+	public virtual bool ContainsThreat()
 	{
 		for (int i = 0; i < reward.Length; i++)
 		{

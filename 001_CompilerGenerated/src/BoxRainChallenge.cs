@@ -43,7 +43,7 @@ public class BoxRainChallenge : ChallengeScene
         this.StartCoroutine(this.DoCheckChallengeSuceeded());
         this.StartCoroutine(this.DoCheckChallengeFailed());
     }
-    public override  IEnumerator DoChallenge() {
+    public virtual  IEnumerator DoChallenge() {
         // Fixed seed makes the box and ground spawns repeat the same way on every attempt.
         UnityEngine.Random.seed = this.seed;
         yield return null;
@@ -72,7 +72,7 @@ public class BoxRainChallenge : ChallengeScene
         if (this.AbortCheckEx()) yield break;
         VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] {new VikingSpawnPoint.PrefabSetupData(8, this.groundCount, this.groundSpawnTime, 0.5f, false)});
     }
-    public override  IEnumerator DoCheckChallengeSuceeded() {
+    public virtual  IEnumerator DoCheckChallengeSuceeded() {
         yield return new WaitForSeconds(1);
         if (this.AbortCheck()) yield break;
         int coinCount;
@@ -91,7 +91,7 @@ public class BoxRainChallenge : ChallengeScene
         if (this.AbortCheckEx()) yield break;
         GlobalObj.instance.OnLevelEnd(true);
     }
-    public override  IEnumerator DoCheckChallengeFailed() {
+    public virtual  IEnumerator DoCheckChallengeFailed() {
         while (true) {
             // Either transient stat above zero ends the challenge as a failure at once.
             if (this.transientStat[1] > 0) {

@@ -50,7 +50,7 @@ public class BucketObstacle : Obstacle {
                 StartCoroutine(ReleaseVikings(false));
     }
     
-    public override void Update()
+    public virtual void Update()
     {
         if (vikingCount > 0 && timeLeft > 0)
         {
@@ -61,7 +61,7 @@ public class BucketObstacle : Obstacle {
         }
     }
     
-    public override IEnumerator ReleaseVikings(bool destroyAtEnd)
+    public virtual IEnumerator ReleaseVikings(bool destroyAtEnd)
     {
         if (notifyOnRelease)
             SceneDefs.instance.SendMessage("OnBucketObstacleRelease", this, SendMessageOptions.DontRequireReceiver);
@@ -112,7 +112,7 @@ public class BucketObstacle : Obstacle {
         return true;
     }
 
-    public override void Main()
+    public virtual void Main()
     {
     }
 

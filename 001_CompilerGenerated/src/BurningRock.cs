@@ -33,7 +33,7 @@ public class BurningRock : Rock {
 		ClearBurningRock();
 	}
 	
-	public override void ClearBurningRock() {
+	public virtual void ClearBurningRock() {
 		fireKillCount	= 0;
 		fireWallTime	= -1.0f;
 		if(flameEmmiter) flameEmmiter = null;
@@ -72,7 +72,7 @@ public class BurningRock : Rock {
 				
 				fireWallTime			= maxFirewallTime;
 
-				flameEmmiter 			= GlobalObj.instance.mgr[(int)SceneDefs.SwarmItemCode.PARTICLE].ActivateItem((int)SwarmItem.ParticleCode.BURNING_ROCK_FLAME_EMMITER); 
+				flameEmmiter 			= GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.FIREWALL); 
 				if(flameEmmiter) {
 					flameEmmiter.transform.position = new Vector3(pos.x, floorHeight, pos.z);
 					EnablePS(true);
@@ -83,14 +83,14 @@ public class BurningRock : Rock {
 		return false;
 	}
 	
-	public override void OnFirewallEnd() {
+	public virtual void OnFirewallEnd() {
 		
 		fireWallTime					= -1.0f;
 		
 		RequestKill();
 		
 		if(fireKillCount > 0) {
-			GlobalObj.instance.SetCombo(ComboInfo.BURN_KILL, fireKillCount);
+			GlobalObj.instance.SetCombo((int)Profile.Stat.COMBO_KILLS, fireKillCount);
 			fireKillCount				= 0;
 		}
 	}
@@ -124,7 +124,7 @@ public class BurningRock : Rock {
 		}
 	}
 	
-	public override bool BurnCharacter(ColObject colObj, object obj /* ExplosionData */) {
+	public virtual bool BurnCharacter(ColObject colObj, object obj /* ExplosionData */) {
 		
 		Character target 	= colObj as Character;
 		if( target &&
@@ -148,7 +148,7 @@ public class BurningRock : Rock {
 		return false;
 	} // bool func
 	
-	public override void UpdateDamage(float meanX) {
+	public virtual void UpdateDamage(float meanX) {
 		ExplosionData explosionData = new ExplosionData();
 		explosionData.pos			= new Vector3(meanX, SceneDefs.instance.GetFloorHeight(meanX), trans.position.z);
 		explosionData.radius		= maxFirewallFlameRadius;
@@ -165,7 +165,7 @@ public class BurningRock : Rock {
 		fireKillCount += explosionData.killCount;
 	} // func
 	
-	public override void EnablePS(bool b) {
+	public virtual void EnablePS(bool b) {
 		if(flameEmmiter == null) return;
 		
 		Component[] ps = null;
@@ -183,7 +183,7 @@ public class BurningRock : Rock {
 		StopPS();
 	}
 
-	public override void InitPS() {
+	public virtual void InitPS() {
 		if(trail == null) {
 			Transform rockTrans = transform.Find("Rock");
 			if(rockTrans) {
@@ -205,7 +205,7 @@ public class BurningRock : Rock {
 		if(smoke) smoke.emissionRate = smokeRate;
 	}
 
-	public override void StopPS() {
+	public virtual void StopPS() {
 		if(trail) trail.emissionRate = 0;
 		if(smoke) smoke.emissionRate = 0;
 	}

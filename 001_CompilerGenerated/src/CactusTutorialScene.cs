@@ -99,7 +99,7 @@ public class CactusTutorialScene : SpringScene
         yield break;
     }//Assault 23
 
-    public override IEnumerator DoAssault23()
+    public virtual IEnumerator DoAssault23()
     {
         assaultState = AssaultState.RUN;
 
@@ -134,7 +134,7 @@ public class CactusTutorialScene : SpringScene
         return base.Assault23();
     }
 
-    public override void SpawnWave()
+    public virtual void SpawnWave()
     {
         // Spawns only once per tutorial; WaveRetreat clears the field so a later call can spawn
         // again.
@@ -155,7 +155,7 @@ public class CactusTutorialScene : SpringScene
         }
     }//SpawnWave
 
-    public override void WaveRetreat()
+    public virtual void WaveRetreat()
     {
         // Retreat is only ordered while some of the wave is left; wave is cleared either way.
         if (wave != null && wave.percentage > 0)
@@ -181,7 +181,7 @@ public class CactusTutorialScene : SpringScene
         wave = null;
     }//WaveRetreat
 
-    public override void ReleaseGunner()
+    public virtual void ReleaseGunner()
     {
         if (gunner != null)
         {
@@ -190,7 +190,7 @@ public class CactusTutorialScene : SpringScene
         }
     }//ReleaseGunner
 
-    public override IEnumerator OnCactusTut()
+    public virtual IEnumerator OnCactusTut()
     {
         // Fixed seeds make the scripted shot and wave play out the same on every run; the seed is
         // set again to 4 just before the release.
@@ -451,7 +451,7 @@ public class CactusTutorialScene : SpringScene
         ((TutorialScene)this).RestoreStats();
     }//OnCactusTut
 
-	public override void CactusTutSkip()
+	public virtual void CactusTutSkip()
 	{
 		SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.TUT_CACTUS, true);
         

@@ -11,7 +11,7 @@ public class CatapultedVikingTarget : CheckArea
         this.projectPos = true;
         this.radius = 5;
     }
-    public override  bool ValidObj(ColObject obj) {
+    public virtual  bool ValidObj(ColObject obj) {
         Rock rock = obj as Rock;
         // Only a flying rock carrying a viking counts, and distance is measured in the XY plane
         // only, so depth differences between the rock and the projected point are ignored.

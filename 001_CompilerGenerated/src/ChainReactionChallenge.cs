@@ -43,10 +43,10 @@ public class ChainReactionChallenge : ChallengeScene
         this.DoChallenge();
         this.StartCoroutine(this.DoCheckChallengeSuceeded());
     }
-    public override  void DoChallenge() {
+    public virtual  void DoChallenge() {
         VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] {new VikingSpawnPoint.PrefabSetupData(12, this.groundCount, this.groundSpawnTime, 0.5f, false)});
     }
-    public override  IEnumerator DoCheckChallengeSuceeded() {
+    public virtual  IEnumerator DoCheckChallengeSuceeded() {
         yield return new WaitForSeconds(1);
         if (this.AbortCheck()) yield break;
         while (true) {

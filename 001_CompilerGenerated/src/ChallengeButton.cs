@@ -51,7 +51,7 @@ public class ChallengeButton : PunchOnSelectButton {
     private float maxChallengeDescCharSize;
     private Vector3 challengeDescInitPos;
     
-	override public void Awake() {
+	virtual public void Awake() {
 		trans = transform;
 	}
 	
@@ -59,7 +59,7 @@ public class ChallengeButton : PunchOnSelectButton {
 	/// Children that are not found stay null and are skipped by ShowElement, but NUMBER,
 	/// CHALLENGE_NAME, CHALLENGE_DESC and REQUIRED_STARS must exist or the text lookups below fail.
 	/// </summary>
-	override public void Initialize() {
+	virtual public void Initialize() {
 		for (int i = 0; i < towerElementName.Length; i++) {
             towerElementTrans[i] = trans.Find(towerElementName[i]);
             if (towerElementTrans[i]) {
@@ -83,7 +83,7 @@ public class ChallengeButton : PunchOnSelectButton {
 	/// Every state sets each element group explicitly, so the visuals do not depend on the previous
 	/// state.
 	/// </summary>
-	override public void SetState(ChallengeButtonState state) {
+	virtual public void SetState(ChallengeButtonState state) {
         towerButtonState = state;
         switch (towerButtonState) {
             case ChallengeButtonState.NOT_AVAILABLE:
@@ -135,29 +135,29 @@ public class ChallengeButton : PunchOnSelectButton {
                 break;
         }
     }
-	override public void ShowElement(TowerElement elem, bool b) {
+	virtual public void ShowElement(TowerElement elem, bool b) {
         if (towerElementTrans[(int)elem])
             towerElementTrans[(int)elem].gameObject.SetActive(b);
     }
-	override public void ShowTex(bool b) {
+	virtual public void ShowTex(bool b) {
         ShowElement(TowerElement.CHALLENGE_NAME, b);
         ShowElement(TowerElement.CHALLENGE_DESC, b);
     }
-	override public void ShowTower(bool b){ ShowElement(TowerElement.TOWER, b);}
-	override public void ShowDisabledTower(bool b) { ShowElement(TowerElement.DISABLED_TOWER, b); }
-	override public void EnableTower(bool b) { }
-	override public void ShowNumber(bool b) { ShowElement(TowerElement.NUMBER, b); }
-    override public void ShowFlag(bool b) { ShowElement(TowerElement.FLAG, b); }
-    override public void ShowLockStars(bool b) {
+	virtual public void ShowTower(bool b){ ShowElement(TowerElement.TOWER, b);}
+	virtual public void ShowDisabledTower(bool b) { ShowElement(TowerElement.DISABLED_TOWER, b); }
+	virtual public void EnableTower(bool b) { }
+	virtual public void ShowNumber(bool b) { ShowElement(TowerElement.NUMBER, b); }
+    virtual public void ShowFlag(bool b) { ShowElement(TowerElement.FLAG, b); }
+    virtual public void ShowLockStars(bool b) {
         ShowElement(TowerElement.LOCK_STAR_SOCKET, b);
         ShowElement(TowerElement.LOCK_STAR, b);
         ShowElement(TowerElement.REQUIRED_STARS, b);
     }
-    override public void ShowStar(bool bSocket, bool bStar) {
+    virtual public void ShowStar(bool bSocket, bool bStar) {
         ShowElement(TowerElement.STAR_SOCKET, bSocket);
         ShowElement(TowerElement.STAR, bStar);
     }
-	override public void SetNumber(int n){
+	virtual public void SetNumber(int n){
         // Challenge numbers are 1-based on screen while challengeData and the profile's challenge
         // list are 0-based, so challenge 1 reads index 0.
         param = n - 1;
@@ -219,13 +219,13 @@ public class ChallengeButton : PunchOnSelectButton {
 	/// Scale and rotation are reset to their initial values first so repeated punches do not build
 	/// on an unfinished one.
 	/// </summary>
-	override public void Punch(TowerElement elem) {
+	virtual public void Punch(TowerElement elem) {
 		towerElementTrans[(int)elem].localScale = towerElementInitScale[(int)elem];
         towerElementTrans[(int)elem].localEulerAngles = towerElementInitLocalEuler[(int)elem];
         PunchEx(towerElementTrans[(int)elem].gameObject);
 	}
 
-	override public void DoOnSelect() {
+	virtual public void DoOnSelect() {
         Punch(TowerElement.NUMBER);
 	}
 }

@@ -34,22 +34,22 @@ public class ChallengeScene : TutorialScene
         }
         base.OnSceneDestroy();
     }
-    public override  void CheckArrowCount() {
+    public virtual  void CheckArrowCount() {
         // Runs every frame once the limit is reached, so DoDisableArcher may be started
         // repeatedly.
         if (this.maxArrowCount >= 0 && this.CheckStat(Profile.Stat.ARROW_SHOT) >= this.maxArrowCount) this.StartCoroutine_Auto(this.DoDisableArcher());
     }
-    public override  IEnumerator DoDisableArcher() {
+    public virtual  IEnumerator DoDisableArcher() {
         InputMgr.instance.ArrowAttackEnabled(false);
         // Delay lets arrows already in flight finish before archers are removed.
         yield return new WaitForSeconds(1.5f);
         Fortress.instance.SetArcherCount(0);
     }
-    public override  bool AbortCheck() {
+    public virtual  bool AbortCheck() {
         // A missing stats backup also aborts, as does the challenge having already finished.
         return RuntimeServices.EqualityOperator(this.assaultState, AssaultState.NONE) || this.challengeState != ChallengeScene.ChallengeState.RUN || Fortress.instance.IsInvaded() || RuntimeServices.EqualityOperator(this.statsBak, null);
     }
-    public override  bool AbortCheckEx() {
+    public virtual  bool AbortCheckEx() {
         // Unlike AbortCheck, ignores challengeState so the level-end step still runs after success
         // or failure has been set.
         return RuntimeServices.EqualityOperator(this.assaultState, AssaultState.NONE) || Fortress.instance.IsInvaded();

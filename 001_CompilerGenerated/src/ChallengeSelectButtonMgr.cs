@@ -17,7 +17,7 @@ public class ChallengeSelectButtonMgr : ButtonExMgr
 	/// <summary>
 	/// Undoes the lock taken when the dialog opened; any other payload type is ignored.
 	/// </summary>
-	public override void OnDialogSelectCB (int n, object obj)
+	public virtual void OnDialogSelectCB (int n, object obj)
 	{
 		ChallengeSelectButtonMgr.ShowDialogData showDialogData = obj as ChallengeSelectButtonMgr.ShowDialogData;
 		if(showDialogData != null)
@@ -125,7 +125,7 @@ public class ChallengeSelectButtonMgr : ButtonExMgr
 		}
 	}
 	
-	public override GameObject CheckHudCol (Ray ray, string layer, bool checkAlpha)
+	public virtual GameObject CheckHudCol (Ray ray, string layer, bool checkAlpha)
 	{
 		RaycastHit info;
 		info = default(RaycastHit);

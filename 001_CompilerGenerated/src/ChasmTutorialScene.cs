@@ -80,7 +80,7 @@ public class ChasmTutorialScene : SpringScene
         return UnityScript.Lang.UnityRuntimeServices.EmptyEnumerator;
     }
 
-    public override System.Collections.IEnumerator DoAssault27()
+    public virtual System.Collections.IEnumerator DoAssault27()
     {
         SetRockDataList(new [] {new RockData(Rock.RockType.STANDARD_ROCK, 0)}, ListChangeMode.NO_CHANGE);
         starManagementData = new StartManagementData[1];
@@ -110,7 +110,7 @@ public class ChasmTutorialScene : SpringScene
         this.StartCoroutine_Auto(this.BaseAssault27());
     }
 
-    public override System.Collections.IEnumerator SpawnVikingTutBunch(float startX, float vikingSpeed)
+    public virtual System.Collections.IEnumerator SpawnVikingTutBunch(float startX, float vikingSpeed)
     {
         // Guard so a second call during the same scene never spawns a second bunch.
         if (this.vikingBunchSpawned == false)
@@ -143,7 +143,7 @@ public class ChasmTutorialScene : SpringScene
         }
     }
 
-    public override void VikingBunchRetreat()
+    public virtual void VikingBunchRetreat()
     {
         if (vikingBunch != null)
         {
@@ -161,7 +161,7 @@ public class ChasmTutorialScene : SpringScene
         }
     }
 
-    public override System.Collections.IEnumerator OnChasmTut()
+    public virtual System.Collections.IEnumerator OnChasmTut()
     {
         SetWindDataList(new WindData[]{new WindData(WindType.FROM_FORTRESS_SOFT, 3f, 3f), new WindData(WindType.SOFT_BREEZE, 5f, 5f)}, ListChangeMode.SEQUENCE_LOOP);
         if (this.catapultObstacle != null)
@@ -275,7 +275,7 @@ public class ChasmTutorialScene : SpringScene
         this.assaultState = AssaultState.RUN;
     }
 
-    public override void ChasmTutSkip()
+    public virtual void ChasmTutSkip()
     {
         SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.TUT_CHASM, true);
         // Coroutines started with a method reference are not stopped by name; the per-step state

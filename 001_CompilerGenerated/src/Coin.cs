@@ -102,7 +102,7 @@ public class Coin : PickObject
 		}
 	}
 
-	public override void CreateMesh()
+	public virtual void CreateMesh()
 	{
 		// On reuse the mesh and shared material already exist, so only the material is switched
 		// between real and fake.

@@ -64,7 +64,7 @@ public class ColObject : MatMgrObject {
 		ColObjectRecycle();
 	}
 
-	public override void Crush (Rock pRock, Vector3 impactDir ) {
+	public virtual void Crush (Rock pRock, Vector3 impactDir ) {
 	}
 	
 	/// <summary>
@@ -82,7 +82,7 @@ public class ColObject : MatMgrObject {
 	/// Arrow-proof objects bounce the arrow off and report false; otherwise true is returned and
 	/// the arrow is let through.
 	/// </summary>
-	public override bool OnArrowHit (Arrow arrow, SphereRayHit sphereHit) {
+	public virtual bool OnArrowHit (Arrow arrow, SphereRayHit sphereHit) {
 		if (arrowProof) {
 			arrow.StartRicochet (sphereHit.point, transform.position);
 			return false;
@@ -90,15 +90,15 @@ public class ColObject : MatMgrObject {
 		return true;			
 	}
 	
-	public override bool ForceOnArrowHit(Arrow arrow, SphereRayHit sphereHit) {
+	public virtual bool ForceOnArrowHit(Arrow arrow, SphereRayHit sphereHit) {
 		return false;
 	}
 
-	public override bool HomingEnabled () {
+	public virtual bool HomingEnabled () {
 		return false;
 	}
 
-	public override void SetRadius(float radius) {
+	public virtual void SetRadius(float radius) {
 		if (ColSphereMgr.instance && sphereIndex >= 0 && colLayer >= 0) {
 			ColSphereMgr.instance.colLayer[colLayer].SphereSetRadius( sphereIndex, radius );
 		}
@@ -108,25 +108,25 @@ public class ColObject : MatMgrObject {
 	/// Returns false without a manager, a registered sphere or a layer, before the layer raycast is
 	/// attempted.
 	/// </summary>
-	public override bool Raycast(Vector3 rayStart, Vector3 rayDir, SphereRayHit hit, float length, float rayRadius, ColSphereGridLayer.HitCallBack callback) {
+	public virtual bool Raycast(Vector3 rayStart, Vector3 rayDir, SphereRayHit hit, float length, float rayRadius, SphereRayHit.RayHitCallback callback) {
 		return ColSphereMgr.instance && sphereIndex >= 0 && colLayer >= 0 && ColSphereMgr.instance.colLayer[colLayer].Raycast( sphereIndex, rayStart, rayDir, hit, length, rayRadius, callback );
 	}
 	
-	public override Vector3 GetAttackPos () {
+	public virtual Vector3 GetAttackPos () {
 		return transform.position;
 	}
 	
-	public override bool IsOnGround () {
+	public virtual bool IsOnGround () {
 		return onGround;
 	}
 	
-	public override Vector3 PredictPos(float timeToTarget)  {
+	public virtual Vector3 PredictPos(float timeToTarget)  {
 		return GetAttackPos();
 	}
 	
-	public override void ProcessExplosion( ExplosionData data ) {
+	public virtual void ProcessExplosion( ExplosionData data ) {
 	}
 
-    public override void ProcessBolt( BoltData data )  {
+    public virtual void ProcessBolt( BoltData data )  {
 	}
 }

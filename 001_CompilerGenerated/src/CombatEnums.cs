@@ -92,7 +92,13 @@ public enum TowerStep
 	VIKING_0_READY,
 	VIKING_1_READY,
 	VIKING_2_READY,
-	VIKING_3_READY
+	VIKING_3_READY,
+	// SiegeMgr's names: the step that starts once viking n-3 is ready (a ready callback only
+	// counts before the next step has started), and the finished tower after the last one.
+	TOWER_STEP3_START = VIKING_1_READY,
+	TOWER_STEP4_START = VIKING_2_READY,
+	TOWER_STEP5_START = VIKING_3_READY,
+	TOWER_FINISHED
 }
 
 [Serializable]

@@ -8,4 +8,6 @@ public enum ComboEventType
 	/// </summary>
 	ARROW_COMBO = 0,
 	ROCK_COMBO = 1,
+	HEIGHT_BONUS = 2,
+	METEORITE_HEIGHT_BONUS = 3,
 }

@@ -47,7 +47,7 @@ public class CombosChallenge : ChallengeScene
 	{
 		base.OnSceneReady();
 		
-		assaultState = ChallengeScene.AssaultState.RUN;
+		assaultState = AssaultState.RUN;
 		maxRockCount = 3;
 		
 		SetRockDataList(new RockData[]{new RockData(Rock.RockType.STANDARD_ROCK, 0)}, ListChangeMode.NO_CHANGE);
@@ -56,7 +56,7 @@ public class CombosChallenge : ChallengeScene
 		StartCoroutine(DoChallenge());
 	}
 	
-	public override System.Collections.IEnumerator DoChallenge()
+	public virtual System.Collections.IEnumerator DoChallenge()
 	{
 		// Running total of every object spawned so far; each wave is checked against the
 		// cumulative kill stat, not just its own objects.

@@ -57,7 +57,7 @@ public class DoorTutorialScene : AutumnScene
 		yield break;
 	}
 	
-	public override IEnumerator DoAssault20 ()	// First Door Collapse
+	public virtual IEnumerator DoAssault20 ()	// First Door Collapse
 	{
 		assaultState = AssaultState.RUN;
 		
@@ -99,7 +99,7 @@ public class DoorTutorialScene : AutumnScene
 		yield break;
 	}
 	
-	public override void DoAssault21 ()	// Second Door Collapse
+	public virtual void DoAssault21 ()	// Second Door Collapse
 	{
 		assaultState = AssaultState.RUN;
 		
@@ -116,7 +116,7 @@ public class DoorTutorialScene : AutumnScene
 	/// Turns reload back on and frees a runner still in SCARE so it walks to its rock; clearing the
 	/// field makes a second call do nothing beyond re-enabling reload.
 	/// </summary>
-	public override void ReleaseGunner ()
+	public virtual void ReleaseGunner ()
 	{
 		SlingShot.instance.EnableReload(true);
 		if (gunner != null)
@@ -131,7 +131,7 @@ public class DoorTutorialScene : AutumnScene
 	// DENMARK: W00 TUTORIAL
 	// ==============================================
 	
-	public override IEnumerator OnDoorTut ()
+	public virtual IEnumerator OnDoorTut ()
 	{
 		BackupImprovement();
 		SaveData.instance.CurrentProfile().SetLevel(7, 0);
@@ -216,7 +216,7 @@ public class DoorTutorialScene : AutumnScene
 		assaultState = AssaultState.RUN;
 	}
 	
-	public override void DoorTutSkip ()
+	public virtual void DoorTutSkip ()
 	{
 		if(archer) archer.EndTalk();
 		
@@ -239,7 +239,7 @@ public class DoorTutorialScene : AutumnScene
 		currentTutorial = Profile.Tutorial.MAIN_SHOOT_GUIDE;
 	}
 	
-	public override IEnumerator OnDoor02Tut ()
+	public virtual IEnumerator OnDoor02Tut ()
 	{
 		yield return new WaitForSeconds(3.0f);
 		

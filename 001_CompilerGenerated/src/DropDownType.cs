@@ -3,6 +3,10 @@ using System;
 [Serializable]
 public enum DropDownType
 {
+	/// <summary>
+	/// No drop-down: SetDropDown hides every slot and leaves dropDown null (briefing planks).
+	/// </summary>
+	DROP_DOWN_NONE = -1,
 	DROP_DOWN_RETURN,
 	DROP_DOWN_LOSE,
 	DROP_DOWN_PAUSE,

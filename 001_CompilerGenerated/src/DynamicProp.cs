@@ -29,7 +29,7 @@ public class DynamicProp : SimplePhysicObj {
 		DetachArrows(transform);
 	}
 
-	public override void InitDynamicProp () {
+	public virtual void InitDynamicProp () {
 		InitMatMgr();
 		_lifeSpanLeft = TTL;
 		// Fade starts early enough to finish at TTL; with 1.5 s TTL and a 0.5 s fade time it would

@@ -208,7 +208,7 @@ public class EndlessAssault : SceneDefs
 	/// Pausing (timeSpeed 0) stops play time, goals and boxes as well as counting as no assault in
 	/// progress.
 	/// </summary>
-	public override bool AssaultInProgress()
+	public virtual bool AssaultInProgress()
 	{
 		bool inProgress = GlobalObj.instance.timeSpeed > 0;
 		if(inProgress)
@@ -218,12 +218,12 @@ public class EndlessAssault : SceneDefs
 		return inProgress;
 	}
 
-	public override bool AssaultEnd()
+	public virtual bool AssaultEnd()
 	{
 		return assaultState == AssaultState.FINAL_WAVE;
 	}
 
-	public override void UpdatePlayTime()
+	public virtual void UpdatePlayTime()
 	{
 		playTime -= Time.deltaTime;
 		if(playTime <= 0)
@@ -236,7 +236,7 @@ public class EndlessAssault : SceneDefs
 	/// Moving to FINAL_WAVE is what makes AssaultEnd true, which stops the StartAttack loop and
 	/// every coroutine loop that checks AssaultEnd.
 	/// </summary>
-	public override void OnDayEnd()
+	public virtual void OnDayEnd()
 	{
 		if(catapultObstacle)
 			catapultObstacle.RemoveThreat();
@@ -249,7 +249,7 @@ public class EndlessAssault : SceneDefs
 	/// index -1. Large vikings get their own entry so they are not moved. With b false, the single
 	/// -1 entry is the same reset that RestoreSpawnPos uses.
 	/// </summary>
-	public override void EnableNinjaMode(bool b)
+	public virtual void EnableNinjaMode(bool b)
 	{
 		if(spawnPos.Length > 0)
 		{
@@ -272,7 +272,7 @@ public class EndlessAssault : SceneDefs
 	/// <summary>
 	/// A goal counts as running only while lastGoalSeconds holds a shown second count (0 or more).
 	/// </summary>
-	public override bool IsGoalInProgress()
+	public virtual bool IsGoalInProgress()
 	{
 		return lastGoalSeconds >= 0;
 	}
@@ -281,13 +281,13 @@ public class EndlessAssault : SceneDefs
 	/// Clears the goal state. The caller sets the next gap afterwards; StartNewGoalCountdown does
 	/// this.
 	/// </summary>
-	public override void EndGoal()
+	public virtual void EndGoal()
 	{
 		currentGoalTimeLeft = 0;
 		lastGoalSeconds = -1;
 	}
 
-	public override void OnGoalComplete()
+	public virtual void OnGoalComplete()
 	{
 		StartCoroutine(DoShowGoal(LocMgr.GetText("#EA_SUCCESS"), Color.green));
 		
@@ -295,7 +295,7 @@ public class EndlessAssault : SceneDefs
 		StartNewGoalCountdown();
 	}
 
-	public override void OnGoalFailed()
+	public virtual void OnGoalFailed()
 	{
 		StartCoroutine(DoShowGoal(LocMgr.GetText("#EA_FAIL"), Color.red));
 
@@ -307,7 +307,7 @@ public class EndlessAssault : SceneDefs
 	/// When goals are turned off, nothing is reset, so a goal already running keeps running. The
 	/// gap before the next goal goes from skillGoalTime.x toward skillGoalTime.y as skill rises.
 	/// </summary>
-	public override void StartNewGoalCountdown()
+	public virtual void StartNewGoalCountdown()
 	{
 		if(ConstData.instance.endlessData.goalEnabled)
 		{
@@ -321,7 +321,7 @@ public class EndlessAssault : SceneDefs
 	/// just shows the new text and resets the timer to 1.5 s, and the running loop keeps it on
 	/// screen. The renderer is hidden only if no new message came in during the fade.
 	/// </summary>
-	public override IEnumerator DoShowGoal(string msg, Color color)
+	public virtual IEnumerator DoShowGoal(string msg, Color color)
 	{
 		if(goalMsgVisible > 0)
 		{
@@ -364,7 +364,7 @@ public class EndlessAssault : SceneDefs
 	/// success, false means failure. Otherwise it fails when its time runs out. Between goals, the
 	/// same field counts down to the next goal.
 	/// </summary>
-	public override void UpdateGoal()
+	public virtual void UpdateGoal()
 	{
 		if(IsGoalInProgress())
 		{
@@ -423,7 +423,7 @@ public class EndlessAssault : SceneDefs
 	/// recorded last, against the new backup, so a goal that already holds at the start is measured
 	/// for a change away from that state.
 	/// </summary>
-	public override void ComputeNewGoal()
+	public virtual void ComputeNewGoal()
 	{
 		if(ConstData.instance.endlessData.goalEnabled && ConstData.instance.featData.Length > 0)
 		{
@@ -447,7 +447,7 @@ public class EndlessAssault : SceneDefs
 	/// values backed up when the goal began. Combo stats are compared against the scene-local value
 	/// as it is, with nothing subtracted. Unknown or out-of-range types count as not met.
 	/// </summary>
-	public override bool CheckStarGoal(ConstData.FeatData data)
+	public virtual bool CheckStarGoal(ConstData.FeatData data)
 	{
 		string expression = null;
 		
@@ -466,7 +466,7 @@ public class EndlessAssault : SceneDefs
 		}
 		else if(t == ConstData.StarType.TRANSIENT_STAT)
 		{
-			if(data.transientStat < SceneDefs.TransientStat.COUNT && SceneDefs.instance.GetTransientStatEnabled())
+			if(data.transientStat < Profile.TransientStat.COUNT && SceneDefs.instance.GetTransientStatEnabled())
 			{
 				expression = data.transientStat.ToString();
 				goalState = GlobalObj.StarCompare(SceneDefs.instance.GetTransientStat(data.transientStat) - GlobalObj.instance.initTransientStats[(int)data.transientStat], data.equation, data.count);
@@ -501,12 +501,12 @@ public class EndlessAssault : SceneDefs
 		return goalState;
 	}
 	
-	public override string GetGoalString()
+	public virtual string GetGoalString()
 	{
 		return GlobalObj.GetGoalString(currentGoal, 0, true, lastGoalSeconds);
 	}
 	
-	public override Color GetGoalColor()
+	public virtual Color GetGoalColor()
 	{
 		return currentGoal.color;
 	}
@@ -515,7 +515,7 @@ public class EndlessAssault : SceneDefs
 	/// Fraction of today's elapsed time between minTime and maxTime, clamped to 0..1 by
 	/// InverseLerp.
 	/// </summary>
-	public override float GetAssautTimeFactor(float minTime, float maxTime)
+	public virtual float GetAssautTimeFactor(float minTime, float maxTime)
 	{
 		return Mathf.InverseLerp(minTime, maxTime, ConstData.instance.endlessAssaultMaxDayTime - playTime);
 	}
@@ -524,12 +524,12 @@ public class EndlessAssault : SceneDefs
 	/// Uses time elapsed over all days: whole past days times the day length, plus today's elapsed
 	/// time. With a 300 s day, on day 2 with 100 s left, that is 800 s.
 	/// </summary>
-	public override float GetTimeFactor(float minTime, float maxTime)
+	public virtual float GetTimeFactor(float minTime, float maxTime)
 	{
 		return Mathf.InverseLerp(minTime, maxTime, ConstData.instance.endlessAssaultMaxDayTime * GlobalObj.instance.endlessAssaultDay + (ConstData.instance.endlessAssaultMaxDayTime - playTime));
 	}
 
-	public override float CurrentAssaultTimeFactor()
+	public virtual float CurrentAssaultTimeFactor()
 	{
 		return Mathf.Clamp01(1.0f - playTime / ConstData.instance.endlessAssaultMaxDayTime);
 	}
@@ -538,7 +538,7 @@ public class EndlessAssault : SceneDefs
 	/// Skill = total-time factor times a multiplier that moves from levelSkillMult.x to .y over the
 	/// current day. Almost every count, delay and chance below is driven by this value.
 	/// </summary>
-	public override float GetSkillFactor()
+	public virtual float GetSkillFactor()
 	{
 		float timeFactor = GetTimeFactor(ConstData.instance.endlessData.skillTime.x, ConstData.instance.endlessData.skillTime.y);
 		return timeFactor * Mathf.Lerp(ConstData.instance.endlessData.levelSkillMult.x, ConstData.instance.endlessData.levelSkillMult.y, CurrentAssaultTimeFactor());
@@ -548,7 +548,7 @@ public class EndlessAssault : SceneDefs
 	/// The first wave is always entry 0 (GROUND_VIKING_ATTACK_01). After it, waves are drawn with
 	/// an unbiased pick from the thresholds built here once, until the day ends.
 	/// </summary>
-	public override IEnumerator StartAttack()
+	public virtual IEnumerator StartAttack()
 	{
 		InitWeightData(availableAttack);
 		
@@ -566,7 +566,7 @@ public class EndlessAssault : SceneDefs
 	/// Each case waits for its wave to finish, so waves never overlap. An index outside the enum
 	/// returns at once, and the loop simply draws again.
 	/// </summary>
-	public override IEnumerator DoAttack(int attackIndex)
+	public virtual IEnumerator DoAttack(int attackIndex)
 	{
 		if(AssaultEnd())
 			yield break;
@@ -643,7 +643,7 @@ public class EndlessAssault : SceneDefs
 	/// A 30 s wave. Counts are truncated lerps; for example at skill 0.5 they are 27 fast, 15
 	/// regular, 10 strong and 2 weak. Weak warriors drop to none as skill reaches 1.
 	/// </summary>
-	public override IEnumerator GROUND_VIKING_ATTACK_01()
+	public virtual IEnumerator GROUND_VIKING_ATTACK_01()
 	{
 		float duration = 30.0f;
 		
@@ -679,7 +679,7 @@ public class EndlessAssault : SceneDefs
 		RestoreSubAttack(subAttack);
 	}
 	
-	public override IEnumerator GROUND_VIKING_BURST_01()
+	public virtual IEnumerator GROUND_VIKING_BURST_01()
 	{
 		float factor = GetSkillFactor();
 		
@@ -707,7 +707,7 @@ public class EndlessAssault : SceneDefs
 		RestoreSubAttack(subAttack);
 	}
 	
-	public override IEnumerator GROUND_VIKING_BURST_02()
+	public virtual IEnumerator GROUND_VIKING_BURST_02()
 	{
 		float factor = GetSkillFactor();
 		
@@ -734,7 +734,7 @@ public class EndlessAssault : SceneDefs
 	/// Four ram types, each carrying a crew type drawn by weighted pick. The weights themselves are
 	/// random draws that move weak crews toward almost no weight as skill rises.
 	/// </summary>
-	public override IEnumerator GROUND_VIKING_BURST_03()
+	public virtual IEnumerator GROUND_VIKING_BURST_03()
 	{
 		float factor = GetSkillFactor();
 		
@@ -779,7 +779,7 @@ public class EndlessAssault : SceneDefs
 		RestoreSubAttack(subAttack);
 	}
 	
-	public override IEnumerator GROUND_VIKING_BURST_04()
+	public virtual IEnumerator GROUND_VIKING_BURST_04()
 	{
 		float factor = GetSkillFactor();
 		
@@ -805,7 +805,7 @@ public class EndlessAssault : SceneDefs
 	/// The camouflage counter is set to 1, and it is turned back off after 5 s or once the threat
 	/// target is reached.
 	/// </summary>
-	public override IEnumerator CAMOUFLAGE_VIKING_ATTACK_01()
+	public virtual IEnumerator CAMOUFLAGE_VIKING_ATTACK_01()
 	{
 		float factor = GetSkillFactor();
 		
@@ -827,7 +827,7 @@ public class EndlessAssault : SceneDefs
 	/// Each ninja variant changes the spawn positions around the same mixed burst and must restore
 	/// them afterwards.
 	/// </summary>
-	public override IEnumerator NINJA_VIKING_ATTACK_01()
+	public virtual IEnumerator NINJA_VIKING_ATTACK_01()
 	{
 		SetRandomSpawnPos();
 		
@@ -836,7 +836,7 @@ public class EndlessAssault : SceneDefs
 		RestoreSpawnPos();
 	}
 	
-	public override IEnumerator NINJA_VIKING_ATTACK_02()
+	public virtual IEnumerator NINJA_VIKING_ATTACK_02()
 	{
 		SetSequenceSpawnPos();
 		
@@ -845,7 +845,7 @@ public class EndlessAssault : SceneDefs
 		RestoreSpawnPos();
 	}
 	
-	public override IEnumerator NINJA_VIKING_BURST_ATTACK_MIX()
+	public virtual IEnumerator NINJA_VIKING_BURST_ATTACK_MIX()
 	{
 		float factor = GetSkillFactor();
 		
@@ -866,7 +866,7 @@ public class EndlessAssault : SceneDefs
 		yield return StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(duration, Skill2TargetThreat(factor)));
 	}
 	
-	public override IEnumerator NINJA_VIKING_ATTACK_03()
+	public virtual IEnumerator NINJA_VIKING_ATTACK_03()
 	{
 		SetNearSpawnPos();
 		
@@ -879,7 +879,7 @@ public class EndlessAssault : SceneDefs
 	/// Picks one enemy type by biased weight, so higher skill favours the later, heavier-weighted
 	/// entries. The count is drawn between that entry's min and max.
 	/// </summary>
-	public override IEnumerator NINJA_VIKING_BURST_ATTACK()
+	public virtual IEnumerator NINJA_VIKING_BURST_ATTACK()
 	{
 		SpawnWeightData[] candidate = new SpawnWeightData[]{
 			new SpawnWeightData((int)VikingSpawnPoint.VikingType.BOMB_WEAK_WARRIOR, 0.5f,  4,  8),
@@ -905,7 +905,7 @@ public class EndlessAssault : SceneDefs
 	/// Spawns 1 to 3 shield vehicles, each with three escorts drawn by weight. The wait between
 	/// vehicles is drawn from 4 to 7 s, leaning toward 4 s as skill rises.
 	/// </summary>
-	public override IEnumerator SHIELD_ATTACK_01()
+	public virtual IEnumerator SHIELD_ATTACK_01()
 	{
 		WeightData[] vikingCandidate = new WeightData[]{
 			new WeightData((int)VikingSpawnPoint.VikingType.BOMB_WEAK_WARRIOR, 0.25f),
@@ -962,7 +962,7 @@ public class EndlessAssault : SceneDefs
 	/// Runs 20 to 40 s. The spawn interval shrinks with skill: at skill 0 it is 1.5 to 2.5 s, so 30
 	/// s gives 15 spawns, which are split in half between the two airborne types.
 	/// </summary>
-	public override IEnumerator AIRBORNE_ATTACK_01()
+	public virtual IEnumerator AIRBORNE_ATTACK_01()
 	{
 		float factor = GetSkillFactor();
 		
@@ -1002,7 +1002,7 @@ public class EndlessAssault : SceneDefs
 	/// sub-attacks are drawn again and undone for each one. Pusher spawns stay on for the whole
 	/// attack.
 	/// </summary>
-	public override IEnumerator TOWER_ATTACK_01()
+	public virtual IEnumerator TOWER_ATTACK_01()
 	{
 		SubAttack[] subAttack = null;
 		
@@ -1051,7 +1051,7 @@ public class EndlessAssault : SceneDefs
 		DisablePusherSpawn();
 	}
 	
-	public override IEnumerator VEHICLE_ATTACK_01()
+	public virtual IEnumerator VEHICLE_ATTACK_01()
 	{
 		SubAttack[] subAttack = ComputeSubAttack(new SubAttack[]{
 			SubAttack.WINDY,
@@ -1070,7 +1070,7 @@ public class EndlessAssault : SceneDefs
 		RestoreSubAttack(subAttack);
 	}
 	
-	public override IEnumerator VEHICLE_ATTACK_02()
+	public virtual IEnumerator VEHICLE_ATTACK_02()
 	{
 		// The wind intro is set before the sub-attacks and undone separately after the vehicle,
 		// because it is not in the sub-attack list.
@@ -1096,7 +1096,7 @@ public class EndlessAssault : SceneDefs
 	/// order, wrapping around, until every entry has been checked once. With no valid prefab, the
 	/// attack ends without spawning.
 	/// </summary>
-	public override IEnumerator VEHICLE_ATTACK_AUX()
+	public virtual IEnumerator VEHICLE_ATTACK_AUX()
 	{
 		WeightData[] vehicleCandidate = new WeightData[]{
 			new WeightData((int)VikingSpawnPoint.VehicleType.RAM_2, 0.5f),
@@ -1188,7 +1188,7 @@ public class EndlessAssault : SceneDefs
 		DisablePusherSpawn();
 	}
 	
-	public override IEnumerator VEHICLE_ATTACK_03()
+	public virtual IEnumerator VEHICLE_ATTACK_03()
 	{
 		SetupWindIntroAttack();
 		
@@ -1214,7 +1214,7 @@ public class EndlessAssault : SceneDefs
 	/// raw weight, so the data must hold raw weights each time this runs. An empty array is left
 	/// alone.
 	/// </summary>
-	public override void InitWeightData(WeightData[] data)
+	public virtual void InitWeightData(WeightData[] data)
 	{
 		if(data.Length <= 0)
 			return;
@@ -1238,12 +1238,12 @@ public class EndlessAssault : SceneDefs
 	}
 	
 	// index: -1. no prefab
-	public override WeightData ComputeWeightData(WeightData[] data)
+	public virtual WeightData ComputeWeightData(WeightData[] data)
 	{
 		return ComputeWeightData(data, true);
 	}
 	
-	public override WeightData ComputeWeightData(WeightData[] data, bool biased)
+	public virtual WeightData ComputeWeightData(WeightData[] data, bool biased)
 	{
 		int index = ComputeWeightDataIndex(data, biased);
 		return index < 0 ? null : data[index];
@@ -1252,7 +1252,7 @@ public class EndlessAssault : SceneDefs
 	/// <summary>
 	/// Returns -1 only for an empty array.
 	/// </summary>
-	public override int ComputeWeightDataIndex(WeightData[] data, bool biased)
+	public virtual int ComputeWeightDataIndex(WeightData[] data, bool biased)
 	{
 		if(data.Length <= 0)
 			return -1;
@@ -1267,7 +1267,7 @@ public class EndlessAssault : SceneDefs
 	/// favours entries near the end of the array. Any v below every threshold selects the last
 	/// entry.
 	/// </summary>
-	public override int DoComputeWeightDataIndex(WeightData[] data, bool biased)
+	public virtual int DoComputeWeightDataIndex(WeightData[] data, bool biased)
 	{
 		float v			= biased ? BiasedRandom(0, 1) : Random.Range(0.0f, 1.0f);
 		
@@ -1288,7 +1288,7 @@ public class EndlessAssault : SceneDefs
 	/// repeat is replaced by the next index, wrapping around. This always ends, because the count
 	/// is then below the number of candidates.
 	/// </summary>
-	public override SubAttack[] ComputeSubAttackCandidate(SubAttack[] candidates)
+	public virtual SubAttack[] ComputeSubAttackCandidate(SubAttack[] candidates)
 	{
 		int n = (int)Mathf.Min(BiasedRandom(0, 3), candidates.Length);
 		
@@ -1352,7 +1352,7 @@ public class EndlessAssault : SceneDefs
 	/// the burst instead of disabling spawns. A duration of -1 is passed on to the spawners
 	/// unchanged.
 	/// </summary>
-	public override SubAttack[] ComputeSubAttack(SubAttack[] candidates, float duration)
+	public virtual SubAttack[] ComputeSubAttack(SubAttack[] candidates, float duration)
 	{
 		SubAttack[] s = null;
 		
@@ -1466,7 +1466,7 @@ public class EndlessAssault : SceneDefs
 	/// Needs the exact list returned by ComputeSubAttack, with its rewrites. Catapult support has
 	/// no case here.
 	/// </summary>
-	public override void RestoreSubAttack(SubAttack[] subAttack)
+	public virtual void RestoreSubAttack(SubAttack[] subAttack)
 	{
 		if(subAttack == null)
 			return;
@@ -1533,7 +1533,7 @@ public class EndlessAssault : SceneDefs
 	/// Rolls a projectile setup: below 0.3, hives only; otherwise a random mix of rocks, hives and
 	/// bombs.
 	/// </summary>
-	public override void SetupEnemyRockList()
+	public virtual void SetupEnemyRockList()
 	{
 		float factor = GetSkillFactor();
 		
@@ -1564,14 +1564,14 @@ public class EndlessAssault : SceneDefs
 	/// <summary>
 	/// Sets the single rock entry that RestoreSubAttack goes back to after ADVANCED_PROJECTILE.
 	/// </summary>
-	public override void RestoreEnemyRockList()
+	public virtual void RestoreEnemyRockList()
 	{
 		VikingSpawnPoint.instance.SetAirborneRockDataList(new VikingSpawnPoint.AirborneRockData[]{
 			new VikingSpawnPoint.AirborneRockData(VikingSpawnPoint.AirborneProjectile.AIRBORNE_ROCK, 1, 1, 0.33f),
 		}, ListChangeMode.NO_CHANGE);
 	}
 
-	public override float BiasedRandom(float min, float max)
+	public virtual float BiasedRandom(float min, float max)
 	{
 		return BiasedRandom(min, max, GetSkillFactor());
 	}
@@ -1581,7 +1581,7 @@ public class EndlessAssault : SceneDefs
 	/// Higher skill therefore leans toward max: with v = 0.5 and factor 1, v becomes 0.031, close
 	/// to max. Passing min above max reverses this, so the result leans toward the smaller value.
 	/// </summary>
-	public override float BiasedRandom(float min, float max, float factor)
+	public virtual float BiasedRandom(float min, float max, float factor)
 	{
 		float v = Random.Range(0.0f,1.0f);
 		
@@ -1590,18 +1590,18 @@ public class EndlessAssault : SceneDefs
 		return Mathf.Lerp(max, min, v);
 	}
 	
-	public override float Skill2TargetThreat()
+	public virtual float Skill2TargetThreat()
 	{
 		return Skill2TargetThreat(GetSkillFactor());
 	}
 	
-	public override float Skill2TargetThreat(float factor)
+	public virtual float Skill2TargetThreat(float factor)
 	{
 		return Mathf.Lerp(10, 25, factor);
 	}
 	
 	// Special Attack
-	public override bool CheckWindy(float minWindyChance, float maxWindyChance)
+	public virtual bool CheckWindy(float minWindyChance, float maxWindyChance)
 	{
 		float factor = GetSkillFactor();
 		float chance = Mathf.Lerp(minWindyChance, maxWindyChance, factor);
@@ -1618,7 +1618,7 @@ public class EndlessAssault : SceneDefs
 	/// The int draw covers only values 0 and 1, so the intro wind and the random wind each have
 	/// half the chance.
 	/// </summary>
-	public override void SetupWindyAttack()
+	public virtual void SetupWindyAttack()
 	{
 		int r = Random.Range((int)WindyAttackType.WINDY_RAND, (int)WindyAttackType.WINDY_COUNT);
 		
@@ -1635,7 +1635,7 @@ public class EndlessAssault : SceneDefs
 		}
 	}
 	
-	public override void SetupWindRandAttack()
+	public virtual void SetupWindRandAttack()
 	{
 		WeightData[] candidate = new WeightData[]{
 			new WeightData((int)WindType.TO_FORTRESS_LIGHT, 2.0f),
@@ -1671,19 +1671,19 @@ public class EndlessAssault : SceneDefs
 		SetWindDataList(wd, ListChangeMode.RANDOM_FROM_LIST);
 	}
 	
-	public override void SetupWindIntroAttack()
+	public virtual void SetupWindIntroAttack()
 	{
 		// Plays in sequence: a 12 s hurricane toward the fortress, then a soft wind away from it
 		// that in effect lasts for the rest of the attack, until RestoreWind.
 		SetWindDataList(	new WindData[]{new WindData(WindType.TO_FORTRESS_HURICANE, 12.0f, 12.0f), new WindData(WindType.FROM_FORTRESS_SOFT, 9999.0f, 9999.0f)}, ListChangeMode.SEQUENCE);
 	}
 	
-	public override void SetupCamouflagedSubAttack()
+	public virtual void SetupCamouflagedSubAttack()
 	{
 		EnableCamouflage(5);
 	}
 	
-	public override void SetupCatapultAttack()
+	public virtual void SetupCatapultAttack()
 	{
 		EnableCatapult(1);
 	}
@@ -1694,7 +1694,7 @@ public class EndlessAssault : SceneDefs
 	/// the average interval: 30 s with 2 to 3 s gives 12. A non-positive duration gives a count of
 	/// -1. Turning it off disables all four ram types.
 	/// </summary>
-	public override void RamSpawn(bool b, float duration)
+	public virtual void RamSpawn(bool b, float duration)
 	{
 		if(b)
 		{
@@ -1761,7 +1761,7 @@ public class EndlessAssault : SceneDefs
 	/// Count is worked out from duration the same way as RamSpawn; for example 30 s at skill 0
 	/// gives an average of 6 s and a count of 5 per type.
 	/// </summary>
-	public override void AirborneSpawn(bool b, float duration)
+	public virtual void AirborneSpawn(bool b, float duration)
 	{
 		if(b)
 		{
@@ -1788,7 +1788,7 @@ public class EndlessAssault : SceneDefs
 	/// Three warrior types, each with its own interval and count. Turning it off also disables weak
 	/// warriors, which this method does not enable.
 	/// </summary>
-	public override void GroundWarriorSpawn(bool b, float duration)
+	public virtual void GroundWarriorSpawn(bool b, float duration)
 	{
 		if(b)
 		{
@@ -1824,7 +1824,7 @@ public class EndlessAssault : SceneDefs
 		}
 	}
 	
-	public override void RangeWarriorSpawn(bool b, float duration)
+	public virtual void RangeWarriorSpawn(bool b, float duration)
 	{
 		if(b)
 		{
@@ -1846,7 +1846,7 @@ public class EndlessAssault : SceneDefs
 	/// <summary>
 	/// Also serves as the pusher spawn for vehicle attacks, with duration -1.
 	/// </summary>
-	public override void LargeVikingSpawn(bool b, float duration)
+	public virtual void LargeVikingSpawn(bool b, float duration)
 	{
 		if(b)
 		{
@@ -1865,7 +1865,7 @@ public class EndlessAssault : SceneDefs
 			VikingSpawnPoint.instance.prefabData[(int)VikingSpawnPoint.VikingType.LARGE_VIKING].spawnDisabled = true;
 	}
 	
-	public override void BombWarriorSpawn(bool b, float duration)
+	public virtual void BombWarriorSpawn(bool b, float duration)
 	{
 		if(b)
 		{
@@ -1893,17 +1893,17 @@ public class EndlessAssault : SceneDefs
 		}
 	}
 	
-	public override void RestoreWind()
+	public virtual void RestoreWind()
 	{
 		SetWindDataList(new WindData[]{new WindData(WindType.SOFT_BREEZE, 0, 0)}, ListChangeMode.NO_CHANGE);
 	}
 	
-	public override void InitPusherSpawn()
+	public virtual void InitPusherSpawn()
 	{
 		LargeVikingSpawn(true, -1);
 	}
 	
-	public override void DisablePusherSpawn()
+	public virtual void DisablePusherSpawn()
 	{
 		LargeVikingSpawn(false, -1);
 	}
@@ -1912,7 +1912,7 @@ public class EndlessAssault : SceneDefs
 	/// Count of 3 to 7 per burst, leaning toward 7 as skill rises, with an upper bound 1.5 times
 	/// that. The delay range sent on is from a 5 to 7 s draw to count x 1.5.
 	/// </summary>
-	public override void DoGroundBurstSubAttack(float duration)
+	public virtual void DoGroundBurstSubAttack(float duration)
 	{
 		int count 		= UnityBuiltins.parseInt(BiasedRandom(3, 7));
 		int maxCount 	= UnityBuiltins.parseInt(count * 1.5f);
@@ -1931,7 +1931,7 @@ public class EndlessAssault : SceneDefs
 		}, new Vector2(count, maxCount), new Vector2(minDelay, maxDelay)));
 	}
 
-	public override void DoRangeBurstSubAttack(float duration)
+	public virtual void DoRangeBurstSubAttack(float duration)
 	{
 		int count 		= UnityBuiltins.parseInt(BiasedRandom(3, 7));
 		int maxCount 	= UnityBuiltins.parseInt(count * 1.5f);
@@ -1944,7 +1944,7 @@ public class EndlessAssault : SceneDefs
 		}, new Vector2(count, maxCount), new Vector2(minDelay, maxDelay)));
 	}
 
-	public override void DoAirborneBurstSubAttack(float duration)
+	public virtual void DoAirborneBurstSubAttack(float duration)
 	{
 		int count 		= UnityBuiltins.parseInt(BiasedRandom(3, 7));
 		int maxCount 	= UnityBuiltins.parseInt(count * 1.5f);
@@ -1963,7 +1963,7 @@ public class EndlessAssault : SceneDefs
 	/// AbortBurstAttack clears that slot, or when duration runs out. Delay arguments are passed
 	/// reversed, so higher skill leans toward burstSubAttackDelay.x.
 	/// </summary>
-	public override IEnumerator DoBurstSubAttack(float duration, WeightData[] burstSubAttackData, Vector2 burstSubAttackCount, Vector2 burstSubAttackDelay)
+	public virtual IEnumerator DoBurstSubAttack(float duration, WeightData[] burstSubAttackData, Vector2 burstSubAttackCount, Vector2 burstSubAttackDelay)
 	{
 		InitWeightData(burstSubAttackData);
 		
@@ -2013,7 +2013,7 @@ public class EndlessAssault : SceneDefs
 	/// Spreads count spawns over about 0.5 s; a count of 0 spawns nothing. The data must already
 	/// hold thresholds.
 	/// </summary>
-	public override IEnumerator DoBurst(int attackIndex, WeightData[] burstSubAttackData, int count)
+	public virtual IEnumerator DoBurst(int attackIndex, WeightData[] burstSubAttackData, int count)
 	{
 		float deltaTime = 0.5f / count;
 		
@@ -2032,7 +2032,7 @@ public class EndlessAssault : SceneDefs
 		}
 	}
 
-	public override bool BurstAttackInProgress()
+	public virtual bool BurstAttackInProgress()
 	{
 		return burstAttackInProgress[currentBurstAttack];
 	}
@@ -2041,7 +2041,7 @@ public class EndlessAssault : SceneDefs
 	/// Clears only the current slot and moves on to the next of the four, so the next burst uses a
 	/// fresh slot.
 	/// </summary>
-	public override void AbortBurstAttack()
+	public virtual void AbortBurstAttack()
 	{
 		if(burstAttackInProgress[currentBurstAttack])
 		{
@@ -2059,12 +2059,12 @@ public class EndlessAssault : SceneDefs
 	/// <summary>
 	/// Seconds until the next box, drawn from boxSpawnTime.
 	/// </summary>
-	public override void ComputeNextBox()
+	public virtual void ComputeNextBox()
 	{
 		nextBox = Random.Range(ConstData.instance.endlessData.boxSpawnTime.x, ConstData.instance.endlessData.boxSpawnTime.y);
 	}
 
-	public override void UpdateBox()
+	public virtual void UpdateBox()
 	{
 		nextBox -= Time.deltaTime;
 
@@ -2082,7 +2082,7 @@ public class EndlessAssault : SceneDefs
 	/// the first four. The bad box ends with one gold coin. A good box spends the value on silver,
 	/// gold or ruby coins, allowing only the coins it can afford, down to silver.
 	/// </summary>
-	public override void SpawnBox()
+	public virtual void SpawnBox()
 	{
 		int i;
 
@@ -2193,7 +2193,7 @@ public class EndlessAssault : SceneDefs
 	/// <summary>
 	/// The counter is used both as the maximum and as the enabled value; 0 turns camouflage off.
 	/// </summary>
-	public override void InitCamouflage(int counter, Camouflage.CamouflageType[] list)
+	public virtual void InitCamouflage(int counter, Camouflage.CamouflageType[] list)
 	{
 		SceneDefs.instance.InitializeCamouflageMgr();
 		
@@ -2203,17 +2203,17 @@ public class EndlessAssault : SceneDefs
 		VikingSpawnPoint.instance.camouflageEnabled 	= counter;
 	}
 
-	public override void EnableCamouflage(int counter)
+	public virtual void EnableCamouflage(int counter)
 	{
 		InitCamouflage(counter, !IsDayLevel() ? endlessCamouflage : endlessDayCamouflage);
 	}
 	
-	public override void DisableCamouflage()
+	public virtual void DisableCamouflage()
 	{
 		EnableCamouflage(0);
 	}
 
-	public override void SetNinjaAttack()
+	public virtual void SetNinjaAttack()
 	{
 		int r = Random.Range(0, 3);
 		
@@ -2237,7 +2237,7 @@ public class EndlessAssault : SceneDefs
 	/// Uses the second spawn point when there is more than one, otherwise the first. Camouflage is
 	/// turned off first, and every spawn-position mode below does the same.
 	/// </summary>
-	public override void SetNearSpawnPos()
+	public virtual void SetNearSpawnPos()
 	{
 		DisableCamouflage();
 		SetSpawnPos(spawnPos.Length <= 1 ? 0 : 1);
@@ -2247,7 +2247,7 @@ public class EndlessAssault : SceneDefs
 	/// Thresholds 1 - (j+1)/n match the cumulative format of InitWeightData. With 4 points they are
 	/// 0.75, 0.5, 0.25 and 0.
 	/// </summary>
-	public override void SetRandomSpawnPos()
+	public virtual void SetRandomSpawnPos()
 	{
 		DisableCamouflage();
 		
@@ -2259,12 +2259,12 @@ public class EndlessAssault : SceneDefs
 		VikingSpawnPoint.instance.SetType2InitPosData(VikingSpawnPoint.VikingType.LARGE_VIKING, new VikingSpawnPoint.TypeInitPosData(null, true, -1, ListChangeMode.NO_CHANGE));
 	}
 
-	public override void SetSequenceSpawnPos()
+	public virtual void SetSequenceSpawnPos()
 	{
 		SetSequenceSpawnPos(1, 1);
 	}
 
-	public override void SetSequenceSpawnPos(int sequenceSpawnMinCount, int sequenceSpawnMaxCount)
+	public virtual void SetSequenceSpawnPos(int sequenceSpawnMinCount, int sequenceSpawnMaxCount)
 	{
 		DisableCamouflage();
 		
@@ -2279,7 +2279,7 @@ public class EndlessAssault : SceneDefs
 	/// <summary>
 	/// Large vikings are given their own entry in every fixed position mode.
 	/// </summary>
-	public override void SetSpawnPos(int index)
+	public virtual void SetSpawnPos(int index)
 	{
 		index = Mathf.Clamp(index, 0, spawnPos.Length - 1);
 		
@@ -2292,7 +2292,7 @@ public class EndlessAssault : SceneDefs
 	/// <summary>
 	/// A single -1 entry is the reset state that the ninja modes go back to.
 	/// </summary>
-	public override void RestoreSpawnPos()
+	public virtual void RestoreSpawnPos()
 	{
 		VikingSpawnPoint.InitPosData[] posData = new VikingSpawnPoint.InitPosData[]{new VikingSpawnPoint.InitPosData(-1, -1, -1, 0)};
 		
@@ -2305,7 +2305,7 @@ public class EndlessAssault : SceneDefs
 	/// Turns off automatic catapult placement and timed spawning, so catapults appear only when
 	/// EnableCatapult is called. The queue is set to 3.
 	/// </summary>
-	public override void InitCatapult()
+	public virtual void InitCatapult()
 	{
 		GameObject g = GameObject.Find("Catapult_Obstacle");
 		if(g != null)
@@ -2324,7 +2324,7 @@ public class EndlessAssault : SceneDefs
 		}
 	}
 	
-	public override void EnableCatapult(int count)
+	public virtual void EnableCatapult(int count)
 	{
 		EnableCatapult(count, false);
 	}
@@ -2334,7 +2334,7 @@ public class EndlessAssault : SceneDefs
 	/// otherwise 4 units before it with a 3.5 s launch. The target height is then set to the floor
 	/// at that x.
 	/// </summary>
-	public override void EnableCatapult(int count, bool attackFortress)
+	public virtual void EnableCatapult(int count, bool attackFortress)
 	{
 		if(catapultObstacle != null)
 		{
@@ -2357,7 +2357,7 @@ public class EndlessAssault : SceneDefs
 		}
 	}
 	
-	public override void UpdateCatapult()
+	public virtual void UpdateCatapult()
 	{
 	}
 

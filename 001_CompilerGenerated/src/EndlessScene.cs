@@ -52,7 +52,7 @@ public class EndlessScene : SceneDefs {
 		SetLevel (0);
 	}
 
-	public override void OnLevelEnd() {
+	public virtual void OnLevelEnd() {
 		SpawnLevelEndReward();
 
 		// Pauses spawning and level timing in Update until this counter runs out or the threat
@@ -65,7 +65,7 @@ public class EndlessScene : SceneDefs {
 	/// is expected to rise with the index. The first pass only counts coins to size the array, the
 	/// second fills it.
 	/// </summary>
-	public override void SpawnLevelEndReward () {
+	public virtual void SpawnLevelEndReward () {
 
 		// Convert the mathematical reward to money-chip rewards
 		int totalReward = (int)Mathf.Lerp(reward.x, reward.y, levelFactor);
@@ -102,7 +102,7 @@ public class EndlessScene : SceneDefs {
 
 	}
 
-	public override void LevelUp () {
+	public virtual void LevelUp () {
 		// Once maxLevel is reached, the level stays there and every later level reuses the same
 		// difficulty.
 		if (level < maxLevel) 		// At maximal difficulty, the scenario is looped
@@ -111,7 +111,7 @@ public class EndlessScene : SceneDefs {
 		}
 	}
 
-	public override void SetLevel ( int newLevel ) {
+	public virtual void SetLevel ( int newLevel ) {
 		level = newLevel;
 		// Goes from 0 to 1 across the levels. With maxLevel 100, level 25 gives 0.25 and a spawn
 		// interval of lerp(8, 1, 0.25) = 6.25 seconds.
@@ -138,7 +138,7 @@ public class EndlessScene : SceneDefs {
 		VikingSpawnPoint.instance.camouflageEnabled = 0;
 	}
 
-	public override void ProcessSpawnAction ( int newSpawnAction ) {
+	public virtual void ProcessSpawnAction ( int newSpawnAction ) {
 
 		SpawnAction sa = spawnAction[newSpawnAction];
 		for (int i = 0; i < sa.enemyData.Length; i++) {
@@ -194,15 +194,15 @@ public class EndlessScene : SceneDefs {
 
 	}
 
-	public override int Level2Armor() {
+	public virtual int Level2Armor() {
 		return 1;
 	}
 
-	public override int CamouflageEnabled() {
+	public virtual int CamouflageEnabled() {
 		return 0;
 	}
 
-	public override bool AirborneHiveEnabled () {
+	public virtual bool AirborneHiveEnabled () {
 		return false;
 	}
 
@@ -232,7 +232,7 @@ public class EndlessScene : SceneDefs {
 
 	}
 
-	public override void OnSpawn (bool reward) {
+	public virtual void OnSpawn (bool reward) {
 		// The spawn timer is always reset, even when the threat limit blocks the spawn.
 		currentSpawnTime = targetSpawnTime;
 

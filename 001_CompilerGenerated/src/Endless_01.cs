@@ -18,7 +18,7 @@ public class Endless_01 : SceneDefs {
 	/// Camera opening. Player input and Viking spawning are off for its whole length and are only
 	/// turned back on after the last camera move.
 	/// </summary>
-	public override IEnumerator Intro() {
+	public virtual IEnumerator Intro() {
 		if (intro)
 		{
 			InputMgr.instance.SetCinematicMode();
@@ -41,7 +41,7 @@ public class Endless_01 : SceneDefs {
 		}
 	}
 	
-	public override void Run() {
+	public virtual void Run() {
 		StartCoroutine(Intro());
 	}
 }

@@ -248,7 +248,7 @@ public class StormData {
 		if (targetCount > 0) {
 		
 		int id;
-		SwarmItemManager mgr = SceneDefs.instance.GetMgr(ManagerType.SWARM_BOLT);
+		SwarmItemManager mgr = SceneDefs.instance.GetMgr((int)MgrType.BOLT_MGR);
 		
 		Bolt bg2 = mgr.ActivateItem((int)Bolt.BoltMode.STANDARD_BOLT) as Bolt;
 		if (!bg2) {
@@ -311,7 +311,7 @@ public class StormData {
     	
     	// Only foreground strikes leave a ground mark, placed at the first target.
     	if (!bg)  {
-			SwarmItem si = (GlobalObj.instance.mgr[(int)ManagerType.SWARM_FX]).ActivateItem((int)FxMode.STRIKE_MARK);
+			SwarmItem si = (GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR]).ActivateItem((int)FX_Type.BOLT_HIT);
 			if (si) si.transform.position = target[0];
 			}
     	// Returns the main bolt, which holds the attached sub-bolts.
@@ -403,7 +403,7 @@ public class StormData {
 public class RockData {
 	public float weight;
 	public Rock.RockType rockType;
-	public	RockData ( Rock.RockType  _rockType, float  _weight ){
+	public	RockData ( Rock.RockType  _rockType, float  _weight = 0f ){
 		weight = 1f;
 		rockType = Rock.RockType.STANDARD_ROCK;
 		weight = _weight;

@@ -29,7 +29,7 @@ public class FanSpreadButtonMgr : SpreadButtonMgr {
         StartCoroutine("DoSpreadIn");
     }
     
-    override public IEnumerator DoSpreadIn() {
+    virtual public IEnumerator DoSpreadIn() {
         // Buttons count only up to the first null slot, so a gap hides every button after it.
         if (spreadState != SpreadState.SPREAD_IN) {
             int iconCount = 0;
@@ -68,7 +68,7 @@ public class FanSpreadButtonMgr : SpreadButtonMgr {
     /// <summary>
     /// Each icon shrinks to zero scale at the local origin; the object stays active.
     /// </summary>
-    override public void SpreadIn(GameObject go){
+    virtual public void SpreadIn(GameObject go){
         go.SetActive(true);
         iTween.Stop(go);
         // ignoretimescale lets the menu animate while the game is paused.
@@ -82,7 +82,7 @@ public class FanSpreadButtonMgr : SpreadButtonMgr {
         StartCoroutine("DoSpreadOut");
     }
     
-    override public IEnumerator DoSpreadOut() {
+    virtual public IEnumerator DoSpreadOut() {
         if (spreadState != SpreadState.SPREAD_OUT) {
             int iconCount = 0;
             for (int i = 0; i < buttonCount; i++) {
@@ -131,7 +131,7 @@ public class FanSpreadButtonMgr : SpreadButtonMgr {
     /// iTween.Stop drops any spread-in tween still running on this icon before the new targets
     /// start.
     /// </summary>
-    override public void SpreadOut(GameObject go, Vector3 targetOffset, Vector3 targetRotation, Vector3 targetScale){
+    virtual public void SpreadOut(GameObject go, Vector3 targetOffset, Vector3 targetRotation, Vector3 targetScale){
         go.SetActive(true);
         iTween.Stop(go);
         iTween.MoveTo(go, new Hashtable { {"x", targetOffset.x}, {"y", targetOffset.y}, {"easeType", moveEaseType}, {"time", iconSpreadTime}, {"islocal", true}, {"ignoretimescale",true}});

@@ -79,7 +79,7 @@ public class FortressRepairAlert : ButtonExMgr
     GameObject GetBuyGoldFortressRepair() { return buyGoldPrefab; }
     GameObject GetBuyFortressRepair() { return buyFortressRepairPrefab_HG; }
 
-    override public void SetEnabled(bool b)
+    virtual public void SetEnabled(bool b)
     {
         repairEnabled = b;
 
@@ -88,13 +88,13 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void Init()
+    virtual public void Init()
     {
         InitWarning();
     }
 
 	// Use this for initialization
-	override public void Start()
+	virtual public void Start()
     {
         anim = gameObject.GetComponentInChildren(typeof(Animation)) as Animation;
         warningRender = gameObject.GetComponentInChildren(typeof(Renderer)) as Renderer;
@@ -105,7 +105,7 @@ public class FortressRepairAlert : ButtonExMgr
 	}
 
 	// Update is called once per frame
-    override public void Update()
+    virtual public void Update()
     {
         UpdateSizeAndMaterial();
         if (CheckToggle()) {
@@ -113,7 +113,7 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void UpdateSizeAndMaterial()
+    virtual public void UpdateSizeAndMaterial()
     {
         if (Fortress.instance != null) {
             int newHP = Fortress.instance.GetDoorHP();
@@ -147,7 +147,7 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public bool CheckToggle()
+    virtual public bool CheckToggle()
     {
         // No tap while disabled, with no warning, while invaded, or while time is paused. The
         // repair popup pauses time, so taps are ignored while it is open and any half-made press
@@ -190,7 +190,7 @@ public class FortressRepairAlert : ButtonExMgr
     /// n &gt; 0 means accepted. The popup closes and play resumes whether or not the gold payment
     /// succeeds.
     /// </summary>
-    override public void DoPurchaseBooster(int n, object param)
+    virtual public void DoPurchaseBooster(int n, object param)
     {
         if (n > 0)
             OnPayAndRepair();
@@ -198,7 +198,7 @@ public class FortressRepairAlert : ButtonExMgr
         OnFortressRepairEnd();
     }
 
-    override public void DoIapBooster(int n, object param)
+    virtual public void DoIapBooster(int n, object param)
     {
         // On accept, ending the popup is left to the purchase coroutine.
         if (n > 0) {
@@ -213,7 +213,7 @@ public class FortressRepairAlert : ButtonExMgr
     /// Repairs and saves only when Pay succeeds. Otherwise it returns false with no repair and no
     /// save.
     /// </summary>
-    override public bool OnPayAndRepair()
+    virtual public bool OnPayAndRepair()
     {
         int purchaseCost = ConstData.instance.booster[8].price.GetValue();
         Profile profile = SaveData.instance.CurrentProfile();
@@ -225,12 +225,12 @@ public class FortressRepairAlert : ButtonExMgr
         return false;
     }
 
-    override public void DoAccept(int n, object param)
+    virtual public void DoAccept(int n, object param)
     {
         OnFortressRepairEnd();
     }
 
-    override public IEnumerator OnIapPayAndRepair(string productID)
+    virtual public IEnumerator OnIapPayAndRepair(string productID)
     {
         IAP.VGPResult result = new IAP.VGPResult();
         yield return StartCoroutine(IAP.instance.OnVGP(productID, 1, result));
@@ -243,12 +243,12 @@ public class FortressRepairAlert : ButtonExMgr
 			OnFortressRepairEnd();
     }
 
-    override public void ShowDialog(string finalText, GUIDialog.ButtonCallbackWithParam onSelect, object onSelectData, DialogButtonConfig buttonConf, GameObject prefab)
+    virtual public void ShowDialog(string finalText, DelegateDialogSelect onSelect, object onSelectData, DialogButtonConfig buttonConf, GameObject prefab)
     {
         ShowDialog(finalText, onSelect, onSelectData, buttonConf, prefab, string.Empty);
     }
 
-    override public void ShowDialog(string finalText, GUIDialog.ButtonCallbackWithParam onSelect, object onSelectData, DialogButtonConfig buttonConf, GameObject prefab, string dialog2Text)
+    virtual public void ShowDialog(string finalText, DelegateDialogSelect onSelect, object onSelectData, DialogButtonConfig buttonConf, GameObject prefab, string dialog2Text)
     {
         // The HP position is saved here and put back after the dialog opens, so opening the dialog
         // leaves it unchanged.
@@ -265,7 +265,7 @@ public class FortressRepairAlert : ButtonExMgr
         ForceHighlight();
     }
 
-    override public void RequestPayAndRepair(int purchaseCost)
+    virtual public void RequestPayAndRepair(int purchaseCost)
     {
         GameObject _buyFortressRepairInstance = GetBuyFortressRepair();
         Profile profile = SaveData.instance.CurrentProfile();
@@ -274,7 +274,7 @@ public class FortressRepairAlert : ButtonExMgr
         ShowDialog(finalText, DoPurchaseBooster, null, DialogButtonConfig.SHOW_BOTH, _buyFortressRepairInstance, finalText_02);
     }
 
-    override public void RequestIapAndRepair(int purchaseCost)
+    virtual public void RequestIapAndRepair(int purchaseCost)
     {
         GameObject _buyFortressRepairInstance = GetBuyGoldFortressRepair();
         Profile.GoldData[] validSets = ConstData.instance.GetGold();
@@ -295,7 +295,7 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void OnFortressRepairWarningHit()
+    virtual public void OnFortressRepairWarningHit()
     {
         if(!repairEnabled)
             return;
@@ -312,24 +312,24 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void OnFortressRepairStart()
+    virtual public void OnFortressRepairStart()
     {
         GlobalObj.instance.PauseTime(PauseReason.FORTRESS_REPAIR_POPUP);
     }
 
-    override public void OnFortressRepairEnd()
+    virtual public void OnFortressRepairEnd()
     {
         GlobalObj.instance.UnPauseTime();
         // Back to READY so the alert can be tapped again.
         state = FortressRepairAlertState.READY;
     }
 
-    override public bool IsWarning() 
+    virtual public bool IsWarning() 
     {
         return warningState == WarningState.WARNING_IN;
     }
 
-    override public void ShowWarning()
+    virtual public void ShowWarning()
     {
         // Only entering WARNING_IN restarts the animation. Repeated calls while shown do nothing.
         if (warningState != WarningState.WARNING_IN) {
@@ -347,7 +347,7 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void HideWarning()
+    virtual public void HideWarning()
     {
         // Hides only from WARNING_IN. WARNING_OUT stays until the delayed disable runs.
         if (warningState == WarningState.WARNING_IN) {
@@ -360,7 +360,7 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void SetWarningState(WarningState newState)
+    virtual public void SetWarningState(WarningState newState)
     {
         if (warningState != newState) {
             warningState = newState;
@@ -371,7 +371,7 @@ public class FortressRepairAlert : ButtonExMgr
     /// <summary>
     /// Waits out the "end" clip. Without an Animation it disables in the same frame.
     /// </summary>
-    override public IEnumerator DelayedDisableWarning()
+    virtual public IEnumerator DelayedDisableWarning()
     {
         int initSequenceNumber = warningSequenceNumber;
         if (anim)
@@ -381,7 +381,7 @@ public class FortressRepairAlert : ButtonExMgr
             DisableWarning();
     }
 
-    override public void DisableWarning()
+    virtual public void DisableWarning()
     {
         if (warningState != WarningState.WARNING_OFF) {
             SetWarningState(WarningState.WARNING_OFF);
@@ -391,12 +391,12 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void InitWarning()
+    virtual public void InitWarning()
     {
         SetWarningState(WarningState.WARNING_OFF);
     }
 
-    override public void InitDialog(string dialogText, int currentGold, string dialog2Text)
+    virtual public void InitDialog(string dialogText, int currentGold, string dialog2Text)
     {
         if (GlobalObj.instance.dialog != null) {
             Transform dialog = GlobalObj.instance.dialog.transform;
@@ -426,7 +426,7 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void ShowHighlight(GameObject go, bool b)
+    virtual public void ShowHighlight(GameObject go, bool b)
     {
         if (b) {
             // One highlight at a time. A later call for another object keeps the existing one
@@ -442,14 +442,14 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void ForceHighlight()
+    virtual public void ForceHighlight()
     {
         if (highlight != null)
             GlobalObj.instance.ForceHighlight(highlight);
     }
 
     //Gold/Iap
-    override public void RequestGoldAndIAP(int purchaseCost)
+    virtual public void RequestGoldAndIAP(int purchaseCost)
     {
         Profile.GoldData[] validSets = ConstData.instance.GetGold();
         if (validSets != null) {
@@ -523,7 +523,7 @@ public class FortressRepairAlert : ButtonExMgr
         }
     }
 
-    override public void DoGoldIap(int n, object param)
+    virtual public void DoGoldIap(int n, object param)
     {
         int value = n;
         if (value == 1) {

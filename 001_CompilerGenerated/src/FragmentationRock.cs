@@ -13,7 +13,7 @@ public class FragmentationRock : Rock {
 		// Fragments spawn only from a rock in free flight; a kinematic one just explodes.
 		if(!rigidbody.isKinematic){
 			for(i = 0; i < g_subRockCount; ++i) {
-				Rock item		= SceneDefs.instance.GetMgr(SceneDefs.SwarmItemCode.ROCK).ActivateItem((int)SwarmItem.RockCode.FRAGMENTATION_ROCK) as Rock;
+				Rock item		= SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ActivateItem((int)Rock.RockType.SUB_ROCK) as Rock;
 				if(item) {
 					item.InitializeCol(item.trans);
 					// Fragments ignore arrows and keep the parent's owner.

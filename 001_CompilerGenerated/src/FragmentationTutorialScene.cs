@@ -75,9 +75,9 @@ public class FragmentationTutorialScene : SpringScene
             SpawnSoldiers();
     }
 
-    public override IEnumerator StartFragmentationAssault()
+    public virtual IEnumerator StartFragmentationAssault()
 	{
-		assaultState = SceneDefs.AssaultState.RUN;
+		assaultState = AssaultState.RUN;
 		
 		
 		// Spawn positions are computed and the prefabs disabled before the tutorial, so no scene
@@ -103,7 +103,7 @@ public class FragmentationTutorialScene : SpringScene
         StartCoroutine(Assault34());
 	}
 	
-	public override void			EnableFGCloudMgr(bool b)
+	public virtual void			EnableFGCloudMgr(bool b)
 	{
 		if (fgCloudMgr == null)
 			return;
@@ -117,7 +117,7 @@ public class FragmentationTutorialScene : SpringScene
 		}
 	}
 	
-	public override IEnumerator	OnFragmentationTut()
+	public virtual IEnumerator	OnFragmentationTut()
 	{
 		fgCloudMgr = GameObject.Find("FG_Cloud_Mgr");
 		
@@ -167,7 +167,7 @@ public class FragmentationTutorialScene : SpringScene
 		InputMgr.instance.SetCinematicMode();
 		
 		currentTutorial		= Profile.Tutorial.TUT_FRAGMENTATION;
-		assaultState		= SceneDefs.AssaultState.INTRO;
+		assaultState		= AssaultState.INTRO;
 		
 		InputMgr.instance.TweeningBoundsEnabled(false);
 		
@@ -186,14 +186,14 @@ public class FragmentationTutorialScene : SpringScene
 		
 		// Every wait is followed by this check because FragmentationTutSkip sets assaultState to
 		// RUN; without it the sequence would go on after a skip.
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		InputMgr.instance.SetCurrentCam(selectedCamData[1], SceneDefs.g_TextReadTime * 4);
 		
 		yield return new WaitForSeconds(2.5f);
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		SlingShot.instance.EnableReload(false);
@@ -202,31 +202,31 @@ public class FragmentationTutorialScene : SpringScene
 		
 		yield return StartCoroutine(SoldierTalk(lookout[(int)LookoutType.LOOKOUT_ARCHER],LocMgr.GetText("#FRAGMENTATION_TUT_01"), true, true));
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		yield return StartCoroutine(SoldierTalk(lookout[(int)LookoutType.LOOKOUT_02],LocMgr.GetText("#FRAGMENTATION_TUT_02"), true, true, ConstData.instance.runnerColor));
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		InputMgr.instance.SetCurrentCam(selectedCamData[2]);
 		
 		yield return StartCoroutine(SoldierTalk(gunner, 				LocMgr.GetText("#FRAGMENTATION_TUT_03"), true, true));
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		InputMgr.instance.SetCurrentCam(selectedCamData[3]);
 		
 		yield return StartCoroutine(SoldierTalk(lookout[(int)LookoutType.LOOKOUT_ARCHER], LocMgr.GetText("#FRAGMENTATION_TUT_04"), true, true));
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		yield return StartCoroutine(SoldierTalk(lookout[(int)LookoutType.LOOKOUT_02], 	 LocMgr.GetText("#FRAGMENTATION_TUT_05"), true, true, ConstData.instance.runnerColor));
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		InputMgr.instance.SetCurrentCam(selectedCamData[4]);
@@ -237,7 +237,7 @@ public class FragmentationTutorialScene : SpringScene
 		
 		yield return new WaitForSeconds(0.75f);
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		Fortress.instance.InitializeArcher(0);
@@ -245,7 +245,7 @@ public class FragmentationTutorialScene : SpringScene
 		
 		yield return new WaitForSeconds(0.33f);
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		Hand hand = SpawnHand(false);
@@ -271,7 +271,7 @@ public class FragmentationTutorialScene : SpringScene
 		
 		yield return new WaitForSeconds(2.0f);
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO || handGO == null)
+		if (assaultState != AssaultState.INTRO || handGO == null)
 			yield break;
 		
 		// The hand only grabs once a rock is loaded, so this waits for reload, checking for a skip
@@ -280,7 +280,7 @@ public class FragmentationTutorialScene : SpringScene
 		{
 			yield return null;
 			
-			if (assaultState != SceneDefs.AssaultState.INTRO)
+			if (assaultState != AssaultState.INTRO)
 				yield break;
 		}
 		
@@ -307,7 +307,7 @@ public class FragmentationTutorialScene : SpringScene
 		// release.
 		yield return new WaitForSeconds(1.33f);
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO || handGO == null)
+		if (assaultState != AssaultState.INTRO || handGO == null)
 			yield break;
 		
 		// Fixed seed so the random parts of the launch come out the same each time the tutorial
@@ -322,7 +322,7 @@ public class FragmentationTutorialScene : SpringScene
 		
 		yield return new WaitForSeconds(0.33f);
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		// Enable the fast forward.
@@ -335,7 +335,7 @@ public class FragmentationTutorialScene : SpringScene
 		
 		yield return new WaitForSeconds(1.2f);
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		
@@ -353,13 +353,13 @@ public class FragmentationTutorialScene : SpringScene
 		{
 			yield return null;
 			
-			if (assaultState != SceneDefs.AssaultState.INTRO)
+			if (assaultState != AssaultState.INTRO)
 				yield break;
 		}
 		
 		yield return new WaitForSeconds(0.33f);
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		// Levels are restored right after the shots, before the dialogue, so a later skip finds -1
@@ -378,12 +378,12 @@ public class FragmentationTutorialScene : SpringScene
 		
 		yield return StartCoroutine(ArcherTalk(LocMgr.GetText("#FRAGMENTATION_TUT_06"), true));
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		yield return StartCoroutine(SoldierTalk(lookout[(int)LookoutType.LOOKOUT_02],	LocMgr.GetText("#FRAGMENTATION_TUT_07"), true, true, ConstData.instance.runnerColor));
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
 		LookoutFlee();
@@ -401,7 +401,7 @@ public class FragmentationTutorialScene : SpringScene
 		
 		yield return new WaitForSeconds(InputMgr.setCamTime);
 		
-		if (assaultState != SceneDefs.AssaultState.INTRO)
+		if (assaultState != AssaultState.INTRO)
 			yield break;
 
 		EnableFGCloudMgr(fgCloudMgrActive);
@@ -412,12 +412,12 @@ public class FragmentationTutorialScene : SpringScene
 		// the INTRO checks in the coroutine.
 		currentTutorial = Profile.Tutorial.NOT_STARTED;
 		SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.TUT_FRAGMENTATION, false);
-		assaultState = SceneDefs.AssaultState.RUN;
+		assaultState = AssaultState.RUN;
 		
 		DestroyHand();
 	}
 	
-	public override void		FragmentationTutSkip()
+	public virtual void		FragmentationTutSkip()
 	{
 		// Any skip is first recorded as skipped (true). The rest brings the scene to the same
 		// state as a normal finish.
@@ -451,7 +451,7 @@ public class FragmentationTutorialScene : SpringScene
 
 		// Setting RUN here makes any running tutorial coroutine exit at its next assaultState
 		// check.
-		assaultState = SceneDefs.AssaultState.RUN;
+		assaultState = AssaultState.RUN;
 		currentTutorial = Profile.Tutorial.NOT_STARTED;
 		SpawnSoldiers(true);
 		
@@ -478,7 +478,7 @@ public class FragmentationTutorialScene : SpringScene
 			gunner.EndTalk();
 	}
 	
-	public override void		LookoutFlee()
+	public virtual void		LookoutFlee()
 	{
 		// Empty or cleared slots are skipped; each slot is cleared after fleeing so a second call
 		// does nothing.

@@ -59,7 +59,9 @@ public enum PauseReason
 	/// <summary>
 	/// COUNT is 4 and can size a per-reason array, for example one flag for each pause source.
 	/// </summary>
-	COUNT
+	COUNT,
+	// The challenge pause menu is a pause menu (MenuPlankData.SetupMenuPlanks).
+	PAUSE_CHALLENGE = PAUSE_MENU
 }
 
 [Serializable]
@@ -106,7 +108,11 @@ public enum StageState
 	/// <summary>
 	/// COUNT is 4, the number of stage states before it.
 	/// </summary>
-	COUNT
+	COUNT,
+	// Other names GlobalObj.OnStageSelect / OnEndlessAssaultMode use for the states above.
+	STAGE_SELECT_GOTOLEVEL = AVAILABLE,
+	STAGE_IS_LOCKED = STAGE_LOCKED,
+	STAGE_WAIT_ASSETLOAD = STAGE_UNAVAILABLE
 }
 
 [Serializable]

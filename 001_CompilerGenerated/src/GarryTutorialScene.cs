@@ -63,7 +63,7 @@ public class GarryTutorialScene : SpringScene
         return UnityScript.Lang.UnityRuntimeServices.EmptyEnumerator;
     }
 
-    public override IEnumerator DoAssault33()
+    public virtual IEnumerator DoAssault33()
     {
         // Reseting rocks.
         DefRockSetup(false);
@@ -99,7 +99,7 @@ public class GarryTutorialScene : SpringScene
         StartCoroutine(base.Assault33());
     }
 
-    public override Wave SpawnReconnaissanceWave()
+    public virtual Wave SpawnReconnaissanceWave()
     {
         // Only one reconnaissance wave at a time; DoAbortAttack clears it again once every
         // aircraft has been told to retreat.
@@ -128,7 +128,7 @@ public class GarryTutorialScene : SpringScene
         return null;
     }
 
-    public override void ReconnaissanceWaveAbortAttack()
+    public virtual void ReconnaissanceWaveAbortAttack()
     {
         if (wave != null)
         {
@@ -143,7 +143,7 @@ public class GarryTutorialScene : SpringScene
         }
     }
 
-    public override IEnumerator DoAbortAttack()
+    public virtual IEnumerator DoAbortAttack()
     {
         for (int i = 0; i < wave.objects.Length; ++i)
         {
@@ -159,13 +159,13 @@ public class GarryTutorialScene : SpringScene
         wave = null;
     }
 
-    public override IEnumerator WaitAndSpawnReconnaissanceWave(float time)
+    public virtual IEnumerator WaitAndSpawnReconnaissanceWave(float time)
     {
         yield return new WaitForSeconds(time);
         this.SpawnReconnaissanceWave();
     }
 
-    public override IEnumerator OnGarryTut()
+    public virtual IEnumerator OnGarryTut()
     {
         // reseting random seed
         UnityEngine.Random.seed = 0;
@@ -297,7 +297,7 @@ public class GarryTutorialScene : SpringScene
         assaultState = AssaultState.RUN;
     }
 
-    public override void GarryTutSkip()
+    public virtual void GarryTutSkip()
     {
         // skiping tutorial
         SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.GARRY, true);
@@ -334,7 +334,7 @@ public class GarryTutorialScene : SpringScene
         LookoutFlee();
     }
 
-    public override void LookoutFlee()
+    public virtual void LookoutFlee()
     {
         if (lookout != null)
         {

@@ -684,7 +684,7 @@ public partial class GlobalObj : MonoBehaviour
 	
 	public static SwarmItem SpawnDissapearFX(Vector3 pos, Vector3 up, float size, Color color)
 	{
-		SwarmItem newSwarmItem = instance.mgr[(int)SwarmItemPool.FX].ActivateItem((int)GetDissapearType());
+		SwarmItem newSwarmItem = instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)GetDissapearType());
 		
 		if (newSwarmItem)
 		{
@@ -931,13 +931,13 @@ public partial class GlobalObj : MonoBehaviour
 		int i;
 		// Managers are looked up by name, then initialised, then given one preallocated item each,
 		// in separate passes so every manager exists before any is initialised.
-		for (i = 0; i < (int)SwarmItemPool.MaxCount; i++)
+		for (i = 0; i < (int)GlobalMgrType.MGR_COUNT; i++)
 			mgr[i] = (SwarmItemManager)((GameObject.Find(mgrName[i]))).GetComponent(typeof(SwarmItemManager));
 
-		for (i = 0; i < (int)SwarmItemPool.MaxCount; i++)
+		for (i = 0; i < (int)GlobalMgrType.MGR_COUNT; i++)
 			mgr[i].Initialize(0);
 		
-		for (i = 0; i < (int)SwarmItemPool.MaxCount; i++)
+		for (i = 0; i < (int)GlobalMgrType.MGR_COUNT; i++)
 			mgr[i].PreAllocate(1);
 		
 		Debug.Log("\n\n\nGlobalObj mgr initialize time: " + ((Util.GetCurrentMSec() - timeStart)/1000.0f) + "\n\n\n");
@@ -960,7 +960,7 @@ public partial class GlobalObj : MonoBehaviour
 
 		if (mgrUpdate)
 		{
-			for (int i = 0; i < (int)SwarmItemPool.MaxCount; i++)
+			for (int i = 0; i < (int)GlobalMgrType.MGR_COUNT; i++)
 				mgr[i].FrameUpdate();
 		}
 	}
@@ -984,7 +984,7 @@ public partial class GlobalObj : MonoBehaviour
 	
 	public virtual void LateUpdate()
 	{
-		mgr[(int)SwarmItemPool.Dudes].FrameLateUpdate();
+		mgr[(int)GlobalMgrType.DYNPROP_MGR].FrameLateUpdate();
 	}
 
 }

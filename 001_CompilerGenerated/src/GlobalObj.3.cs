@@ -49,7 +49,7 @@ public partial class GlobalObj:MonoBehaviour{
         for(a=0;a< 3; ++a)
             mgr[a].Clear();
     }
-    public virtual void inGameFadeOutFinishCB(ColObject _object){
+    public virtual void inGameFadeOutFinishCB(object _object){
         if(instance.pauseButtonMode==PauseButtonMode.PAUSE_PAUSE_DISABLED)
             instance.SetPauseMode(PauseButtonMode.PAUSE_PAUSE);
 
@@ -75,7 +75,7 @@ public partial class GlobalObj:MonoBehaviour{
         if(showBrief&& instance.ShowBriefing()){
             asyncLoad=null;
             StartCoroutine("BriefingShowAsync");
-        }else LoadingScreen.instance.FadeIn(callback);
+        }else LoadingScreen.instance.FadeIn(callback != null ? new Action<object>(callback) : null);
     }
     public virtual void RestartLevel(){
         menuPlankData.menuPlankMode = MenuPlankData.MenuPlankMode.PLANK_RESTART;        

@@ -386,7 +386,7 @@ public partial class GlobalObj : MonoBehaviour
 			else	instance.AddPoints(reward);
 		}
 
-		PointsEvent points = SceneDefs.instance.GetMgr((int)ObjectManager.POINTSEVENT).ActivateItem(0) as PointsEvent;
+		PointsEvent points = SceneDefs.instance.GetMgr((int)MgrType.POINTS_EVENT_MGR).ActivateItem(0) as PointsEvent;
 		if (points)
 			points.ReInit(pos, msg, specialEvent2AnimType[(int)killType], true, linkObj);
 	}
@@ -515,7 +515,7 @@ public partial class GlobalObj : MonoBehaviour
 					// slot.
 					if (lastInsertedComboEventQueue >= comboQueue.Length) lastInsertedComboEventQueue = 0;
 
-					comboPointsEvent[comboIndex] = SceneDefs.instance.GetMgr((int)ObjectManager.POINTSEVENT).ActivateItem(0) as PointsEvent;
+					comboPointsEvent[comboIndex] = SceneDefs.instance.GetMgr((int)MgrType.POINTS_EVENT_MGR).ActivateItem(0) as PointsEvent;
 					if (comboPointsEvent[comboIndex])
 						comboPointsEvent[comboIndex].ReInit(pos, string.Format(LocMgr.GetText(comboText), comboCount.ToString()), PointsEvent.AnimType.STANDARD_NOFADE, false);
 				}
@@ -546,7 +546,7 @@ public partial class GlobalObj : MonoBehaviour
 			if (comboIndex >= 0 && comboPointsEvent[comboIndex] != null)
 			{
 				comboPointsEvent[comboIndex].SetFinalText(string.Format(LocMgr.GetText(comboText), comboCount.ToString()));
-				points = SceneDefs.instance.GetMgr((int)ObjectManager.POINTSEVENT).ActivateItem(0) as PointsEvent;
+				points = SceneDefs.instance.GetMgr((int)MgrType.POINTS_EVENT_MGR).ActivateItem(0) as PointsEvent;
 				if (points)
 					points.ReInit(comboPointsEvent[comboIndex].trans.position, "+" + reward.ToString(), PointsEvent.AnimType.SUM, true);
 			}

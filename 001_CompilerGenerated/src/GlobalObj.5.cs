@@ -599,7 +599,7 @@ public partial class GlobalObj : MonoBehaviour
 
     public void OnLoadCompleteCB(object obj)
     {
-        GlobalObj.instance.SetHudMode(GlobalObj.HudMode.IN_GAME);
+        GlobalObj.instance.SetHudMode(HudMode.IN_GAME);
     }
 
     public bool GetLobbyEnabled()
@@ -610,7 +610,7 @@ public partial class GlobalObj : MonoBehaviour
 
     public void ShowBriefingPlanks()
     {
-        GlobalObj.instance.SetHudMode(GlobalObj.HudMode.BRIEFING);
+        GlobalObj.instance.SetHudMode(HudMode.BRIEFING);
         if (this.IsEndlessAssault())
             this.StartPausedDropDownShow(MenuPlankData.MenuPlankMode.PLANK_ENDLESS_ASSAULT_NEXT_DAY, 1f, true);
         else if (this.IsChallenge())
@@ -628,7 +628,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         this.dropDown = this.dropDownArray[2];
         this.buttonData = this.buttonDataPause;
-        this.dropDownMenuState = GlobalObj.DropDownMenuState.SHOW_INGAME_DROPDOWN;
+        this.dropDownMenuState = DropDownMenuState.SHOW_INGAME_DROPDOWN;
         // Only the first button is left active in the in-game menu.
         for (int index = 1; index < 6; ++index)
             this.buttonData.buttonData[index].active = false;
@@ -640,7 +640,7 @@ public partial class GlobalObj : MonoBehaviour
         yield return (object)new WaitForSeconds(this.dropDown.animation["Start"].clip.length);
         // The state may have changed during the animation; pausing only follows if it is still the
         // in-game drop-down.
-        if (this.dropDownMenuState == GlobalObj.DropDownMenuState.SHOW_INGAME_DROPDOWN)
+        if (this.dropDownMenuState == DropDownMenuState.SHOW_INGAME_DROPDOWN)
             this.StartWaitForPause();
     }
 

@@ -423,7 +423,7 @@ public partial class GlobalObj : MonoBehaviour
 		ScreenGrab bg = ScreenGrab.FindGrabByObj(this);
 		if (bg == null)
 		{
-			bg = ScreenGrab.RequestScreenGrab(FadeMode.FADE_DESATURATE, null, this, true);
+			ScreenGrab.RequestScreenGrab(FadeMode.FADE_DESATURATE, null, this, true); bg = ScreenGrab.FindGrabByObj(this);
 			Debug.LogWarning("bg = null, requesting");
 		}
 		

@@ -28,7 +28,7 @@ public class GoalObstacle : BucketObstacle
 	[System.NonSerialized]
 	public static bool isShuttingDown = false;
 
-	public override void DestroyVehicle ()
+	public virtual void DestroyVehicle ()
 	{
 		// give the structure to the bucket: be careful because if destroy vehicle is called many times
 		// then it'll never be assigned
@@ -47,8 +47,8 @@ public class GoalObstacle : BucketObstacle
 		Viking v = null;
 		switch(goalKeeperMode){
 		case GoalKeeperMode.SPAWN_IN_GOAL:
-			if(!VikingSpawnPoint.instance.IsFull(VikingSpawnPoint.VikingType.WARRIOR_LVL_1)){
-				v = VikingSpawnPoint.instance.WarriorSpawn(VikingSpawnPoint.VikingType.WARRIOR_LVL_1, false) as Viking; // spawn warrior
+			if(!VikingSpawnPoint.instance.IsFull((int)VikingSpawnPoint.VikingType.WARRIOR_LVL_1)){
+				v = VikingSpawnPoint.instance.WarriorSpawn((int)VikingSpawnPoint.VikingType.WARRIOR_LVL_1, false) as Viking; // spawn warrior
 				
 				// The keeper is placed 2.5 units before the goal on the floor and aimed at this
 				// post.
@@ -63,7 +63,7 @@ public class GoalObstacle : BucketObstacle
 		}
 	}
 	
-	public override void OnApplicationQuit ()
+	public virtual void OnApplicationQuit ()
 	{
 		// Stops keeper respawns while the queue is cleared during application exit.
 		isShuttingDown = true;
@@ -76,15 +76,15 @@ public class GoalObstacle : BucketObstacle
 		if(!isShuttingDown && (VikingSpawnPoint.instance != null) && goalKeeperCount != 0 && VikingSpawnPoint.instance != null){
 			
 			//if goal was scorded and not shutting down, respawn warrior
-			if(!VikingSpawnPoint.instance.IsFull (VikingSpawnPoint.VikingType.WARRIOR_LVL_1))
-				VikingSpawnPoint.instance.WarriorSpawn(VikingSpawnPoint.VikingType.WARRIOR_LVL_1, false);
+			if(!VikingSpawnPoint.instance.IsFull ((int)VikingSpawnPoint.VikingType.WARRIOR_LVL_1))
+				VikingSpawnPoint.instance.WarriorSpawn((int)VikingSpawnPoint.VikingType.WARRIOR_LVL_1, false);
 				
 			if(goalKeeperCount > 0)
 				goalKeeperCount--;
 		}
 	}
 	
-	public override void MatchEnd ()
+	public virtual void MatchEnd ()
 	{
 		DestroyVehicle();
 		matchEnd = true;
@@ -94,12 +94,12 @@ public class GoalObstacle : BucketObstacle
 		StartCoroutine(ReleaseVikings(true));
 	}
 	
-	public override bool ValidRock (Rock rock)
+	public virtual bool ValidRock (Rock rock)
 	{
 		return rock.rockType == Rock.RockType.STANDARD_ROCK;
 	}
 	
-	public override void OnTriggerEnter (Collider other)
+	public virtual void OnTriggerEnter (Collider other)
 	{
 		GameObject go = other.gameObject;
 		if(go != null){
@@ -109,7 +109,7 @@ public class GoalObstacle : BucketObstacle
 		}
 	}
 	
-	public override void OnGoalScored ()
+	public virtual void OnGoalScored ()
 	{
 		GlobalObj.instance.SpecialEvent(SpecialEventType.GOAL, trans.position);
 		goalCount++;

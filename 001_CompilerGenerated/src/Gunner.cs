@@ -74,7 +74,7 @@ public class Gunner : Soldier
 		base.Start();
 	}
 
-	public override void ReInit(Vector3 pos, bool initWithRock)
+	public virtual void ReInit(Vector3 pos, bool initWithRock)
 	{
 		Start();
 		InitSkinData();
@@ -94,13 +94,13 @@ public class Gunner : Soldier
 		ClearGunner();
 	}
 
-	public override void ClearGunner()
+	public virtual void ClearGunner()
 	{
 		carriedRock = null;
 		standStillAfterReload = false;
 	}
 
-	public override void SetSlot(int newSlot)
+	public virtual void SetSlot(int newSlot)
 	{
 	}
 
@@ -129,12 +129,12 @@ public class Gunner : Soldier
 		}
 	}
 
-	public override void UpdateMovement()
+	public virtual void UpdateMovement()
 	{
 		UpdateMovement(1.0f);
 	}
 
-	public override void UpdateMovement(float speedFactor)
+	public virtual void UpdateMovement(float speedFactor)
 	{
 		Vector2 position = default(Vector2);
 		// runSpeed is the sign of the direction: +1 toward the rocks and -1 toward the slingshot.
@@ -148,7 +148,7 @@ public class Gunner : Soldier
 	/// Facing is done by the sign of the root's x scale, so the magnitude set by any random scaling
 	/// is kept.
 	/// </summary>
-	public override void FaceRocks()
+	public virtual void FaceRocks()
 	{
 		float scale = Mathf.Abs(pHierarchyRoot.transform.localScale.x);
 		Vector3 pScale = pHierarchyRoot.transform.localScale; 
@@ -157,7 +157,7 @@ public class Gunner : Soldier
 		runSpeed = 1.0f;
 	}
 	
-	public override void FaceSlingshot()
+	public virtual void FaceSlingshot()
 	{
 		float scale = -Mathf.Abs(pHierarchyRoot.transform.localScale.x);
 		Vector3 pScale = pHierarchyRoot.transform.localScale;
@@ -171,7 +171,7 @@ public class Gunner : Soldier
 	/// speed scaled by the time left in the clip, so at normalized time 0.75 it moves at a quarter
 	/// of the given factor.
 	/// </summary>
-	public override bool UpdateRunStop(float speedFactor)
+	public virtual bool UpdateRunStop(float speedFactor)
 	{
 		float normTime = currentMainAnimState.normalizedTime;
 		if(normTime < 1.0f)
@@ -183,16 +183,16 @@ public class Gunner : Soldier
 	}
 
 
-	public override void StartIdle()
+	public virtual void StartIdle()
 	{
 		state = GunnerState.IDLE;
 	}
 
-	public override void UpdateIdle()
+	public virtual void UpdateIdle()
 	{
 	}
 
-	public override void StartSpawn(bool initWithRock)
+	public virtual void StartSpawn(bool initWithRock)
 	{
 		if(initWithRock)
 		{
@@ -217,34 +217,34 @@ public class Gunner : Soldier
 		}
 	}
 
-	public override void UpdateSpawn()
+	public virtual void UpdateSpawn()
 	{
 		spawnWait		-= Time.deltaTime;
 		if(spawnWait <= 0.0f)
 			StartGotoRock();
 	}
 
-	public override void StartWaitStill()
+	public virtual void StartWaitStill()
 	{
 		CrossFade("Runner_Idle", 0.1f);
 		state			= GunnerState.WAIT_STILL;
 	}
 
-	public override void ResetWaitStill()
+	public virtual void ResetWaitStill()
 	{
 		standStillAfterReload	= false;
 		if(state == GunnerState.WAIT_STILL)
 			StartGotoRock();
 	}
 
-	public override void WaitStill2Flee()
+	public virtual void WaitStill2Flee()
 	{
 		standStillAfterReload	= false;
 		if(state == GunnerState.WAIT_STILL)
 			StartFlee(0, false);
 	}
 	
-	public override void StartGotoRock()
+	public virtual void StartGotoRock()
 	{
 		if(standStillAfterReload)
 		{
@@ -262,13 +262,13 @@ public class Gunner : Soldier
 		targetPos			= Mathf.Min(Fortress.instance.rockHeapPos.x, SceneDefs.instance.vMaxScene.x + 1);
 	}
 
-	public override void UpdateGotoRock()
+	public virtual void UpdateGotoRock()
 	{
 		UpdateMovement();
         CheckRockArrived();
 	}
 
-	public override void CheckRockArrived()
+	public virtual void CheckRockArrived()
 	{
 		if(trans.position.x >= targetPos)
 		{
@@ -276,14 +276,14 @@ public class Gunner : Soldier
 		}
 	}
 	
-	public override void StartGotoRockStop()
+	public virtual void StartGotoRockStop()
 	{
 		state				= GunnerState.GOTO_ROCK_STOP;
 		CrossFadeQueued("RunObjects_Stop", 0.1f);
 		SpawnRock();
 	}
 	
-	public override void SpawnRock()
+	public virtual void SpawnRock()
 	{
 		Rock.RockType type = SceneDefs.instance.GetRockType();
 
@@ -293,7 +293,7 @@ public class Gunner : Soldier
 			return;
 		}
 		
-		Rock rock			= SceneDefs.instance.GetMgr(SceneDefs.ManagerType.STONE).ActivateItem((int)type) as Rock;
+		Rock rock			= SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ActivateItem((int)type) as Rock;
 		if(rock)
 		{
 			rock.StartPicked(this);
@@ -306,7 +306,7 @@ public class Gunner : Soldier
 	/// The stop ends either when the brake animation finishes or as soon as the gunner reaches or
 	/// passes the target, whichever comes first.
 	/// </summary>
-	public override void UpdateGotoRockStop()
+	public virtual void UpdateGotoRockStop()
 	{
 		if(!UpdateRunStop(1))
 			if(trans.position.x < targetPos)
@@ -314,7 +314,7 @@ public class Gunner : Soldier
 		StartWaitForRock();
 	}
 
-	public override void StartWaitForRock()
+	public virtual void StartWaitForRock()
 	{
 		if(carriedRock)
 		{
@@ -328,7 +328,7 @@ public class Gunner : Soldier
 	}
 
 //normal run
-	public override void StartGotoSlingshot()
+	public virtual void StartGotoSlingshot()
 	{
 		if(state != GunnerState.GOTO_SLINGSHOT)
 		{
@@ -345,7 +345,7 @@ public class Gunner : Soldier
 	/// A new target only changes motion for gunners stopping at or waiting by the slingshot; in
 	/// other states it is stored and used later.
 	/// </summary>
-	public override void Relocate(float newTargetPos, float delay)
+	public virtual void Relocate(float newTargetPos, float delay)
 	{
 		targetPos				= newTargetPos;
 		switch(state)
@@ -360,7 +360,7 @@ public class Gunner : Soldier
 	/// A delay of zero or less starts moving at once; the reserved slot is not requested again
 	/// because targetPos was already set by Relocate.
 	/// </summary>
-	public override void StartDelayedRelocate(float delay)
+	public virtual void StartDelayedRelocate(float delay)
 	{
 		relocateDelay = delay;
 		if(relocateDelay <= 0)
@@ -374,7 +374,7 @@ public class Gunner : Soldier
 			state				= GunnerState.DELAYED_RELOCATE;
 	}
 
-	public override void UpdateDelayedRelocate()
+	public virtual void UpdateDelayedRelocate()
 	{
 		relocateDelay		-= Time.deltaTime;
 		if(relocateDelay <= 0)
@@ -386,13 +386,13 @@ public class Gunner : Soldier
 		}
 	}
 
-	public override void UpdateGotoSlingshot()
+	public virtual void UpdateGotoSlingshot()
 	{
 		UpdateMovement(0.5f);
         CheckSlingshotArrived();
 	}
 
-	public override void CheckSlingshotArrived()
+	public virtual void CheckSlingshotArrived()
 	{
 		// Arrival is tested gunnerBrakeDist ahead of the target so the brake slide can end near
 		// the slot. The brake animation only plays when the run covered more than 2 units; shorter
@@ -403,7 +403,7 @@ public class Gunner : Soldier
 		}
 	}
 
-	public override void StartGotoSlingshotStop(bool brakeAnim)
+	public virtual void StartGotoSlingshotStop(bool brakeAnim)
 	{
 		state			= GunnerState.GOTO_SLINGSHOT_STOP;
 		if(brakeAnim)
@@ -414,7 +414,7 @@ public class Gunner : Soldier
 	/// Mirror of the rock stop, except the slingshot lies toward negative x, so reaching the target
 	/// means x is at or below it.
 	/// </summary>
-	public override void UpdateGotoSlingshotStop()
+	public virtual void UpdateGotoSlingshotStop()
 	{
 		if(!UpdateRunStop(0.5f))
 			if(trans.position.x > targetPos)
@@ -426,7 +426,7 @@ public class Gunner : Soldier
 	/// The fortress is told of the arrival before the reload check, so it knows this gunner is in
 	/// place when reload readiness is announced.
 	/// </summary>
-	public override void StartWaitForSlingshot()
+	public virtual void StartWaitForSlingshot()
 	{
 		state			= GunnerState.WAIT_FOR_SLINGSHOT;
 		Fortress.instance.OnGunnerArrivedSlingshot(this);
@@ -436,7 +436,7 @@ public class Gunner : Soldier
 			StartRockWaitAnim();
 	}
 
-	public override void StartRockWaitAnim()
+	public virtual void StartRockWaitAnim()
 	{
 		if(carriedRock && carriedRock.burning)
 			CrossFade("_Gunner_FireBall_Idle", 0.1f);
@@ -447,7 +447,7 @@ public class Gunner : Soldier
 	/// <summary>
 	/// Returns false and leaves the state unchanged when no rock could be obtained.
 	/// </summary>
-	public override bool StartReloadSlingshot()
+	public virtual bool StartReloadSlingshot()
 	{
 		ForceSpawnCarriedRock();
 		if(carriedRock)
@@ -465,7 +465,7 @@ public class Gunner : Soldier
 	/// A sequence counter makes the delayed removal cancellable: StartFlee and StartScare bump it,
 	/// so a coroutine started by an earlier reload sees a mismatch after its wait and does nothing.
 	/// </summary>
-	public override IEnumerator DelayedRemoveGunnerFromSlingshotOffset()
+	public virtual IEnumerator DelayedRemoveGunnerFromSlingshotOffset()
 	{
 		removeGunnerFromSlingshotSequence++;
 		int currentSequence		= removeGunnerFromSlingshotSequence;
@@ -477,7 +477,7 @@ public class Gunner : Soldier
 			Fortress.instance.RemoveGunnerFromSlingshotOffset(gunnerIndex, true);
 	}
 
-	public override void StartStumble()
+	public virtual void StartStumble()
 	{
 		StartCoroutine(DoStartStumble());
 	}
@@ -500,12 +500,12 @@ public class Gunner : Soldier
 		CrossFade("Run", 0.1f);
 	}
 
-	public override void UpdateStumble()
+	public virtual void UpdateStumble()
 	{
 		UpdateMovement((1.0f - currentMainAnimState.normalizedTime) * 0.5f);
 	}
 
-	public override void DropRock()
+	public virtual void DropRock()
 	{
 		if(carriedRock)
 		{
@@ -514,17 +514,17 @@ public class Gunner : Soldier
 		}
 	}
 
-	public override void StartHide(object delay)
+	public virtual void StartHide(object delay)
 	{
 		StartFlee(Boo.Lang.Runtime.RuntimeServices.UnboxSingle(delay), true);
 	}
 
-	public override void StartFlee(float delay)
+	public virtual void StartFlee(float delay)
 	{
 		StartFlee(delay, false);
 	}
 
-	public override void StartFlee(float delay, bool _hide)
+	public virtual void StartFlee(float delay, bool _hide)
 	{
 		StartFlee(delay, ComputeStumble(), _hide);
 	}
@@ -534,7 +534,7 @@ public class Gunner : Soldier
 	/// delay, though the hide flag is still overwritten. Bumping the sequence cancels any pending
 	/// delayed removal from a reload.
 	/// </summary>
-	public override void StartFlee(float delay, bool stumble, bool _hide)
+	public virtual void StartFlee(float delay, bool stumble, bool _hide)
 	{
 		hide				= _hide;
 		if(state != GunnerState.FLEE && state != GunnerState.STUMBLE)
@@ -555,7 +555,7 @@ public class Gunner : Soldier
 	/// flee), then run toward the rock heap until the target, where the gunner either hides or is
 	/// destroyed.
 	/// </summary>
-	public override void UpdateFlee()
+	public virtual void UpdateFlee()
 	{
 		// The timer crosses zero exactly once, so the turn-around setup runs only on that frame;
 		// afterwards reactionTime stays negative.
@@ -594,7 +594,7 @@ public class Gunner : Soldier
 	/// <summary>
 	/// The index guard makes a repeated call remove the gunner from the fortress only once.
 	/// </summary>
-	public override void DestroyGunner()
+	public virtual void DestroyGunner()
 	{
 		RequestKill();
 		if(gunnerIndex >= 0)
@@ -608,7 +608,7 @@ public class Gunner : Soldier
 	/// After waiting, the state is checked again, because another transition during the wait must
 	/// not be overwritten by the idle animation.
 	/// </summary>
-	public override IEnumerator StartScare()
+	public virtual IEnumerator StartScare()
 	{
 		if(state != GunnerState.SCARE)
 		{
@@ -628,7 +628,7 @@ public class Gunner : Soldier
 	
 	//hide unhide
 	
-	public override void StartWaitForUnhide()
+	public virtual void StartWaitForUnhide()
 	{
 		state			= GunnerState.WAIT_FOR_UNHIDE;
 		timeToUnide		= maxTimeToUnhide;
@@ -637,7 +637,7 @@ public class Gunner : Soldier
 	/// <summary>
 	/// After maxTimeToUnhide seconds the gunner reappears at the rock heap already carrying a rock.
 	/// </summary>
-	public override void UpdateWaitForUnhide()
+	public virtual void UpdateWaitForUnhide()
 	{
 		timeToUnide		-= Time.deltaTime;
 		if(timeToUnide <= 0.0f)
@@ -646,23 +646,23 @@ public class Gunner : Soldier
 		}
 	}
 	
-	public override bool ComputeStumble()
+	public virtual bool ComputeStumble()
 	{
 		return Random.Range(0.0f, 1.0f) > 0.66f;
 	}
 
 	//high level behaviour methods
-	public override void OnInvaded(float delayTime)
+	public virtual void OnInvaded(float delayTime)
 	{
 		StartFlee(delayTime);
 	}
 	
-	public override void OnHiveHit(float delayTime)
+	public virtual void OnHiveHit(float delayTime)
 	{
 		StartHide(delayTime);
 	}
 
-	public override bool OnSlingshotReady()
+	public virtual bool OnSlingshotReady()
 	{
 		if(state == GunnerState.WAIT_FOR_SLINGSHOT)
 			return StartReloadSlingshot();
@@ -674,7 +674,7 @@ public class Gunner : Soldier
 	/// Replaces a missing or inactive rock before reload. A rock type at or past ROCK_COUNT means
 	/// no rock is available, so the gunner removes itself instead.
 	/// </summary>
-	public override bool ForceSpawnCarriedRock()
+	public virtual bool ForceSpawnCarriedRock()
 	{
 		if(carriedRock == null || carriedRock.IsInactive())
 		if(SceneDefs.instance != null)
@@ -687,7 +687,7 @@ public class Gunner : Soldier
 				return false;
 			}
 			
-			carriedRock			= SceneDefs.instance.GetMgr(SceneDefs.ManagerType.STONE).ActivateItem((int)type) as Rock;
+			carriedRock			= SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ActivateItem((int)type) as Rock;
 			if(carriedRock)
 			{
 				carriedRock.StartPicked(this);
@@ -702,7 +702,7 @@ public class Gunner : Soldier
 	/// Called at one sixth of the reload clip; the rock hands itself to the slingshot and the
 	/// reference is released so it cannot be dropped later.
 	/// </summary>
-	public override void OnReloadSlingshotRelease()
+	public virtual void OnReloadSlingshotRelease()
 	{
 		ForceSpawnCarriedRock();
 		if(carriedRock)
@@ -712,7 +712,7 @@ public class Gunner : Soldier
 		}
 	}
 
-	public override void OnReloadSlingshotEnd()
+	public virtual void OnReloadSlingshotEnd()
 	{
 		StartGotoRock();
 	}
@@ -721,7 +721,7 @@ public class Gunner : Soldier
 	/// MESH_COUNT on a rock means no mesh change. A gunner already waiting at the heap heads
 	/// straight off once the rock arrives.
 	/// </summary>
-	public override void OnRockCarried(Rock rock)
+	public virtual void OnRockCarried(Rock rock)
 	{
 		carriedRock	= rock;
 		if(rock.gunnerType != MeshType.MESH_COUNT)
@@ -730,19 +730,19 @@ public class Gunner : Soldier
 			StartGotoSlingshot();
 	}
 
-	public override void OnMidAirTurnAround()
+	public virtual void OnMidAirTurnAround()
 	{
 		FaceRocks();
 	}
 	
-	public override void OnTurnAroundEnd()
+	public virtual void OnTurnAroundEnd()
 	{
 		initRunPos		= trans.position.x;
 		CrossFade("Run_Scared", 0.1f);
 		flee			= true;
 	}
 
-	public override void OnDropRock()
+	public virtual void OnDropRock()
 	{
 		DropRock();
 	}
@@ -751,7 +751,7 @@ public class Gunner : Soldier
 	/// Gunners that are spawning, idle, fleeing, scared, stumbling or hiding cannot be targeted;
 	/// every other state can.
 	/// </summary>
-	public override bool ValidTarget()
+	public virtual bool ValidTarget()
 	{
 		bool valid = default(bool);
 		switch(state)
@@ -771,10 +771,10 @@ public class Gunner : Soldier
 		return valid;
 	}
 
-	public override void Gunner_ReloadSlingShot(float blend)
+	public virtual void Gunner_ReloadSlingShot(float blend)
 	{
 		CrossFade("Gunner_ReloadSlingShot", blend);
-		SetMainEventData(new System.Action[]
+		SetMainEventData(new IBltFunction[]
 		{
 			OnReloadSlingshotRelease,
 			OnReloadSlingshotEnd,
@@ -790,10 +790,10 @@ public class Gunner : Soldier
 	/// Events fire at fractions of the clip: turn to face the rocks at 0.7/3, drop the rock at 1/3,
 	/// start the scared run at 0.5.
 	/// </summary>
-	public override void Turn_Around(float blend)
+	public virtual void Turn_Around(float blend)
 	{
 		CrossFade("Turn_Around", blend);
-		SetMainEventData(new System.Action[]
+		SetMainEventData(new IBltFunction[]
 		{
 			OnMidAirTurnAround,
 			OnDropRock,
@@ -807,10 +807,10 @@ public class Gunner : Soldier
 		});
 	}
 	
-	public override void Turn_AroundEx(float blend)
+	public virtual void Turn_AroundEx(float blend)
 	{
 		CrossFade("Turn_Around", blend);
-		SetMainEventData(new System.Action[]
+		SetMainEventData(new IBltFunction[]
 		{
 			OnMidAirTurnAround,
 		},
@@ -820,12 +820,12 @@ public class Gunner : Soldier
 		});
 	}
 
-	public override void InitSkinData()
+	public virtual void InitSkinData()
 	{
 	}
 
 
-	public override void SetMesh(MeshType _meshType)
+	public virtual void SetMesh(MeshType _meshType)
 	{
 	}
 

@@ -34,5 +34,15 @@ public enum HUD_Message
 	/// <summary>
 	/// HUD_MSG_COUNT stays last and gives the number of messages.
 	/// </summary>
-	HUD_MSG_COUNT
+	HUD_MSG_COUNT,
+	/// <summary>
+	/// Other names the files use for the entries above: the radial counter's coloured part is its
+	/// frame, the power-up icons run from BERSERKER_PWUP to TRIPLEARROW_PWUP, and the current-rock
+	/// icons from STANDARD_ROCK to TOMATOE_ROCK.
+	/// </summary>
+	RADIAL_COUNTER_COLOR = RADIAL_COUNTER_FRAME,
+	POWER_UP_WHITE_CAT = BERSERKER_PWUP,
+	POWER_UP_WHITE_VIKINGS = TRIPLEARROW_PWUP,
+	POWER_UP_DEATH = STANDARD_ROCK,
+	FURY = TOMATOE_ROCK
 }

@@ -17,8 +17,8 @@ public class Hive : Rock {
 			Vector3 scale		= transform.localScale;
 			Transform parent	= transform.parent;
 			
-			_swarmItemManager		= SceneDefs.instance.GetMgr(SceneDefs.SwarmItemCode.ROCK);
-			_swarmItemManager.AddExternalItem((GameObject) gameObject, (int)SwarmItem.RockCode.HIVE);
+			_swarmItemManager		= SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR);
+			_swarmItemManager.AddExternalItem((GameObject) gameObject, (int)Rock.RockType.HIVE_ROCK);
 			transform.position		= pos;
 			transform.rotation		= rot;
 			transform.localScale	= scale;
@@ -33,22 +33,22 @@ public class Hive : Rock {
 		ClearHive();
 	}
 	
-	public override void ClearHive() {
+	public virtual void ClearHive() {
 		if(bees) {
 			bees.RequestKill();
 			bees = null;
 		}
 	}
 	
-	public override void SetBees(Bees _bees) {
+	public virtual void SetBees(Bees _bees) {
 		bees = _bees;
 		// Drops the swarm's back-link only when it points to this hive.
 		if(bees && bees.hive == this) bees.hive = null;
 	}
 	
-	public override void CreateBees(bool angry) {
+	public virtual void CreateBees(bool angry) {
 		if(bees == null) {
-			bees		= SceneDefs.instance.GetMgr(SceneDefs.SwarmItemCode.BEES).ActivateItem((int)SwarmItem.BeesCode.BEES) as Bees;
+			bees		= SceneDefs.instance.GetMgr((int)MgrType.BEE_MGR).ActivateItem(0) as Bees;
 			if(bees) {
 				bees.Spawn(angry);
 				bees.SetPosition(trans.position);
@@ -71,7 +71,7 @@ public class Hive : Rock {
 		}
 	} // func
 	
-	public override Bees CreateAndDetachBees(bool angryBees) {
+	public virtual Bees CreateAndDetachBees(bool angryBees) {
 		
 		CreateBees(angryBees);
 		if(bees) {
@@ -116,7 +116,7 @@ public class Hive : Rock {
 		else return false;
 	}
 	
-	public override bool OnExplode() {
+	public virtual bool OnExplode() {
 		AudioMgr.instance.PlayClip(SoundType.HIVE_EXPLOSION);
 		return base.Explode(FX_Type.HIVE_EXPLODE);
 	}

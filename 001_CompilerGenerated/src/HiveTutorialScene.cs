@@ -67,13 +67,13 @@ public class HiveTutorialScene : AutumnScene
 	   return UnityScript.Lang.UnityRuntimeServices.EmptyEnumerator;
 	}
 	
-	public override IEnumerator DoAssault19()
+	public virtual IEnumerator DoAssault19()
 	{
 		SetRockDataList(new RockData[] {new RockData(Rock.RockType.HIVE_ROCK,0),
 										new RockData(Rock.RockType.STANDARD_ROCK,0),
 										new RockData(Rock.RockType.STANDARD_ROCK,0),
 										new RockData(Rock.RockType.STANDARD_ROCK,0)
-										},SceneDefs.ListChangeMode.SEQUENCE_LOOP);
+										},ListChangeMode.SEQUENCE_LOOP);
 								
 		assaultState = AssaultState.RUN;
 		
@@ -107,7 +107,7 @@ public class HiveTutorialScene : AutumnScene
 		return base.Assault19();
 	}
 	
-	public override void SpawnWave()
+	public virtual void SpawnWave()
 	{
 		// At most one wave exists at a time. WaveRetreat clears it so another can be spawned.
 		if(wave == null){
@@ -124,7 +124,7 @@ public class HiveTutorialScene : AutumnScene
 		}
 	}
 	
-	public override void WaveRetreat()
+	public virtual void WaveRetreat()
 	{
 		// Only living vikings are ordered back, and at a speed of 7 so they leave quickly.
 		if(wave != null && wave.percentage > 0)
@@ -144,7 +144,7 @@ public class HiveTutorialScene : AutumnScene
 	}
 	
 	
-	public override void ReleaseGunner()
+	public virtual void ReleaseGunner()
 	{
 		if(gunner != null)
 		{
@@ -153,7 +153,7 @@ public class HiveTutorialScene : AutumnScene
 		}
 	}
 	
-	public override void ReleaseRunner()
+	public virtual void ReleaseRunner()
 	{
 		if(runner)
 		{
@@ -163,7 +163,7 @@ public class HiveTutorialScene : AutumnScene
 	}
 	
 	
-	public override IEnumerator OnHiveTut()
+	public virtual IEnumerator OnHiveTut()
 	{
 		// A fixed seed makes every random roll in the scripted scene repeat exactly on every play.
 		Random.seed = (int)0;
@@ -487,7 +487,7 @@ public class HiveTutorialScene : AutumnScene
 		RestoreStats();
 	}
 	
-	public override void HiveTutSkip()
+	public virtual void HiveTutSkip()
 	{
 		SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.HIVE,true);	// marcar tutorial como skipeado		
 		// Stopping by name only affects coroutines started with the string overload. OnHiveTut's
@@ -534,7 +534,7 @@ public class HiveTutorialScene : AutumnScene
 		LookoutFlee(); // por si acaso
 	}
 	
-	public override void LookoutFlee()
+	public virtual void LookoutFlee()
 	{
 		for(int i = 0; i < (int)(LookoutType.LOOKOUT_COUNT); i++)
 	    if(lookout[i] != null)

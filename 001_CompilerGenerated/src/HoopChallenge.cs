@@ -91,14 +91,14 @@ public class HoopChallenge : ChallengeScene
 	{
 		base.OnSceneReady();
 
-		assaultState = ChallengeScene.AssaultState.RUN;
+		assaultState = AssaultState.RUN;
 
 		SpawnGunners();
 		StartCoroutine(DoChallenge());
 		StartCoroutine(DoCheckChallengeSuceeded());	
 	}
 	
-	public override System.Collections.IEnumerator DoChallenge()
+	public virtual System.Collections.IEnumerator DoChallenge()
 	{
 		// Dragons spawn one after another; each delay counts from the previous spawn, not from the
 		// level start.
@@ -124,7 +124,7 @@ public class HoopChallenge : ChallengeScene
 		GlobalObj.instance.OnLevelEnd(false);
 	}
 	
-	public override System.Collections.IEnumerator DoCheckChallengeSuceeded()
+	public virtual System.Collections.IEnumerator DoCheckChallengeSuceeded()
 	{		
 		while(true)
 		{
@@ -156,7 +156,7 @@ public class HoopChallenge : ChallengeScene
 		GlobalObj.instance.OnLevelEnd(challengeState == ChallengeState.SUCCESS);	
 	}
 	
-	public override void SpawnDragon(int i)
+	public virtual void SpawnDragon(int i)
 	{
 		DragonSpawnData data = dragonSpawnData[i];
 		VikingSpawnPoint.VikingType type = VikingSpawnPoint.VikingType.STRONG_AIRBORNE_WARRIOR;

@@ -21,7 +21,7 @@ public class HudButton : ColObject
 		this.gameObject.SetActive( false );
 	}
 	
-	public override bool OnTouch()
+	public virtual bool OnTouch()
 	{
 		// Tints on every touch, including types that return false.
 		this.material.SetColor( "_AddColor", UnityEngine.Color.white * 0.33f );
@@ -51,7 +51,7 @@ public class HudButton : ColObject
 		return result;
 	}
 	
-	public override void OnPauseResume()
+	public virtual void OnPauseResume()
 	{
 		// Zero time speed counts as paused; any other value pauses.
 		if ( GlobalObj.instance.timeSpeed == 0 )
@@ -64,17 +64,17 @@ public class HudButton : ColObject
 		}
 	}
 	
-	public override void OnPause()
+	public virtual void OnPause()
 	{
 		GlobalObj.instance.timeSpeed = 0;
 	}
 	
-	public override void OnResume()
+	public virtual void OnResume()
 	{
 		GlobalObj.instance.timeSpeed = 1f;
 	}
 	
-	public override void OnRestart()
+	public virtual void OnRestart()
 	{
 		// Toggles pause before restarting, so a paused game resumes but a running one is set to
 		// speed 0.
@@ -82,7 +82,7 @@ public class HudButton : ColObject
 		GlobalObj.instance.RestartLevel();
 	}
 
-	public override void OnMenu()
+	public virtual void OnMenu()
 	{
 	}
 

@@ -26,11 +26,11 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 	
 	private bool boosterInProgress = false;
 	
-	public override void  SetPauseTime (bool b){
+	public virtual void  SetPauseTime (bool b){
 		this.pauseTime = b;
 	}
 	
-	public override InGameBoosterButtonMgr.ShowState  GetShowState (){
+	public virtual InGameBoosterButtonMgr.ShowState  GetShowState (){
 		return this.showState;
 	}
 	
@@ -46,7 +46,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 			{
 				return;
 			}
-			int buttonTag = button.buttonTag;
+			string buttonTag = button.buttonTag;
 			int slotIdx = ConstData.instance.FindBooster(buttonTag);
 			if (slotIdx >= 0)
 			{
@@ -55,7 +55,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override void  SetDirty (){
+	public virtual void  SetDirty (){
 		this.dirty = true;
 	}
 	public float airstrikeTime2Blast = 3.0F;
@@ -63,7 +63,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 	public float airstrikeShakeIntensity = 5.0F;
 	public float airstrikeShakeDecay = 0.5F;
 	
-	public override void  SetupBoosterButton (){
+	public virtual void  SetupBoosterButton (){
 		Profile.Booster[] sceneBooster = SceneDefs.instance.sceneBooster;
 		int index = 0;
 		Profile profile = SaveData.instance.CurrentProfile() as Profile;
@@ -177,7 +177,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override void  Show ( bool  b  ){
+	public virtual void  Show ( bool  b  ){
 		if (b)
 		{
 			this.StartShowIn();
@@ -188,7 +188,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override bool  ShowEnabled (){
+	public virtual bool  ShowEnabled (){
 		bool isEnabled = SceneDefs.instance != null;
 		if (isEnabled)
 		{
@@ -201,7 +201,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		return isEnabled;
 	}
 	
-	public override void  StartShowIn (){
+	public virtual void  StartShowIn (){
 		if (this.ShowEnabled() && this.showState != InGameBoosterButtonMgr.ShowState.SHOW_IN)
 		{
 			this.gameObject.SetActive(true);
@@ -211,7 +211,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override IEnumerator  DoShowIn (){
+	public virtual IEnumerator  DoShowIn (){
 		this.gameObject.SetActive(true);
 		this.gameObject.renderer.enabled = true;
 		iTween.Stop(this.gameObject);
@@ -227,7 +227,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override void  StartShowOut (){
+	public virtual void  StartShowOut (){
 		if (this.showState != InGameBoosterButtonMgr.ShowState.SHOW_OUT)
 		{
 			this.showState = InGameBoosterButtonMgr.ShowState.SHOW_OUT;
@@ -258,7 +258,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override IEnumerator  DoShowOut (){
+	public virtual IEnumerator  DoShowOut (){
 		this.gameObject.SetActive(true);
 		iTween.Stop(this.gameObject);
 		iTween.ScaleTo(this.gameObject, new Hashtable{{"x", 0}, {"y", 0}, {"z", 0}, {"easeType", "easeInBack"}, {"time", InGameBoosterButtonMgr.showTime}, {"ignoretimescale", true}});
@@ -269,7 +269,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override void  ForceHide (){
+	public virtual void  ForceHide (){
 		base.transform.localScale = Vector3.zero;
 		this.gameObject.renderer.enabled = false;
 	}
@@ -282,15 +282,15 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 			return (!SlingShot.instance || !SlingShot.instance.Grabbed()) && GlobalObj.instance.timeSpeed > 0 && base.GetSpreadOutInput();
 	}
 	
-	public override bool  GetBoosterInProgress (){
+	public virtual bool  GetBoosterInProgress (){
 		return this.boosterInProgress;
 	}
 	
-	public override void  EndBooster (){
+	public virtual void  EndBooster (){
 		this.boosterInProgress = false;
 	}
 	
-	public override void  OnBooster ( int  booster  ){
+	public virtual void  OnBooster ( int  booster  ){
 		// A negative index means no booster. The flag is cleared by EndBooster, which for boosters
 		// 6 and 9 is not called in OnExecuteBooster.
 		this.boosterInProgress = booster >= 0;
@@ -302,7 +302,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override bool  CheckBoosterEnabled (LobbyBoosterButton boosterBtn, int booster){
+	public virtual bool  CheckBoosterEnabled (LobbyBoosterButton boosterBtn, int booster){
 		bool condition = false;
 		switch (booster)
 		{
@@ -331,7 +331,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		return condition;
 	}
 	
-	public override void  OnExecuteBooster (){
+	public virtual void  OnExecuteBooster (){
 		if (this.selectedBooster >= 0)
 		{
 			bool ret = false;
@@ -406,19 +406,19 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override bool  OnBerserkerPrincess (){
+	public virtual bool  OnBerserkerPrincess (){
 		Fortress.instance.GetPrincess().StartBerserker();
 		return true;
 	}
 	
-	public override bool  OnAirStrike (){
+	public virtual bool  OnAirStrike (){
 		// The object must be active for the airstrike coroutine to run.
 		this.gameObject.SetActive(true);
 		this.StartCoroutine(DoAirstrike());
 		return true;
 	}
 	
-	public override IEnumerator  CamFade (){
+	public virtual IEnumerator  CamFade (){
 		Camera cam = InputMgr.instance.currentCam;
 		Vector3 initCamPos = cam.transform.position;
 		Quaternion initCamRot = cam.transform.rotation;
@@ -465,7 +465,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		}
 	}
 	
-	public override IEnumerator  DoAirstrike (){
+	public virtual IEnumerator  DoAirstrike (){
 		int i;
 		AudioMgr.instance.PlayClip(SoundType.AIRSTRIKE_SIREN);
 		// Invasion is blocked from the siren until 0.5 s after the blast.
@@ -522,24 +522,24 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 		vehicle.OnVehicleDestroy(Vector3.zero);
 	}
 	
-	public override bool  OnFortressRepair (){
+	public virtual bool  OnFortressRepair (){
 		return Fortress.instance.OnFortressRepair();
 	}
 	
-	public override bool  OnSlowMotionBooster (){
+	public virtual bool  OnSlowMotionBooster (){
 		return true;
 	}
 	
-	public override bool  OnViciousDogBooster (){
+	public virtual bool  OnViciousDogBooster (){
 		return true;
 	}
 	
-	public override bool  OnSuperRunnerBooster (){
+	public virtual bool  OnSuperRunnerBooster (){
 		Runner runner = Fortress.instance.GetRunner();
 		return runner && runner.OnRunnerBooster();
 	}
 	
-	public override void  Update (){
+	public virtual void  Update (){
 		base.UpdateButtons(Time.deltaTime);
 	}
 	[System.Serializable]

@@ -148,7 +148,7 @@ public class JumpBase : MonoBehaviour
         state = JumpBaseState.PAUSE;
     }
 
-    public virtual void SetupPrefabsEx(VikingSpawnPoint.PrefabSetupData[] prefabSetupData){
+    public virtual void SetupPrefabsEx(params VikingSpawnPoint.PrefabSetupData[] prefabSetupData){
         DoSetupPrefabsEx(prefabSetupData, prefabData);
     }
 

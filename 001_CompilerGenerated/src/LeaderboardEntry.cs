@@ -92,16 +92,16 @@ public static int[] multiLineCount ={
 	return showStateSequence;
     }
     
-    public override bool IsOut(){
+    public virtual bool IsOut(){
 	return leaderboardEntryButtonState==LeaderboardEntryState.OUT;
     }
 
-    public override void Awake()
+    public virtual void Awake()
     {
 	trans = transform;
     }
 
-    public override void Initialize()
+    public virtual void Initialize()
     {
 	// Elements missing from the hierarchy leave null entries; later calls check the renderer but
 	// ElementIn and ElementOut use the transform directly.
@@ -122,7 +122,7 @@ public static int[] multiLineCount ={
 	}
     }
 
-    public override void SetIndex(int rankIndex)
+    public virtual void SetIndex(int rankIndex)
     {	
 	// Out-of-range indices, or negative rank bounds, show a background-only empty row.
 	if(rankIndex < 0 || 
@@ -203,7 +203,7 @@ public static int[] multiLineCount ={
     /// Cuts at the first suffix found, so "1200 Points" becomes "1200". " Points" is tested before
     /// " Point", so the longer suffix wins; a string without a suffix passes through unchanged.
     /// </summary>
-    public override string ProcessFormattedText(string inText)
+    public virtual string ProcessFormattedText(string inText)
     {
 	// remove suffix
 	String[] suffix = {" Points"," Point"," Puntos"," Punto"};
@@ -220,29 +220,29 @@ public static int[] multiLineCount ={
     }
 
 
-    public override void SetText(LeaderboardEntryTextType textType, String name)
+    public virtual void SetText(LeaderboardEntryTextType textType, String name)
     {	
 	textData[(int)textType].SetText(name);
     }
 
-    public override void SetTextMaterial(LeaderboardEntryTextType textType, UnityEngine.Material mat)
+    public virtual void SetTextMaterial(LeaderboardEntryTextType textType, UnityEngine.Material mat)
     {
 	textData[(int)textType].SetMaterial(mat);
     }
 
-    public override void EnableText(LeaderboardEntryTextType textType, bool b)
+    public virtual void EnableText(LeaderboardEntryTextType textType, bool b)
     {	
 	textData[(int)textType].EnableText(b);
     }
     
-    public override void DisableAllTexts()
+    public virtual void DisableAllTexts()
     {
 	for (int i =0; i<textData.Length; i++){
 	    textData[i].EnableText(false);
 	}
     }
 
-    public override void SetState(LeaderboardEntryState state)
+    public virtual void SetState(LeaderboardEntryState state)
     {
 	leaderboardEntryButtonState = state;
 	switch(leaderboardEntryButtonState){
@@ -262,7 +262,7 @@ public static int[] multiLineCount ={
 	}	    
     }
     
-    public override void ShowAll(bool b)
+    public virtual void ShowAll(bool b)
     {
 	for(int i=0; i<leaderboardEntryElementRenderer.Length; i++){
 	    if(leaderboardEntryElementRenderer[i] != null)	    
@@ -272,13 +272,13 @@ public static int[] multiLineCount ={
 	DisableAllTexts();
     }
 
-    public override void ShowElement(LeaderboardEntryElement elem, bool b)
+    public virtual void ShowElement(LeaderboardEntryElement elem, bool b)
     {
 	if(leaderboardEntryElementRenderer[(int)elem])
 	    leaderboardEntryElementRenderer[(int)elem].gameObject.SetActive(b);
     }
 
-    public override IEnumerator In()
+    public virtual IEnumerator In()
     {
 	if(showState==ShowState.IN ||
 	   showState==ShowState.IDLE
@@ -301,7 +301,7 @@ public static int[] multiLineCount ={
 
     }
     
-    public override IEnumerator TextIn(int i){
+    public virtual IEnumerator TextIn(int i){
 	if(textData==null || i>=textData.Length || textData[i]==null) yield break;
 	
 	Transform textTrans = textData[i].GetTransform();
@@ -330,7 +330,7 @@ public static int[] multiLineCount ={
 	yield return StartCoroutine(Util.WaitForRealTime(textAppearDelay));
     }
     
-    public override IEnumerator Out()
+    public virtual IEnumerator Out()
     {
 	// Already leaving or hidden: starting again would bump the sequence and cut the running Out
 	// short.
@@ -359,7 +359,7 @@ public static int[] multiLineCount ={
 
     }
     
-    public override IEnumerator TextOut(int i)
+    public virtual IEnumerator TextOut(int i)
     {
 	Transform textTrans = textData[i].GetTransform();
 	GameObject trGO = textTrans.gameObject;
@@ -376,7 +376,7 @@ public static int[] multiLineCount ={
 	yield return StartCoroutine(Util.WaitForRealTime(textAppearDelay));
     }
 
-    public override void ElementIn(LeaderboardEntryElement elem)
+    public virtual void ElementIn(LeaderboardEntryElement elem)
     {
 	if(leaderboardEntryElementRenderer[(int)elem])
 	    leaderboardEntryElementRenderer[(int)elem].enabled = true;
@@ -395,7 +395,7 @@ public static int[] multiLineCount ={
 	    {"ignoretimescale",true}});	
     }
 
-    public override IEnumerator ElementOut(LeaderboardEntryElement elem)
+    public virtual IEnumerator ElementOut(LeaderboardEntryElement elem)
     {
 
 	GameObject elemGO = leaderboardEntryElementTrans[(int)elem].gameObject;

@@ -81,7 +81,7 @@ public class LevelSelectButtonMgr : ButtonExMgr
 		return gameObject;
 	}
 
-	public override GameObject CheckHudCol(Ray ray, string layer, bool checkAlpha)
+	public virtual GameObject CheckHudCol(Ray ray, string layer, bool checkAlpha)
 	{
 		// Builds a single-layer mask; an unknown layer name gives -1, which shifts to an
 		// unintended mask.

@@ -23,7 +23,7 @@ public class LobbyBoosterButtonMgr : FanSpreadButtonMgr				// lobby booster butt
 		pressOnReleaseEnabled = true;	// fire on finger up instead of down
 	}
 	
-	public override void Init( int _slot )					// set initial values
+	public virtual void Init( int _slot )					// set initial values
 	{
 		slot = _slot;
 	}
@@ -46,13 +46,13 @@ public class LobbyBoosterButtonMgr : FanSpreadButtonMgr				// lobby booster butt
 		}
 	}		
 
-	public override void SetDirty()		// flag dirty so we'd set this up next time we display
+	public virtual void SetDirty()		// flag dirty so we'd set this up next time we display
 	{
 		dirty = true;						// next time we run in spread out mode, setup buttons
 	}
 
 	// sets up the booster buttons that spread out
-	public override void SetupBoosterButton()		// setup new buttons if the count changed
+	public virtual void SetupBoosterButton()		// setup new buttons if the count changed
 	{
 		// check for change in buttons
 		int i;

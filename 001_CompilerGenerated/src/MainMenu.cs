@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections;
 
 [Serializable]
-public class MainMenu : MonoBehaviour
+public partial class MainMenu : MonoBehaviour
 {
 	bool touchInput = false;
 
@@ -607,8 +607,8 @@ public class MainMenu : MonoBehaviour
 		if(GlobalObj.instance != null)
 			GlobalObj.instance.OnAppQuit();
 		
-		if(UnisocialNativeBinding.instance != null)
-			UnisocialNativeBinding.instance.OnAppQuit();
+		if(UnisocialNativeBindingCM.instance != null)
+			UnisocialNativeBindingCM.instance.OnAppQuit();
 		
 		// Hard-kills the process once the other subsystems have been told the app is quitting, so
 		// their OnAppQuit calls must come first.
@@ -627,7 +627,7 @@ public class MainMenu : MonoBehaviour
 	public static void DoLeaveApp(int n,object DoLeaveApp)
 	{
 		if (n != 0) {
-			UnisocialNativeBinding.instance.EGameExit ();
+			UnisocialNativeBindingCM.instance.EGameExit ();
 		}
 	}
 	

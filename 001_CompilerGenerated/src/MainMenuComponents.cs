@@ -13,7 +13,9 @@ public enum MainMenuSoundType
     /// <summary>
     /// COUNT stays last, so it equals the number of sounds (5) and can size a per-sound array.
     /// </summary>
-    COUNT
+    COUNT,
+    // The shout without the music (ShowArms when no music is wanted).
+    CAPELLA = VIKING_SHOUT_01
 };
 
 [Serializable]

@@ -16,18 +16,18 @@ public class MatMgrObject: SwarmItem
 	{
 	}
 	
-	public override void MatMgrObjectClear()
+	public virtual void MatMgrObjectClear()
 	{
 		if(matMgr != null)
 			matMgr.Reset();
 	}	
 						
-	public override void InitMatMgr()
+	public virtual void InitMatMgr()
 	{
 		InitMatMgr(gameObject);
 	}
 	
-	public override void InitMatMgr(GameObject go)
+	public virtual void InitMatMgr(GameObject go)
 	{
 		// Creates the manager once per item; later calls keep the first target, so items reused
 		// from the swarm keep their original renderers.
@@ -38,7 +38,7 @@ public class MatMgrObject: SwarmItem
 		}
 	}
 	
-	public override void InitMatMgr(Renderer[] renderers)
+	public virtual void InitMatMgr(Renderer[] renderers)
 	{
 		if(matMgr == null)
 		{
@@ -47,7 +47,7 @@ public class MatMgrObject: SwarmItem
 		}
 	}	
 				
-	public override void FadeOut()
+	public virtual void FadeOut()
 	{
 		// Sets the remaining life to the shared fade time even when no material manager exists, so
 		// the item still expires on schedule without a visual fade.
@@ -57,7 +57,7 @@ public class MatMgrObject: SwarmItem
 			matMgr.StartFadeOut();
 	}
 	
-	public override void WhiteOut()
+	public virtual void WhiteOut()
 	{
 		_lifeSpanLeft = MaterialFadeMgr.fadeOutTime;
 		
@@ -65,7 +65,7 @@ public class MatMgrObject: SwarmItem
 			matMgr.StartWhiteOut();
 	}
 	
-	public override void BurnOut(float time)
+	public virtual void BurnOut(float time)
 	{
 		_lifeSpanLeft = time;
 		

@@ -33,6 +33,8 @@ public class MenuPlankData
 		PLANK_SHOP,
 		PLANK_RESTART,
 		COUNT,
+		// The name GlobalObj.OnWin uses for a won challenge with a coin reward.
+		PLANK_CHALLENGE_REWARD = PLANK_CHALLENGE_SUCCESS_REWARD,
 	}
 
 	[System.NonSerialized]

@@ -55,7 +55,7 @@ public class MovingObject : ColObject
 
     
 	// Returns the locomotion for the currently playing animation
-	public override Locomotion CurrentMainLocomotion()
+	public virtual Locomotion CurrentMainLocomotion()
 	{
 		if (currentAnimState == null)
 			return null;
@@ -84,7 +84,7 @@ public class MovingObject : ColObject
 		}
 	}
 
-    public override void SetLayer(int layerIndex)
+    public virtual void SetLayer(int layerIndex)
 	{
 		SetLayerAux(layerIndex, trans);
 	}
@@ -93,7 +93,7 @@ public class MovingObject : ColObject
     /// Sets this object's layer and then every descendant of from, depth first, so a whole
     /// hierarchy moves to the layer.
     /// </summary>
-    public override void SetLayerAux(int layerIndex, Transform from)
+    public virtual void SetLayerAux(int layerIndex, Transform from)
     {   
         gameObject.layer = layerIndex;
         
@@ -112,7 +112,7 @@ public class MovingObject : ColObject
     }
     
 	// Just finds all animation for later reference
-	public override void InitializeAnim()
+	public virtual void InitializeAnim()
 	{
 		// Runs only while no Animation is assigned, so repeated calls from Recycle do not rebuild
 		// the lookup table.
@@ -146,12 +146,12 @@ public class MovingObject : ColObject
 		}
 	}
     
-    public override void OnAnimReady()
+    public virtual void OnAnimReady()
     {
     
     }
     
-	public override void SetAnimMgr(AnimMgr am)
+	public virtual void SetAnimMgr(AnimMgr am)
 	{
 		animMgr = am;
 	}
@@ -162,7 +162,7 @@ public class MovingObject : ColObject
         MovingObjectRecycle();
     }
     
-    public override void MovingObjectRecycle()
+    public virtual void MovingObjectRecycle()
     {
         InitializeAnim();
         
@@ -175,11 +175,11 @@ public class MovingObject : ColObject
         currentLocomotionMult = 1.0f;
     }
     
-    public override void MovingObjectLateUpdate()
+    public virtual void MovingObjectLateUpdate()
     {
     }
     
-    public override void PlaySecondaryAnim(String animName, float blend)
+    public virtual void PlaySecondaryAnim(String animName, float blend)
     {
         // A secondary clip is blended only over a looping or clamp-forever main clip, so a
         // one-shot main animation is not cut short.
@@ -189,7 +189,7 @@ public class MovingObject : ColObject
                     anim.CrossFade(animName, blend);
     }
     
-    public override void ResetLocomotion()
+    public virtual void ResetLocomotion()
     {
         currentLocomotionIndex = 0;
         if (rootLocomotionTrans)
@@ -199,7 +199,7 @@ public class MovingObject : ColObject
         currentLocomotionTime = 0;
     }
     
-    public override void CrossFade(String animName, float blend, PlayMode playMode)
+    public virtual void CrossFade(String animName, float blend, PlayMode playMode)
     {
 		currentAnim = animName;
         if (anim)
@@ -217,23 +217,23 @@ public class MovingObject : ColObject
         }
     }
     
-    public override void CrossFade(String animName, float blend)
+    public virtual void CrossFade(String animName, float blend)
     {
         CrossFade(animName, blend, PlayMode.StopSameLayer);
     }
     
-    public override void CrossFade(String animName)
+    public virtual void CrossFade(String animName)
     {
         CrossFade(animName, 0.1f);
     }
     
-    public override void CrossFadeQueued(String animName, float blend, PlayMode playMode)
+    public virtual void CrossFadeQueued(String animName, float blend, PlayMode playMode)
     {
         CrossFadeQueued(animName, blend, playMode, QueueMode.PlayNow);
     }
 
 	
-    public override void CrossFadeQueued(String animName, float blend, PlayMode playMode, QueueMode queue)
+    public virtual void CrossFadeQueued(String animName, float blend, PlayMode playMode, QueueMode queue)
     {
         currentAnim = animName;
         if (anim)
@@ -248,17 +248,17 @@ public class MovingObject : ColObject
         }
     }
     
-    public override void CrossFadeQueued(String animName, float blend)
+    public virtual void CrossFadeQueued(String animName, float blend)
     {
         CrossFadeQueued(animName, blend, PlayMode.StopSameLayer);
     }
     
-    public override void CrossFadeQueued(String animName)
+    public virtual void CrossFadeQueued(String animName)
     {
         CrossFadeQueued(animName, 0.1f);
     }
     
-    public override void AddMeanVelocity(Vector3 frameVelocity)
+    public virtual void AddMeanVelocity(Vector3 frameVelocity)
 	{
 		float delta = Time.deltaTime;
 		if (delta > float.Epsilon)
@@ -271,7 +271,7 @@ public class MovingObject : ColObject
 		}
 	}
     
-    public override void UpdateRoot()
+    public virtual void UpdateRoot()
     {
         Locomotion l = CurrentMainLocomotion();
         if (l)
@@ -296,7 +296,7 @@ public class MovingObject : ColObject
         }
     }
     
-    public override bool CurrentLocomotionFinished()
+    public virtual bool CurrentLocomotionFinished()
     {
         if (CurrentMainLocomotion() == null)
             return true;
@@ -321,7 +321,7 @@ public class MovingObject : ColObject
         return trans.position + vel * timeToTarget;
     }
     
-	public override void UpdateMainAnimEvents()
+	public virtual void UpdateMainAnimEvents()
 	{
 		// If there's more events to consume
 		if (currentMainEvent < mainEventDataCount)
@@ -356,7 +356,7 @@ public class MovingObject : ColObject
 		}
 	}
     
-    public override void SetMainEvent(IBltFunction newEventCB, float eventTime)
+    public virtual void SetMainEvent(IBltFunction newEventCB, float eventTime)
     {
         mainEventCB[0] = newEventCB;
         mainEventTime[0] = eventTime;
@@ -367,7 +367,7 @@ public class MovingObject : ColObject
         currentMainEventTime = 0;
     }
     
-    public override void SetMainEventData(IBltFunction[] newEventCB, float[] eventTime)
+    public virtual void SetMainEventData(IBltFunction[] newEventCB, float[] eventTime)
     {
         float speed = currentMainAnimState.speed;
         // At zero speed the list is left untouched, so the divide below never sees zero.

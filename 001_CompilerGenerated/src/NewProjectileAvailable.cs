@@ -12,7 +12,7 @@ public class NewProjectileAvailable : HudTutorial
 	}
 	
 	
-	public override System.Collections.IEnumerator DoTutorial()
+	public virtual System.Collections.IEnumerator DoTutorial()
 	{
 		Profile profile = SaveData.instance.CurrentProfile();
 

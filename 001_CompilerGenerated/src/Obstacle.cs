@@ -50,12 +50,13 @@ public class Obstacle : MonoBehaviour
 			vehicle.AddObstacle(this);
 	}
 	
-	public virtual void CharNextObstacle (ColObject candidate, object data)
+	public virtual bool CharNextObstacle (ColObject candidate, object data)
 	{
 		Viking viking = candidate as Viking;
 		Obstacle obstacle = data as Obstacle;
 		if(viking && viking.nextObstacle == obstacle)
 			viking.NextObstacle();
+		return false;
 	}
 	
 	

@@ -44,7 +44,7 @@ public class OneShotChallenge : ChallengeScene
     /// Visitor passed to ForAllActiveItems: counts rocks in the AIRBORNE_ATTACK state. It always
     /// returns false.
     /// </summary>
-    public override bool CheckAirborneRockStateCB(object obj, object _data)
+    public virtual bool CheckAirborneRockStateCB(object obj, object _data)
     {
         Rock rock = obj as Rock;
         CheckAirborneRockStateData data = _data as CheckAirborneRockStateData;
@@ -128,7 +128,7 @@ public class OneShotChallenge : ChallengeScene
         StartCoroutine(DoCheckChallengeSuceeded());
     }
 
-    public override IEnumerator DoChallenge()
+    public virtual IEnumerator DoChallenge()
     {
         // Two airborne prefabs each spawn airborneCount over airborneSpawnTime; with the defaults
         // that is 6 each.
@@ -164,7 +164,7 @@ public class OneShotChallenge : ChallengeScene
          CheckArrowCount();
     }
 
-    public override IEnumerator DoCheckChallengeSuceeded()
+    public virtual IEnumerator DoCheckChallengeSuceeded()
     {
         // Every spawned attacker must die: two airborne groups plus two ground groups, 2*6 + 2*3 =
         // 18 with the defaults.

@@ -98,7 +98,7 @@ public class PickObject : SimplePhysicObj
 		ClearPickObject();
 	}
 
-	public override void SetCarried()
+	public virtual void SetCarried()
 	{
 		// The guard keeps carriedPickItemCount to one increment per item, even when called
 		// repeatedly.
@@ -109,7 +109,7 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void ResetCarried()
+	public virtual void ResetCarried()
 	{
 		if (carried)
 		{
@@ -121,7 +121,7 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void ClearPickObject()
+	public virtual void ClearPickObject()
 	{
 		ResetCarried();
 		infinite = false;
@@ -133,7 +133,7 @@ public class PickObject : SimplePhysicObj
 		Pick();
 	}
 
-	public override void Pick()
+	public virtual void Pick()
 	{
 		if (!picked && CanBePicked() && (bool)SceneDefs.instance)
 		{
@@ -143,7 +143,7 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void Initialize(Vector3 initPos)
+	public virtual void Initialize(Vector3 initPos)
 	{
 		if (fakePickObj)
 		{
@@ -170,17 +170,17 @@ public class PickObject : SimplePhysicObj
 		InitialState();
 	}
 
-	public override void InitialState()
+	public virtual void InitialState()
 	{
 		StartFly();
 	}
 
-	public override float ToFortressOffset()
+	public virtual float ToFortressOffset()
 	{
 		return 1.5f;
 	}
 
-	public override void StartFly()
+	public virtual void StartFly()
 	{
 		state = PickObjState.FLY;
 		Vector3 position = trans.position;
@@ -237,7 +237,7 @@ public class PickObject : SimplePhysicObj
 		rotSpeed = 250f;
 	}
 
-	public override void UpdateFly()
+	public virtual void UpdateFly()
 	{
 		if (UpdateGravity(Time.smoothDeltaTime))
 		{
@@ -245,7 +245,7 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void StartReady()
+	public virtual void StartReady()
 	{
 		readyHeight = trans.position.y;
 		physicsEnabled = false;
@@ -276,7 +276,7 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void UpdateReady()
+	public virtual void UpdateReady()
 	{
 		float deltaTime = Time.deltaTime;
 		if (animEnd)
@@ -324,7 +324,7 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void OnReadyTimeout()
+	public virtual void OnReadyTimeout()
 	{
 		if (!animEnd)
 		{
@@ -333,7 +333,7 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void StartPicked(Transform _target, Vector2 dir)
+	public virtual void StartPicked(Transform _target, Vector2 dir)
 	{
 		Pick();
 		SetCarried();
@@ -349,19 +349,19 @@ public class PickObject : SimplePhysicObj
 		rotSpeed = 500f;
 	}
 
-	public override void StartPicked(Runner picker, Transform _target, Vector2 dir)
+	public virtual void StartPicked(Runner picker, Transform _target, Vector2 dir)
 	{
 		StartPicked(_target, dir);
 		picker.DefItemPicked(this);
 		OnItemNoLongerAvailable();
 	}
 
-	public override void OnItemNoLongerAvailable()
+	public virtual void OnItemNoLongerAvailable()
 	{
 		SceneDefs.instance.GetMgr(4).ForAllActiveItems(OnPickObjNoLongerAvailable, this, 2);
 	}
 
-	public override void UpdatePicked()
+	public virtual void UpdatePicked()
 	{
 		// If the target is destroyed mid-flight, the item is removed instead of flying to a null
 		// transform.
@@ -388,7 +388,7 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void OnLevelEndAutoPick()
+	public virtual void OnLevelEndAutoPick()
 	{
 		// At level end only real items still flying or bobbing are handled; AUTO_DESTROY ends the
 		// bob so the item sinks and is lost.
@@ -407,18 +407,18 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void OnSuperPicked()
+	public virtual void OnSuperPicked()
 	{
 		OnSuperPicked(null, null, Vector2.zero);
 	}
 
-	public override void OnSuperPicked(Runner picker, Transform _target, Vector2 dir)
+	public virtual void OnSuperPicked(Runner picker, Transform _target, Vector2 dir)
 	{
 		physicsEnabled = false;
 		OnPickObjReleased(picker, 0f);
 	}
 
-	public override void StartCarried()
+	public virtual void StartCarried()
 	{
 		physicsEnabled = false;
 		if ((bool)target)
@@ -434,11 +434,11 @@ public class PickObject : SimplePhysicObj
 		Vector3 vector2 = (trans.localEulerAngles = localEulerAngles);
 	}
 
-	public override void UpdateCarried()
+	public virtual void UpdateCarried()
 	{
 	}
 
-	public override void StartDropped()
+	public virtual void StartDropped()
 	{
 		state = PickObjState.DROPPED;
 		velocity = new Vector3(UnityEngine.Random.Range(-5f, 5f), UnityEngine.Random.Range(10f, 12f), 0f);
@@ -454,12 +454,12 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void UpdateDropped()
+	public virtual void UpdateDropped()
 	{
 		UpdateGravity(Time.smoothDeltaTime);
 	}
 
-	public override void Animate()
+	public virtual void Animate()
 	{
 		if (rotate)
 		{
@@ -498,12 +498,12 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override bool ReleaseOffscreen()
+	public virtual bool ReleaseOffscreen()
 	{
 		return false;
 	}
 
-	public override bool OnPickObjNoLongerAvailable(object obj, object data)
+	public virtual bool OnPickObjNoLongerAvailable(object obj, object data)
 	{
 		PickObject pickObject = data as PickObject;
 		if ((bool)(obj as Runner))
@@ -514,7 +514,7 @@ public class PickObject : SimplePhysicObj
 		return false;
 	}
 
-	public override void OnWaitTooLong()
+	public virtual void OnWaitTooLong()
 	{
 		state = PickObjState.NONE;
 		DestroyCol();
@@ -527,12 +527,12 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void OnPickObjReleased(Runner runner, float offset)
+	public virtual void OnPickObjReleased(Runner runner, float offset)
 	{
 		StartReleased(runner, offset);
 	}
 
-	public override void OnPickObjPicked()
+	public virtual void OnPickObjPicked()
 	{
 		SaveData.instance.AddItemsPickedStat(1);
 		ResetCarried();
@@ -540,28 +540,28 @@ public class PickObject : SimplePhysicObj
 		RequestKill();
 	}
 
-	public override bool CanBePicked()
+	public virtual bool CanBePicked()
 	{
 		return !fakePickObj;
 	}
 
-	public override bool CanBePickedState()
+	public virtual bool CanBePickedState()
 	{
 		return state == PickObjState.FLY || state == PickObjState.READY;
 	}
 
-	public override bool CheckHostilesNearby(ColObject colObj)
+	public virtual bool CheckHostilesNearby(ColObject colObj)
 	{
 		Character character = colObj as Character;
 		return (bool)character && character.IsAlive() && !(character as Airborne);
 	}
 
-	public override bool CheckSoldierRunning(object obj, object data)
+	public virtual bool CheckSoldierRunning(object obj, object data)
 	{
 		return (obj as Runner && (obj as Runner).TryingToPickObj()) ? true : false;
 	}
 
-	public override bool OnTouch()
+	public virtual bool OnTouch()
 	{
 		SwarmItem swarmItem = null;
 		// A living, non-airborne character within 8 units blocks pickup, and also suppresses the
@@ -598,12 +598,12 @@ public class PickObject : SimplePhysicObj
 		return !flag;
 	}
 
-	public override void StartReleased(Runner runner, float offset)
+	public virtual void StartReleased(Runner runner, float offset)
 	{
 		OnPickObjPicked();
 	}
 
-	public override void ComputeReleased(Vector3 _target, float _releaseTime, Vector3 _gravity)
+	public virtual void ComputeReleased(Vector3 _target, float _releaseTime, Vector3 _gravity)
 	{
 		// The guard keeps a second release call from restarting the arc.
 		if (state != PickObjState.RELEASED)
@@ -622,7 +622,7 @@ public class PickObject : SimplePhysicObj
 		}
 	}
 
-	public override void UpdateReleased()
+	public virtual void UpdateReleased()
 	{
 		float deltaTime = Time.deltaTime;
 		releaseTime += deltaTime;
@@ -636,21 +636,21 @@ public class PickObject : SimplePhysicObj
 		trans.position += releaseVelocity * deltaTime;
 	}
 
-	public override int ItemSlotCount()
+	public virtual int ItemSlotCount()
 	{
 		return 1;
 	}
 
-	public override void OnStolen(Viking viking)
+	public virtual void OnStolen(Viking viking)
 	{
 	}
 
-	public override PickObjLevelEndPolicy LevelEndPolicy()
+	public virtual PickObjLevelEndPolicy LevelEndPolicy()
 	{
 		return PickObjLevelEndPolicy.AUTO_DESTROY;
 	}
 
-	public override bool AutoPickUpEnabled()
+	public virtual bool AutoPickUpEnabled()
 	{
 		return LevelEndPolicy() == PickObjLevelEndPolicy.AUTO_PICK;
 	}

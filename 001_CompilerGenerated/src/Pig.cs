@@ -39,7 +39,7 @@ public class Pig : Rock {
 			Vector3 oldScale = this.transform.localScale;
 			Transform oldParent = this.transform.parent;
 			
-			_swarmItemManager = SceneDefs.instance.GetMgr(SceneDefs.MgrType.PIG);
+			_swarmItemManager = SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR);
 			_swarmItemManager.AddExternalItem(gameObject, 8);
 			this.transform.position = oldPos;
 			this.transform.rotation = oldRot;
@@ -55,7 +55,7 @@ public class Pig : Rock {
 		ClearPig();
 	}
 	
-	public override void  ClearPig (){
+	public virtual void  ClearPig (){
 		pigOnGround = false;
 		pigState = PigState.NONE;	
 		speedMult = 1.0f;
@@ -76,7 +76,7 @@ public class Pig : Rock {
 		RecyclePig();
 	}
 	
-	public override void  RecyclePig (){
+	public virtual void  RecyclePig (){
 		this.ReInit();	
 	}
 	
@@ -188,7 +188,7 @@ public class Pig : Rock {
 		base.FrameUpdate();
 	}
 
-	public override void  StartRun (){
+	public virtual void  StartRun (){
 		ReInit();		
 		if( pigState != PigState.RUN)
 		{
@@ -226,16 +226,16 @@ public class Pig : Rock {
 		}
 	}
 
-	public override void  UpdateRun (){
+	public virtual void  UpdateRun (){
 		if(invulnerabilityTime > 0){
 			invulnerabilityTime -= Time.deltaTime;
 		}
 		if(CheckOutside()){ // pig ran off edge
 			Kill ();
 		}else{
-			if( trans.position.x - trans.localScale.x >  MapDefs.gameBounds.right ){ // pig ran off right edge
+			if( trans.position.x - trans.localScale.x >  SceneDefs.instance.groundRight ){ // pig ran off right edge
 				Kill ();
-			}else if ( trans.position.x + trans.localScale.x < MapDefs.gameBounds.left ){ // pig ran off left edge
+			}else if ( trans.position.x + trans.localScale.x < SceneDefs.instance.groundLeft ){ // pig ran off left edge
 				Kill ();
 			}else{
 				Vector3 currentPos = trans.position;
@@ -266,7 +266,7 @@ public class Pig : Rock {
 		}
 	}
 	
-	public override void  UpdateSpeed (){
+	public virtual void  UpdateSpeed (){
 		if (speedMult < 1)
 		{
 			speedMult += Time.deltaTime * 0.66f;
@@ -275,11 +275,11 @@ public class Pig : Rock {
 		}
 	}
 
-	public override bool  IsValidCharacter (Character character){
+	public virtual bool  IsValidCharacter (Character character){
 		return character.IsAlive() && character.armor >= 0 && !(character is Airborne);
 	}
 
-	public override void  OnAttackChar (Character character){
+	public virtual void  OnAttackChar (Character character){
 		if(character && character.armor >= 0){
 			AudioMgr.instance.PlayClip(SoundType.PIG_ROCK_IMPACT, trans.position.x);			
 			character.OnHitCommon(g_pigRamDamage, Vector3.up * 5, Character.DamageType.STANDARD);
@@ -290,11 +290,11 @@ public class Pig : Rock {
 		}
 	}
 	
-	public override bool  CheckSectorThreat (int sectorIndex, float checkDist){
+	public virtual bool  CheckSectorThreat (int sectorIndex, float checkDist){
 		bool characterInSector = false;
 		ColSphereMgr.ColSphereLayer layer = ColSphereMgr.instance.colLayer[0];
 		Vector2 pigPos = trans.position;
-		ColSpherePool pool = layer.sectors[sectorIndex];
+		ColSphereMgr.ColSphereLayer.SectorData pool = layer.sectors[sectorIndex];
 		int numObjs = pool.sphereCount;
 		if (numObjs > 0)
 		{
@@ -317,7 +317,7 @@ public class Pig : Rock {
 		return characterInSector;
 	}
 	
-	public override bool CheckAttack (){
+	public virtual bool CheckAttack (){
 		bool characterInSector = false;
 		float checkDist = trans.localScale.x + 0.5f;
 		float currentPosX = trans.position.x;
@@ -369,7 +369,7 @@ public class Pig : Rock {
 		return characterInSector;
 	}
 	
-	public override void StartDead (){
+	public virtual void StartDead (){
 		// Guarded so repeated hits do not restart the death hop; the hop is thrown backwards
 		// against the running direction.
 		if (pigState != Pig.PigState.DEAD) {
@@ -380,12 +380,12 @@ public class Pig : Rock {
 		}
 	}
 	
-	public override void  UpdateDead (){
+	public virtual void  UpdateDead (){
 		UpdateGravity();
 		trans.Rotate(0, 0, 150 * Time.deltaTime);
 	}
 
-	public override void  UpdateRunningFromGround (Vector3 currentPos, float groundHitHeight){
+	public virtual void  UpdateRunningFromGround (Vector3 currentPos, float groundHitHeight){
 		float effectiveMoveSpeed = MovSpeed * speedMult;
 		// Squared ratio of effective to maximum speed, computed but not used below.
 		float increaseSpeed = effectiveMoveSpeed / MaxSpeed;
@@ -403,7 +403,7 @@ public class Pig : Rock {
 		trans.position = new Vector3(currentPos.x + movingSpeed * Time.smoothDeltaTime, groundHitHeight, currentPos.z); 
 	}
 	
-	public override void UpdateUpFromGroundNormal (Vector3 groundNormal)
+	public virtual void UpdateUpFromGroundNormal (Vector3 groundNormal)
 	{
 		Vector2 up;
 		// Blending halfway toward the ground normal each frame smooths the tilt over uneven floor
@@ -416,7 +416,7 @@ public class Pig : Rock {
 	private Vector3 jumpVel;			// Used to calculate the jump vectors.
 	private float jumpForce = 10.0f;	// Determines how high the pig jumps.
 	
-	public override void StartJump (bool bApplyForceUp){
+	public virtual void StartJump (bool bApplyForceUp){
 		pigState = PigState.JUMP;
 		if (bApplyForceUp)
 		{
@@ -428,7 +428,7 @@ public class Pig : Rock {
 		anim.CrossFade("Carried", 0.1f);
 	}
 
-	public override bool UpdateGravity (){
+	public virtual bool UpdateGravity (){
 		float deltaTime = Time.smoothDeltaTime;
 		jumpVel.y -= g_pigGravity * deltaTime;
 		trans.position = new Vector3(trans.position.x + jumpVel.x * deltaTime, trans.position.y + jumpVel.y * deltaTime, trans.position.z);
@@ -446,14 +446,14 @@ public class Pig : Rock {
 		return false;
 	}
 	
-	public override void UpdateJump (){
+	public virtual void UpdateJump (){
 		if (UpdateGravity())
 		{
 			StartRun();
 		}
 	}
 
-	public override void StartRoll (){
+	public virtual void StartRoll (){
 		// Rolling keeps the pig alive at least g_minBalanceTTL seconds to give it time to right
 		// itself.
 		ttl = Mathf.Max(ttl, g_minBalanceTTL);
@@ -461,7 +461,7 @@ public class Pig : Rock {
 	}
 
 	// The part where the pig tries to stand on his feet.
-	public override void UpdateRoll (){
+	public virtual void UpdateRoll (){
 		// pigOnGround is set by collision callbacks and cleared here, so this branch runs only on
 		// frames with ground contact.
 		if(pigOnGround){
@@ -502,7 +502,7 @@ public class Pig : Rock {
 	}
 
 	
-	public override bool Attacking() {
+	public virtual bool Attacking() {
 		return pigState == PigState.RUN || pigState == PigState.JUMP;
 	}
 

@@ -50,7 +50,7 @@ public class PigTutorialScene : SpringScene
 		this.StartCoroutine(base.Assault13());
 	}
 
-	override public void ReleaseGunner() {
+	virtual public void ReleaseGunner() {
 		if (gunner != null) {
 			gunner.ResetWaitStill();
 			gunner = null;
@@ -58,13 +58,13 @@ public class PigTutorialScene : SpringScene
 		return;
 	}
 
-	override public void InitWave() {
+	virtual public void InitWave() {
 		// The cast truncates 2.5 to 2, so the wave is spawned with 2 warriors.
 		float warriorCount = 2.5f;
 		this.wave = WaveSpawner.instance.SpawnWarriorWave(new WaveSpawner.WaveData((int)warriorCount, 2, 2, 0, 0, 0, 0, 0, PickObjMgr.PickObjectPropType.PICK_OBJ_NONE, 3f, 0f, SceneDefs.g_TextReadTime, 0f));
 	}
 
-	override public void WaveRetreat() {
+	virtual public void WaveRetreat() {
 		if (this.wave != null) {
 			for (int i = 0; i < this.wave.objects.Length; i++) {
 				if (this.wave.objects[i] != null) {
@@ -83,7 +83,7 @@ public class PigTutorialScene : SpringScene
 		return;
 	}
 
-	override public IEnumerator ForceRun(Pig pig) {
+	virtual public IEnumerator ForceRun(Pig pig) {
 		yield return new WaitForSeconds(3.5f);
 		// The pig is forced to run only if the intro is still playing after 3.5 seconds and it has
 		// not started running itself.
@@ -95,7 +95,7 @@ public class PigTutorialScene : SpringScene
 		}
 	}
 
-	override public bool ValidChar(ColObject obj) {
+	virtual public bool ValidChar(ColObject obj) {
 		Viking viking = obj as Viking;
 		// Only living vikings ahead of the test pig on the x axis count, so the pig never turns
 		// back on enemies it has passed. This reads g_TestPig, so it must only be called while
@@ -103,12 +103,12 @@ public class PigTutorialScene : SpringScene
 		return (viking != null && viking.IsAlive() && viking.transform.position.x > PigTutorialScene.g_TestPig.transform.position.x);
 	}
 
-	override public IEnumerator ForceKill(Pig pig) {
+	virtual public IEnumerator ForceKill(Pig pig) {
 		PigTutorialScene.g_TestPig = pig;
 		// This loops once per frame until g_TestPig is cleared, either here when the intro ends or
 		// by the scene finishing or skipping the tutorial.
 		while (PigTutorialScene.g_TestPig != null) {
-			Character character = Util.FindCharNearby(PigTutorialScene.g_TestPig.transform.position.x, 20f, this.ValidChar);
+			Character character = (Character)Util.FindCharNearby(PigTutorialScene.g_TestPig.transform.position.x, 20f, this.ValidChar);
 			if (character != null) {
 				pig.OnAttackChar(character);
 			}
@@ -120,7 +120,7 @@ public class PigTutorialScene : SpringScene
 		}
 	}
 
-	public override IEnumerator OnPigTut() {
+	public virtual IEnumerator OnPigTut() {
 		// Fixing the seed makes the scripted sequence play out the same each time.
 		UnityEngine.Random.seed = 0;
 		this.BackupStats();
@@ -336,7 +336,7 @@ public class PigTutorialScene : SpringScene
 		this.RestoreStats();
 	}
 
-	public override void PigTutSkip() {
+	public virtual void PigTutSkip() {
 		PigTutorialScene.g_TestPig = null;
 		if (this.lookout != null) {
 			this.lookout.EndTalk();
@@ -378,7 +378,7 @@ public class PigTutorialScene : SpringScene
 		return;
 	}
 
-	override public void LookoutFlee() {
+	virtual public void LookoutFlee() {
 		if (this.lookout != null) {
 			this.lookout.StartFlee();
 			this.lookout = null;

@@ -38,7 +38,7 @@ public class Pigskin : PickObject {
 		ClearPigskin();
 	}
 	
-	public override void ClearPigskin()
+	public virtual void ClearPigskin()
 	{
 		pigskinState = PigskinState.NONE;
 		LockPos(null);
@@ -77,7 +77,7 @@ public class Pigskin : PickObject {
 		Initialize();
 	}
 	
-	public override void Initialize()
+	public virtual void Initialize()
 	{
 		InitOnce();
 		StartReady();
@@ -109,7 +109,7 @@ public class Pigskin : PickObject {
 		}
 	}
 	
-	public override void ComputeFloorRotation()
+	public virtual void ComputeFloorRotation()
 	{
 		float x = trans.position.x;
 		int floorIndex = SceneDefs.instance.GetFloorIndex(x);
@@ -121,7 +121,7 @@ public class Pigskin : PickObject {
 		}
 	}
 	
-	public override void MapToGround()
+	public virtual void MapToGround()
 	{
 		float x = trans.position.x;
 		int floorIndex = SceneDefs.instance.GetFloorIndex(x);
@@ -170,7 +170,7 @@ public class Pigskin : PickObject {
 		CheckRobber();
 	}
 	
-	public override bool ValidRobber(ColObject obj)
+	public virtual bool ValidRobber(ColObject obj)
 	{
 		Viking v = obj as Viking;
 		return v != null
@@ -178,7 +178,7 @@ public class Pigskin : PickObject {
 			&& Mathf.Abs(v.trans.position.y - trans.position.y) < 2.5f;
 	}
 	
-	public override void CheckRobber()
+	public virtual void CheckRobber()
 	{
 		var viking = Util.FindCharNearby(trans.position.x, 1.5f, ValidRobber) as Viking;
 		if (viking)
@@ -215,7 +215,7 @@ public class Pigskin : PickObject {
 		}
 	}
 	
-	public override void OnPigskinDropped()
+	public virtual void OnPigskinDropped()
 	{
 		StartReady();
 	}
@@ -238,17 +238,17 @@ public class Pigskin : PickObject {
 		}	
 	}
 	
-	public override void StartIdle()
+	public virtual void StartIdle()
 	{
 		pigskinState = PigskinState.IDLE;
 		MapToGround();
 	}
 	
-	public override void UpdateIdle()
+	public virtual void UpdateIdle()
 	{
 	}
 	
-	public override void SetSlot(int newSlot)
+	public virtual void SetSlot(int newSlot)
 	{
 		if (newSlot != slot)
 		{
@@ -302,7 +302,7 @@ public class Pigskin : PickObject {
 		FrameLateUpdate();
 	}
 	
-	public override void LockPos(Transform target)
+	public virtual void LockPos(Transform target)
 	{
 		if (target != null)
 			CreateAnchor(target);
@@ -310,7 +310,7 @@ public class Pigskin : PickObject {
 			DestroyAnchor();
 	}
 	
-	public override void CreateAnchor(Transform target)
+	public virtual void CreateAnchor(Transform target)
 	{
 		trans.parent = target;
 		iTween.Stop(gameObject);
@@ -319,7 +319,7 @@ public class Pigskin : PickObject {
 		iTween.RotateTo(gameObject, new Boo.Lang.Hash { { "x", 357.7705f }, { "y", 180 }, { "z", 317.5861f }, { "time", 1f }, { "easeType", "spring" }, { "islocal", true } });
 	}
 	
-	public override void DestroyAnchor()
+	public virtual void DestroyAnchor()
 	{
 		trans.parent = null;
 	}

@@ -96,18 +96,18 @@ public class PointsEvent : SwarmItem
         if (_swarmItemManager == null)
         {
             InitOnce();
-            _swarmItemManager = SceneDefs.instance.GetMgr(MgrType.POINTS_EVENT_MGR);
+            _swarmItemManager = SceneDefs.instance.GetMgr((int)MgrType.POINTS_EVENT_MGR);
             _swarmItemManager.AddExternalItem(gameObject, 0);
             ReInit(trans.position, string.Empty, AnimType.STANDARD, true);
         }
     }
 
-    public override void ReInit(Vector3 pos3D, string text, AnimType animType, bool autoKill)
+    public virtual void ReInit(Vector3 pos3D, string text, AnimType animType, bool autoKill)
     {
         ReInit(pos3D, text, animType, autoKill, null);
     }
 
-    public override void ReInit(Vector3 pos3D, string text, AnimType animType, bool autoKill, SwarmItem linkObj)
+    public virtual void ReInit(Vector3 pos3D, string text, AnimType animType, bool autoKill, SwarmItem linkObj)
     {
         float scale = 3.5f;
 
@@ -168,7 +168,7 @@ public class PointsEvent : SwarmItem
     }
     
     // Separates the given PointsEvent from another PointsEvent
-    public override bool OnCollide(System.Object _obj, System.Object _data)
+    public virtual bool OnCollide(System.Object _obj, System.Object _data)
     {
         // ForAllActiveItems also visits this popup itself, so self-pairs are skipped.
         if (_obj != _data)
@@ -209,13 +209,13 @@ public class PointsEvent : SwarmItem
     }
     
     // Does the collision with other templates
-    public override void Collide()
+    public virtual void Collide()
     {
-        SceneDefs.instance.GetMgr(MgrType.POINTS_EVENT_MGR).ForAllActiveItems(OnCollide, this, 0);
+        SceneDefs.instance.GetMgr((int)MgrType.POINTS_EVENT_MGR).ForAllActiveItems(OnCollide, this, 0);
     }
 
     // Sets the position of the number
-    public override void SetPos(Vector3 pos3D, bool collideAgainstOtherMsg)
+    public virtual void SetPos(Vector3 pos3D, bool collideAgainstOtherMsg)
     {
         // This is a 3D item, because it must collide with other 3D items. If it has not been projected, we must project it
         if (pos3D.z != 0) pos3D = InputMgr.instance.GetProjectedPos(pos3D, 0.0f);
@@ -256,7 +256,7 @@ public class PointsEvent : SwarmItem
     }
 
     // Sets the number
-    public override void SetText(string newText)
+    public virtual void SetText(string newText)
     {
         if (textMesh == null)
         {
@@ -278,7 +278,7 @@ public class PointsEvent : SwarmItem
     }
 
     // PunchScale and Rotation
-    public override void PunchRotScale()
+    public virtual void PunchRotScale()
     {
         iTween.StopByName(numberPivot, "PunchScale");
         iTween.StopByName(numberPivot, "PunchRot");
@@ -306,7 +306,7 @@ public class PointsEvent : SwarmItem
     }
 
     // Links an object with a PointsEvent. This object will be get into the "LinkObj" hierarchy
-    public override void Link(SwarmItem _linkObj)
+    public virtual void Link(SwarmItem _linkObj)
     {
         // Any previously attached item is kill-requested first, so a popup owns at most one linked
         // item.
@@ -322,7 +322,7 @@ public class PointsEvent : SwarmItem
         }
     }
     
-    public override void DestroyLinkObj()
+    public virtual void DestroyLinkObj()
     {
         if (linkObj != null)
         {
@@ -332,7 +332,7 @@ public class PointsEvent : SwarmItem
     }
 
     // The text and the bg will do the indicated anim
-    public override void SetAnim(string anm, bool autoKill)
+    public virtual void SetAnim(string anm, bool autoKill)
     {
         anim.Play(anm);
         // Sampling applies the first frame now, so a pooled popup does not show a frame of its
@@ -347,7 +347,7 @@ public class PointsEvent : SwarmItem
     }
 
     // The text and the bg will do the indicated anim
-    public override void CrossFadeAnim(string anm, float crossFade, bool autoKill)
+    public virtual void CrossFadeAnim(string anm, float crossFade, bool autoKill)
     {
         anim.CrossFade(anm, crossFade);
         AnimationState animState = anim[anm];
@@ -358,7 +358,7 @@ public class PointsEvent : SwarmItem
     }
 
     // Does the final number appear with the given text and the emitter kills itself when the fadeOut is finished
-    public override void SetFinalText(string newText)
+    public virtual void SetFinalText(string newText)
     {
         if (textMesh == null)
         {
@@ -385,7 +385,7 @@ public class PointsEvent : SwarmItem
         ClearPointsEvent();
     }
     
-    public override void ClearPointsEvent()    
+    public virtual void ClearPointsEvent()    
     {
         // Stop punch scale-rot animations since he might be reused from the pool
         if (typeof(iTween) != null)     // To avoid error on exit

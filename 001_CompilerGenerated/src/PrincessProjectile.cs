@@ -2,7 +2,7 @@ using UnityEngine;
 [System.Serializable]
 public class PrincessProjectile : Arrow {
 
-	public override void  Link2Hand (Transform root){
+	public virtual void  Link2Hand (Transform root){
 		state = ArrowState.IDLE;	
 		trans.parent = root;
 		trans.localPosition = Vector3.zero;
@@ -16,6 +16,6 @@ public class PrincessProjectile : Arrow {
 		// inclusive can be picked.
 		var type = (ArrowType)UnityEngine.Random.Range((int)ArrowType.TOMATO, 13 + 1);
 	
-		return SceneDefs.instance.GetMgr(SceneDefs.MgrType.ARROW).ActivateItem((int)Arrow.arrowPrefab[(int)type]) as PrincessProjectile;
+		return SceneDefs.instance.GetMgr((int)MgrType.ARROW_MGR).ActivateItem((int)Arrow.arrowPrefab[(int)type]) as PrincessProjectile;
 	}
 }

@@ -26,7 +26,7 @@ public class PunchOnSelectButton : ButtonEx {
 		Punch(gameObject);
 	}
 
-	public override void Punch(GameObject go) {
+	public virtual void Punch(GameObject go) {
 		// Reset to the rest pose first, so a punch cut short by a new one doesn't leave the button
 		// scaled or tilted.
 		transform.localScale = initScale;
@@ -34,7 +34,7 @@ public class PunchOnSelectButton : ButtonEx {
 		PunchEx(go);
 	}
 	
-	public override void PunchEx(GameObject go) { // les't directly go
+	public virtual void PunchEx(GameObject go) { // les't directly go
 		// Tweens are stopped by name so overlapping punches don't stack.
 		iTween.StopByName(go, "PunchScale");
 		iTween.StopByName(go, "PunchRot");

@@ -47,7 +47,7 @@ public class Ram : MatMgrObject {
 	public override void Start() {
 	}
 	
-	public override void Initialize(Vector3 ramPos) {
+	public virtual void Initialize(Vector3 ramPos) {
 		InitMatMgr();
 		trans=transform;
 		trans.position=ramPos;
@@ -101,7 +101,7 @@ public class Ram : MatMgrObject {
 		}
 	}
 	
-	public override void CheckRamAttack() {
+	public virtual void CheckRamAttack() {
 		if(held) {
 			if(Fortress.instance.DoorsClosed()) {
 				float ramHead=trans.position.x+trans.right.x*ramLength;
@@ -112,11 +112,11 @@ public class Ram : MatMgrObject {
 		}		
 	}
 	
-	public override void CheckRamRockCol() {
+	public virtual void CheckRamRockCol() {
 		if(held) {
 			int i;
 			ColSphereMgr.ColSphereLayer layer=ColSphereMgr.instance.colLayer[0];
-			int sIdx=layer.Pos2SectorIndex(trans.position.x);
+			int sIdx=(int)layer.Pos2SectorIndex(trans.position.x);
 			bool hasRock=false;
 			if(sIdx>=0) {
 				// Checks the ram's sector and the one after it, clamped at the end of the array. A
@@ -157,7 +157,7 @@ public class Ram : MatMgrObject {
 		ClearRam();
 	}
 	
-	public override void ClearRam() {
+	public virtual void ClearRam() {
 		held=true;
 		movingSpeed=0.0f;
 		vikingCount=0;
@@ -188,14 +188,14 @@ public class Ram : MatMgrObject {
 	}
 	public override void FrameLateUpdate( ) { UpdateTransform();}
 	
-	public override void UpdateUpFromGroundNormal(Vector3 groundNormal) {
+	public virtual void UpdateUpFromGroundNormal(Vector3 groundNormal) {
 		Vector2 up=new Vector2(
 			Mathf.Lerp( trans.up.x, groundNormal.x, 0.2f ),
 			Mathf.Lerp( trans.up.y, groundNormal.y, 0.2f ) ); 
 		trans.rotation=Quaternion.FromToRotation(Vector3.up, up);
 	}
 	
-	public override void UpdateTransform() {
+	public virtual void UpdateTransform() {
 		if(held && vikingCount!=0) {
 			Vector3 ramPoint=trans.position;
 			float ofs=ramPoint.x+movingSpeed*Time.smoothDeltaTime;
@@ -250,7 +250,7 @@ public class Ram : MatMgrObject {
 		}
 	}
 	
-	public override void AddViking(Viking viking) {
+	public virtual void AddViking(Viking viking) {
 		// Capacity is checked against maxRamVikings, not vikings.Length. A ram with fewer
 		// Warrior_0N children than the maximum has a shorter array.
 		if(vikingCount>=maxRamVikings) 
@@ -260,7 +260,7 @@ public class Ram : MatMgrObject {
 		vikingCount++;
 	}
 	
-	public override void RemoveViking(Viking viking,bool drop) {
+	public virtual void RemoveViking(Viking viking,bool drop) {
 		if(viking.ram==this && viking.ramIndex>=0) {
  			if(vikingCount>0) {
 				// Swap-remove: the last carrier fills the freed index so entries 0..vikingCount-1
@@ -284,7 +284,7 @@ public class Ram : MatMgrObject {
 		}
 	}
 
-	public override void SetSlot(int newSlot) {
+	public virtual void SetSlot(int newSlot) {
 		if(newSlot!=slot) {
 			slot=newSlot;
 			int i=0;
@@ -308,11 +308,11 @@ public class Ram : MatMgrObject {
 		}
 	}
 	
-	public override void OnImpactKill() {
+	public virtual void OnImpactKill() {
 		OnImpactKill(-(Vector2)trans.right);
 	}
 	
-	public override void OnImpactKill(Vector2 impactDir) {
+	public virtual void OnImpactKill(Vector2 impactDir) {
 		AudioMgr.instance.PlayClip(SoundType.ROCK_VS_RAM,trans.position.x);
 		// Carriers are released before KillVikings runs. OnDrop is then called with vikingsDrop
 		// false so they are not released a second time.
@@ -322,7 +322,7 @@ public class Ram : MatMgrObject {
 		OnDrop(impactDir*3.0f,new Vector3(0.0f,0.0f,UnityEngine.Random.Range(-1.0f,1.0f)),false);
 	}
 	
-	public override void KillVikings (Vector2 impactDir) {
+	public virtual void KillVikings (Vector2 impactDir) {
 		StartCoroutine(DoKillVikings(impactDir));
 	}
 
@@ -335,15 +335,15 @@ public class Ram : MatMgrObject {
 			}
 	}
 	
-	public override void OnDrop() {
+	public virtual void OnDrop() {
 		OnDrop(new Vector3(UnityEngine.Random.Range(-1.5f,1.5f),UnityEngine.Random.Range(3.5f,5.5f),0.0f),new Vector3(0.0f,0.0f,UnityEngine.Random.Range(-1.0f,1.0f)));
 	}
 	
-	public override void OnDrop(Vector3 vel, Vector3 angularVel) {
+	public virtual void OnDrop(Vector3 vel, Vector3 angularVel) {
 		OnDrop(vel, angularVel, true);
 	}
 
-	public override void OnDrop(Vector3 vel, Vector3 angularVel,bool vikingsDrop) {
+	public virtual void OnDrop(Vector3 vel, Vector3 angularVel,bool vikingsDrop) {
 		DropReward();
 		held=false;
 		if(rigidbody!=null) {
@@ -362,26 +362,26 @@ public class Ram : MatMgrObject {
 		Invoke("FadeKill",_lifeSpanLeft-MaterialFadeMgr.fadeOutTime);
 	}
 	
-	public override void  FadeKill() {
+	public virtual void  FadeKill() {
 			FadeOut();
 	}		
 	
-	public override void OnRamFortress() {
+	public virtual void OnRamFortress() {
 		Fortress.instance.OnMeleeHit(ConstData.instance.ramDamage, DoorOpenType.DESTROY_RAM);
 		// A hit that leaves the doors closed destroys the ram and kills its carriers.
 		if(Fortress.instance.DoorsClosed())
 			OnImpactKill();
 	}
 	
-	public override Viking GetViking(int i) {
+	public virtual Viking GetViking(int i) {
 		return vikings[i];	
 	}
 	
-	public override int GetVikingCapacity() {
+	public virtual int GetVikingCapacity() {
 		return vikings.Length;
 	}
 	
-	public override void UpdateShield(Viking viking) {
+	public virtual void UpdateShield(Viking viking) {
 		int rIdx=viking.ramIndex;
 		if(rIdx<0)
 			return;
@@ -400,7 +400,7 @@ public class Ram : MatMgrObject {
 					newP.y,viking.shield.transform.position.z);
 	}
 		
-	public override void DropReward() {
+	public virtual void DropReward() {
 		if(pickObj!=PickObjMgr.PickObjectPropType.PICK_OBJ_NONE) {
 			// The pickup type is offset by one from the manager's item index. Clearing pickObj
 			// afterward ensures the reward is released only once.
@@ -412,7 +412,7 @@ public class Ram : MatMgrObject {
 	}
 
 	
-	public override int GetPoints(){
+	public virtual int GetPoints(){
 		return pickObj!=PickObjMgr.PickObjectPropType.PICK_OBJ_NONE?(int)PickObjMgr.GetPoints((PickObjMgr.PickObjectPropType)((int)pickObj-1)):0;
 	}
 

@@ -43,7 +43,7 @@ public class RangeAttackObstacle : Obstacle
 		viking.OnAddedToObstacle (this);
 	}
 	
-	public override IEnumerator ReleaseVikings (bool destroyAtEnd)
+	public virtual IEnumerator ReleaseVikings (bool destroyAtEnd)
 	{
 		timeLeft = -1;
 		
@@ -88,7 +88,7 @@ public class RangeAttackObstacle : Obstacle
 		OnStartWait(viking);
 	}
  
-	public override void OnRangedVikingReady (Viking viking)
+	public virtual void OnRangedVikingReady (Viking viking)
 	{
 		viking.MoveTo(trans.position.x);
 	}

@@ -40,7 +40,7 @@ public class RateDialog : HudTutorial
 		}
 	}
 	
-	public override void InitNoButton()
+	public virtual void InitNoButton()
 	{
 		if ( noButton == null )
 		{
@@ -49,7 +49,7 @@ public class RateDialog : HudTutorial
 		}
 	}
 	
-	public override void InitLaterButton()
+	public virtual void InitLaterButton()
 	{
 		if ( laterButton == null )
 		{
@@ -70,7 +70,7 @@ public class RateDialog : HudTutorial
 		StartCoroutine( DoTutorial() );
 	}	
 
-	public override System.Collections.IEnumerator DoTutorial()
+	public virtual System.Collections.IEnumerator DoTutorial()
 	{
 		yield return StartCoroutine( Util.WaitForRealTime(0.5f) );
 		
@@ -136,20 +136,20 @@ public class RateDialog : HudTutorial
 			OnLater();
 	}
 	
-	public override void OnRate()
+	public virtual void OnRate()
 	{
 		rateResult = RateResult.RATE_YES;
 		// Yes and No both store RATE_RESPONSE as 1, so the saved value does not tell them apart.
 		SaveData.instance.CurrentProfile().SetProperty( Profile.Proper.RATE_RESPONSE, 1 );
 	}
 	
-	public override void OnDecline()
+	public virtual void OnDecline()
 	{
 		rateResult = RateResult.RATE_NO;
 		SaveData.instance.CurrentProfile().SetProperty( Profile.Proper.RATE_RESPONSE, 1 );
 	}
 	
-	public override void OnLater()
+	public virtual void OnLater()
 	{
 		// Later stores nothing, which leaves RATE_RESPONSE as it was.
 		rateResult = RateResult.RATE_LATER;

@@ -18,6 +18,14 @@ public enum SkyPreProcessState
 }
 
 [Serializable]
+// Entries of LayerDefs.g_RenderLayerQueue (highest queue drawn last): the HUD in front, the sky behind all.
+public enum LayerDef
+{
+	HUD = 0,
+	SCENE = 4,
+	SKY = 5,
+}
+
 public enum RenderLayer
 {
 	ENV_FG_PROP,
@@ -29,7 +37,12 @@ public enum RenderLayer
 	/// <summary>
 	/// LAYER_COUNT is 5 and can size per-layer arrays; new layers go just before it.
 	/// </summary>
-	LAYER_COUNT
+	LAYER_COUNT,
+	// Other names the files use for the layers above: arrows and item pickups fly (coins use
+	// the same queue), and the character-mask copy of a pickup sits in the character layer.
+	ARROW = FLYING_PROP,
+	ItemPickups = FLYING_PROP,
+	CharMask = CHARACTER
 }
 
 [Serializable]

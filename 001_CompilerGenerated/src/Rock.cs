@@ -48,7 +48,10 @@ public class Rock : ColObject
 		SUB_ROCK_02,// 22
 		SUB_ROCK_03,// 23
 		BUCKET,			// 24
-		ROCK_TYPE_COUNT
+		ROCK_TYPE_COUNT,
+		// Other names the files use for the count.
+		COUNT = ROCK_TYPE_COUNT,
+		ROCK_COUNT = ROCK_TYPE_COUNT
 	};
 	
 	public enum RockOwner

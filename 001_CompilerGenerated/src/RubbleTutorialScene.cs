@@ -64,7 +64,7 @@ public class RubbleTutorialScene : SpringScene {
 		return UnityRuntimeServices.EmptyEnumerator;
 	}
 
-	public override	IEnumerator	DoAssault ()
+	public virtual	IEnumerator	DoAssault ()
 	{
 		int	i = 0;
 		Viking	viking = null;
@@ -92,7 +92,7 @@ public class RubbleTutorialScene : SpringScene {
 		StartCoroutine(base.Assault39());
 	}
 	
-	public	override 	void ReleaseGunner()
+	public	virtual 	void ReleaseGunner()
 	{
 		// Clearing the reference after ResetWaitStill makes a second call do nothing, so the skip
 		// path and the normal end can both call it.
@@ -103,7 +103,7 @@ public class RubbleTutorialScene : SpringScene {
 		}
 	}
 	
-	public override 	IEnumerator OnRubbleTut()
+	public virtual 	IEnumerator OnRubbleTut()
 	{
 		int	i = 0;
 		
@@ -329,7 +329,7 @@ public class RubbleTutorialScene : SpringScene {
 		yield break;
 	}
 	
-	public	override	void	RubbleTutSkip()
+	public	virtual	void	RubbleTutSkip()
 	{
 		SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.TUT_RUBBLE, true);
 		// StopCoroutine by name only stops coroutines started with the string overload; a
@@ -371,7 +371,7 @@ public class RubbleTutorialScene : SpringScene {
 			}
 	}
 	
-	public	override	void	LookoutFlee()
+	public	virtual	void	LookoutFlee()
 	{
 		// Same one-shot rule as ReleaseGunner: the lookout flees at most once.
 		if (lookout != null)

@@ -71,7 +71,7 @@ public class RugbyChallenge : ChallengeScene
         StartCoroutine(DoCheckChallengeFailed());
     }
 
-    public override IEnumerator DoChallenge()
+    public virtual IEnumerator DoChallenge()
     {
         // Seeded inside the coroutine, after base.OnSceneReady, so draws made there are not
         // covered by this seed.
@@ -97,7 +97,7 @@ public class RugbyChallenge : ChallengeScene
         });
     }
 
-    public override IEnumerator DoCheckChallengeSuceeded()
+    public virtual IEnumerator DoCheckChallengeSuceeded()
     {
         yield return new WaitForSeconds(1.0f);
         if (AbortCheck())
@@ -130,7 +130,7 @@ public class RugbyChallenge : ChallengeScene
         GlobalObj.instance.OnLevelEnd(true);
     }
 
-    public override IEnumerator DoCheckChallengeFailed()
+    public virtual IEnumerator DoCheckChallengeFailed()
     {
         while (true)
         {

@@ -14,6 +14,9 @@ public class SceneDefs : MonoBehaviour{
 
 	[NonSerialized]
 	public static float g_WaitForPickTime = 2.5f;
+	// Sort slot of each LayerDef for ComputeLayer, and the depth of the plane the coins and the player's bolts sit on.
+	public static int[] g_Layer = new int[LayerDefs.g_RenderLayerQueue.Length];
+	public const float BACK_FG_PLAYER_COIN = 0f;
 	public SceneCategory [] sceneCategory;
 	[HideInInspector]
 	public bool waterLevel;
@@ -528,7 +531,7 @@ public class SceneDefs : MonoBehaviour{
 	
 
 
-	public virtual void SetProgressBarTime(float targetTime, float targetProgress){
+	public virtual void SetProgressBarTime(float targetTime, float targetProgress = 1f){
 		SetProgressBarTime (targetTime, targetProgress, 0);
 	}
 
@@ -1241,7 +1244,7 @@ public class SceneDefs : MonoBehaviour{
 		if (fortressDamageMultiplier != 0)
 			Fortress.instance.OnExplosion (pos, radius * 0.5f * fortressDamageMultiplier);
 		SaveData.instance.CurrentProfile().AddKillCount((int)Profile.WeaponKillIndex.KILLER_EXPLOSION,explosion.killCount);
-		GlobalObj.instance.SetCombo((int)ComboIdentifier.ROCK_KILL_COMBO, explosion.killCount);
+		GlobalObj.instance.SetCombo((int)Profile.Stat.COMBO_KILLS, explosion.killCount);
 	}
 
 	////////////////////////////////////////
@@ -1463,7 +1466,7 @@ public class SceneDefs : MonoBehaviour{
 	
 	public virtual void AutoPickUpAll() {
 		PickObjMgr.GetMgr().ForAllActiveItems(AutoPickUpItem);
-		GetMgr(mgrId.Box).ForAllActiveItems(AutoPickUpItemBox);
+		GetMgr((int)MgrType.BOX_MGR).ForAllActiveItems(AutoPickUpItemBox);
 	}
 
 	public virtual bool AutoPickUpItem(object _obj){
@@ -1494,7 +1497,7 @@ public class SceneDefs : MonoBehaviour{
 			if (pickItemCount <= 0) {
 				if (carriedPickItemCount > 0)
 					// Finish assault means that runners are bringing the carried loot home
-					instance.GetMgr(mgrId.Soldier).ForAllActiveItems(OnFinishAssault,this,2);
+					instance.GetMgr((int)MgrType.SOLDIER_MGR).ForAllActiveItems(OnFinishAssault,this,2);
 				else if (pickItemCount <= 0)
 					DelayedVictory();
 			}
@@ -2887,7 +2890,7 @@ public class SceneDefs : MonoBehaviour{
 		float posX=Fortress.instance.GetPos().x - toFortressLength;
 
 		posX=Mathf.Max (posX, GetMinRunnerX());
-		Box retVal = (instance.GetMgr(mgrId.Box).ActivateItem(0)) as Box;
+		Box retVal = (instance.GetMgr((int)MgrType.BOX_MGR).ActivateItem(0)) as Box;
 		if (retVal) {
 			retVal.reward=new Box.Reward[reward.Length];
 			for (int i=0;i<retVal.reward.Length;i++) retVal.reward[i]=reward[i];
@@ -3214,7 +3217,7 @@ public class SceneDefs : MonoBehaviour{
 	/// </summary>
 	/// <param name="maxTime">Max wait before spawning the next wave</param>
 	/// <param name="minThreat">Spawn the next wave early if threat is &lt;= minThreat (ignored if negative)</param>
-	protected virtual void WaitSpawnNextWave(float maxTime, float minThreat) {
+	protected virtual void WaitSpawnNextWave(float maxTime, float minThreat = -1f) {
 		StartCoroutine(WaitSpawnNextWave(maxTime, minThreat, VikingSpawnPoint.VikingType.VIKING_COUNT, Vector3.zero));
 	}
 	protected virtual IEnumerator WaitSpawnNextWave(float maxTime, float minThreat, VikingSpawnPoint.VikingType forceVikingType, Vector3 offset) {

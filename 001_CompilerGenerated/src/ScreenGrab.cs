@@ -12,7 +12,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     public ScreenGrabState state;
     public HUD_Camera hudCamera;
     protected FadeMode fadeMode;
-    protected System.Action fadeInCB;
+    protected Boo.Lang.ICallable fadeInCB;
     protected object fadeInCBData;
     protected int delay;
     
@@ -42,7 +42,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
         return (UnityEngine.Object)this.hudCamera != (UnityEngine.Object)null;
     }
     
-    public virtual void RequestGrab(FadeMode _fadeMode, System.Action inCallback, object inCbData, int _delay)
+    public virtual void RequestGrab(FadeMode _fadeMode, Boo.Lang.ICallable inCallback, object inCbData, int _delay)
     {
         // The most recent request claims the static instance.
         ScreenGrab.instance = this;
@@ -136,12 +136,34 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
         return ScreenGrab.RequestScreenGrab(FadeMode.FADE_DESATURATE, null, null);
     }
     
-    public static UnityEngine.Camera RequestScreenGrab(FadeMode fadeMode, System.Action fadeInCB, object fadeInCBData)
+    public static UnityEngine.Camera RequestScreenGrab(FadeMode fadeMode, Boo.Lang.ICallable fadeInCB, object fadeInCBData)
     {
         return ScreenGrab.RequestScreenGrab(fadeMode, fadeInCB, fadeInCBData, true, 0);
     }
     
-    public static UnityEngine.Camera RequestScreenGrab(FadeMode fadeMode, System.Action fadeInCB, object fadeInCBData, bool useRTT, int bgDelay)
+    public static UnityEngine.Camera RequestScreenGrab(FadeMode fadeMode, Boo.Lang.ICallable fadeInCB, object fadeInCBData, bool useRTT)
+    {
+        return ScreenGrab.RequestScreenGrab(fadeMode, fadeInCB, fadeInCBData, useRTT, 0);
+    }
+    
+    /// <summary>
+    /// The pending or last grab requested with cbData as its callback data, or null. Only the
+    /// latest request (instance) is looked at.
+    /// </summary>
+    public static ScreenGrab FindGrabByObj(object cbData)
+    {
+        return ((bool)ScreenGrab.instance && ScreenGrab.instance.fadeInCBData == cbData) ? ScreenGrab.instance : null;
+    }
+    
+    /// <summary>
+    /// True once the grab is no longer waiting for its frame.
+    /// </summary>
+    public virtual bool DoUpdate()
+    {
+        return this.state != ScreenGrabState.REQUESTED;
+    }
+    
+    public static UnityEngine.Camera RequestScreenGrab(FadeMode fadeMode, Boo.Lang.ICallable fadeInCB, object fadeInCBData, bool useRTT, int bgDelay)
     {
         return ScreenGrab.RequestScreenGrab(fadeMode, fadeInCB, fadeInCBData, useRTT, bgDelay, null);
     }
@@ -170,7 +192,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     /// Picks a camera in this order: an explicit one, InputMgr's current camera, then Camera.main.
     /// Returns null when none exist.
     /// </summary>
-    public static UnityEngine.Camera RequestScreenGrab(FadeMode fadeMode, System.Action fadeInCB, object fadeInCBData, bool useRTT, int bgDelay, UnityEngine.GameObject currentCam)
+    public static UnityEngine.Camera RequestScreenGrab(FadeMode fadeMode, Boo.Lang.ICallable fadeInCB, object fadeInCBData, bool useRTT, int bgDelay, UnityEngine.GameObject currentCam)
     {
         UnityEngine.GameObject camObj = null;
         if (currentCam != (UnityEngine.Object)null)

@@ -17,7 +17,7 @@ public class ScreenGrab_RTT : ScreenGrab
         this.blurSpread = 0.6f;
     }
     
-    public override void RequestGrab(FadeMode _fadeMode, System.Action inCallback, object inCbData, int _delay)
+    public override void RequestGrab(FadeMode _fadeMode, Boo.Lang.ICallable inCallback, object inCbData, int _delay)
     {
         // Only blur-desaturate fades create the blur target, and it is bound as _BlurTex on the
         // HUD background material.

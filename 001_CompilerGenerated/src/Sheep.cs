@@ -77,7 +77,7 @@ public class Sheep : PickObject
     /// Resets the movement fields but leaves targetX, so a recycled sheep keeps returning to the
     /// spot from its first InitOnce.
     /// </summary>
-    public override void ClearSheep()
+    public virtual void ClearSheep()
     {
         this.sheepState = Sheep.SheepState.NONE;
         this.speedMult = 1f;
@@ -152,7 +152,7 @@ public class Sheep : PickObject
     {
         Initialize();
     }
-    public override void Initialize()
+    public virtual void Initialize()
     {
         this.InitOnce();
         this.StartReady();
@@ -180,7 +180,7 @@ public class Sheep : PickObject
         // Keeps 35% of the launch's vertical speed, so a throw with y = 20 rises at 7.
         this.velocity.y = this.velocity.y * 0.35f;
     }
-    public override void ComputeFloorRotation()
+    public virtual void ComputeFloorRotation()
     {
         float x = this.trans.position.x;
         int floorIndex = SceneDefs.instance.GetFloorIndex(x);
@@ -192,7 +192,7 @@ public class Sheep : PickObject
             this.trans.rotation = UnityEngine.Quaternion.FromToRotation(UnityEngine.Vector3.up, floorHit.normal);
         }
     }
-    public override void MapToGround()
+    public virtual void MapToGround()
     {
         float x = this.trans.position.x;
         int floorIndex = SceneDefs.instance.GetFloorIndex(x);
@@ -278,7 +278,7 @@ public class Sheep : PickObject
         }
         this.UpdateReturn();
     }
-    public override bool ValidHerdRobber(ColObject obj)
+    public virtual bool ValidHerdRobber(ColObject obj)
     {
         Viking viking = obj as Viking;
         bool flag = viking != null;
@@ -288,7 +288,7 @@ public class Sheep : PickObject
         }
         return flag;
     }
-    public override void CheckHerdRobber()
+    public virtual void CheckHerdRobber()
     {
         // Any Viking within 1.5 units along x that can pick up objects steals the sheep, checked
         // every ready frame.
@@ -334,11 +334,11 @@ public class Sheep : PickObject
             this.OnSheepDropped();
         }
     }
-    public override void OnSheepDropped()
+    public virtual void OnSheepDropped()
     {
         this.StartReady();
     }
-    public override void StartStun()
+    public virtual void StartStun()
     {
         // Example: dropped at x 12 with home at 10 gives a 2-unit gap, so it is stunned for
         // maxStunTime and then runs back.
@@ -352,12 +352,12 @@ public class Sheep : PickObject
         this.stunTime = this.maxStunTime;
         this.StartIdleAnim();
     }
-    public override void StartIdleAnim()
+    public virtual void StartIdleAnim()
     {
         this.anim.CrossFade("idle", 0.2f);
         this.anim["idle"].normalizedTime = UnityEngine.Random.Range(0, 1f);
     }
-    public override void UpdateStun()
+    public virtual void UpdateStun()
     {
         this.stunTime -= UnityEngine.Time.deltaTime;
         if (this.stunTime <= 0)
@@ -408,24 +408,24 @@ public class Sheep : PickObject
         hash2.Add("islocal", true);
         iTween.RotateTo(rotateTarget, hash2);
     }
-    public override void StartIdle()
+    public virtual void StartIdle()
     {
         this.sheepState = Sheep.SheepState.IDLE;
         this.StartIdleAnim();
         this.MapToGround();
     }
-    public override void UpdateIdle()
+    public virtual void UpdateIdle()
     {
     }
-    public override void CancelMoveToTarget()
+    public virtual void CancelMoveToTarget()
     {
         iTween.StopByName(this.gameObject, "MoveToTarget");
     }
-    public override void OnMoveToTargetComplete()
+    public virtual void OnMoveToTargetComplete()
     {
         this.StartIdle();
     }
-    public override void StartReturn()
+    public virtual void StartReturn()
     {
         this.StartRunTo(this.targetX, "OnMoveToTargetComplete");
     }
@@ -433,7 +433,7 @@ public class Sheep : PickObject
     /// Only starts when not already in RETURN, so a second call while running is ignored, including
     /// the rescue run.
     /// </summary>
-    public override void StartRunTo(float _targetX, string onEndCB)
+    public virtual void StartRunTo(float _targetX, string onEndCB)
     {
         if (this.sheepState != Sheep.SheepState.RETURN)
         {
@@ -460,7 +460,7 @@ public class Sheep : PickObject
             }
         }
     }
-    public override System.Collections.IEnumerator WaitAndStop(float t)
+    public virtual System.Collections.IEnumerator WaitAndStop(float t)
     {
         yield return new WaitForSeconds(t);
         if (this.sheepState == Sheep.SheepState.RETURN)
@@ -468,7 +468,7 @@ public class Sheep : PickObject
             this.StartIdleAnim();
         }
     }
-    public override void FaceRight()
+    public virtual void FaceRight()
     {
         float y = 0;
         UnityEngine.Vector3 eulerAngles = this.trans.eulerAngles;
@@ -478,7 +478,7 @@ public class Sheep : PickObject
         this.trans.eulerAngles = vector = eulerAngles;
         this.MovSpeed = -UnityEngine.Mathf.Abs(this.MovSpeed);
     }
-    public override void FaceLeft()
+    public virtual void FaceLeft()
     {
         float y = 180f;
         UnityEngine.Vector3 eulerAngles = this.trans.eulerAngles;
@@ -488,7 +488,7 @@ public class Sheep : PickObject
         this.trans.eulerAngles = vector = eulerAngles;
         this.MovSpeed = UnityEngine.Mathf.Abs(this.MovSpeed);
     }
-    public override void FaceTarget(float _targetX)
+    public virtual void FaceTarget(float _targetX)
     {
         if (this.trans.position.x < _targetX)
         {
@@ -497,7 +497,7 @@ public class Sheep : PickObject
         }
         this.FaceLeft();
     }
-    public override void UpdateReturn()
+    public virtual void UpdateReturn()
     {
         UnityEngine.Vector3 position = this.trans.position;
         int floorIndex = SceneDefs.instance.GetFloorIndex(position.x);
@@ -517,23 +517,23 @@ public class Sheep : PickObject
         this.trans.position = vector = position2;
         this.UpdateUpFromGroundNormal(floorHit.normal);
     }
-    public override void UpdateUpFromGroundNormal(UnityEngine.Vector3 groundNormal)
+    public virtual void UpdateUpFromGroundNormal(UnityEngine.Vector3 groundNormal)
     {
         UnityEngine.Vector2 position;
         position = default(UnityEngine.Vector2);
         position.x = UnityEngine.Mathf.Lerp(this.trans.up.x, groundNormal.x, 0.5f);
         position.y = UnityEngine.Mathf.Lerp(this.trans.up.y, groundNormal.y, 0.5f);
     }
-    public override void OnRescued()
+    public virtual void OnRescued()
     {
         this.Kill();
     }
-    public override void StartRescued()
+    public virtual void StartRescued()
     {
         // Runs 10 units past the fortress, then OnRescued kills it.
         this.StartRunTo(Fortress.instance.GetPos().x + 10f, "OnRescued");
     }
-    public override void SetSlot(int newSlot)
+    public virtual void SetSlot(int newSlot)
     {
         if (newSlot != this.slot)
         {

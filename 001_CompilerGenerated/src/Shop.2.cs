@@ -12,6 +12,9 @@ public enum ShopType
 	STAGE_SELECT_SHOP,
 	LEVEL_SELECT_SHOP,
 	LOBBY_SHOP,
+	// Other names GlobalObj.UpdateWaitForButton uses for the shops above.
+	SHOP_TYPE_ASSAULT = ENDLESS_MODE_SHOP,
+	SHOP_TYPE_DEFAULT = CAREER_MODE_SHOP,
 }
 
 [Serializable]

@@ -129,12 +129,12 @@ public class Shop : UnityEngine.MonoBehaviour
 	
 	private bool scrollEnabled = true; // Disabled when open callout -> locks shop Scroll (seems like a hack)
 	
-	public override ShopType GetShopType ()
+	public virtual ShopType GetShopType ()
 	{
 		return shopType;
 	}
 	
-	public override void Awake ()
+	public virtual void Awake ()
 	{
 		// The first Shop keeps the instance. OnDestroy clears it no matter which Shop is
 		// destroyed.
@@ -147,13 +147,13 @@ public class Shop : UnityEngine.MonoBehaviour
 		touchInput = GlobalObj.ForceGlobalObjCreation().touchInput;
 	}
 
-	public override void OnDestroy ()
+	public virtual void OnDestroy ()
 	{
 		instance = null;
 	}
 
 	// Initialize shop
-	public override void Initialize(ShopType type, ShopMode mode, UnityEngine.Transform hudTrans)
+	public virtual void Initialize(ShopType type, ShopMode mode, UnityEngine.Transform hudTrans)
 	{
 		UpsightMgr.SendContentRequest("store_open", false);
 		UpsightMgr.PreloadContentRequest("store_exit_no_purchase");
@@ -200,7 +200,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		InitTexts();
 	}
 
-	public override void InitTexts ()
+	public virtual void InitTexts ()
 	{
 		int i;
 		for(i = 0; i < textTypeElement.Length; i++)
@@ -214,13 +214,13 @@ public class Shop : UnityEngine.MonoBehaviour
 		UpdateShopItemCounters();
 	}
 
-	public override void SetShopMode (ShopMode mode)
+	public virtual void SetShopMode (ShopMode mode)
 	{
 		shopMode = mode;
 	}
 
 	// Event called when shop is closing
-	public override System.Collections.IEnumerator OnClose ()
+	public virtual System.Collections.IEnumerator OnClose ()
 	{
 		UpsightMgr.SendContentRequest(purchaseMade ? "store_exit" : "store_exit_no_purchase", false);
 
@@ -249,7 +249,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Shop mode buttons
-	public override void InitShopModeButtons ()
+	public virtual void InitShopModeButtons ()
 	{
 		shopButtonMgr = gameObject.GetComponent(typeof(ShopModeButtonMgr)) as ShopModeButtonMgr;
 		if(shopButtonMgr == null)
@@ -278,7 +278,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Disable gold mode
-	public override void DisableGoldMode ()
+	public virtual void DisableGoldMode ()
 	{
 		if(goldEnabled)
 		{
@@ -294,7 +294,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Enable gold shop button
-	public override void SetupGoldButton ()
+	public virtual void SetupGoldButton ()
 	{
 		Shop shop = this;
 		GoldButtonState goldButtonState = shop.GetGoldButtonState();
@@ -319,7 +319,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Show shop mode buttons
-	public override System.Collections.IEnumerator ShowShopModeButtons ()
+	public virtual System.Collections.IEnumerator ShowShopModeButtons ()
 	{
 		if(shopModeButtonsState != ShopModeButtonsState.SHOW)
 		{
@@ -337,7 +337,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Hide shop mode buttons
-	public override System.Collections.IEnumerator HideShopModeButtons ()
+	public virtual System.Collections.IEnumerator HideShopModeButtons ()
 	{
 		if(shopModeButtonsState != ShopModeButtonsState.HIDE)
 		{
@@ -365,7 +365,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Change shop mode
-	public override System.Collections.IEnumerator ChangeShopMode (ShopMode newShopMode, int buttonIndex)
+	public virtual System.Collections.IEnumerator ChangeShopMode (ShopMode newShopMode, int buttonIndex)
 	{
 		// Selecting the mode that is already active does nothing.
 		if(shopMode != newShopMode) // Changing mode
@@ -416,34 +416,34 @@ public class Shop : UnityEngine.MonoBehaviour
 		}
 	}
 
-	public override void OnImprovementMode(ButtonEx button)
+	public virtual void OnImprovementMode(ButtonEx button)
 	{
 		StartCoroutine_Auto(ChangeShopMode(ShopMode.UPGRADE_MODE, button.buttonIndex));
 	}
 	
-	public override void OnProjectileMode(ButtonEx button)
+	public virtual void OnProjectileMode(ButtonEx button)
 	{
 		StartCoroutine_Auto(ChangeShopMode(ShopMode.PROJECTILE_MODE, button.buttonIndex));
 	}
 	
-	public override void OnBoosterMode(ButtonEx button)
+	public virtual void OnBoosterMode(ButtonEx button)
 	{
 		StartCoroutine_Auto(ChangeShopMode(ShopMode.BOOSTER_MODE, button.buttonIndex));
 	}
 	
-	public override void OnGoldMode(ButtonEx button)
+	public virtual void OnGoldMode(ButtonEx button)
 	{
 		StartCoroutine_Auto(ChangeShopMode(ShopMode.GOLD_MODE, button.buttonIndex));
 	}
 
 	// Shop ready to use?
-	public override bool IsReady ()
+	public virtual bool IsReady ()
 	{
 		return planksState == PlankState.READY;
 	}
 
 	// Init planks
-	public override void InitPlanks ()
+	public virtual void InitPlanks ()
 	{
 		UnityEngine.Transform planksRoot = root[0];
 
@@ -456,7 +456,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		StartCoroutine_Auto(PlanksIn());
 	}
 
-	public override UnityEngine.GameObject SetupPlank(UnityEngine.Transform plankRoot, bool chains)
+	public virtual UnityEngine.GameObject SetupPlank(UnityEngine.Transform plankRoot, bool chains)
 	{
 		int i;
 		
@@ -506,14 +506,14 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Set plank state (sequence?)
-	public override void SetPlankState (PlankState state)
+	public virtual void SetPlankState (PlankState state)
 	{
 		planksState = state;
 		planksStateSequenceCounter++;
 	}
 
 	// Planks in animation
-	public override System.Collections.IEnumerator PlanksIn ()
+	public virtual System.Collections.IEnumerator PlanksIn ()
 	{
 		if(planksState != PlankState.IN)
 		{
@@ -538,7 +538,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Planks out animation
-	public override System.Collections.IEnumerator PlanksOut (float speedMult)
+	public virtual System.Collections.IEnumerator PlanksOut (float speedMult)
 	{
 		if(planksState != PlankState.OUT)
 		{
@@ -554,7 +554,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Planks move
-	public override float PlanksMove (float targetHeight, float timeMult)
+	public virtual float PlanksMove (float targetHeight, float timeMult)
 	{
 		AudioMgr.instance.PlayClip(SoundType.SHOP_HIDE);
 
@@ -574,19 +574,19 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Start planks to idle state
-	public override void StartPlanksIdle ()
+	public virtual void StartPlanksIdle ()
 	{
 		SetPlankState(PlankState.IDLE);
 	}
 
 	// Start planks ready state
-	public override void StartPlanksReady ()
+	public virtual void StartPlanksReady ()
 	{
 		SetPlankState(PlankState.READY);
 	}
 
 	// Init BG
-	public override void InitBg ()
+	public virtual void InitBg ()
 	{
 		EnableBg(true);
 
@@ -602,14 +602,14 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Enable bg
-	public override void EnableBg (bool b)
+	public virtual void EnableBg (bool b)
 	{
 		bgState = b ? ElementState.IDLE : ElementState.DISABLED;
 		if(root[3] != null) root[3].gameObject.SetActive(b);
 	}
 
 	// Stop all BG tweens
-	public override void BgStopTween ()
+	public virtual void BgStopTween ()
 	{
 		if(bgState == ElementState.DISABLED) return; // Ignore if we are disabled
 
@@ -619,7 +619,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// BG in
-	public override void BgIn ()
+	public virtual void BgIn ()
 	{
 		if(bgState == ElementState.DISABLED) return; // Ignore if we are disabled
 
@@ -632,7 +632,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// BG out
-	public override void BgOut ()
+	public virtual void BgOut ()
 	{
 		if(bgState == ElementState.DISABLED) return; // Ignore if we are disabled
 
@@ -645,7 +645,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Set BG alpha to targetAlpha
-	public override System.Collections.IEnumerator BgAlphaTo (float targetAlpha)
+	public virtual System.Collections.IEnumerator BgAlphaTo (float targetAlpha)
 	{
 		if(bgState == ElementState.DISABLED) yield break; // Ignore if we are disabled
 
@@ -673,7 +673,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Init grass
-	public override System.Collections.IEnumerator InitGrass ()
+	public virtual System.Collections.IEnumerator InitGrass ()
 	{
 		int i;
 
@@ -710,14 +710,14 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Enable grass
-	public override void EnableGrass (bool b)
+	public virtual void EnableGrass (bool b)
 	{
 		grassState = b ? ElementState.IDLE : ElementState.DISABLED;
 		if(root[2] != null) root[2].gameObject.SetActive(b);
 	}
 
 	// Stop grass tweens
-	public override void GrassStopTween ()
+	public virtual void GrassStopTween ()
 	{
 		if(grassState == ElementState.DISABLED) return; // Ignore if we are disabled
 
@@ -727,7 +727,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Grass in
-	public override void GrassIn ()
+	public virtual void GrassIn ()
 	{
 		if(grassState == ElementState.DISABLED) return; // Ignore if we are disabled
 
@@ -739,7 +739,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Grass out
-	public override void GrassOut ()
+	public virtual void GrassOut ()
 	{
 		if(grassState == ElementState.DISABLED) return; // Ignore if we are disabled
 
@@ -751,7 +751,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Move grass to given positions
-	public override System.Collections.IEnumerator GrassMoveTo (UnityEngine.Vector3[] grassPos, System.Object grassRot, float timeMultipler)
+	public virtual System.Collections.IEnumerator GrassMoveTo (UnityEngine.Vector3[] grassPos, System.Object grassRot, float timeMultipler)
 	{
 		if(grassState == ElementState.DISABLED) yield break; // Ignore if we are disabled
 
@@ -795,7 +795,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		grassState = ElementState.IDLE;
 	}
 
-	public override void Update() {
+	public virtual void Update() {
 		// Update money
 		UpdateMoneyCounter();
 
@@ -807,19 +807,19 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Periodically check IAP state and if required, disable gold mode
-	public override void UpdateIAPState() {
+	public virtual void UpdateIAPState() {
 		if(goldEnabled) if(IAP.instance.StateFailed() || IAP.instance.PurchasesDisabled()) DisableGoldMode();
 	}
 
 	// Called on LateUpdate
-	public override void LateUpdate() {
+	public virtual void LateUpdate() {
 		// Early out
 		if(goldEnabled || !goldTrans) return;
 
 		goldTrans.localScale = UnityEngine.Vector3.zero;
 	}
 
-	public override void OnBuy(int buttonIndex, ButtonEx button)
+	public virtual void OnBuy(int buttonIndex, ButtonEx button)
 	{
 		purchaseMade = true;
 		UpsightMgr.PreloadContentRequest("store_exit");
@@ -882,7 +882,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Find and "process" correct shop item button
-	public override void ButtonOnBuy(int buttonIndex, ButtonEx button)
+	public virtual void ButtonOnBuy(int buttonIndex, ButtonEx button)
 	{
 		int i, j;
 		for(i = 0; i < visibleRowCount; i++)
@@ -899,7 +899,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Update money counter
-	public override void UpdateMoneyCounter ()
+	public virtual void UpdateMoneyCounter ()
 	{
 		if(textData[0] != null)
 		{
@@ -916,7 +916,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Show or hide shop item counter
-	public override void UpdateShopItemCounter (ShopTextType type, int count)
+	public virtual void UpdateShopItemCounter (ShopTextType type, int count)
 	{
 		if(textData[(int)type] != null)
 		{
@@ -934,7 +934,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Show or hide shop item counters
-	public override void UpdateShopItemCounters ()
+	public virtual void UpdateShopItemCounters ()
 	{
 		int count;
 
@@ -949,7 +949,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Update shop items
-	public override void UpdateShopItemBuyState() {
+	public virtual void UpdateShopItemBuyState() {
 		int i, j;
 		for(i = 0; i < visibleRowCount; i++)
 		{
@@ -965,7 +965,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Buy X improvement
-	public override void OnBuyUpgrade(int buttonIndex)
+	public virtual void OnBuyUpgrade(int buttonIndex)
 	{
 		Profile profile = SaveData.instance.CurrentProfile();
 
@@ -996,7 +996,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Buy projectile level
-	public override void OnBuyProjectile(int buttonIndex)
+	public virtual void OnBuyProjectile(int buttonIndex)
 	{
 		Profile profile = SaveData.instance.CurrentProfile();
 
@@ -1021,7 +1021,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Buy X booster
-	public override void OnBuyBooster(int buttonIndex)
+	public virtual void OnBuyBooster(int buttonIndex)
 	{
 		if(ConstData.instance.CheckCRC())
 		{
@@ -1044,7 +1044,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Initiate gold purchase
-	public override System.Collections.IEnumerator OnBuyGold(int buttonIndex, ButtonEx button)
+	public virtual System.Collections.IEnumerator OnBuyGold(int buttonIndex, ButtonEx button)
 	{
 		Profile currentProfile = SaveData.instance.CurrentProfile();
 
@@ -1096,7 +1096,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Find first buyable shop item button
-	public override ShopItemButton FindFirstBuyableItemButton() {
+	public virtual ShopItemButton FindFirstBuyableItemButton() {
 		if(instance.shopMode == ShopMode.GOLD_MODE) return null; // Early out for gold mode
 
 		Profile profile = SaveData.instance.CurrentProfile();
@@ -1153,7 +1153,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Find first buyable improvement button
-	public override ShopItemButton FindFirstBuyableImprovement(Profile.Improvement improvement)
+	public virtual ShopItemButton FindFirstBuyableImprovement(Profile.Improvement improvement)
 	{
 		if(instance.shopMode != ShopMode.UPGRADE_MODE) return null; // Early out for other modes than upgrade
 		
@@ -1192,12 +1192,12 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Setup planks in current mode
-	public override void SetupPlanks () {
+	public virtual void SetupPlanks () {
 		StartCoroutine_Auto(SetupPlanks(ShopMode.UPGRADE_MODE));
 	}
 	
 	// Get shop item count
-	public override int GetShopItemCount() {
+	public virtual int GetShopItemCount() {
 		int itemCount;
 		switch(instance.shopMode) {
 			case ShopMode.UPGRADE_MODE:
@@ -1220,7 +1220,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Convert shop item index to purchase index
-	public override int ShopItem2PurchaseIndex(int slotIndex) {
+	public virtual int ShopItem2PurchaseIndex(int slotIndex) {
 		int purchaseIndex;
 		switch(instance.shopMode) {
 			case ShopMode.UPGRADE_MODE:
@@ -1244,7 +1244,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Setup planks
-	public override System.Collections.IEnumerator SetupPlanks(ShopMode fallbackMode) {
+	public virtual System.Collections.IEnumerator SetupPlanks(ShopMode fallbackMode) {
 		int i,j;
 		
 		UnityEngine.Transform rowRoot = root[0]; // Root path
@@ -1379,7 +1379,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	/// this coroutine every frame while planks are IN, so several copies can run. The sequence
 	/// check means only the latest one moves the planks to READY.
 	/// </summary>
-	public override System.Collections.IEnumerator UpdatePlanksIn() {
+	public virtual System.Collections.IEnumerator UpdatePlanksIn() {
 		UnityEngine.Transform planksRoot = root[0];
 
 		if(((ButtonExMgr)shopButtonMgr).GetInput() && CheckInputInDragArea() || 
@@ -1408,7 +1408,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		}
 	}
 	
-	public override void UpdatePlanks() {
+	public virtual void UpdatePlanks() {
 		// Special case: Do not update planks PURCHASING state
 		if(purchaseInProgress) return;
 		
@@ -1426,7 +1426,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Update plank in ready state
-	public override void UpdatePlanksReady() {
+	public virtual void UpdatePlanksReady() {
 		if(touchInput)
 			UpdateTouch();
 		else
@@ -1440,14 +1440,14 @@ public class Shop : UnityEngine.MonoBehaviour
 		lastMouse = ((ButtonExMgr)shopButtonMgr).GetInputPos();
 	}
 	
-	public override void UpdateWheel() {
+	public virtual void UpdateWheel() {
 	}
 
-	public override void UpdateTouch() {
+	public virtual void UpdateTouch() {
 		UpdateMouse();
 	}
 	
-	public override void UpdateMouse() {
+	public virtual void UpdateMouse() {
 		if(dragCamera)
 		{
 			UpdateMouseDrag();
@@ -1459,7 +1459,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Return true if we are inside shop drag area
-	public override bool CheckInputInDragArea()
+	public virtual bool CheckInputInDragArea()
 	{
 		if(GlobalObj.instance.currentHudCam)
 		{
@@ -1475,18 +1475,18 @@ public class Shop : UnityEngine.MonoBehaviour
 		}
 	}
 
-	public override void OnInputRelease()
+	public virtual void OnInputRelease()
 	{
 	}
 
-	public override void OnShopItemSelect(UnityEngine.GameObject go) {
+	public virtual void OnShopItemSelect(UnityEngine.GameObject go) {
 		UnityEngine.Debug.Log("OnShopItemSelect");
 	}
 	
-	public override bool GetMouseDragInput() { return UnityEngine.Input.GetMouseButton(0); }
+	public virtual bool GetMouseDragInput() { return UnityEngine.Input.GetMouseButton(0); }
 
 	// Update PC handler drag
-	public override void UpdateMouseDrag() {
+	public virtual void UpdateMouseDrag() {
 		if(disableDrag) return; // Slot processing in progress
 
 		if(GetMouseDragInput())
@@ -1509,7 +1509,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 
 	// Drag start event on shop camera
-	public override void OnStartDrag() {
+	public virtual void OnStartDrag() {
 		dragCamera = true;
 		draggedPixels = 0;
 		
@@ -1520,7 +1520,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Drag stop event on shop camera, snap shop to desired slot terminal
-	public override void OnStopDrag() {
+	public virtual void OnStopDrag() {
 		Shop shop = this;
 		shopButtonMgr.onSelectEnabled = true; // Enable button select since touch will be processed
 		dragCamera = false;
@@ -1563,7 +1563,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		meanScrollSpeed = 0;
 	}
 	
-	public override void SetTargetSlot(int newSlot) {
+	public virtual void SetTargetSlot(int newSlot) {
 		Shop shop = this;
 		newSlot = UnityEngine.Mathf.Clamp(newSlot, 0, shop.SlotCount() - 2);
 		
@@ -1591,12 +1591,12 @@ public class Shop : UnityEngine.MonoBehaviour
 		
 	}
 	
-	public override void SetDisableDrag(bool b) {
+	public virtual void SetDisableDrag(bool b) {
 		disableDrag = b;
 	}
 	
 	// Scroll shop towards newSlot within time
-	public override void Scroll2Slot (int newSlot) {
+	public virtual void Scroll2Slot (int newSlot) {
 		Shop shop = this;
 		disableDrag = true;
 		
@@ -1621,12 +1621,12 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Get the physical slot position
-	public override float GetSlotPos(int slot) {
+	public virtual float GetSlotPos(int slot) {
 		return (float)slot * rowHeight;
 	}
 	
 	// Convert pos to slot
-	public override int Pos2Slot(float pos) {
+	public virtual int Pos2Slot(float pos) {
 		Shop shop = this;
 		// Rounds to the nearest slot by adding half a row before truncating. For example, pos 7.4
 		// with rowHeight 5 gives (7.4+2.5)/5 = 1.98, so slot 1. The result is clamped to
@@ -1635,24 +1635,24 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Get current slot from plank position (modify it if required)
-	public override int GetCurrentSlot() {
+	public virtual int GetCurrentSlot() {
 		return Pos2Slot(handlerTrans.localPosition.y);
 	}
 	
 	// Tween complete
-	public override void OnTweenComplete() {
+	public virtual void OnTweenComplete() {
 		shopButtonMgr.onSelectEnabled = true;
 	}
 	
 	// Scroll complete
-	public override void OnScrollComplete() {
+	public virtual void OnScrollComplete() {
 		disableDrag = false;
 		
 		shopButtonMgr.onSelectEnabled = true;
 	}
 	
 	// Update rows - move then to desired positions
-	public override void UpdateRows() {
+	public virtual void UpdateRows() {
 		int i, j;
 		
 		// Rows move by the handler's change since the last frame, not to an absolute position.
@@ -1749,7 +1749,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Recompute row to given position
-	public override void RecomputeRow(ShopItemData rowData, int newRow) {
+	public virtual void RecomputeRow(ShopItemData rowData, int newRow) {
 		int i;
 		
 		rowData.rowIndex = newRow;
@@ -1767,7 +1767,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Set new scroll box drag pos
-	public override void UpdateDragPos(float scroll) {
+	public virtual void UpdateDragPos(float scroll) {
 		Shop shop = this;
 		if(scroll == 0) return;
 		
@@ -1805,7 +1805,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Update button active state for dragging
-	public override void UpdateButtonActiveState() {
+	public virtual void UpdateButtonActiveState() {
 		int i;
 		
 		for(i = 0; i < shopButtonMgr.buttonCount; i++)
@@ -1820,18 +1820,18 @@ public class Shop : UnityEngine.MonoBehaviour
 	}
 	
 	// Unselect button due to loss of sensibility
-	public override void UnselectButton() {
+	public virtual void UnselectButton() {
 		((ButtonExMgr)shopButtonMgr).UnselectButton();
 		disableButtonMgrUpdate = true; // Stop buttonMgr update since it will soft lock drag mechanic
 	}
 	
 	// Enable scroll
-	public override void EnableScroll(bool b) {
+	public virtual void EnableScroll(bool b) {
 		scrollEnabled = b;
 	}
 	
 	// Manual scroll via lateral scroll buttons
-	public override void Scroll(int param) {
+	public virtual void Scroll(int param) {
 		Shop shop = this;
 		if(!scrollEnabled) return;
 		
@@ -1849,7 +1849,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		}
 	}
 	
-	public override string CategoryText() {
+	public virtual string CategoryText() {
 		return LocMgr.GetText(shopModeCategoryText[(int)shopMode]);
 	}
 	
@@ -2012,11 +2012,11 @@ public class Shop : UnityEngine.MonoBehaviour
 		iTween.PunchRotation(go, new Boo.Lang.Hash() {{"z", rot}, {"name", "PunchRot"}, {"time", 0.75f}});
 	}
 
-	public override bool IsLevelSelectShop() {
+	public virtual bool IsLevelSelectShop() {
 		return shopType == ShopType.LEVEL_SELECT_SHOP;
 	}
 
 
-	public override void Main () {
+	public virtual void Main () {
 	}
 }

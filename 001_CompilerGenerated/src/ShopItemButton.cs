@@ -93,17 +93,17 @@ public class ShopItemButton : PunchOnSelectButton
 
 	private HighlightMesh buyButtonHighlight;
 
-	public override ButtonEx GetPriceButton()
+	public virtual ButtonEx GetPriceButton()
 	{
 		return priceButton;
 	}
 
-	public override void Awake()
+	public virtual void Awake()
 	{
 		trans = transform;
 	}
 
-	public override void Initialize()
+	public virtual void Initialize()
 	{
 		for (int i = 0; i < shopItemElementName.Length; i++)
 		{
@@ -132,7 +132,7 @@ public class ShopItemButton : PunchOnSelectButton
 	/// Row layout: rows 0 and 1 are blank, row 2 is the category title, and row n from 3 on shows
 	/// shop item n-3. Rows past the item count are blank.
 	/// </summary>
-	public override void SetIndex(int n)
+	public virtual void SetIndex(int n)
 	{
 		int shopItemCount = Shop.instance.GetShopItemCount();
 		param = n - 3;
@@ -304,7 +304,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void SetupBuyButtonState()
+	public virtual void SetupBuyButtonState()
 	{
 		// Negative param means the row has no item, so price and state are left untouched.
 		if (param < 0)
@@ -412,14 +412,14 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override bool SetImprovementIcon(int index)
+	public virtual bool SetImprovementIcon(int index)
 	{
 		Profile.ImprovementData improvementData = ConstData.instance.improvement[index];
 		// Returns false when there is no prefab, so callers can skip the icon punch.
 		return improvementData.shopIconPrefab != null && SetIconPrefab(improvementData.shopIconPrefab);
 	}
 
-	public override void SetProjectileIcon(int index)
+	public virtual void SetProjectileIcon(int index)
 	{
 		Profile.ImprovementData improvementData = ConstData.instance.projectile[index];
 		if (improvementData.shopIconPrefab != null)
@@ -428,7 +428,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void SetBoosterIcon(int index)
+	public virtual void SetBoosterIcon(int index)
 	{
 		Profile.BoosterData boosterData = ConstData.instance.booster[index];
 		if (boosterData.shopIconPrefab != null)
@@ -437,7 +437,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void SetGoldIcon(int index)
+	public virtual void SetGoldIcon(int index)
 	{
 		Profile.GoldData goldData = ConstData.instance.GetGoldData(index);
 		if (goldData.shopIconPrefab != null)
@@ -446,7 +446,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override bool SetIconPrefab(GameObject shopIconPrefab)
+	public virtual bool SetIconPrefab(GameObject shopIconPrefab)
 	{
 		if (shopIconPrefab != null)
 		{
@@ -462,7 +462,7 @@ public class ShopItemButton : PunchOnSelectButton
 	/// Only one icon exists at a time. The previous one is destroyed before the new one is parented
 	/// under the Icon anchor.
 	/// </summary>
-	public override void SetIcon(GameObject newIcon)
+	public virtual void SetIcon(GameObject newIcon)
 	{
 		if ((bool)currentIcon)
 		{
@@ -477,17 +477,17 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void SetText(TextType textType, string name)
+	public virtual void SetText(TextType textType, string name)
 	{
 		textData[(int)textType].SetText(name);
 	}
 
-	public override void EnableText(TextType textType, bool b)
+	public virtual void EnableText(TextType textType, bool b)
 	{
 		textData[(int)textType].EnableText(b);
 	}
 
-	public override void DisableAllTexts()
+	public virtual void DisableAllTexts()
 	{
 		for (int i = 0; i < textData.Length; i++)
 		{
@@ -500,7 +500,7 @@ public class ShopItemButton : PunchOnSelectButton
 	/// hidden. For example, level 2 and maxLevel 5 gives 2 lit, 2 empty and 2 hidden slots out of
 	/// 6.
 	/// </summary>
-	public override void SetLevel(int level, int maxLevel)
+	public virtual void SetLevel(int level, int maxLevel)
 	{
 		for (int i = 0; i < level; i++)
 		{
@@ -516,7 +516,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void SetupLevelTransform()
+	public virtual void SetupLevelTransform()
 	{
 		for (int i = 0; i < maxSlotCount; i++)
 		{
@@ -526,19 +526,19 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void SetSlot(int index, bool lit)
+	public virtual void SetSlot(int index, bool lit)
 	{
 		shopItemElementTrans[5 + 3 * index].gameObject.SetActive(true);
 		ShowElement((ShopItemElement)(6 + 3 * index), lit);
 		ShowElement((ShopItemElement)(7 + 3 * index), !lit);
 	}
 
-	public override void DisableSlot(int index)
+	public virtual void DisableSlot(int index)
 	{
 		shopItemElementTrans[5 + 3 * index].gameObject.SetActive(false);
 	}
 
-	public override void DisableLevel()
+	public virtual void DisableLevel()
 	{
 		// Indices 5 to 22 cover all six slots with their full and empty marks.
 		for (int i = 5; i <= 22; i++)
@@ -547,7 +547,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void SetState(ShopItemButtonState state)
+	public virtual void SetState(ShopItemButtonState state)
 	{
 		shopItemButtonState = state;
 		switch (state)
@@ -580,7 +580,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void HideAll()
+	public virtual void HideAll()
 	{
 		for (int i = 0; i < shopItemElementRenderer.Length; i++)
 		{
@@ -596,7 +596,7 @@ public class ShopItemButton : PunchOnSelectButton
 		EnableBuyButtonHighlight(false);
 	}
 
-	public override void EnableBuyButtonHighlight(bool b)
+	public virtual void EnableBuyButtonHighlight(bool b)
 	{
 		// The highlight is created at most once and only when a price button exists. Repeated
 		// calls to enable or disable it do nothing extra.
@@ -614,7 +614,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void EnableBuyButton(bool b)
+	public virtual void EnableBuyButton(bool b)
 	{
 		EnableBuyButtonHighlight(b);
 		if (priceButton != null)
@@ -628,7 +628,7 @@ public class ShopItemButton : PunchOnSelectButton
 		shopItemElementRenderer[3].material.SetFloat("_Saturation", value);
 	}
 
-	public override void ShowElement(ShopItemElement elem, bool b)
+	public virtual void ShowElement(ShopItemElement elem, bool b)
 	{
 		if ((bool)shopItemElementRenderer[(int)elem])
 		{
@@ -636,7 +636,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void PunchIcon()
+	public virtual void PunchIcon()
 	{
 		if (currentIcon != null)
 		{
@@ -652,12 +652,12 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void PunchIconRotScale()
+	public virtual void PunchIconRotScale()
 	{
 		Shop.PunchRotScale(currentIcon);
 	}
 
-	public override void PunchPriceButton()
+	public virtual void PunchPriceButton()
 	{
 		GameObject gameObject = priceButton.gameObject;
 		if (gameObject == null)
@@ -674,7 +674,7 @@ public class ShopItemButton : PunchOnSelectButton
 		// The punch starts from a fixed scale rather than whatever scale the previous tween left.
 		gameObject.transform.localScale = new Vector3(-1f, 1f, 1f);
 		GameObject gameObject2 = gameObject;
-		Hashtable hashtable = new Hash();
+		Hashtable hashtable = new Boo.Lang.Hash();
 		hashtable.Add("x", vector.x);
 		hashtable.Add("y", vector.x);
 		hashtable.Add("name", "PunchScale");
@@ -682,7 +682,7 @@ public class ShopItemButton : PunchOnSelectButton
 		iTween.PunchScale(gameObject2, hashtable);
 	}
 
-	public override void OnBuy(int buttonIndex)
+	public virtual void OnBuy(int buttonIndex)
 	{
 		PunchPriceButton();
 		Profile currentProfile = SaveData.instance.CurrentProfile();
@@ -760,7 +760,7 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 	}
 
-	public override void SetupGoldBuyButton(int buttonIndex)
+	public virtual void SetupGoldBuyButton(int buttonIndex)
 	{
 		Profile.GoldData goldData = ConstData.instance.GetGoldData(buttonIndex);
 		if (IAP.instance.Ready())

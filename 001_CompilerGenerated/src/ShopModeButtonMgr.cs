@@ -13,7 +13,7 @@ public class ShopModeButtonMgr : ButtonExMgr
 		buttonPressEnabled = true;
 	}
  
-	public override void Init (Shop _shop)
+	public virtual void Init (Shop _shop)
 	{
 		shop = _shop as Shop;
 		return;

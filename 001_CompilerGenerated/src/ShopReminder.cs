@@ -13,7 +13,7 @@ public class ShopReminder : HudTutorial
 	/// Every wait below is followed by a level-end check, and every exit path destroys this object,
 	/// so the hint never outlives the level-end screen.
 	/// </summary>
-	public override IEnumerator DoTutorial()
+	public virtual IEnumerator DoTutorial()
     {
         // Exit if we failed to be at level end.
         if (!GlobalObj.instance.OnLevelEndScreen()

@@ -67,11 +67,11 @@ public class ShopShortcutButton : ButtonEx {
 		currentItemCount = -1;
 	}
 
-	public override void Awake() {
+	public virtual void Awake() {
 		trans = transform;
 	}
 	
-	public override void Initialize (ButtonExMgr mgr, string _buttonTag) {
+	public virtual void Initialize (ButtonExMgr mgr, string _buttonTag) {
 		SetButtonMgr(mgr);
 		buttonTag = _buttonTag;
 		
@@ -88,7 +88,7 @@ public class ShopShortcutButton : ButtonEx {
 		InitText();
 	}
 	
-	public override void InitText() {
+	public virtual void InitText() {
 		for(int i = 0; i < (int)ShopShortcutTextType.COUNT; ++i) {
 			Transform t = trans.Find(shopShortcutElementName[(int)textTypeElement[i]]);
 			if(t != null)
@@ -98,17 +98,17 @@ public class ShopShortcutButton : ButtonEx {
 		UpdateTexts();
 	}
 	
-	public override void UpdateTexts() {
+	public virtual void UpdateTexts() {
 		UpdateTexts(false);
 	}
 	
-	public override void UpdateTexts(bool punch) {
+	public virtual void UpdateTexts(bool punch) {
 		UpdateMoneyCounter(punch);
 		
 		UpdateShopItemCounter(punch);
 	}
 	
-	public override void UpdateMoneyCounter(bool punch) {
+	public virtual void UpdateMoneyCounter(bool punch) {
 		// The text changes, and the punch plays, only when coins differ from the last value shown.
 		if( textData[0] != null ) {
 			Profile profile = SaveData.instance.CurrentProfile();
@@ -125,7 +125,7 @@ public class ShopShortcutButton : ButtonEx {
 		}
 	}
 	
-	public override void UpdateShopItemCounter(bool punch) {
+	public virtual void UpdateShopItemCounter(bool punch) {
 		int count = 0;
 		count = Shop.CheckBuyableItems();
 		if(count != currentItemCount ) {
@@ -148,7 +148,7 @@ public class ShopShortcutButton : ButtonEx {
 		}
 	}
 	
-	public override void ShowHighlight(bool b) {
+	public virtual void ShowHighlight(bool b) {
 		// At most one highlight exists. Showing again while one is present does nothing.
 		if(b && highlight == null)
 			highlight = GlobalObj.instance.HighlightGO(gameObject);	
@@ -159,21 +159,21 @@ public class ShopShortcutButton : ButtonEx {
 		}
 	}
 	
-	public override void ForceHighlight() {
+	public virtual void ForceHighlight() {
 		if(highlight != null)
 			GlobalObj.instance.ForceHighlight(highlight);
 	}
 
-	public override void Show(bool b) {
+	public virtual void Show(bool b) {
 		if( b ) StartShowIn();
 		else StartShowOut();
 	}
 
-	public override bool ShowEnabled() {
+	public virtual bool ShowEnabled() {
 		return true;
 	}
 
-	public override void StartShowIn() {
+	public virtual void StartShowIn() {
 		if(ShowEnabled()) {
 			
 			if(showState != ShowState.SHOW_IN) {
@@ -198,7 +198,7 @@ public class ShopShortcutButton : ButtonEx {
 	}
 	
 	// hack
-	public override IEnumerator DoShowIn() {
+	public virtual IEnumerator DoShowIn() {
 		gameObject.SetActive(true);
 		iTween.Stop(gameObject);
 		iTween.ScaleTo(gameObject, new Hashtable(){ {"x", 1}, {"y", 1}, {"z", 1}, {"easeType", "spring"}, {"time", showTime}, {"ignoretimescale", true} });
@@ -210,7 +210,7 @@ public class ShopShortcutButton : ButtonEx {
 			buttonActive = true;
 	}
 
-	public override void StartShowOut() {
+	public virtual void StartShowOut() {
 		if(showState != ShowState.SHOW_OUT) {
 			showState = ShowState.SHOW_OUT;
 			
@@ -223,7 +223,7 @@ public class ShopShortcutButton : ButtonEx {
 		}
 	}
 
-	public override IEnumerator DoShowOut () {
+	public virtual IEnumerator DoShowOut () {
 		gameObject.SetActive(true);
 		iTween.Stop(gameObject);
 		iTween.ScaleTo(gameObject, new Hashtable(){ {"x", 0}, {"y", 0}, {"z", 0}, {"easeType", "easeInBack"}, {"time", showTime}, {"ignoretimescale", true} });
@@ -234,14 +234,14 @@ public class ShopShortcutButton : ButtonEx {
 			gameObject.SetActive(false);
 	}
 
-	public override void ForceHide() {
+	public virtual void ForceHide() {
 		// No tween and showState is unchanged, so a following StartShowIn is ignored while the
 		// state is still SHOW_IN.
 		transform.localScale = Vector3.zero;
 		gameObject.SetActive(false);
 	}
 
-	public override bool IsReady() {
+	public virtual bool IsReady() {
 		return buttonActive;
 	}
 }

@@ -9,7 +9,7 @@ public class ShopTutorial : HudTutorial
 		StartCoroutine(this.DoTutorial());
 	}
 
-	public override IEnumerator DoTutorial()
+	public virtual IEnumerator DoTutorial()
 	{
 		if (Shop.ShowShopTut())
 		{

@@ -60,7 +60,7 @@ public class SiegeChallenge : ChallengeScene
         StartCoroutine(DoCheckChallengeSuceeded());
     }
 
-    public override IEnumerator DoCheckChallengeSuceeded()
+    public virtual IEnumerator DoCheckChallengeSuceeded()
     {
         // Without a Vehicle on an object named Tower the level ends at once as a loss.
         GameObject towerGO = GameObject.Find("Tower");

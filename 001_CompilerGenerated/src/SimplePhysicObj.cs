@@ -26,19 +26,19 @@ public override void Clear()
 	ClearSimplePhysicObj();
 }
 
-public override void ClearSimplePhysicObj()
+public virtual void ClearSimplePhysicObj()
 {
 	velocity = new Vector3(0, 0, 0);
 	physicsEnabled = false;
 }
 
-public override void UpdateGravity()
+public virtual void UpdateGravity()
 {
 	UpdateGravity(Time.smoothDeltaTime);
 }
 
 // returns false if finished falling (land on floor) when checkFloorCol==true
-public override bool UpdateGravity(float timeDelta)
+public virtual bool UpdateGravity(float timeDelta)
 {
 	// Gravity is applied to velocity before the move, so this frame's step already includes this
 	// frame's fall.
@@ -74,19 +74,19 @@ public override bool UpdateGravity(float timeDelta)
 	return true;
 }
 
-public override void UpdateAngularVelocity()
+public virtual void UpdateAngularVelocity()
 {
 	UpdateAngularVelocity(Time.smoothDeltaTime);
 }
 
-public override void UpdateAngularVelocity(float timeDelta)
+public virtual void UpdateAngularVelocity(float timeDelta)
 {
 	// Skips Rotate when there is no spin, saving a transform update on still objects.
 	if (angularVelocity.x != 0 || angularVelocity.y != 0 || angularVelocity.z != 0)
 	    trans.Rotate(angularVelocity * timeDelta);
 }
 
-public override void UpdatePhysics()
+public virtual void UpdatePhysics()
 {
 	if(physicsEnabled)
 	{

@@ -16,7 +16,7 @@ public class Soldier : MovingObject
 	/// <summary>
 	/// Starts the talk animation.
 	/// </summary>
-	public override void StartTalk()
+	public virtual void StartTalk()
 	{
         // We're talking now!
         talking = true;
@@ -28,14 +28,14 @@ public class Soldier : MovingObject
     /// <summary>
     /// Ends the talk animation.
     /// </summary>
-    public override void EndTalk()
+    public virtual void EndTalk()
     {
         // Only the flag is cleared; this method makes no animation call.
         if (talking)
             talking = false;
     }
 
-    public override UnityEngine.Color GetTalkColor()
+    public virtual UnityEngine.Color GetTalkColor()
     {
         return UnityEngine.Color.white;
     }
@@ -43,7 +43,7 @@ public class Soldier : MovingObject
     /// <summary>
     /// Every soldier reports the same speech sound; a subclass overrides this to use another.
     /// </summary>
-    public override SoundType GetSpeechType()
+    public virtual SoundType GetSpeechType()
     {
         return SoundType.SOLDIER_SPEECH_01;
     }

@@ -92,7 +92,7 @@ public class SoldierTutorialScene : TutorialScene
         base.OnSceneDestroy();
     }
 
-    public override void Assault01Start()
+    public virtual void Assault01Start()
     {
         // The value 26 is stored before starting, so any later Assault01Start in this session
         // takes the else branch and the intro plays once.
@@ -108,7 +108,7 @@ public class SoldierTutorialScene : TutorialScene
         }
     }
 
-    public override void CreateIntroTut()
+    public virtual void CreateIntroTut()
     {
         if (introTut == null)
         {
@@ -136,7 +136,7 @@ public class SoldierTutorialScene : TutorialScene
         }
     }
 
-    public override void RequestDestroyIntroTut()
+    public virtual void RequestDestroyIntroTut()
     {
         RequestDestroyIntroTut(0.5f);
     }
@@ -145,7 +145,7 @@ public class SoldierTutorialScene : TutorialScene
     /// The reference is kept, so CreateIntroTut will not make another until a Do... method clears
     /// it.
     /// </summary>
-    public override void RequestDestroyIntroTut(float delay)
+    public virtual void RequestDestroyIntroTut(float delay)
     {
         if (introTut)
             StartCoroutine(introTut.HideAndDestroy(delay, 3.5f));
@@ -154,7 +154,7 @@ public class SoldierTutorialScene : TutorialScene
     /// <summary>
     /// Clears the reference so the next lesson builds a fresh tutorial object.
     /// </summary>
-    public override void DoDestroyIntroTut()
+    public virtual void DoDestroyIntroTut()
     {
         if (introTut)
         {
@@ -167,7 +167,7 @@ public class SoldierTutorialScene : TutorialScene
     /// Hides only the princess, with no delay. The object is left in place and the reference is
     /// dropped.
     /// </summary>
-    public override void DoDestroyIntroTutNow()
+    public virtual void DoDestroyIntroTutNow()
     {
         if (introTut)
         {
@@ -176,7 +176,7 @@ public class SoldierTutorialScene : TutorialScene
         }
     }
 
-    public override IEnumerator DelayedPanic()
+    public virtual IEnumerator DelayedPanic()
     {
         yield return new WaitForSeconds(4.5f);
         if (assaultState != AssaultState.INTRO)
@@ -185,7 +185,7 @@ public class SoldierTutorialScene : TutorialScene
         PrincessPanic();
     }
 
-    public override void PrincessPanic()
+    public virtual void PrincessPanic()
     {
         if (!princessPanic)
         {
@@ -194,7 +194,7 @@ public class SoldierTutorialScene : TutorialScene
         }
     }
 
-    public override IEnumerator Assault01StartIntro()
+    public virtual IEnumerator Assault01StartIntro()
     {
         camInitPos = InputMgr.instance.currentCam.transform.position;
         // Every step below rechecks assaultState after yielding. A skip changes the state or stops
@@ -381,7 +381,7 @@ public class SoldierTutorialScene : TutorialScene
         StartCoroutine(StartAssault01());
     }
 
-    public override void OnAssault01IntroSkip()
+    public virtual void OnAssault01IntroSkip()
     {
         // This stops the intro sequence and any pending DelayedPanic before the scene is put
         // straight into play.
@@ -414,7 +414,7 @@ public class SoldierTutorialScene : TutorialScene
         StartCoroutine(StartAssault01());
     }
 
-    public override IEnumerator StartAssault01()
+    public virtual IEnumerator StartAssault01()
     {
         SetProgressBarMaxProgressBarDelta(0.01f);
 
@@ -636,7 +636,7 @@ public class SoldierTutorialScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override IEnumerator CheckArrowTutorial()
+    public virtual IEnumerator CheckArrowTutorial()
     {
         int arrowInitHitCount = SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.ARROWHIT);
 
@@ -661,7 +661,7 @@ public class SoldierTutorialScene : TutorialScene
         }
     }
 
-    public override IEnumerator OnArrowTut()
+    public virtual IEnumerator OnArrowTut()
     {
         int arrowInitHitCount = SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.ARROWHIT);
 
@@ -774,7 +774,7 @@ public class SoldierTutorialScene : TutorialScene
         GlobalObj.instance.HideInGameMsg();
     }
 
-    public override IEnumerator CheckSlingshotTutorial()
+    public virtual IEnumerator CheckSlingshotTutorial()
     {
         while (true)
         {
@@ -789,7 +789,7 @@ public class SoldierTutorialScene : TutorialScene
         }
     }
 
-    public override bool VikingWait(object obj, object data)
+    public virtual bool VikingWait(object obj, object data)
     {
         Viking v = obj as Viking;
         if (v && v.IsAlive())
@@ -797,7 +797,7 @@ public class SoldierTutorialScene : TutorialScene
         return false;
     }
 
-    public override bool VikingRun(object obj, object data)
+    public virtual bool VikingRun(object obj, object data)
     {
         Viking v = obj as Viking;
         if (v && v.IsAlive())
@@ -805,7 +805,7 @@ public class SoldierTutorialScene : TutorialScene
         return false;
     }
 
-    public override IEnumerator CheckForSlingshotGrab()
+    public virtual IEnumerator CheckForSlingshotGrab()
     {
         // Touching a slingshot handle during the lesson is taken as a skip.
         while (assaultState == AssaultState.INTRO)
@@ -826,13 +826,13 @@ public class SoldierTutorialScene : TutorialScene
         }
     }
 
-    public override IEnumerator WaitForBooster()
+    public virtual IEnumerator WaitForBooster()
     {
         while (GlobalObj.instance.boosterMgr && GlobalObj.instance.boosterMgr.GetBoosterInProgress())
             yield return null;
     }
 
-    public override IEnumerator OnSlingshotTut()
+    public virtual IEnumerator OnSlingshotTut()
     {
         GlobalObj.instance.MusicFadeTo(0.33f, 0.5f);
 
@@ -1067,7 +1067,7 @@ public class SoldierTutorialScene : TutorialScene
     /// <summary>
     /// The panoramic aspect uses a camera 4 units further left on x.
     /// </summary>
-    public override void SetSlingTutFinalCam()
+    public virtual void SetSlingTutFinalCam()
     {
         if (GlobalObj.instance.GetPanoramicAspect())
             InputMgr.instance.SetIntroFinalCam(new CustomCamData("Tut_01_Cam",
@@ -1077,7 +1077,7 @@ public class SoldierTutorialScene : TutorialScene
                 new Vector3(28.40835f, 6.035428f, -97.19102f), new Vector3(355.0f, 0.0f, 0.0f)));
     }
 
-    public override void OnRecordPlayback()
+    public virtual void OnRecordPlayback()
     {
         float crushDelay = 1.2666667f;
         // OnCrush runs after the same delay used for the speed above, so the rock and the Viking
@@ -1087,13 +1087,13 @@ public class SoldierTutorialScene : TutorialScene
             slingTutViking.lockedMovingSpeed = (21.2f - slingTutViking.trans.position.x) / crushDelay;
     }
 
-    public override void OnCrush()
+    public virtual void OnCrush()
     {
         if (rock != null && slingTutViking != null)
             slingTutViking.Crush(rock, new Vector3(-10.0f, -10.0f, 0.0f));
     }
 
-    public override void SlingshotTutSkip()
+    public virtual void SlingshotTutSkip()
     {
         SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.SLINGSHOT, true);
         GlobalObj.instance.MusicFadeTo(1f, 0.5f);
@@ -1142,7 +1142,7 @@ public class SoldierTutorialScene : TutorialScene
         SetSlingTutFinalCam();
     }
 
-    public override IEnumerator CheckRunnerTutorial()
+    public virtual IEnumerator CheckRunnerTutorial()
     {
         while (true)
         {
@@ -1160,7 +1160,7 @@ public class SoldierTutorialScene : TutorialScene
     /// <summary>
     /// Tapping a coin or a runner during the runner lesson is taken as a skip.
     /// </summary>
-    public override IEnumerator CheckForCoinPush()
+    public virtual IEnumerator CheckForCoinPush()
     {
         while (assaultState == AssaultState.INTRO)
         {
@@ -1184,7 +1184,7 @@ public class SoldierTutorialScene : TutorialScene
                 // The ray must reach from the camera to the z = 0 plane plus a 100-unit margin.
                 // For example, a camera at z = -92 gives a length of 192.
                 float rayLength = (-InputMgr.instance.currentCam.transform.position.z) + 100;
-                if (ColSphereMgr.instance.colLayer[(int)ColSphereMgr.SphereColLayer.RUNNER].Raycast(ray, sphereHit, rayLength, ConstData.instance.handleRaycastRadius))
+                if (ColSphereMgr.instance.colLayer[(int)ColSphereMgr.ColLayer.HANDLER_LAYER].Raycast(ray, sphereHit, rayLength, ConstData.instance.handleRaycastRadius))
                 {
                     Runner runner = sphereHit.obj as Runner;
                     // A runner counts only if it accepts the touch.
@@ -1200,7 +1200,7 @@ public class SoldierTutorialScene : TutorialScene
         }
     }
 
-    public override IEnumerator OnRunnerTut(Coin coin)
+    public virtual IEnumerator OnRunnerTut(Coin coin)
     {
         if (GlobalObj.instance.boosterMgr)
             yield return StartCoroutine(WaitForBooster());
@@ -1402,7 +1402,7 @@ public class SoldierTutorialScene : TutorialScene
         assaultState = AssaultState.RUN;
     }
 
-    public override void RunnerTutSkip()
+    public virtual void RunnerTutSkip()
     {
         // The true flag records the lesson as skipped, as opposed to the false passed when it is
         // finished.
@@ -1434,7 +1434,7 @@ public class SoldierTutorialScene : TutorialScene
     /// <summary>
     /// Archers are spawned again when a bucket obstacle is released.
     /// </summary>
-    public override void OnBucketObstacleRelease()
+    public virtual void OnBucketObstacleRelease()
     {
         SpawnArchers();
     }

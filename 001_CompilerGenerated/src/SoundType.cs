@@ -151,5 +151,16 @@ public enum SoundType
 	/// <summary>
 	/// SOUND_COUNT stays last, so it equals the number of sounds and can size a per-sound array.
 	/// </summary>
-	SOUND_COUNT
+	SOUND_COUNT,
+	/// <summary>
+	/// Other names the files use for the sounds above.
+	/// </summary>
+	COMBO_MELODY_FIRST = COMBO_01,
+	PROGRESS_BAR_LEVELUP0 = STAR_01,
+	BOX_OPENING = VIK_GIFT_GOOD,
+	WARBOX_OPENING = VIK_GIFT_BAD,
+	BUTTON_PRESS_REGULAR = MENU_PUSH,
+	BUTTON_RELEASE_REGULAR = MENU_RELEASE,
+	BUTTON_PRESS_BIG = BIG_BUTTON_PUSH,
+	BUTTON_RELEASE_BIG = BIG_BUTTON_RELEASE
 }

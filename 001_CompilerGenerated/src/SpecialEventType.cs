@@ -38,5 +38,7 @@ public enum SpecialEventType
 	/// <summary>
 	/// COUNT is 19, the number of events before it.
 	/// </summary>
-	COUNT
+	COUNT,
+	// The first hoop event, as HoopChallenge names it.
+	BLOCK = HOOP
 }

@@ -12,4 +12,7 @@ public class SphereRayHit
     public UnityEngine.Vector3 point;
     public UnityEngine.Transform transform;
     public ColObject obj;
+
+    public delegate bool RayHitCallback(SphereRayHit hit);
+    public delegate bool ForEachCallback(ColSphereMgr.Sphere sphere);
 }

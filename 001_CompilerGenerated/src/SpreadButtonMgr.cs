@@ -29,34 +29,34 @@ public class SpreadButtonMgr : ButtonExMgr {
 		spreadState = SpreadState.SPREAD_NONE;
 	}
 	
-	public override void Start () {
+	public virtual void Start () {
 	
 	}
 		
-	public override void StartSpreadIn() {
+	public virtual void StartSpreadIn() {
 		if(spreadState != SpreadState.SPREAD_IN)
 			spreadState = SpreadState.SPREAD_IN;
 	}
 	
-	public override void OnStartSpreadIn() {
+	public virtual void OnStartSpreadIn() {
 		
 	}
 
-	public override void StartSpreadOut() {
+	public virtual void StartSpreadOut() {
 		if(spreadState != SpreadState.SPREAD_OUT)
 			spreadState = SpreadState.SPREAD_OUT;
 	}
 	
-	public override void OnStartSpreadOut() {
+	public virtual void OnStartSpreadOut() {
 
 	}
 	
-	public override void StartSpreadReady () {
+	public virtual void StartSpreadReady () {
 		if(spreadState != SpreadState.SPREAD_READY)
 			spreadState = SpreadState.SPREAD_READY;
 	}
 
-	public override void StartSpreadNone () {
+	public virtual void StartSpreadNone () {
 		if(spreadState != SpreadState.SPREAD_NONE)
 			spreadState = SpreadState.SPREAD_NONE;
 	}
@@ -67,7 +67,7 @@ public class SpreadButtonMgr : ButtonExMgr {
 		UpdateSpreadState();
 	}
 	
-	public override void UpdateSpreadState() {
+	public virtual void UpdateSpreadState() {
 		CheckSpreadIn();
 	}
 	
@@ -75,7 +75,7 @@ public class SpreadButtonMgr : ButtonExMgr {
 	/// Reports a tap only on release. A press records whether it hit, and true comes on the first
 	/// frame the input is up after a hit press.
 	/// </summary>
-	public override bool CheckToggle() {
+	public virtual bool CheckToggle() {
 		if(GetInput()) {
 			if(!collider) { pressed = true; return false; } // assume no collider ? true
 			
@@ -97,7 +97,7 @@ public class SpreadButtonMgr : ButtonExMgr {
 		return false;
 	}
 	
-	public override bool GetSpreadOutInput() {
+	public virtual bool GetSpreadOutInput() {
 		if(disabledSpread)
 			return false;
 		
@@ -113,7 +113,7 @@ public class SpreadButtonMgr : ButtonExMgr {
 		return false;
 	}
 	
-	public override bool GetSpreadInInput() {
+	public virtual bool GetSpreadInInput() {
 		if(toggle) {
 			// The back button also spreads in, and is processed here.
 			if(GlobalObj.instance.BackButtonPressed()) {
@@ -127,7 +127,7 @@ public class SpreadButtonMgr : ButtonExMgr {
 		}
 	}
 	
-	public override void CheckSpreadIn() {
+	public virtual void CheckSpreadIn() {
 		switch(spreadState) {
 		case SpreadState.SPREAD_OUT: case SpreadState.SPREAD_READY:
 			if( GetSpreadInInput() )
@@ -147,11 +147,11 @@ public class SpreadButtonMgr : ButtonExMgr {
 	/// <summary>
 	/// The spread buttons are destroyed with the root when this manager goes away.
 	/// </summary>
-	public override void OnDestroy () {
+	public virtual void OnDestroy () {
 		ClearSpreadButtonRoot();
 	}
 	
-	public override void ClearSpreadButtonRoot() {
+	public virtual void ClearSpreadButtonRoot() {
 		if(spreadButtonRoot != null) {
 			DestroyButtons();
 			Destroy(spreadButtonRoot);
@@ -159,7 +159,7 @@ public class SpreadButtonMgr : ButtonExMgr {
 		}
 	}
 	
-	public override void InitSpreadButtonRoot() {
+	public virtual void InitSpreadButtonRoot() {
 		if(spreadButtonRoot == null) {
 			spreadButtonRoot = new GameObject();
 			spreadButtonRoot.name = "SpreadButtonRoot";

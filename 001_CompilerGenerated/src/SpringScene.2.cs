@@ -6,7 +6,7 @@ using Random = UnityEngine.Random;
 
 public partial class SpringScene : TutorialScene
 {
-  	public override IEnumerator Assault17() 
+  	public virtual IEnumerator Assault17() 
   	{
 		// Passed as an int vehicle count multiplier, so any fraction is dropped; 1.5f would still
 		// give 1.
@@ -76,10 +76,10 @@ public partial class SpringScene : TutorialScene
   		SetProgressBarTime( waveData.TimeEstimation(), 1f );
   		WaveSpawner.instance.SpawnWarriorWave(waveData);
 
-  		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+  		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault18() 
+  	public virtual IEnumerator Assault18() 
   	{
 		float mult = 1f;
   		
@@ -156,7 +156,7 @@ public partial class SpringScene : TutorialScene
   		SetProgressBarTime( wave.TimeEstimation(), 1f );
   		WaveSpawner.instance.SpawnWarriorWave(wave);
   		
-  		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+  		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
   	/// <summary>
@@ -164,7 +164,7 @@ public partial class SpringScene : TutorialScene
   	/// marks the final wave immediately; the level length comes only from the 65-second spawn
   	/// windows.
   	/// </summary>
-  	public override void Assault19() 
+  	public virtual void Assault19() 
   	{
   		SetWindDataList(
   			new WindData[]
@@ -220,10 +220,10 @@ public partial class SpringScene : TutorialScene
   		);
   		
   		SetProgressBarTime(myRemTime, 1f);
-		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault20() 
+  	public virtual IEnumerator Assault20() 
   	{
   		DefRockSetup();
   		
@@ -255,10 +255,10 @@ public partial class SpringScene : TutorialScene
   		// its end shortly before the third wave.
   		SetProgressBarTime(53f);
 
-  		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+  		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault21() 
+  	public virtual IEnumerator Assault21() 
   	{
 		// Set before anything spawns because this assault has no single spawn window to derive the
 		// bar from; the 80 seconds roughly covers the timed steps below.
@@ -344,10 +344,10 @@ public partial class SpringScene : TutorialScene
 			)	
 		);
   		
- 		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+ 		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault22() 
+  	public virtual IEnumerator Assault22() 
   	{
   		DefRockSetup();
   		
@@ -390,10 +390,10 @@ public partial class SpringScene : TutorialScene
   		VikingSpawnPoint.instance.SetupPrefabsEx(prefabData);
   		VikingSpawnPoint.instance.SetProgressBarTimeEx(prefabData);
 
- 		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+ 		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault23() 
+  	public virtual IEnumerator Assault23() 
   	{
   		GameObject goalGO = GameObject.Find("Goal_Vikings_Obstacle");
   		GoalObstacle goal = null;
@@ -446,10 +446,10 @@ public partial class SpringScene : TutorialScene
 		// Two-argument form with a zero limit, as in Assault17, unlike the single-argument waits
 		// in the other goal assaults.
 		yield return StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(0,0));
- 		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+ 		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault24() 
+  	public virtual IEnumerator Assault24() 
   	{
   		GameObject goalGO = GameObject.Find("Goal_Vikings_Obstacle");
   		GoalObstacle goal = null;
@@ -494,10 +494,10 @@ public partial class SpringScene : TutorialScene
 			goal.MatchEnd();
 		yield return StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(0));
 
- 		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+ 		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault25() 
+  	public virtual IEnumerator Assault25() 
   	{
   		DefRockSetup();
 
@@ -589,10 +589,10 @@ public partial class SpringScene : TutorialScene
   		SetProgressBarTime(1f, 1f);
   		yield return StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(1f,0));
 
- 		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+ 		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault26() 
+  	public virtual IEnumerator Assault26() 
   	{
   		VikingSpawnPoint.instance.SetType2Reward(VikingSpawnPoint.VikingType.LARGE_VIKING, PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_SILVER);
   		SetRockDataList
@@ -635,10 +635,10 @@ public partial class SpringScene : TutorialScene
 			}
 		);
 
- 		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+ 		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault27()
+  	public virtual IEnumerator Assault27()
   	{
   		// Standard rocks are forced at the start while the timed wind sequence plays.
   		StartCoroutine_Auto(ForceStandardRocks(true, 3));
@@ -692,10 +692,10 @@ public partial class SpringScene : TutorialScene
 		yield return StartCoroutine_Auto(VikingSpawnPoint.instance.WaitForVehicleCount(0));
 		VikingSpawnPoint.instance.DisableAllPrefabs();
   		
- 		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+ 		assaultState = AssaultState.FINAL_WAVE;
   	}
   	
-  	public override IEnumerator Assault28() 
+  	public virtual IEnumerator Assault28() 
   	{	  		
   		InitTransientStats();
   		SetRockDataList(
@@ -732,6 +732,6 @@ public partial class SpringScene : TutorialScene
 		// window, so spawning carries on after that point.
 		yield return new WaitForSeconds(5);
 
- 		assaultState = TutorialScene.AssaultState.FINAL_WAVE;
+ 		assaultState = AssaultState.FINAL_WAVE;
   	}
 }

@@ -9,15 +9,15 @@ using Random = UnityEngine.Random;
 
 public partial class SpringScene : TutorialScene
 {
-    public override IEnumerator Assault29()
+    public virtual IEnumerator Assault29()
     {
         // DEFENSE #1 //
         DefRockSetup();
 
         SetWindDataList(new WindData[] {
-                new WindData( WindManager.WindType.TO_FORTRESS_SOFT,    8f, 12f ),
-                new WindData( WindManager.WindType.TO_FORTRESS_STRONG,  4f,  8f ),
-                new WindData( WindManager.WindType.FROM_FORTRESS_STRONG,4f,  8f )
+                new WindData( WindType.TO_FORTRESS_SOFT,    8f, 12f ),
+                new WindData( WindType.TO_FORTRESS_STRONG,  4f,  8f ),
+                new WindData( WindType.FROM_FORTRESS_STRONG,4f,  8f )
             }, ListChangeMode.RANDOM_FROM_LIST);
 
         StartCoroutine( VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(Random.Range(3f, 4f), new Box.Reward[] { Box.Reward.SILVER_COIN }, ComputeBoxCarrierSpeedMult()) );
@@ -63,14 +63,14 @@ public partial class SpringScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
     
-    public override IEnumerator Assault30()
+    public virtual IEnumerator Assault30()
     {
         // DEFENSE #1 //
         DefRockSetup();
 
-        SetWindDataList(new WindData[] {new WindData(WindManager.WindType.TO_FORTRESS_SOFT,     8f, 12f ),
-                                        new WindData(WindManager.WindType.TO_FORTRESS_STRONG,   4f,  8f ),
-                                        new WindData(WindManager.WindType.FROM_FORTRESS_STRONG, 4f,  8f )}, ListChangeMode.RANDOM_FROM_LIST);
+        SetWindDataList(new WindData[] {new WindData(WindType.TO_FORTRESS_SOFT,     8f, 12f ),
+                                        new WindData(WindType.TO_FORTRESS_STRONG,   4f,  8f ),
+                                        new WindData(WindType.FROM_FORTRESS_STRONG, 4f,  8f )}, ListChangeMode.RANDOM_FROM_LIST);
         float remainingTime = 25f;
 
         // The carrier delay equals the roster time, so the carrier appears just as the 25-second
@@ -130,7 +130,7 @@ public partial class SpringScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override IEnumerator Assault31() 
+    public virtual IEnumerator Assault31() 
     { 
         // DEFENSE #1 //
         InitTransientStats();
@@ -139,8 +139,8 @@ public partial class SpringScene : TutorialScene
         // setup has been applied.
         ReplaceRockData(Rock.RockType.ROLLING_ROCK, Rock.RockType.STANDARD_ROCK );
 
-        SetWindDataList(new WindData[] { new WindData(WindManager.WindType.SOFT_BREEZE ,3f, 4f  ),
-                                         new WindData(WindManager.WindType.FROM_FORTRESS_SOFT, 8f, 12f ) }, ListChangeMode.RANDOM_FROM_LIST);
+        SetWindDataList(new WindData[] { new WindData(WindType.SOFT_BREEZE ,3f, 4f  ),
+                                         new WindData(WindType.FROM_FORTRESS_SOFT, 8f, 12f ) }, ListChangeMode.RANDOM_FROM_LIST);
         float remainingTime = 30f;
 
         // With two integers Random.Range uses its int overload, whose upper bound is exclusive, so
@@ -177,7 +177,7 @@ public partial class SpringScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     } 
 
-    public override    IEnumerator Assault32()
+    public virtual    IEnumerator Assault32()
     {
         // DEFENSE #1 //
         DefRockSetup();
@@ -237,7 +237,7 @@ public partial class SpringScene : TutorialScene
     }
 
     /** 33 */
-    public override    IEnumerator Assault33()
+    public virtual    IEnumerator Assault33()
     {
         // DEFENSE #1 //
         DefRockSetup(false);
@@ -264,7 +264,7 @@ public partial class SpringScene : TutorialScene
     }
 
     /** 34 */
-    public override    IEnumerator Assault34()
+    public virtual    IEnumerator Assault34()
     {
         DefRockSetup(false);
 
@@ -279,18 +279,18 @@ public partial class SpringScene : TutorialScene
 
         // The value set here is never used, because every switch branch, including default,
         // overwrites it.
-        WindManager.WindType favourableWind = new WindManager.WindType();
+        WindType favourableWind = new WindType();
         switch( improvLevel )
         {
-        case 0: favourableWind = WindManager.WindType.FROM_FORTRESS_HURICANE;	break;
-        case 1: favourableWind = WindManager.WindType.FROM_FORTRESS_STRONG;		break;
-        default: favourableWind = WindManager.WindType.SOFT_BREEZE;				break;
+        case 0: favourableWind = WindType.FROM_FORTRESS_HURICANE;	break;
+        case 1: favourableWind = WindType.FROM_FORTRESS_STRONG;		break;
+        default: favourableWind = WindType.SOFT_BREEZE;				break;
         }
         
         // In SEQUENCE mode the entries play in order. The favourable wind has equal minimum and
         // maximum, so it lasts a fixed 8 seconds after the 8 to 12 second inward gust.
         SetWindDataList(     new WindData[] {
-                    new WindData( WindManager.WindType.TO_FORTRESS_SOFT,    8f, 12f ),
+                    new WindData( WindType.TO_FORTRESS_SOFT,    8f, 12f ),
                     new WindData( favourableWind,							8f, 8f )    }, ListChangeMode.SEQUENCE);
 
         float remainingTime = 75f;
@@ -312,20 +312,20 @@ public partial class SpringScene : TutorialScene
     }
 
     /** 35 */
-    public override    IEnumerator Assault35()
+    public virtual    IEnumerator Assault35()
     {
         DefRockSetup(false);
 
         // The last entry's 9999-second span holds that soft outward wind for the rest of the level
         // once the scripted sequence has played through.
         SetWindDataList(new WindData[] {
-                new WindData(WindManager.WindType.TO_FORTRESS_HURICANE,    12f,12f ),
-                new WindData(WindManager.WindType.TO_FORTRESS_SOFT,    8f, 12f ),
-                new WindData(WindManager.WindType.FROM_FORTRESS_SOFT,    8f, 12f ),
-                new WindData(WindManager.WindType.FROM_FORTRESS_STRONG,    3f, 4f ),
-                new WindData(WindManager.WindType.FROM_FORTRESS_SOFT,    8f, 12f ),
-                new WindData(WindManager.WindType.FROM_FORTRESS_STRONG,  3f, 4f ),
-                new WindData(WindManager.WindType.FROM_FORTRESS_SOFT,           9999f, 9999f)
+                new WindData(WindType.TO_FORTRESS_HURICANE,    12f,12f ),
+                new WindData(WindType.TO_FORTRESS_SOFT,    8f, 12f ),
+                new WindData(WindType.FROM_FORTRESS_SOFT,    8f, 12f ),
+                new WindData(WindType.FROM_FORTRESS_STRONG,    3f, 4f ),
+                new WindData(WindType.FROM_FORTRESS_SOFT,    8f, 12f ),
+                new WindData(WindType.FROM_FORTRESS_STRONG,  3f, 4f ),
+                new WindData(WindType.FROM_FORTRESS_SOFT,           9999f, 9999f)
 
             }, ListChangeMode.SEQUENCE);
 
@@ -352,10 +352,10 @@ public partial class SpringScene : TutorialScene
     }
 
     /** 36 */
-    public override    IEnumerator Assault36()
+    public virtual    IEnumerator Assault36()
     {
         DefRockSetup();
-        SetWindType(WindManager.WindType.SOFT_BREEZE, 2);
+        SetWindType(WindType.SOFT_BREEZE, 2);
         float remainingTime = 60f;
 
         float t = Random.Range(45f,50f);
@@ -382,7 +382,7 @@ public partial class SpringScene : TutorialScene
     }
 
     /** 37 */
-    public override    IEnumerator Assault37()
+    public virtual    IEnumerator Assault37()
     {
         DefRockSetup(false);
         // There is one star slot here, and it is filled by the catapult-obstacle timed-destruction
@@ -392,22 +392,22 @@ public partial class SpringScene : TutorialScene
 
         int improvLevel = (int)SaveData.instance.CurrentProfile().improvement[10];
 
-        WindManager.WindType favourableWind = new WindManager.WindType();
+        WindType favourableWind = new WindType();
         switch( improvLevel )
         {
-        case 0: favourableWind = WindManager.WindType.FROM_FORTRESS_HURICANE;	break;
-        case 1: favourableWind = WindManager.WindType.FROM_FORTRESS_STRONG;		break;
-        default: favourableWind = WindManager.WindType.SOFT_BREEZE;				break;
+        case 0: favourableWind = WindType.FROM_FORTRESS_HURICANE;	break;
+        case 1: favourableWind = WindType.FROM_FORTRESS_STRONG;		break;
+        default: favourableWind = WindType.SOFT_BREEZE;				break;
         }
         
         // The inward and favourable winds alternate in order. The final 99999-second entry leaves
         // the favourable wind in place for the rest of the level.
         SetWindDataList(new WindData[] {
-                new WindData(WindManager.WindType.TO_FORTRESS_STRONG,    10f, 10f ),
+                new WindData(WindType.TO_FORTRESS_STRONG,    10f, 10f ),
                 new WindData(favourableWind,							 25f, 25f ),
-                new WindData(WindManager.WindType.TO_FORTRESS_SOFT,      4f, 8f ),
+                new WindData(WindType.TO_FORTRESS_SOFT,      4f, 8f ),
                 new WindData(favourableWind,						     12f, 16f ),
-                new WindData(WindManager.WindType.TO_FORTRESS_SOFT,      12f, 16f ),
+                new WindData(WindType.TO_FORTRESS_SOFT,      12f, 16f ),
                 new WindData(favourableWind,						     99999f, 99999f )}, ListChangeMode.SEQUENCE);
         
         // Random.Range with equal bounds always returns 3, so one carrier always leaves at 3
@@ -454,7 +454,7 @@ public partial class SpringScene : TutorialScene
     }
 
     /** 38 */
-    public override IEnumerator Assault38()
+    public virtual IEnumerator Assault38()
     {
         DefRockSetup(false);
 
@@ -464,8 +464,8 @@ public partial class SpringScene : TutorialScene
         SiegeMgr siegeMgr = siegeMgrGO.GetComponent(typeof(SiegeMgr)) as SiegeMgr;
 
         SetWindDataList(new WindData[] {
-                new WindData(WindManager.WindType.SOFT_BREEZE,    10f, 12f ),
-                new WindData(WindManager.WindType.FROM_FORTRESS_SOFT,    4f, 6f )}, ListChangeMode.RANDOM_FROM_LIST);
+                new WindData(WindType.SOFT_BREEZE,    10f, 12f ),
+                new WindData(WindType.FROM_FORTRESS_SOFT,    4f, 6f )}, ListChangeMode.RANDOM_FROM_LIST);
         
         StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(Random.Range(18f,22f),new Box.Reward[] { Box.Reward.GOLD_COIN }, ComputeBoxCarrierSpeedMult()));
 
@@ -495,7 +495,7 @@ public partial class SpringScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override    IEnumerator Assault39()
+    public virtual    IEnumerator Assault39()
     {
 		// The bar is set once for the whole level. Later phases wait on threat rather than timers,
 		// so 64 seconds is only an estimate of the total.
@@ -545,7 +545,7 @@ public partial class SpringScene : TutorialScene
         assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public override    IEnumerator Assault40()
+    public virtual    IEnumerator Assault40()
     {
         DefRockSetup();
 

@@ -619,22 +619,4 @@ public partial class SpringScene : TutorialScene
 		}
 	}
 
-	[Serializable]
-	internal sealed partial class vg : GenericGenerator<YieldInstruction>
-	{
-		internal SpringScene scene;
-
-		/// <summary>
-		/// Holds the owning scene so the enumerator it creates can reach scene state.
-		/// </summary>
-		public vg(SpringScene self_)
-		{
-			scene = self_;
-		}
-
-		public override IEnumerator<YieldInstruction> GetEnumerator()
-		{
-			return new vh(scene);
-		}
-	}
 }

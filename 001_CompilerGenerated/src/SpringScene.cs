@@ -43,7 +43,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
 	
-	public override void InitCamouflage(int counter, Camouflage.CamouflageType[] list)
+	public virtual void InitCamouflage(int counter, Camouflage.CamouflageType[] list)
 	{
 		// The camouflage manager is initialised before VikingSpawnPoint receives the list and
 		// counter. Both the maximum and the enabled count start at the same value.
@@ -225,7 +225,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
 
-	public override IEnumerator Assault03()
+	public virtual IEnumerator Assault03()
 	{	
 		assaultState = AssaultState.RUN;
 			
@@ -271,7 +271,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
 
-	public override IEnumerator Assault08()
+	public virtual IEnumerator Assault08()
 	{	
 		assaultState = AssaultState.RUN;
 
@@ -297,7 +297,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
   
-    public override IEnumerator Assault09()
+    public virtual IEnumerator Assault09()
     {	
 		assaultState = AssaultState.RUN;
 
@@ -350,7 +350,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
 
-	public override void Assault11()
+	public virtual void Assault11()
     {
 		DefRockSetup();
 
@@ -381,7 +381,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
 
-  	public override IEnumerator Assault12()
+  	public virtual IEnumerator Assault12()
     {	
 		// The array holds one entry, and SetupBarricadeDestroyStar writes to index 0. A second
 		// star would need both a larger array and a new index.
@@ -440,7 +440,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
 
-  	public override IEnumerator Assault13()
+  	public virtual IEnumerator Assault13()
     {	
 		// set rock data
 		SetRockDataList(new RockData[]{new RockData(Rock.RockType.STANDARD_ROCK, 0),
@@ -496,7 +496,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
 
-	public override IEnumerator Assault14()
+	public virtual IEnumerator Assault14()
 	{
 		DefRockSetup();
 
@@ -539,7 +539,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
 
-	public override IEnumerator Assault15()
+	public virtual IEnumerator Assault15()
     {
 		DefRockSetup();
 
@@ -583,7 +583,7 @@ public partial class SpringScene : TutorialScene
 	// overrides
 	//-----------------------------------------------------------
 
-	public override IEnumerator Assault16()
+	public virtual IEnumerator Assault16()
     {
 		DefRockSetup();
 

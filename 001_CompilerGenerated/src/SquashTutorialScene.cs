@@ -90,7 +90,7 @@ public class SquashTutorialScene : TutorialScene
         }
     }
 
-    public override IEnumerator Meadow01()
+    public virtual IEnumerator Meadow01()
     {
         SpawnSoldiers();
 
@@ -146,7 +146,7 @@ public class SquashTutorialScene : TutorialScene
         yield break;
     }
 
-    public override IEnumerator Meadow02 ()
+    public virtual IEnumerator Meadow02 ()
     {
         assaultState = AssaultState.RUN;
         DefRockSetup();
@@ -180,7 +180,7 @@ public class SquashTutorialScene : TutorialScene
         yield break;
     }
 	
-    public override IEnumerator Meadow03()
+    public virtual IEnumerator Meadow03()
     {		
         assaultState = AssaultState.RUN;
         DefRockSetup();
@@ -219,7 +219,7 @@ public class SquashTutorialScene : TutorialScene
         yield break;
     }
 
-    public override IEnumerator Meadow04 ()
+    public virtual IEnumerator Meadow04 ()
     {	
         SpawnArchers();
         SpawnGunners(true);
@@ -254,7 +254,7 @@ public class SquashTutorialScene : TutorialScene
         yield break;
     }
 
-    public override IEnumerator SoldierDialog()
+    public virtual IEnumerator SoldierDialog()
     {
         // Heat is off while the soldiers speak, so shots during the dialogue do not overheat the
         // slingshot.
@@ -275,7 +275,7 @@ public class SquashTutorialScene : TutorialScene
         yield break;
     }
 	
-    public override IEnumerator Meadow04RockMgr ()
+    public virtual IEnumerator Meadow04RockMgr ()
     {
         // Explosive rocks come in after 12 s. The first three are all explosive, then the pattern
         // loops as four standard rocks and one explosive.
@@ -296,7 +296,7 @@ public class SquashTutorialScene : TutorialScene
             ListChangeMode.SEQUENCE_LOOP);
     }
 
-    public override IEnumerator OnSquashTut()
+    public virtual IEnumerator OnSquashTut()
     {
         // Seeding the random generator makes the scripted throw and the viking's behaviour repeat
         // the same way on every run, so the recorded rock flight and the crush timing stay in
@@ -515,7 +515,7 @@ public class SquashTutorialScene : TutorialScene
         yield break;
     }
 
-    public override void SquashTutSkip ()
+    public virtual void SquashTutSkip ()
     {
         // The recorder is destroyed only while it records or replays, so a half-finished capture
         // does not outlive the skipped tutorial.
@@ -550,7 +550,7 @@ public class SquashTutorialScene : TutorialScene
         }
     }
 
-    public override IEnumerator OnExploTut()
+    public virtual IEnumerator OnExploTut()
     {
         this.BackupStats();
 
@@ -643,7 +643,7 @@ public class SquashTutorialScene : TutorialScene
         yield break;
     }
 
-    public override void ExploTutSkip ()
+    public virtual void ExploTutSkip ()
     {
         SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.TUT_EXPLO, true);
         // Same named-stop pattern as the squash skip. Setting assaultState to RUN below is what
@@ -675,7 +675,7 @@ public class SquashTutorialScene : TutorialScene
         InputMgr.instance.SetIntroFinalCam(this.selectedCamData[1]);
     }
     
-    public override void OnRecordPlayback ()
+    public virtual void OnRecordPlayback ()
     {
         // Crush fires 3.3 s after playback starts, and the viking's speed is set so it reaches x =
         // 30.2 at that moment. From x = 20 that is (30.2 - 20) / 3.3 ≈ 3.09 units per second.
@@ -687,7 +687,7 @@ public class SquashTutorialScene : TutorialScene
         }
     }
 
-    public override void OnCrush ()
+    public virtual void OnCrush ()
     {
         // Both checks are needed: a skip can destroy the rock, and the viking can be gone before
         // the delayed Invoke fires.

@@ -31,7 +31,7 @@ public class StageSelectButtonMgr : ButtonExMgr
 	/// Undoes the lock set before ShowDialog, so the pressed button and the manager accept presses
 	/// again after the dialog closes.
 	/// </summary>
-	public override void OnDialogSelectCB(int n, object obj)
+	public virtual void OnDialogSelectCB(int n, object obj)
 	{
 		ShowDialogData data = obj as ShowDialogData;
 		if(data != null)
@@ -185,7 +185,7 @@ public class StageSelectButtonMgr : ButtonExMgr
 	/// With checkAlpha, a hit counts only where _AlphaTex is fully opaque; a missing renderer or
 	/// texture gives null.
 	/// </summary>
-	public override GameObject CheckHudCol(Ray ray, string layer, bool checkAlpha)
+	public virtual GameObject CheckHudCol(Ray ray, string layer, bool checkAlpha)
 	{
 		RaycastHit hInfo = new RaycastHit();
 		if(Physics.Raycast(ray, out hInfo, Mathf.Infinity, 1 << LayerMask.NameToLayer(layer)))
@@ -234,7 +234,7 @@ public class StageSelectButtonMgr : ButtonExMgr
 	}
 	
 	
-	public override void Main () 
+	public virtual void Main () 
 	{
 	
 	}

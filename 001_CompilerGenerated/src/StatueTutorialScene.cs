@@ -67,7 +67,7 @@ public class StatueTutorialScene : SpringScene
 		return UnityRuntimeServices.EmptyEnumerator;
 	}
 
-	public override IEnumerator DoAssault26()
+	public virtual IEnumerator DoAssault26()
 	{
 		this.assaultState = AssaultState.RUN;
 		VikingSpawnPoint.instance.ComputeDefSpawnPos(true);
@@ -87,7 +87,7 @@ public class StatueTutorialScene : SpringScene
 		StartCoroutine_Auto(BaseAssault26());
 	}
 
-	public override void ReleaseGunner()
+	public virtual void ReleaseGunner()
 	{
 		if (this.gunner != null)
 		{
@@ -96,7 +96,7 @@ public class StatueTutorialScene : SpringScene
 		}
 	}
 
-	public override void SpawnWave()
+	public virtual void SpawnWave()
 	{
 		if (this.wave == null)
 		{
@@ -117,7 +117,7 @@ public class StatueTutorialScene : SpringScene
 		}
 	}
 
-	public override void WaveLock(float hitPos, float tutTime)
+	public virtual void WaveLock(float hitPos, float tutTime)
 	{
 		if (!(this.wave == null) && this.wave.percentage > 0)
 		{
@@ -135,7 +135,7 @@ public class StatueTutorialScene : SpringScene
 		}
 	}
 
-	public override void KillWave(Rock rock)
+	public virtual void KillWave(Rock rock)
 	{
 		if (!(this.wave == null) && this.wave.percentage > 0)
 		{
@@ -151,7 +151,7 @@ public class StatueTutorialScene : SpringScene
 		}
 	}
 
-	public override void WaveRetreat()
+	public virtual void WaveRetreat()
 	{
 		if (!(this.wave == null) && this.wave.percentage > 0)
 		{
@@ -173,7 +173,7 @@ public class StatueTutorialScene : SpringScene
 		this.wave = null;
 	}
 
-	public override IEnumerator OnStatueTut()
+	public virtual IEnumerator OnStatueTut()
 	{
 		// Seeds the random generator with a fixed value so the scripted throw and the crush unfold
 		// the same way each time.
@@ -401,7 +401,7 @@ public class StatueTutorialScene : SpringScene
 	/// Skipping can happen at any step, so each piece of tutorial state is undone whether or not
 	/// that step was ever reached.
 	/// </summary>
-	public override void StatueTutSkip()
+	public virtual void StatueTutSkip()
 	{
 		SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.KILL_BEHIND_STATUE, true);
 		// A recorder in RECORD mode is left in place, presumably so an unfinished recording is not
@@ -444,7 +444,7 @@ public class StatueTutorialScene : SpringScene
 		}
 	}
 
-	public override void OnRecordPlayback()
+	public virtual void OnRecordPlayback()
 	{
 		// Playback schedules the crush about 2.77 s ahead and locks the wave to reach x = 14.5 at
 		// that same moment.
@@ -453,7 +453,7 @@ public class StatueTutorialScene : SpringScene
 		this.WaveLock(14.5f, delayCrush);
 	}
 
-	public override void OnCrush()
+	public virtual void OnCrush()
 	{
 		if ((bool)this.rock)
 		{

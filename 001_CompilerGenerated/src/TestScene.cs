@@ -23,7 +23,7 @@ public class TestScene : SceneDefs
         Run();
     }
 
-    public override void Intro()
+    public virtual void Intro()
     {
     }
 
@@ -200,7 +200,7 @@ public class TestScene : SceneDefs
         }
     }
 
-    public override void Run()
+    public virtual void Run()
     {
         int level = GlobalObj.instance.currentLevelIndex;
         
@@ -210,7 +210,7 @@ public class TestScene : SceneDefs
             RunLevel0();
         }
     }
-    public override void RunLevel0()
+    public virtual void RunLevel0()
     {
         Intro();
     }

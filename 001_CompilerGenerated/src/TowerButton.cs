@@ -56,12 +56,12 @@ public class TowerButton : PunchOnSelectButton
 	private Transform trans;
 	private TextMesh number;
 	
-	public override void Awake()
+	public virtual void Awake()
 	{
 		trans = transform;
 	}
 	
-	public override void Initialize()
+	public virtual void Initialize()
 	{
 		// A missing child leaves a null slot; ShowElement skips it, but Punch and DoOnSelect
 		// assume every star, socket and number exists.
@@ -160,7 +160,7 @@ public class TowerButton : PunchOnSelectButton
 		ShowElement( TowerElement.STAR_RIGHT, right );
 	}
 	
-	public override void SetNumber( int n ) { number.text = n.ToString(); }
+	public virtual void SetNumber( int n ) { number.text = n.ToString(); }
 	
 	public override void OnSelect()
 	{

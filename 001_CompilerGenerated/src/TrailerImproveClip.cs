@@ -29,7 +29,7 @@ public class TrailerImproveClip : TutorialScene
         OnTrailer();
     }
 
-    public override void SpawnWave()
+    public virtual void SpawnWave()
     {
         // Only one wave is held at a time; another call does nothing until WaveRetreat clears it.
         if (wave == null)
@@ -49,7 +49,7 @@ public class TrailerImproveClip : TutorialScene
         }
     }
 
-    public override void WaveRetreat()
+    public virtual void WaveRetreat()
     {
         // A wave with a percentage of 0 gets no retreat orders, but the reference is still cleared
         // below.
@@ -73,12 +73,12 @@ public class TrailerImproveClip : TutorialScene
         wave = null;
     }
 
-    public override void PrincessScared()
+    public virtual void PrincessScared()
     {
         Fortress.instance.PrincessToPanic();
     }
 
-    public override void SpawnVikings()
+    public virtual void SpawnVikings()
     {
         SpawnWave();
     }
@@ -88,19 +88,19 @@ public class TrailerImproveClip : TutorialScene
         SpawnSoldiers(true);
     }
 
-	public override void StartSpawn()
+	public virtual void StartSpawn()
 	{
 		// Unlocks the first 15 prefab slots; prefabData must hold at least 15 entries or this
 		// throws.
 		for (int i = 0; i < 15; i++)
 			VikingSpawnPoint.instance.prefabData[i].spawnDisabled = false;
 	}
-	public override void ArcherAttack()
+	public virtual void ArcherAttack()
 	{
         Fortress.instance.GetArcher(0).anim.Play("Shoot");
 	}
 
-    public override void OnTrailer()
+    public virtual void OnTrailer()
     {
 		GameObject mainCameraGO = GameObject.Find("Main Camera");
         Animation mainCameraAnim = mainCameraGO.animation;

@@ -37,7 +37,7 @@ public class TrailerIntroScene : AutumnScene
 	/// <summary>
 	/// Exactly one of the two princess objects is active at a time.
 	/// </summary>
-	public override void SetBeautyPrincess(bool b)
+	public virtual void SetBeautyPrincess(bool b)
 	{
 		princess.SetActive(!b);
 		beautyPrincess.SetActive(b);
@@ -68,7 +68,7 @@ public class TrailerIntroScene : AutumnScene
 		OnTrailer();
 	}
 
-    public override void SpawnWave()
+    public virtual void SpawnWave()
     {
         if (wave == null)
         {
@@ -85,7 +85,7 @@ public class TrailerIntroScene : AutumnScene
         }
     }
 
-    public override void WaveRetreat()
+    public virtual void WaveRetreat()
     {
         if (wave != null && wave.percentage > 0)
         {
@@ -105,7 +105,7 @@ public class TrailerIntroScene : AutumnScene
         wave = null;
     }
 
-	public override IEnumerator PrincessScared()
+	public virtual IEnumerator PrincessScared()
 	{
 		// 1 exchange beauty princess with princess proper
 		SetBeautyPrincess(false);
@@ -115,7 +115,7 @@ public class TrailerIntroScene : AutumnScene
 		Fortress.instance.PrincessToPanic();
 	}
 
-	public override void LookoutFlee()
+	public virtual void LookoutFlee()
 	{
 		// The lookout flees only once; clearing the reference makes later calls do nothing.
 		if (lookout != null)
@@ -125,7 +125,7 @@ public class TrailerIntroScene : AutumnScene
 		}
 	}
 
-	public override void SpawnVikings()
+	public virtual void SpawnVikings()
 	{
         SpawnWave();
 	}
@@ -137,13 +137,13 @@ public class TrailerIntroScene : AutumnScene
 		SpawnSoldiers(false);
 	}
 
-	public override void StartSpawn()
+	public virtual void StartSpawn()
 	{
 		for (int i = 0; i < 15; i++)
 			VikingSpawnPoint.instance.prefabData[i].spawnDisabled = false;
 	}
 
-	public override void OnTrailer()
+	public virtual void OnTrailer()
 	{
 		GUI_Mgr.instance.debugText = false;
 

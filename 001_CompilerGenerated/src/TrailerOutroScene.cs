@@ -31,7 +31,7 @@ public class TrailerOutroScene : TutorialScene
         OnTrailer();
     }
 
-    public override void SpawnWave()
+    public virtual void SpawnWave()
     {
         if (wave == null)
         {
@@ -50,7 +50,7 @@ public class TrailerOutroScene : TutorialScene
         }
     }
 
-    public override void WaveRetreat()
+    public virtual void WaveRetreat()
     {
         if (wave != null && wave.percentage > 0)
         {
@@ -71,12 +71,12 @@ public class TrailerOutroScene : TutorialScene
         wave = null;
     }
 
-    public override void PrincessScared()
+    public virtual void PrincessScared()
     {
         Fortress.instance.PrincessToPanic();
     }
 
-    public override void SpawnVikings()
+    public virtual void SpawnVikings()
     {
         SpawnWave();
     }
@@ -86,18 +86,18 @@ public class TrailerOutroScene : TutorialScene
         SpawnSoldiers(true);
     }
 
-    public override void StartSpawn()
+    public virtual void StartSpawn()
     {
         // Assumes prefabData has at least 15 slots.
         for (int i = 0; i < 15; i++)
             VikingSpawnPoint.instance.prefabData[i].spawnDisabled = false;
     }
-    public override void ArcherAttack()
+    public virtual void ArcherAttack()
     {
         Fortress.instance.GetArcher(0).anim.Play("Shoot");
     }
 
-    public override void OnTrailer()
+    public virtual void OnTrailer()
     {
         GUI_Mgr.instance.debugText = false;
         GameObject mainCameraGO = GameObject.Find("Main Camera");

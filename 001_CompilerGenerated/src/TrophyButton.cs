@@ -50,7 +50,7 @@ public class TrophyButton : PunchOnSelectButton
 	
 	TrophyItem trophyItem = null;
 	
-	public override void Awake()
+	public virtual void Awake()
 	{
 		trans = transform;
 	}
@@ -75,7 +75,7 @@ public class TrophyButton : PunchOnSelectButton
 		}
 	}
 	
-	public override void Initialize()
+	public virtual void Initialize()
 	{
 		for (int i = 0; i < towerElementName.Length; ++i)
 		{
@@ -126,7 +126,7 @@ public class TrophyButton : PunchOnSelectButton
 	
 	public virtual void ShowTex( bool b ) { ShowElement( TowerElement.TROPHY_NAME, b ); ShowElement( TowerElement.TROPHY_DESC, b ); }
 	public virtual void ShowIcon( bool b ) {}
-	public override void SetNumber( int n )
+	public virtual void SetNumber( int n )
 	{
 		// n is 1-based; trophy enum values are 0-based, so button 1 shows Profile.Trophy value 0.
 		int type = n - 1;

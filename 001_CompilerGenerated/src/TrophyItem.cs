@@ -69,7 +69,7 @@ public class TrophyItem : PickObject
     /// <summary>
     /// Type index is 11 plus the trophy enum, so trophy 0 maps to 11.
     /// </summary>
-    public override int Trophy2PickObjType()
+    public virtual int Trophy2PickObjType()
     {
         return UnityScript.Lang.UnityBuiltins.parseInt(11) + UnityScript.Lang.UnityBuiltins.parseInt((int)this.trophyType);
     }
@@ -91,7 +91,7 @@ public class TrophyItem : PickObject
             this.ReInit();
         }
     }
-    public override void CreateMesh()
+    public virtual void CreateMesh()
     {
         // Already built: only the shared material is reapplied, so Recycle adds no second
         // MeshFilter or MeshRenderer.
@@ -135,7 +135,7 @@ public class TrophyItem : PickObject
         base.Clear();
         this.ClearTrophyItem();
     }
-    public override void ClearTrophyItem()
+    public virtual void ClearTrophyItem()
     {
         this.SetStdMode();
     }
@@ -146,7 +146,7 @@ public class TrophyItem : PickObject
     /// <summary>
     /// Leaving icon mode unparents, restores unit scale and the items layer.
     /// </summary>
-    public override void SetStdMode()
+    public virtual void SetStdMode()
     {
         if (this.mode != TrophyItem.TrophyMode.STD_MODE)
         {
@@ -163,7 +163,7 @@ public class TrophyItem : PickObject
             }
         }
     }
-    public override void StartIconMode(UnityEngine.Transform parentTrans, float scale, bool enabled)
+    public virtual void StartIconMode(UnityEngine.Transform parentTrans, float scale, bool enabled)
     {
         TrophyItem trophyItem = this;
         if (this.mode != TrophyItem.TrophyMode.ICON_MODE)
@@ -201,7 +201,7 @@ public class TrophyItem : PickObject
             }
         }
     }
-    public override void StartEventMode()
+    public virtual void StartEventMode()
     {
         if (this.mode != TrophyItem.TrophyMode.EVENT_MODE)
         {

@@ -19,7 +19,7 @@ public class TrophyRoomButtonMgr : ButtonExMgr {
 		}
 	}
 	
-	public override void OnDialogSelectCB (int n, object obj)
+	public virtual void OnDialogSelectCB (int n, object obj)
 	{
 		ShowDialogData showDialogData = obj as ShowDialogData;
 		if(showDialogData != null) {
@@ -83,7 +83,7 @@ public class TrophyRoomButtonMgr : ButtonExMgr {
 		return null;
 	}
 	
-	public override GameObject CheckHudCol(Ray ray, string layer, bool checkAlpha) 
+	public virtual GameObject CheckHudCol(Ray ray, string layer, bool checkAlpha) 
 	{
 		RaycastHit hit = new RaycastHit();
         if (Physics.Raycast(ray,out hit,Mathf.Infinity,1 << LayerMask.NameToLayer(layer) ) ) {

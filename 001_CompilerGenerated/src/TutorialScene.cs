@@ -9,11 +9,11 @@ public class TutorialScene : SceneDefs
 	protected GameObject handGO = null; 
 	public int maxVikingRequestCount = 15;
 
-	public override Hand SpawnHand() {
+	public virtual Hand SpawnHand() {
 		return SpawnHand(false);
 	}
 
-	public override Hand SpawnHand( bool left ) {
+	public virtual Hand SpawnHand( bool left ) {
 		Hand hand = null;
 		// Only one hand exists at a time; a second call while a hand is alive returns null rather
 		// than the existing Hand.
@@ -67,11 +67,11 @@ public class TutorialScene : SceneDefs
 		return hand;
 	}
 
-	public override void HideHand() {
+	public virtual void HideHand() {
 		StartCoroutine( HideHand( 2.5f ) );
 	}
 
-	public override IEnumerator HideHand( float time ) {
+	public virtual IEnumerator HideHand( float time ) {
 		if ( ! handGO )
 			yield break;
 		
@@ -101,7 +101,7 @@ public class TutorialScene : SceneDefs
 		}
 	}
 	
-	public override void DestroyHand() {
+	public virtual void DestroyHand() {
 		if ( handGO ) {
 			Destroy( handGO );
 			handGO = null;
@@ -109,12 +109,12 @@ public class TutorialScene : SceneDefs
 	}
 
 	// Spawn a gunner standing at right side of Fortress, peeking over wall at an angle
-	public override Gunner InitGunner() {
+	public virtual Gunner InitGunner() {
 		// ROCK_TYPE_COUNT serves as the "no specific rock" value; only that value makes
 		// InitializeGunner get true for its second argument.
 		return InitGunner( Rock.RockType.ROCK_TYPE_COUNT );	// virtual, custom override in subclass
 	}
-	public override Gunner InitGunner(Rock.RockType rockType ) {
+	public virtual Gunner InitGunner(Rock.RockType rockType ) {
 		Gunner gunner = null;
 		Rock.RockType saveRock = SlingShot.instance.GetRockType();
 		// The gunner is initialised with the requested rock type, and the slingshot's previous
@@ -143,7 +143,7 @@ public class TutorialScene : SceneDefs
 	public int[] statsBak = null;
 	public int[] improvementBak = null;
 	// these use the profile, not the savedata, so runtime stats are never saved
-	public override void BackupStats() {
+	public virtual void BackupStats() {
 		// Snapshots every stat so CheckStat can report tutorial gains as deltas and RestoreStats
 		// can put the profile back; calling it again overwrites the earlier snapshot.
 		statsBak = new int[SaveData.instance.CurrentProfile().GetStatCount()];
@@ -154,7 +154,7 @@ public class TutorialScene : SceneDefs
 		SaveData.instance.statAchievementsEnabled = false;
 	}
 	
-	public override void RestoreStats() {
+	public virtual void RestoreStats() {
 		// A null snapshot means there is nothing to restore, so calling this twice, or without a
 		// backup, leaves the profile and the achievement flag alone.
 		if (statsBak!=null) {
@@ -166,7 +166,7 @@ public class TutorialScene : SceneDefs
 	}
 
 	// shorthand way to determine if we've gotten a certain stat during the tut process
-	public override int CheckStat( Profile.Stat statID ) {
+	public virtual int CheckStat( Profile.Stat statID ) {
 		if (statsBak!=null) {
 			// Reports the gain since BackupStats, e.g. current 7 minus backed-up 4 gives 3;
 			// returns 0 when no backup exists.
@@ -177,7 +177,7 @@ public class TutorialScene : SceneDefs
 	}
 
 	// these use the profile, not the savedata, so runtime stats are never saved
-	public override void BackupImprovement() {
+	public virtual void BackupImprovement() {
 		// The backup is sized from the improvement array at backup time, and RestoreImprovement
 		// writes back by the same indices.
 		improvementBak = new int[SaveData.instance.CurrentProfile().improvement.Length];
@@ -185,7 +185,7 @@ public class TutorialScene : SceneDefs
 			improvementBak[i] = SaveData.instance.CurrentProfile().improvement[i].Get();
 	}
 	
-	public override void RestoreImprovement() {
+	public virtual void RestoreImprovement() {
 		if (improvementBak!=null) {
 			for (int i=0; i<improvementBak.Length; i++)
 				SaveData.instance.CurrentProfile().improvement[i].Set(improvementBak[i]);
@@ -194,7 +194,7 @@ public class TutorialScene : SceneDefs
 	}
 
 	// if animate is false, the Princess will be static and not play the talk animation
-	public override IEnumerator Talk( Animation anim, string text, bool punch, Color color, bool animate ) {
+	public virtual IEnumerator Talk( Animation anim, string text, bool punch, Color color, bool animate ) {
 		if (animate)
 			anim.CrossFade("Talk", 0.1f);
 		GlobalObj.instance.ShowInGameMsg( text, punch, color );	
@@ -202,7 +202,7 @@ public class TutorialScene : SceneDefs
 	}
 
 	// update override if you want the princess talk sound
-	public override IEnumerator PrincessTalk( string text, bool punch, bool animate ) {
+	public virtual IEnumerator PrincessTalk( string text, bool punch, bool animate = true ) {
 		if (animate)
 			Fortress.instance.PrincessTalk();
 		
@@ -219,7 +219,7 @@ public class TutorialScene : SceneDefs
 	}
 
 	// update override if you want the princess scream sound
-	public override IEnumerator PrincessScream( string text, bool punch, bool animate ) {
+	public virtual IEnumerator PrincessScream( string text, bool punch, bool animate ) {
 		if (animate)
 			Fortress.instance.PrincessTalk();
 
@@ -231,7 +231,7 @@ public class TutorialScene : SceneDefs
 			yield break;
 	}
 
-	public override IEnumerator VikingTaunt( string text, bool punch ) {
+	public virtual IEnumerator VikingTaunt( string text, bool punch ) {
 		StartSpeech( SoundType.VIKING_TAUNT );
 
 		GlobalObj.instance.ShowInGameMsg( text, punch, ConstData.instance.warriorColor );	
@@ -240,7 +240,7 @@ public class TutorialScene : SceneDefs
 			yield break;
 	}
 
-	public override IEnumerator VikingFurious( string text, bool punch ) {
+	public virtual IEnumerator VikingFurious( string text, bool punch ) {
 		StartSpeech( SoundType.FURIOUS );
 
 		GlobalObj.instance.ShowInGameMsg( text, punch, ConstData.instance.warriorColor );	
@@ -249,7 +249,7 @@ public class TutorialScene : SceneDefs
 			yield break;
 	}
 
-	public override IEnumerator VikingTalk( string text, bool punch ) {
+	public virtual IEnumerator VikingTalk( string text, bool punch ) {
 		StartSpeech( SoundType.VIKING_SPEECH );
 
 		GlobalObj.instance.ShowInGameMsg( text, punch, ConstData.instance.warriorColor );	
@@ -258,7 +258,7 @@ public class TutorialScene : SceneDefs
 			yield break;
 	}
 
-	public override IEnumerator VikingTalk( string text, bool punch, Color colorOverride ) {
+	public virtual IEnumerator VikingTalk( string text, bool punch, Color colorOverride ) {
 		StartSpeech( SoundType.VIKING_SPEECH );
 
 		GlobalObj.instance.ShowInGameMsg( text, punch, colorOverride );	
@@ -267,35 +267,35 @@ public class TutorialScene : SceneDefs
 			yield break;
 	}
 
-	public override IEnumerator ArcherTalk( string text, bool punch ) {
+	public virtual IEnumerator ArcherTalk( string text, bool punch ) {
 		StartSpeech( SoundType.SOLDIER_SPEECH_01 );
 
 		GlobalObj.instance.ShowInGameMsg( text, punch, ConstData.instance.archerColor );	
 		yield return StartCoroutine(Util.WaitForSecondsOrTouch(GlobalObj.instance.GetInGameTextReadTime()));
 	}
 
-	public override IEnumerator GunnerTalk( string text, bool punch ) {
+	public virtual IEnumerator GunnerTalk( string text, bool punch ) {
 		StartSpeech( SoundType.SOLDIER_SPEECH_02 );
 
 		GlobalObj.instance.ShowInGameMsg( text, punch, ConstData.instance.gunnerColor );	
 		yield return StartCoroutine(Util.WaitForSecondsOrTouch(GlobalObj.instance.GetInGameTextReadTime()));
 	}
 
-	public override IEnumerator RunnerTalk( string text, bool punch ) {
+	public virtual IEnumerator RunnerTalk( string text, bool punch ) {
 		StartSpeech( SoundType.SOLDIER_SPEECH_01 );
 
 		GlobalObj.instance.ShowInGameMsg( text, punch, ConstData.instance.runnerColor );	
 		yield return StartCoroutine(Util.WaitForSecondsOrTouch(GlobalObj.instance.GetInGameTextReadTime()));
 	}
 
-	public override IEnumerator SoldierTalk( string text, bool punch, Color colorOverride, SoundType speechType ) {
+	public virtual IEnumerator SoldierTalk( string text, bool punch, Color colorOverride, SoundType speechType ) {
 		StartSpeech( speechType );
 
 		GlobalObj.instance.ShowInGameMsg( text, punch, colorOverride );	
 		yield return StartCoroutine(Util.WaitForSecondsOrTouch(GlobalObj.instance.GetInGameTextReadTime()));
 	}
 
-	public override IEnumerator SoldierTalk( Soldier soldier, string text, bool punch, bool animate ) {
+	public virtual IEnumerator SoldierTalk( Soldier soldier, string text, bool punch, bool animate ) {
 		if (animate)
 			soldier.StartTalk();
 
@@ -313,7 +313,7 @@ public class TutorialScene : SceneDefs
 		}
 	}
 
-	public override IEnumerator SoldierTalk( Soldier soldier, string text, bool punch, bool animate, Color color ) {
+	public virtual IEnumerator SoldierTalk( Soldier soldier, string text, bool punch, bool animate, Color color ) {
 		if (animate)
 			soldier.StartTalk();
 
@@ -331,7 +331,7 @@ public class TutorialScene : SceneDefs
 		}
 	}
 
-	public override IEnumerator GunnerSayAndShutUp( string text ) {
+	public virtual IEnumerator GunnerSayAndShutUp( string text ) {
 		StartSpeech( SoundType.SOLDIER_SPEECH_02 );
 
 		GlobalObj.instance.ShowInGameMsg( text, true, ConstData.instance.gunnerColor );
@@ -342,11 +342,11 @@ public class TutorialScene : SceneDefs
 		GlobalObj.instance.HideInGameMsg();
 	}
 
-	public override void ForceStandardRocks( bool b ) {
+	public virtual void ForceStandardRocks( bool b ) {
 		StartCoroutine(ForceStandardRocks( b, 0.0f ));	// no delay
 	}
 
-	public override IEnumerator ForceStandardRocks( bool b, float textDelay ) {
+	public virtual IEnumerator ForceStandardRocks( bool b, float textDelay ) {
 		if (b) {
 			// Limits the rock list to standard rocks only; the gunner announces the change only
 			// when the profile has at least one projectile.
@@ -369,7 +369,7 @@ public class TutorialScene : SceneDefs
 	}
 
 	// override this and call it if you want to ensure the tutorial is no longer in affect
-	public override void RestoreProfile() {
+	public virtual void RestoreProfile() {
 		// Both restores are no-ops when their backup is null, so this is safe to call repeatedly,
 		// for example from OnSave and again when the tutorial ends.
 		RestoreStats();

@@ -272,7 +272,7 @@ public class Util : MonoBehaviour
     }
   }
 
-  public static IEnumerator ChangeTimeSpeed (float targetSpeed, float slowdownTime)
+  public static IEnumerator ChangeTimeSpeed (float targetSpeed, float slowdownTime = 0.33f)
   {
     float startTime = Time.realtimeSinceStartup;
     float currentTimeSpeed = Time.timeScale;
@@ -323,7 +323,7 @@ public class Util : MonoBehaviour
     }
   }
 
-  public static IEnumerator WaitForRockSpawn (int rockCount, float maxTime)
+  public static IEnumerator WaitForRockSpawn (int rockCount, float maxTime = -1f)
   {
     float timer = maxTime;
     // Counts only rocks spawned after this call by taking a snapshot of the running total.
@@ -577,7 +577,7 @@ public class Util : MonoBehaviour
     if (nSectors <= 0)
       return null;
     // A negative sector index means rootPosX lies outside the layer, and the search gives up.
-    int leftSectorIndex = colSphereLayer.Pos2SectorIndex(rootPosX);
+    int leftSectorIndex = (int)colSphereLayer.Pos2SectorIndex(rootPosX);
     if (leftSectorIndex < 0)
       return null;
     // Counts sectors to cover the range, one extra for partial overlap. With range 10 and width 4
@@ -632,7 +632,7 @@ public class Util : MonoBehaviour
     int nSectors = colSphereLayer.sectors.Length;
     if (nSectors <= 0)
       return null;
-    int leftSectorIndex = colSphereLayer.Pos2SectorIndex(rootPosX);
+    int leftSectorIndex = (int)colSphereLayer.Pos2SectorIndex(rootPosX);
     if (leftSectorIndex < 0)
       return null;
     int removeRangeSectorCount = (int)(range / colSphereLayer.sectorWidth + 1.0f);

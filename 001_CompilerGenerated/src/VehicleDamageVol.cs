@@ -38,7 +38,7 @@ public class VehicleDamageVol : MonoBehaviour {
 			vdd.rb = vehicleRB;
 			vdd.killCount = 0;		
 			// The check uses only the x position and radius, matching the side-on layout.
-			Util.ForAllColObjNearby(trans.position.x, radius, ColSphereMgr.ColLayer.CHAR_LAYER, new CompilerGenerated.adt(this.CrushCharacter), vdd);
+			Util.ForAllColObjNearby(trans.position.x, radius, ColSphereMgr.ColLayer.CHAR_LAYER, new Util.ColObjCallback(this.CrushCharacter), vdd);
 		}
 	}
 

@@ -53,7 +53,7 @@ public partial class Viking : Character
         }
     }
 
-    public override void UpdateClimbTower()
+    public virtual void UpdateClimbTower()
     {
         // The idle attack pose means the climb has not started yet, so the climb animation is
         // (re)launched from here each frame.
@@ -132,26 +132,26 @@ public partial class Viking : Character
         }
     }
 
-    public override void StartBuildTower()
+    public virtual void StartBuildTower()
     {
 		// Any pending step coroutine or tween wait is cancelled before the tower state takes over.
 		StopAllCoroutines();
         state = VikingState.BUILD_TOWER;
     }
 
-    public override bool IsBuildingTower()
+    public virtual bool IsBuildingTower()
     {
         return state == VikingState.BUILD_TOWER;
     }
 
-    public override void UpdateBuildTower()
+    public virtual void UpdateBuildTower()
     {
         if (updateGravity)
             if (UpdateGravity())
                 updateGravity = false;
     }
 
-    public override void TowerDestroyed()
+    public virtual void TowerDestroyed()
     {
         // A raider being destroyed keeps its current scale; all others go back to normal size.
         if (state != VikingState.DESTROYING_OBJ)
@@ -167,7 +167,7 @@ public partial class Viking : Character
             StartJumping(false);
     }
 
-    public override void StartBuildTowerStep0()
+    public virtual void StartBuildTowerStep0()
     {
         if (towerIndex < 0 || state != VikingState.BUILD_TOWER)
             return;
@@ -230,7 +230,7 @@ public partial class Viking : Character
         siegeMgr.BuildTowerStep0Ready();
     }
 
-    public override void StartBuildTowerWait()
+    public virtual void StartBuildTowerWait()
     {
         if (towerIndex < 0 || state != VikingState.BUILD_TOWER)
             return;
@@ -244,7 +244,7 @@ public partial class Viking : Character
             yield return new WaitForSeconds(((Component)anim).animation[currentAnim].length);
     }
 
-    public override void StartBuildTowerStep1()
+    public virtual void StartBuildTowerStep1()
     {
         if (towerIndex < 0 || state != VikingState.BUILD_TOWER)
             return;
@@ -295,7 +295,7 @@ public partial class Viking : Character
         siegeMgr.BuildTowerStep1Ready();
     }
 
-    public override void StartBuildTowerStep2()
+    public virtual void StartBuildTowerStep2()
     {
         if (towerIndex < 0 || state != VikingState.BUILD_TOWER)
             return;
@@ -346,7 +346,7 @@ public partial class Viking : Character
         siegeMgr.BuildTowerStep2Ready();
     }
 
-    public override void OnEventShield_Tower_Init_End()
+    public virtual void OnEventShield_Tower_Init_End()
     {
         // Late animation events are ignored once the raider has left the tower.
         if (towerIndex < 0 || state != VikingState.BUILD_TOWER)
@@ -355,7 +355,7 @@ public partial class Viking : Character
         shieldTowerProtected = true;
     }
 
-    public override void OnEventShield_Tower_Impact_End()
+    public virtual void OnEventShield_Tower_Impact_End()
     {
         if (towerIndex < 0 || state != VikingState.BUILD_TOWER)
             return;
@@ -363,7 +363,7 @@ public partial class Viking : Character
         shieldTowerProtected = true;
     }
 
-    public override void OnEventShieldTowerJump_End()
+    public virtual void OnEventShieldTowerJump_End()
     {
         if (towerIndex < 0 || state != VikingState.BUILD_TOWER)
             return;
@@ -378,12 +378,12 @@ public partial class Viking : Character
         }
     }
 
-    public override void OnRestoreScale()
+    public virtual void OnRestoreScale()
     {
         trans.localScale = scale;
     }
 
-    public override void ExitTower()
+    public virtual void ExitTower()
     {
         shieldTowerProtected = false;
         bClimbing = false;
@@ -391,17 +391,17 @@ public partial class Viking : Character
         posParent = null;
     }
 
-    public override void OnClimbTerminalVelocity()
+    public virtual void OnClimbTerminalVelocity()
     {
         bClimbTerminalVelocity = true;
     }
 
-    public override void OnClimbTop()
+    public virtual void OnClimbTop()
     {
         bClimbCheckHeight = true;
     }
 
-    public override void OnEventShieldTowerJump4_End()
+    public virtual void OnEventShieldTowerJump4_End()
     {
         onGround = true;
         ExitTower();
@@ -412,7 +412,7 @@ public partial class Viking : Character
             StartRunning();
     }
 
-    public override void OnInsideFortress()
+    public virtual void OnInsideFortress()
     {
         OnInvade();
         // OnInvade may kill the raider, so the follow-up action is chosen only if it is still
@@ -426,7 +426,7 @@ public partial class Viking : Character
         }
     }
 
-    public override void OnStepOnViking()
+    public virtual void OnStepOnViking()
     {
         AudioMgr.instance.PlayClipEx(SoundType.TOWER_STEP, trans.position.x, 1f, 16);
         Shield_Tower_Impact(0.1f, PlayMode.StopSameLayer, QueueMode.PlayNow);
@@ -434,7 +434,7 @@ public partial class Viking : Character
             SetPosParentOffset(posParent, 0.05f);
     }
 
-    public override void OnStepOnVikingBelow()
+    public virtual void OnStepOnVikingBelow()
     {
         if (towerIndex < 0 || state != VikingState.BUILD_TOWER)
             return;
@@ -447,7 +447,7 @@ public partial class Viking : Character
         }
     }
 
-    public override void OnLinkToVikingBelow()
+    public virtual void OnLinkToVikingBelow()
     {
         if (towerIndex < 0 || state != VikingState.BUILD_TOWER)
             return;
@@ -463,7 +463,7 @@ public partial class Viking : Character
         }
     }
 
-    public override void OnBuildTowerStep4Ready()
+    public virtual void OnBuildTowerStep4Ready()
     {
         if (siegeMgr && climbIndex >= 0)
             siegeMgr.BuildTowerStep4Ready(this);
@@ -472,12 +472,12 @@ public partial class Viking : Character
         bTowerClimbed = true;
     }
 
-    public override bool IsMeleeAttacking()
+    public virtual bool IsMeleeAttacking()
     {
         return state == VikingState.MELEE_ATTACK;
     }
 
-    public override IEnumerator CheckStepBack(float targetDist)
+    public virtual IEnumerator CheckStepBack(float targetDist)
     {
         float dist2Wall = ((Component)siegeMgr).transform.position.x - trans.position.x;
         float correctionDist = targetDist - dist2Wall;
@@ -496,12 +496,12 @@ public partial class Viking : Character
         }
     }
 
-    public override void ExitMeleeAttack()
+    public virtual void ExitMeleeAttack()
     {
         StopAllCoroutines();
     }
 
-    public override void StartMeleeAttack()
+    public virtual void StartMeleeAttack()
     {
         if (!siegeMgr || state == VikingState.MELEE_ATTACK)
             return;
@@ -509,24 +509,24 @@ public partial class Viking : Character
         StartCoroutine(DoStartMeleeAttack());
     }
 
-    public override bool IsRangedAttacking()
+    public virtual bool IsRangedAttacking()
     {
         return state == VikingState.RANGED_ATTACK;
     }
 
-    public override void ExitRangedAttack()
+    public virtual void ExitRangedAttack()
     {
         StopAllCoroutines();
     }
 
-    public override void StartDelayedRangedAttack(float delay)
+    public virtual void StartDelayedRangedAttack(float delay)
     {
         state = VikingState.DELAYED_RANGED_ATTACK;
         rangeAttackDelay = delay;
         CrossFade("Attack_01_Idle", 0.33f, PlayMode.StopAll);
     }
 
-    public override void UpdateDelayedRangedAttack()
+    public virtual void UpdateDelayedRangedAttack()
     {
         // The delay counts down by frame time; the attack starts on the frame it reaches zero or
         // below.
@@ -535,7 +535,7 @@ public partial class Viking : Character
             StartRangedAttack();
     }
 
-    public override void StartRangedAttack()
+    public virtual void StartRangedAttack()
     {
         // Without a ranged manager, a ranged obstacle can serve as the target; with neither, the
         // raider re-decides.
@@ -571,7 +571,7 @@ public partial class Viking : Character
         }
     }
 
-    public override IEnumerator CheckRangedStepBack(float targetPos)
+    public virtual IEnumerator CheckRangedStepBack(float targetPos)
     {
         CrossFade("StepBack_Attack_01", 0.1f);
         Vector2 vTargetPos = new Vector2();
@@ -599,12 +599,12 @@ public partial class Viking : Character
         yield return new WaitForSeconds(backTime + 0.1f);
     }
 
-    public override void UpdateRangedAttack()
+    public virtual void UpdateRangedAttack()
     {
         UpdateCharHeight();
     }
 
-    public override void UpdateCharHeight()
+    public virtual void UpdateCharHeight()
     {
         float posX = trans.position.x;
         int floorIndex = SceneDefs.instance.GetFloorIndex(trans.position.x);
@@ -624,17 +624,17 @@ public partial class Viking : Character
 		}
     }
 
-    public override bool IsBombAttacking()
+    public virtual bool IsBombAttacking()
     {
         return state == VikingState.BOMB_ATTACK;
     }
 
-    public override void ExitBombAttack()
+    public virtual void ExitBombAttack()
     {
         StopAllCoroutines();
     }
 
-    public override void StartBombAttack()
+    public virtual void StartBombAttack()
     {
         // With no bomb manager or no bombs left, the raider retreats instead.
         if (!bombSiegeMgr || bombCount <= 0)
@@ -652,7 +652,7 @@ public partial class Viking : Character
         }
     }
 
-    public override IEnumerator CheckBombStepBack(float targetPos)
+    public virtual IEnumerator CheckBombStepBack(float targetPos)
     {
         CrossFade("StepBack_Attack_01", 0.1f);
         Vector2 vTargetPos = ((Component)bombSiegeMgr).transform.position;
@@ -665,7 +665,7 @@ public partial class Viking : Character
 		yield return new WaitForSeconds(backTime + 0.1f);
     }
 
-    public override void RemoveFromSiegeMgr()
+    public virtual void RemoveFromSiegeMgr()
     {
         // Each index is reset to -1 after removal so a second call does not remove from the
         // manager twice.
@@ -690,7 +690,7 @@ public partial class Viking : Character
         }
     }
 
-    public override void RemoveFromRangedSiegeMgr()
+    public virtual void RemoveFromRangedSiegeMgr()
     {
         if ((bool)rangedSiegeMgr)
         {
@@ -703,7 +703,7 @@ public partial class Viking : Character
         }
     }
 
-    public override void RemoveFromBombSiegeMgr()
+    public virtual void RemoveFromBombSiegeMgr()
     {
         if ((bool)bombSiegeMgr)
         {
@@ -716,7 +716,7 @@ public partial class Viking : Character
         }
     }
 
-    public override bool Squashed()
+    public virtual bool Squashed()
     {
         // Both squash variants count as squashed.
         bool squashed = deadState == DeadState.DEAD_SQUASH;
@@ -725,7 +725,7 @@ public partial class Viking : Character
         return squashed;
     }
 
-    public override bool CheckDead()
+    public virtual bool CheckDead()
     {
         if (state == VikingState.DEAD)
         {
@@ -735,18 +735,18 @@ public partial class Viking : Character
         return false;
     }
 
-    public override void LastBreath()
+    public virtual void LastBreath()
     {
         if (lastBreathEnabled)
             CrossFade("LastBreath", 0.3f);
     }
 
-    public override void StartDead()
+    public virtual void StartDead()
     {
         StartDead(Vector2.zero, null, Character.DamageType.STANDARD);
     }
 
-    public override void StartDead(DeadState subState)
+    public virtual void StartDead(DeadState subState)
     {
         // A raider already dead only replays the last-breath animation; the dead sub-state is
         // never overwritten.
@@ -788,7 +788,7 @@ public partial class Viking : Character
         return ConstData.instance.regularVikingKillPoints;
     }
 
-    public override void StartDeadCommon()
+    public virtual void StartDeadCommon()
     {
         // The part inside this block runs only on the first transition to DEAD; the cleanup after
         // it runs on every call.

@@ -3,7 +3,7 @@ using System.Linq;
 
 public partial class Viking : Character
 {	
-	public override void StartDeadRoll()
+	public virtual void StartDeadRoll()
 	{
 		// Only a fast enough death velocity rolls; anything at or below 2.5 units/s in x just
 		// plays the vertical landing.
@@ -56,7 +56,7 @@ public partial class Viking : Character
 		GlobalObj.SpawnDissapearFX(new Vector3(trans.position.x, trans.position.y + 1.5f, trans.position.z), trans.up, 3);
 	}
 		
-	public override void StartDeadSquashed()
+	public virtual void StartDeadSquashed()
 	{	
 		// Guard so repeated squash hits don't replay the event, sound, scale and direction flip.
 		if (deadState != DeadState.DEAD_SQUASH)
@@ -78,7 +78,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void StartDeadSquashedRun()
+	public virtual void StartDeadSquashedRun()
 	{	
 		deadState = DeadState.DEAD_SQUASH_RUN;
 		CrossFade("Impact_Up_Squashed_Loop", 0.0f);	
@@ -87,7 +87,7 @@ public partial class Viking : Character
 		transform.localScale = new Vector3(transform.localScale.x * -1, transform.localScale.y, transform.localScale.z);
 	}
 	
-	public override void StartDeadFly(Vector2 impactDir)
+	public virtual void StartDeadFly(Vector2 impactDir)
 	{
 		// Facing is asymmetric: any rightward push faces left, but a leftward push only turns the
 		// body when stronger than 5.
@@ -124,7 +124,7 @@ public partial class Viking : Character
 		meanVelocity = jumpVel;
 	}
 	
-	public override void StartFall()
+	public virtual void StartFall()
 	{
 		// Avoids restarting the fall and re-arming the fade timer once already falling dead.
 		if (state == VikingState.DEAD && deadState == DeadState.DEAD_FALL)
@@ -140,7 +140,7 @@ public partial class Viking : Character
 		meanVelocity = jumpVel;
 	}
 		
-	public override void StartDeadSoft(bool front)
+	public virtual void StartDeadSoft(bool front)
 	{
 		deadState = DeadState.DEAD_GROUND_MOVE;
 		if (front)
@@ -166,14 +166,14 @@ public partial class Viking : Character
 		InvokeFadeKill(((currentMainAnimState != null) ? currentMainAnimState.clip.length : 0) + 1.0f);
 	}
 		
-	public override void StartDeadNormal()
+	public virtual void StartDeadNormal()
 	{
 		deadState = DeadState.DEAD_NORMAL;
 		Die(0.1f);
 		InvokeFadeKill(((currentMainAnimState != null) ? currentMainAnimState.clip.length : 0) + 1.0f);
 	}
 	
-	public override void StartGenericDeath(float rightAngle)
+	public virtual void StartGenericDeath(float rightAngle)
 	{
 		// Half the rock hits go soft, falling forward when the hit comes from the front side
 		// (rightAngle <= 0).
@@ -183,7 +183,7 @@ public partial class Viking : Character
 			StartDeadNormal();
 	}
 	
-	public override void StartGenericDeath()
+	public virtual void StartGenericDeath()
 	{
 		// Only a running viking can pick case 2 (soft fall backwards); others choose between 0 and
 		// 1.
@@ -205,7 +205,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void StartArrowGenericDeath()
+	public virtual void StartArrowGenericDeath()
 	{		
 		float frontPos = trans.position.x + trans.right.x * 1.5f;
 		float currHeight = SceneDefs.instance.GetFloorHeight(trans.position.x);
@@ -219,7 +219,7 @@ public partial class Viking : Character
 			StartGenericDeath();
 	}
 	
-	public override void ComputeDeadState(Vector2 impactDir, Rock pRock, DamageType damageType)
+	public virtual void ComputeDeadState(Vector2 impactDir, Rock pRock, DamageType damageType)
 	{ 
 		deadState = DeadState.DEAD_NORMAL;
 		
@@ -354,7 +354,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void UpdateDead()
+	public virtual void UpdateDead()
 	{
 		if (updateGravity)
 		{
@@ -396,7 +396,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void UpdateDeadRoll()
+	public virtual void UpdateDeadRoll()
 	{
 		// Normalised clip progress; the roll ends when the clip completes once.
 		float dyn_Dead_Roll_Time = currentMainAnimState.time / currentMainAnimState.clip.length;
@@ -454,7 +454,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void UpdateDeadGroundMove()
+	public virtual void UpdateDeadGroundMove()
 	{
 		if (CurrentLocomotionFinished())
 			deadState = DeadState.DEAD_NORMAL;
@@ -497,7 +497,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void UpdateDeadSquashRun()
+	public virtual void UpdateDeadSquashRun()
 	{
 		Vector3 vPos = trans.position;	
 		int floorIdx = SceneDefs.instance.GetFloorIndex(vPos.x);
@@ -540,7 +540,7 @@ public partial class Viking : Character
 		}
 	}
 		
-	public override void StartAirborne()
+	public virtual void StartAirborne()
 	{
 		state = VikingState.AIRBORNE;
 		
@@ -555,16 +555,16 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void UpdateAirborne()
+	public virtual void UpdateAirborne()
 	{
 	}
 	
-	public override void ExitAirborne()
+	public virtual void ExitAirborne()
 	{
 		ClearAirborne();
 	}
 	
-	public override void ClearAirborne()
+	public virtual void ClearAirborne()
 	{
 		if (airborne != null)
 		{
@@ -578,7 +578,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void SetAirborne(Airborne airborneObj, int index, Vector3 initPos)
+	public virtual void SetAirborne(Airborne airborneObj, int index, Vector3 initPos)
 	{
 		airborne = airborneObj;
 		airborneIndex = index;
@@ -594,7 +594,7 @@ public partial class Viking : Character
 	}
 	
 	// CatapultDrop
-		public override void OnFetchedVikingDrop()
+		public virtual void OnFetchedVikingDrop()
 	{	
 		ClearVikingCatapult();
 		
@@ -612,12 +612,12 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void ClearVikingCatapult()
+	public virtual void ClearVikingCatapult()
 	{
 		SetVikingCatapult(null, -1);
 	}
 	
-	public override void SetVikingCatapult(VikingCatapult vc, int vcIndex)
+	public virtual void SetVikingCatapult(VikingCatapult vc, int vcIndex)
 	{
 		// Releases the old catapult slot first so one viking never holds two slots; passing null
 		// only releases.
@@ -637,7 +637,7 @@ public partial class Viking : Character
 		}		
 	}
 	
-	public override bool ValidCatapultCandidate(bool glide)
+	public virtual bool ValidCatapultCandidate(bool glide)
 	{
 		// Gliding needs the shield, which the glide pose uses.
 		bool isValid = IsAlive() && airborne == null && vehicle == null && onGround && !IsBuildingTower() && (!glide || shieldOn);
@@ -645,7 +645,7 @@ public partial class Viking : Character
 		return isValid;
 	}
 		
-	public override void StartCatapultFetch(float attackSpeed)
+	public virtual void StartCatapultFetch(float attackSpeed)
 	{
 		FaceRight();
 		
@@ -670,26 +670,26 @@ public partial class Viking : Character
 		SetPushVehicle(null);
 	}
 	
-	public override void OnCatapultLoaded()
+	public virtual void OnCatapultLoaded()
 	{
 		StartCatapultLoaded();
 	}
 	
-	public override void StartCatapultLoaded()
+	public virtual void StartCatapultLoaded()
 	{
 		state = VikingState.CATAPULT_LOADED;
 	}
 	
-	public override void OnCatapultLaunch()
+	public virtual void OnCatapultLaunch()
 	{
 		StartCatapultLaunch();
 	}
 	
-	public override void OnStartGlide()
+	public virtual void OnStartGlide()
 	{
 	}
 	
-	public override void StartCatapultLaunch()
+	public virtual void StartCatapultLaunch()
 	{
 		Vector2 v;
 		v = default(Vector2);
@@ -715,12 +715,12 @@ public partial class Viking : Character
 		StartCatapultLaunch(v, time * 0.5f);
 	}
 	
-	public override void StartCatapultLaunch(Vector3 velocity, float glideTime)
+	public virtual void StartCatapultLaunch(Vector3 velocity, float glideTime)
 	{
 		StartCatapultLaunch(velocity, glideTime, catapultGravity);
 	}
 	
-	public override void StartCatapultLaunch(Vector3 velocity, float glideTime, float _catapultGravity)
+	public virtual void StartCatapultLaunch(Vector3 velocity, float glideTime, float _catapultGravity)
 	{
 		catapultGravity = _catapultGravity;
 		InitCol();
@@ -743,7 +743,7 @@ public partial class Viking : Character
 		jumpVel = velocity;
 	}
 	
-	public override void UpdateCatapultLaunch()
+	public virtual void UpdateCatapultLaunch()
 	{ 
 		float dt = Time.deltaTime;	
 		jumpVel.y -= catapultGravity * dt;
@@ -790,7 +790,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void StartGlide()
+	public virtual void StartGlide()
 	{
 		if (state == VikingState.CATAPULT_GLIDE)
 			return;
@@ -813,7 +813,7 @@ public partial class Viking : Character
 		targetGlideVel.y = (catapultTarget.y - trans.position.y) / glideTime;	
 	}
 	
-	public override void UpdateGlide()
+	public virtual void UpdateGlide()
 	{	
 		float dt = Time.deltaTime;
 		// ya is computed but not used.
@@ -876,12 +876,12 @@ public partial class Viking : Character
 		}
 	}
 		
-	public override void EndGlide()
+	public virtual void EndGlide()
 	{
 		SetRadius(sphereRadius);
 	}
 	
-	public override void StartVehicleIdle()
+	public virtual void StartVehicleIdle()
 	{
 		if (vehicle != null)
 		{
@@ -890,7 +890,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void UpdateVehicleIdle()
+	public virtual void UpdateVehicleIdle()
 	{
 		if (vehicle != null)
 			vehicle.UpdateVehicleIdle(this);
@@ -899,7 +899,7 @@ public partial class Viking : Character
 			StartCoroutine(vehicle.DropAllRangeVikings());
 	}
 	
-	public override void StartVehicleInvade()
+	public virtual void StartVehicleInvade()
 	{
 		trans.parent = null;
 		
@@ -908,7 +908,7 @@ public partial class Viking : Character
 		CrossFade(GetRunAnim(), 0.1f, PlayMode.StopAll);
 	}
 	
-	public override void UpdateVehicleInvade()
+	public virtual void UpdateVehicleInvade()
 	{
 		Vector3 pos = trans.position;
 		pos.y += 1.5f;
@@ -957,7 +957,7 @@ public partial class Viking : Character
 		}
 	}
 
-	public override void StartVehicleJumpInvade()
+	public virtual void StartVehicleJumpInvade()
 	{
 		ExitVehicle();
 		trans.rotation = Quaternion.identity;
@@ -969,7 +969,7 @@ public partial class Viking : Character
 		onGround = false;
 	}
 
-	public override void UpdateVehicleJumpInvade()
+	public virtual void UpdateVehicleJumpInvade()
 	{
 		if (UpdateGravity())
 		{
@@ -980,12 +980,12 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void ExitVehicle()
+	public virtual void ExitVehicle()
 	{
 		ClearVehicle();
 	}
 		
-	public override void ClearVehicle()
+	public virtual void ClearVehicle()
 	{
 		if (vehicle != null)
 		{
@@ -1002,7 +1002,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void SetVehicle(Vehicle vehicleObj, int index, Transform vehicleTrans)
+	public virtual void SetVehicle(Vehicle vehicleObj, int index, Transform vehicleTrans)
 	{
 		vehicle = vehicleObj;
 		vehicleIndex = index;
@@ -1017,7 +1017,7 @@ public partial class Viking : Character
 		onGround = false;	
 	}
 	
-	public override void OnVehicleUnablanceDrop(Vector3 dir)
+	public virtual void OnVehicleUnablanceDrop(Vector3 dir)
 	{
 		if (IsAlive())
 		{
@@ -1027,12 +1027,12 @@ public partial class Viking : Character
 		}
 	}
 			
-	public override void OnAddedToVehicleBulwark(Vehicle vehicle)
+	public virtual void OnAddedToVehicleBulwark(Vehicle vehicle)
 	{
 		StartShelterRun();
 	}
 	
-	public override void OnRemovedFromVehicleBulwark(Vehicle vehicle)
+	public virtual void OnRemovedFromVehicleBulwark(Vehicle vehicle)
 	{		
 		// A viking pushing the vehicle keeps its locked speed.
 		if (state != VikingState.VEHICLE_PUSH)
@@ -1042,7 +1042,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override bool CanShelter(Vehicle shelterVehicle)
+	public virtual bool CanShelter(Vehicle shelterVehicle)
 	{
 		// Only free, running vikings moving forward (non-negative locomotion) can join a shelter.
 		return vehicleBulwark == null &&
@@ -1052,7 +1052,7 @@ public partial class Viking : Character
 			currentLocomotionMult >= 0;
 	}
 	
-	public override void ClearVehicleBulwark()
+	public virtual void ClearVehicleBulwark()
 	{
 		if (vehicleBulwark != null)
 		{		
@@ -1061,13 +1061,13 @@ public partial class Viking : Character
 		}
 	}
 		
-	public override void StartShelterRun()
+	public virtual void StartShelterRun()
 	{
 		StartRunning();
 		SetState(VikingState.SHELTER_RUN);
 	}
 	
-	public override void UpdateShelterRun()
+	public virtual void UpdateShelterRun()
 	{
 		if (vehicleBulwark == null)
 		{
@@ -1092,7 +1092,7 @@ public partial class Viking : Character
 		}
 	}
 	
-	public override void StartShelterWait(bool brake)
+	public virtual void StartShelterWait(bool brake)
 	{
 		meanVelocity = Vector3.zero;
 		lockedMovingSpeed = 0;

@@ -3,7 +3,7 @@ using System.Collections;
 
 public partial class Viking : Character
 {
-	public override void SetRam( Ram ramObj,  int index,  Vector3 initPos) {
+	public virtual void SetRam( Ram ramObj,  int index,  Vector3 initPos) {
     if(ramObj != null)
         charTrophyData.SetProp(CharTrophyData.CharTrophyProp.HAS_RAM, 1);
     ram = ramObj;
@@ -15,7 +15,7 @@ public partial class Viking : Character
         RecomputeNextObstacle();
 }
 
-public override void SetObstacle( Obstacle newObstacle) {
+public virtual void SetObstacle( Obstacle newObstacle) {
     // Setting the same obstacle again does nothing, so it never calls remove followed by add on
     // one obstacle.
     if(newObstacle != obstacle) {
@@ -29,11 +29,11 @@ public override void SetObstacle( Obstacle newObstacle) {
     }
 }
 
-public override void ClearObstacle() {
+public virtual void ClearObstacle() {
     SetObstacle(null);
 }
 
-public override void NextObstacle() {
+public virtual void NextObstacle() {
     int index = 0;
     // The search starts past the current next obstacle. With none, it starts from index 0.
     if(nextObstacle)
@@ -42,23 +42,23 @@ public override void NextObstacle() {
         nextObstacle = SceneDefs.instance.GetNearestObstacle(this, index);
 }
 
-public override void RecomputeNextObstacle() {
+public virtual void RecomputeNextObstacle() {
     // The old target is dropped first so NextObstacle searches again from index 0.
     nextObstacle = null;
     this.NextObstacle();
 }
 
-public override bool IgnoreObstacles() {
+public virtual bool IgnoreObstacles() {
     // Vikings on a ram, in a vehicle or airborne skip obstacle handling.
     return ram ? true : (vehicle ? true : (bool)airborne);
 }
 
-public override void OnObstacleArrived() {
+public virtual void OnObstacleArrived() {
     if(nextObstacle)
         nextObstacle.OnVikingArrived(this);
 }
 
-public override void OnAddedToObstacle( Obstacle obstacle) {
+public virtual void OnAddedToObstacle( Obstacle obstacle) {
     // A positive dist means the obstacle lies ahead in x by more than 0.05. In that case the
     // viking steps back before it is reported ready, otherwise it is reported ready at once.
     float dist = obstacle.GetPos() - trans.position.x;
@@ -68,14 +68,14 @@ public override void OnAddedToObstacle( Obstacle obstacle) {
         obstacle.OnVikingReady(this);
 }
 
-public override void OnRemovedFromObstacle( Obstacle obstacle) {
+public virtual void OnRemovedFromObstacle( Obstacle obstacle) {
     if(!IgnoreObstacles() && SceneDefs.instance)
         nextObstacle = SceneDefs.instance.GetNearestObstacle(this, (obstacle && obstacle.GetObstacleIndex() >= 0) ? obstacle.GetObstacleIndex()+1 : 0);
     else
         nextObstacle = null;
 }
 
-public override IEnumerator ObstacleStepBack( Obstacle obstacle,  float correctionDist) {
+public virtual IEnumerator ObstacleStepBack( Obstacle obstacle,  float correctionDist) {
 	// With no next obstacle there is nowhere to step back to, so the next one is looked up and
 	// OnVikingReady is not called on this path.
 	if(nextObstacle == null) {
@@ -110,7 +110,7 @@ public override IEnumerator ObstacleStepBack( Obstacle obstacle,  float correcti
 	}
 }
 
-public override void StartObstacleWait( bool brake) {
+public virtual void StartObstacleWait( bool brake) {
 	meanVelocity = Vector3.zero;
 	lockedMovingSpeed = 0;
 	currentSpeed = 0;
@@ -122,7 +122,7 @@ public override void StartObstacleWait( bool brake) {
 		obstacle.OnStartWait(this);
 }
 
-public override IEnumerator DoBrake( Viking.VikingState targetState) {
+public virtual IEnumerator DoBrake( Viking.VikingState targetState) {
 	float speed;
 	if (lockedMovingSpeed != 0) {
 		speed = lockedMovingSpeed;
@@ -150,18 +150,18 @@ public override IEnumerator DoBrake( Viking.VikingState targetState) {
 	}
 }
 
-public override void MoveTo( float posX) {
+public virtual void MoveTo( float posX) {
     this.MoveTo(posX, Viking.VikingState.OBSTACLE_WAIT);
 }
 
-public override void MoveTo( float posX,  Viking.VikingState _onMoveToState) {
+public virtual void MoveTo( float posX,  Viking.VikingState _onMoveToState) {
 	this.state = Viking.VikingState.MOVE_TO;
 	this.CrossFadeQueued(this.GetRunAnim(), 0.1f);
 	this.moveToTarget = posX;
 	this.onMoveToState = _onMoveToState;
 }
 
-public override void UpdateMoveTo() {
+public virtual void UpdateMoveTo() {
     this.UpdateRunning();
 	// The arrival test assumes movement toward +x. Position is clamped to the target so no
 	// overshoot remains.
@@ -207,7 +207,7 @@ public override void OnStartPush()
         vehicleBulwark.RemoveBulwarkViking(this);
 }
 
-public override void UpdateVehiclePush() {
+public virtual void UpdateVehiclePush() {
 	if(!pushVehicle)
         Decide();
 	else
@@ -233,7 +233,7 @@ public override void OnVehiclePushResume() {
 	this.StartWait(1f);
 }
 
-public override void StartStepBack(float _stepBackDist) {
+public virtual void StartStepBack(float _stepBackDist) {
 	state =  Viking.VikingState.STEP_BACK;
 	this.CrossFade("StepBack_Attack_01", 0.1f);
 	stepBackInitPos = new Vector2(trans.position.x, trans.position.y);
@@ -245,7 +245,7 @@ public override void StartStepBack(float _stepBackDist) {
 	stepBackCurrentTime = stepBackTime;
 }
 
-public override void UpdateStepBack() {
+public virtual void UpdateStepBack() {
 	this.stepBackCurrentTime -= Time.deltaTime;		
 	if(stepBackCurrentTime <= 0f) {
 		trans.position = stepBackTarget;
@@ -257,21 +257,21 @@ public override void UpdateStepBack() {
 	}
 }
 
-public override void StartWait() {
+public virtual void StartWait() {
 	this.StartWait(0);
 }
 
-public override void StartWait(float time) {
+public virtual void StartWait(float time) {
 	this.StartWait(time, "Attack_01_Idle");
 }
 
-public override void StartWait(float time,  string anim) {
+public virtual void StartWait(float time,  string anim) {
 	waitTime = time;
 	this.state = Viking.VikingState.WAIT;
 	this.CrossFade(anim, 0.1f, PlayMode.StopAll);
 }
 
-public override void UpdateWait() {
+public virtual void UpdateWait() {
 	// A waitTime of zero or less means wait with no timeout: Decide is never called from here.
 	if(waitTime > 0) {	
 		waitTime -= Time.deltaTime;
@@ -280,7 +280,7 @@ public override void UpdateWait() {
 	}
 }
 
-public override void StartFollowPath(SimplePath _path,  System.Action<Viking> _pathEndCallback) {
+public virtual void StartFollowPath(SimplePath _path,  System.Action<Viking> _pathEndCallback) {
 	if(_path) {
 		this.state = Viking.VikingState.FOLLOW_PATH;
 		this.CrossFade(this.GetRunAnim(), 0.1f);
@@ -298,7 +298,7 @@ private float ComputePathSpeed() {
 	return Mathf.Lerp(Mathf.Min(minPathSpeed, MovSpeed), MovSpeed, tan);
 }
 
-public override void UpdateFollowPath() {
+public virtual void UpdateFollowPath() {
 	Viking viking = this;
 	if(!path)
         Decide();
@@ -339,7 +339,7 @@ public override bool OnBurn( float damage) {
 	return false;
 }
 
-public override bool StartBurningDeath( bool dieAnim) {
+public virtual bool StartBurningDeath( bool dieAnim) {
 	StartDeadCommon();
     SwarmItem item = GlobalObj.instance.mgr[1].ActivateItem(19);
 	if(item) {
@@ -360,7 +360,7 @@ public override bool StartBurningDeath( bool dieAnim) {
 	return false;
 }
 
-public override void NukeFreeze() {
+public virtual void NukeFreeze() {
 	this.burnt = true;
 	this.FadeKill();
 	// The Die clip is slowed to a tenth of its speed, so the body holds close to the pose it
@@ -372,7 +372,7 @@ public override void NukeFreeze() {
         item.transform.position = trans.position;
 }
 
-public override bool StartNukeDeath( bool dieAnim) {
+public virtual bool StartNukeDeath( bool dieAnim) {
 	StartDeadCommon();
 	CancelInvoke("FadeKill");
 	if(dieAnim) {
@@ -404,14 +404,14 @@ public override void ProcessExplosion( ExplosionData data) {
 	}
 }
 
-public override void StartRetreat() {
+public virtual void StartRetreat() {
 	this.UnhideFromCamouflage();
 	this.state = Viking.VikingState.RETREAT;
 	this.CrossFade(this.GetRunAnim(), 0.1f, PlayMode.StopAll);
 	this.FaceLeft();
 }
 
-public override void UpdateRetreat() {
+public virtual void UpdateRetreat() {
 	Vector3 pos = trans.position;
 	// Leaving past the left scene edge, or running off the sampled ground, counts as finishing the
 	// scene, and the viking is then removed.
@@ -440,7 +440,7 @@ public override void UpdateRetreat() {
 	}
 }
 
-public override void SetCamouflage( Camouflage newCamouflage) {
+public virtual void SetCamouflage( Camouflage newCamouflage) {
 	if(newCamouflage != camouflage) {
 		if(camouflage)
 			camouflage.RemoveViking(this);
@@ -453,18 +453,18 @@ public override void SetCamouflage( Camouflage newCamouflage) {
 	}
 }
 
-public override void ClearCamouflage() {
+public virtual void ClearCamouflage() {
 	SetCamouflage(null);
 }
 
-public override void UnhideFromCamouflage() {
+public virtual void UnhideFromCamouflage() {
 	if(camouflage)
 		AudioMgr.instance.PlayClip(SoundType.ARROW_BUSH, trans.position.x );
 	this.ClearCamouflage();
 	InitCol();
 }
 
-public override void DropRock() {
+public virtual void DropRock() {
 	if(carriedRock) {
 		Vector3 vel = new Vector3(Random.Range(-5f, 5f), Random.Range(10f, 15f), 0);
 		carriedRock.Launch(vel);
@@ -472,14 +472,14 @@ public override void DropRock() {
 	}
 }
 
-public override void ClearCarriedRock() {
+public virtual void ClearCarriedRock() {
 	if(carriedRock) {
 		carriedRock.RequestKill();
 		carriedRock = null;
 	}
 }
 
-public override void SetCarriedRock( Rock.RockType rockType) {
+public virtual void SetCarriedRock( Rock.RockType rockType) {
 	this.ClearCarriedRock();
 	// Any rock already held is removed first, so the viking only ever carries one rock.
 	carriedRock = (Rock) SceneDefs.instance.GetMgr(0).ActivateItem((int)rockType);
@@ -488,29 +488,29 @@ public override void SetCarriedRock( Rock.RockType rockType) {
 	carriedRock.StartFetched(shield);
 }
 
-public override string GetRunAnim() {
+public virtual string GetRunAnim() {
 	return !(bombCount > 0 || stolenPickObj != null) ? "Run" : "CarryRun";
 }
 
-public override void StartKinematic() {
+public virtual void StartKinematic() {
 	this.state = Viking.VikingState.KINEMATIC;
 	this.onGround = false;
 }
 
-public override void OnAngry() {
+public virtual void OnAngry() {
     base.Enrage();
     MovSpeed *= 2f;
 }
 
-public override void OnAngryDecide() {
+public virtual void OnAngryDecide() {
 	this.Decide();
 }
 
-public override void Shield_Tower_Impact( float blend,  PlayMode playMode,  QueueMode queue) {
+public virtual void Shield_Tower_Impact( float blend,  PlayMode playMode,  QueueMode queue) {
 	this.CrossFadeQueued("Shield_Tower_Impact", blend, playMode, queue);
 	// Event times and actions are paired by index, so both arrays must keep the same length and
 	// order. The last time is the clip length, so the end handler fires when the clip finishes.
-	this.SetMainEventData(new System.Action[]	{
+	this.SetMainEventData(new IBltFunction[]	{
 		this.OnStepOnVikingBelow,
 		this.OnEventShield_Tower_Impact_End
 		}, new float[]	{
@@ -519,14 +519,14 @@ public override void Shield_Tower_Impact( float blend,  PlayMode playMode,  Queu
 		});
 }
 
-public override void Shield_Tower_Init( float blend) {
+public virtual void Shield_Tower_Init( float blend) {
 	this.CrossFade("Shield_Tower_Init", blend);
 	this.SetMainEvent(this.OnEventShield_Tower_Init_End, currentAnimState.state.clip.length);
 }
 
-public override void Shield_Tower_Jump_Viking_2( float blend) {
+public virtual void Shield_Tower_Jump_Viking_2( float blend) {
 	this.CrossFade("Shield_Tower_Jump_Viking_2", blend);
-	this.SetMainEventData(new System.Action[]	{
+	this.SetMainEventData(new IBltFunction[]	{
 		this.OnVikingTowerSlotReorder,
 		this.OnStartBuildTowerStep2,
 		this.OnLinkToVikingBelow,
@@ -541,11 +541,11 @@ public override void Shield_Tower_Jump_Viking_2( float blend) {
 		});
 }
 
-public override void Shield_Tower_Jump_Viking_3( float blend) {
+public virtual void Shield_Tower_Jump_Viking_3( float blend) {
 	this.CrossFade("Shield_Tower_Jump_Viking_3", blend);
 	// Several actions share a time (0.5 and 1.3). They are listed in the order they are meant to
 	// run at that moment, so reordering within a shared time may change the result.
-	this.SetMainEventData(new System.Action[]	{
+	this.SetMainEventData(new IBltFunction[]	{
 		this.OnStartBuildTowerStep3,
 		this.OnVikingTowerSlotReorder,
 		this.OnStepOnViking0,
@@ -564,11 +564,11 @@ public override void Shield_Tower_Jump_Viking_3( float blend) {
 		});
 }
 
-public override void Shield_Tower_Jump_Viking_4( float blend) {
+public virtual void Shield_Tower_Jump_Viking_4( float blend) {
 	this.CrossFade("Shield_Tower_Jump_Viking_4", blend);
 	// Twelve actions match twelve times. A slot reorder comes before each step onto the viking
 	// below, and invading comes only after climbing to the top.
-	this.SetMainEventData(new System.Action[]	{
+	this.SetMainEventData(new IBltFunction[]	{
 		this.OnVikingTowerSlotReorder,
 		this.OnStartBuildTowerStep3,
 		this.OnStepOnViking0,
@@ -597,9 +597,9 @@ public override void Shield_Tower_Jump_Viking_4( float blend) {
 		});
 }
 
-public override void Impact_Up_Squashed( float blend) {
+public virtual void Impact_Up_Squashed( float blend) {
 	this.CrossFade("Impact_Up_Squashed", blend);
-	this.SetMainEventData(new System.Action[]	{
+	this.SetMainEventData(new IBltFunction[]	{
 		this.OnSquashLimit,
 		this.OnSquashEnd
 		}, new float[]	{
@@ -608,9 +608,9 @@ public override void Impact_Up_Squashed( float blend) {
 		});
 }
 
-public override void Impact_Front_Soft( float blend) {
+public virtual void Impact_Front_Soft( float blend) {
 	this.CrossFade("Impact_Front_Soft", blend);
-	this.SetMainEventData(new System.Action[]	{
+	this.SetMainEventData(new IBltFunction[]	{
 		this.OnSpawnShield,
 		this.OnLastBreathEnabled
 		}, new float[]	{
@@ -619,89 +619,89 @@ public override void Impact_Front_Soft( float blend) {
 		});
 }
 
-public override float RegularThrow( float blend) {
+public virtual float RegularThrow( float blend) {
 	this.CrossFade("RegularThrow", blend);
 	this.SetMainEvent(this.OnBombAttack, 0.366666672f);
 	return currentAnimState.state.clip.length;
 }
 
-public override float RockReload( float blend) {
+public virtual float RockReload( float blend) {
 	this.CrossFade("RegularThrow", blend);
 	this.SetMainEvent(this.OnRockReload, 0.366666672f);
 	return currentAnimState.state.clip.length;
 }
 
-public override float StrongThrow( float blend) {
+public virtual float StrongThrow( float blend) {
 	this.CrossFade("StrongThrow", blend);
 	this.SetMainEvent(this.OnBombAttack, 0.366666672f);
 	return currentAnimState.state.clip.length;
 }
 
-public override float RangedAttack_01( float blend) {
+public virtual float RangedAttack_01( float blend) {
 	this.CrossFade("RangedAttack_01", blend);
 	this.SetMainEvent(this.OnRangedAttack, 0.3f);
 	return currentAnimState.state.clip.length;
 }
 
-public override float RangedAttack_02( float blend) {
+public virtual float RangedAttack_02( float blend) {
 	this.CrossFade("RangedAttack_02", blend);
 	this.SetMainEvent(this.OnRangedAttack, 0.53333336f);
 	return currentAnimState.state.clip.length;
 }
 
-public override void ThrownByCatapult( float blend,  float attackSpeed) {
+public virtual void ThrownByCatapult( float blend,  float attackSpeed) {
 	this.CrossFade("ThrownByCatapult", blend);
 	// The speed is set on the main animation state right after the crossfade. The event times are
 	// clip-time values, so their real-time delay depends on attackSpeed.
 	currentMainAnimState.speed = attackSpeed;
-	this.SetMainEventData(new System.Action[] { 
+	this.SetMainEventData(new IBltFunction[] { 
 		this.OnCatapultLoaded, 
 		this.OnCatapultLaunch }, new float[] { 
 		1.0666667f, 
 		1.2333333f});
 }
 
-public override void ThrownByCatapult_FlyWithShield( float blend) {
+public virtual void ThrownByCatapult_FlyWithShield( float blend) {
 	this.CrossFade("ThrownByCatapult_FlyWithShield", blend);
 	this.SetMainEvent(this.OnStartGlide, 0.466666669f);
 }
 
-public override void Impact_Back_ButtDown( float blend) {
+public virtual void Impact_Back_ButtDown( float blend) {
 	this.CrossFade("Impact_Back_ButtDown", blend);
 	this.SetMainEvent(this.OnLastBreathEnabled, 1.43333328f);
 }
 
-public override void Impact_Back_RollFront( float blend) {
+public virtual void Impact_Back_RollFront( float blend) {
 	this.CrossFade("Impact_Back_RollFront", blend);
 	this.SetMainEvent(this.OnLastBreathEnabled, 0.8f);
 }
 
-public override void Die( float blend) {
+public virtual void Die( float blend) {
 	this.CrossFade("Die", 0.1f, PlayMode.StopAll);
 	this.SetMainEvent(this.OnLastBreathEnabled, 1.06666672f);
 }
 
-public override void SkateEvents() {
+public virtual void SkateEvents() {
 	this.SetMainEvent(this.OnInsideFortress, 5.2f);
 }
 
-public override void ToAngry() {
+public virtual void ToAngry() {
 	this.CrossFade("To_Angry", 0.1f);
-	this.SetMainEventData(new System.Action[] { 
+	this.SetMainEventData(new IBltFunction[] { 
 		this.OnAngry, 
 		this.OnAngryDecide }, new float[] { 
 		1.16666663f, 
 		currentAnimState.state.clip.length});
 }
 
-public override void OrderRetreat() {
+public virtual void OrderRetreat() {
 	if(this.IsAlive() && this.onGround)
 		this.StartRetreat();
 	else
 		this.retreatOrdered = true;
 }
 
-public override bool StartStealObj( PickObject _pickObj) {
+public virtual bool StartStealObj( PickObject _pickObj) {
 	// A steal is refused while the viking already holds an object.
 	if(stolenPickObj == null && stolenPickObj != _pickObj) {
 		this.SpawnShield(Vector3.up * 3f);
@@ -717,7 +717,7 @@ public override bool StartStealObj( PickObject _pickObj) {
 	return false;
 }
 
-public override void DropStolenPickObj() {
+public virtual void DropStolenPickObj() {
 	if(stolenPickObj) {
 		stolenPickObj.StartFly();
 		stolenPickObj = null;
@@ -725,7 +725,7 @@ public override void DropStolenPickObj() {
 	}
 }
 
-public override void DestroyStolenPickObj() {
+public virtual void DestroyStolenPickObj() {
 	if(stolenPickObj) {
 		stolenPickObj.RequestKill();
 		stolenPickObj = null;
@@ -733,7 +733,7 @@ public override void DestroyStolenPickObj() {
 	}
 }
 
-public override bool CanPickUpObjs() {
+public virtual bool CanPickUpObjs() {
 	return state == Viking.VikingState.RUNNING
 		&& ram == null
 		&& stolenPickObj == null
@@ -741,7 +741,7 @@ public override bool CanPickUpObjs() {
 		&& bombCount <= 0;
 }
 
-public override void StartAmbush() {
+public virtual void StartAmbush() {
 	this.StartJumping(false);
 	this.jumpVel = new Vector3(Random.Range(1f, 2f), 12f, 0f);
 }
@@ -751,7 +751,7 @@ public override bool Enrage() {
 	return false;
 }
 
-public override void StartAngry() {
+public virtual void StartAngry() {
 	// The TO_ANGRY check prevents a second enrage during the transition. Only a running viking
 	// plays the To_Angry animation; in any other state the anger applies at once.
 	if(this.IsAlive() && this.angry == false && state != Viking.VikingState.TO_ANGRY) {
@@ -769,16 +769,16 @@ public override void StartAngry() {
 	}
 }
 
-public override void UpdateToAngry() {
+public virtual void UpdateToAngry() {
     UpdateCharHeight();
 }
 
-public override void Teleport( Vector3 targetPos) {
+public virtual void Teleport( Vector3 targetPos) {
 	trans.position = targetPos;
 	this.RecomputeNextObstacle();
 }
 
-public override bool OnTaunt() {
+public virtual bool OnTaunt() {
 	var vikingType = this.vikingType;
 	string tauntAnim = null;
 
@@ -806,11 +806,11 @@ public override bool OnTaunt() {
 	return true;
 }
 
-public override bool StartTaunt( bool brake) {
+public virtual bool StartTaunt( bool brake) {
 	return StartTaunt(brake, -1, true);
 }
 
-public override bool StartTaunt( bool brake,  int _tauntCount) {
+public virtual bool StartTaunt( bool brake,  int _tauntCount) {
     return StartTaunt(brake, _tauntCount, true);
 }
 

@@ -10,7 +10,7 @@ public partial class Viking : Character {
     /// stands still while taunting. tauntCount counts the taunts to play, and a value of 0 or less
     /// means taunting never ends on its own.
     /// </summary>
-    public override bool StartTaunt(bool brake, int _tauntCount, bool _playTauntSound) {
+    public virtual bool StartTaunt(bool brake, int _tauntCount, bool _playTauntSound) {
 		tauntCount = _tauntCount;
 		playTauntSound = _playTauntSound;
 		if(OnTaunt()) {
@@ -28,7 +28,7 @@ public partial class Viking : Character {
 		return false;
 	}
 
-    public override void UpdateTaunt() {
+    public virtual void UpdateTaunt() {
         UpdateCharHeight();
 		// When tauntWaitTime runs out, either the count ends the taunt and hands control to
 		// Decide, or OnTaunt plays another one. With tauntCount 3, three expiries give taunt,
@@ -57,7 +57,7 @@ public partial class Viking : Character {
 	/// index are not reset mid-cycle. With no vehicle or no catapults the viking decides again
 	/// instead.
 	/// </summary>
-	public override void StartReloadVehicle() {
+	public virtual void StartReloadVehicle() {
         if(state != VikingState.ROCK_RELOAD) {
         	if(vehicle && vehicle.GetCatapultCount() > 0) {
             	state = VikingState.ROCK_RELOAD;
@@ -75,9 +75,9 @@ public partial class Viking : Character {
 	/// loaded every 2 seconds. The caller must ensure GetCatapultCount is above zero, or this
 	/// divides by zero.
 	/// </summary>
-	public override void ComputeTime2Reload() {time2Reload = Vehicle.catapultCoolDownTime / vehicle.GetCatapultCount();}
+	public virtual void ComputeTime2Reload() {time2Reload = Vehicle.catapultCoolDownTime / vehicle.GetCatapultCount();}
 
-	public override float DoReloadVehicle() {
+	public virtual float DoReloadVehicle() {
 		SetCarriedRock(Rock.RockType.AIRBORNE_ROCK);
 		CrossFadeQueued("RockReload", 0.1f);
 		
@@ -87,7 +87,7 @@ public partial class Viking : Character {
     	return currentAnimState.state.clip.length;
     }
     
-    public override void NextVehicleCatapultIndex() {
+    public virtual void NextVehicleCatapultIndex() {
     	if(vehicle) {
 	    	nextVehicleCatapultIndex++;
 	    	// Cycles the target catapult round-robin and wraps to 0.
@@ -97,7 +97,7 @@ public partial class Viking : Character {
 	    }
     }
 
-    public override void OnRockReload() {
+    public virtual void OnRockReload() {
     	if(vehicle) {
 	    	// The index advances and the timer restarts only when a rock was actually delivered.
 	    	if(carriedRock) {
@@ -114,7 +114,7 @@ public partial class Viking : Character {
 		}
     }
     
-    public override void UpdateReloadVehicle() {
+    public virtual void UpdateReloadVehicle() {
          if(!vehicle) {
          	Decide();
          	return;
@@ -210,7 +210,7 @@ public partial class Viking : Character {
 			while(state == VikingState.CLIMB_TOWER) {
 				// Jumps only once the tower is past step 1. A negative climbIndex means this
 				// viking reports ready to siegeMgr and stops looping.
-				if(siegeMgr.towerStep > SiegeMgr.TowerStep.TowerStep_1 && climbIndex >= 0) {
+				if(siegeMgr.towerStep > TowerStep.TOWER_START && climbIndex >= 0) {
 					AudioMgr.instance.PlayClip(SoundType.VIKING_JUMP, trans.position.x);
 					
 					Shield_Tower_Jump_Viking_4(0.15f);

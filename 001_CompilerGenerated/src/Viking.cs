@@ -145,7 +145,7 @@ public partial class Viking : Character
 	[HideInInspector] public SimplePath path;
 	[HideInInspector] public PointOnPath pointOnPath;
 	[HideInInspector] public float pathSpeed;
-	[HideInInspector] public System.Action pathEndCallback;
+	[HideInInspector] public System.Action<Viking> pathEndCallback;
 
 	public Camouflage camouflage;
 	public int camouflageIndex = -1;

@@ -105,7 +105,7 @@ public class VikingCatapult : Character {
 
 	public static int nextArrowHurt = 10;
 
-	public override void InitMovSpeed(float minOffset, float maxOffset) {
+	public virtual void InitMovSpeed(float minOffset, float maxOffset) {
 		MovSpeed = initMovSpeed + UnityEngine.Random.Range(minOffset, maxOffset);
 	}
 
@@ -118,7 +118,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void InitTrans() {
+	public virtual void InitTrans() {
 		if (root == null) {
 			root = trans.Find("Root");
 			rootLocomotionTrans = root.Find("Hips_joint");
@@ -131,7 +131,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void InitSkinData() {
+	public virtual void InitSkinData() {
 		if (mesh == null) {
 			meshType = MeshType.FRONT;
 
@@ -203,7 +203,7 @@ public class VikingCatapult : Character {
 		ClearVikingCatapult();
 	}
 
-	public override void ClearVikingCatapult() {
+	public virtual void ClearVikingCatapult() {
 		Link2Catapult(false);
 		fastAttackEnabled = false;
 		SetState(VikingCatapultState.DESTROYING_OBJ);
@@ -221,12 +221,12 @@ public class VikingCatapult : Character {
 		enraged = false;
 	}
 
-	public override void Link2Catapult(bool b) {
+	public virtual void Link2Catapult(bool b) {
 		linked2Catapult = b;
 		EnableIK(linked2Catapult);
 	}
 
-	public override void EnableIK(bool b) {
+	public virtual void EnableIK(bool b) {
 		if (b) {
 			// The IK hand is created once per link, and only when the catapult has a push handle.
 			// Unlinking destroys it.
@@ -264,7 +264,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void ClearCatapult() {
+	public virtual void ClearCatapult() {
 		if (catapult) {
 			catapult.OnVikingClear();
 			catapult	= null;
@@ -326,11 +326,11 @@ public class VikingCatapult : Character {
 			ikArm.CalculateIK();
 	}
 
-	public override void OnColMoved() {
+	public virtual void OnColMoved() {
 		UpdateColSector(torsoUp.position);
 	}
 
-	public override void UpdateJoints() {
+	public virtual void UpdateJoints() {
 		// Scaling to zero hides the dropped helmet, and it is reapplied every frame against the
 		// animation.
 		if (!helmetOn)
@@ -346,11 +346,11 @@ public class VikingCatapult : Character {
 		state = newState;
 	}
 
-	public override void ExitState() {
+	public virtual void ExitState() {
 	}
 
 	// Viking (Catapult) Requesting
-	public override void StartRequestVikings() {
+	public virtual void StartRequestVikings() {
 		float fortPos = VikingSpawnPoint.instance.GetInitPos().x;
 		float fetchPos = GetFetchPos();
 		if (fetchPos > fortPos) {
@@ -369,7 +369,7 @@ public class VikingCatapult : Character {
 			requestingVikings = false;
 	}
 
-	public override void UpdateNewVikingRequest() {
+	public virtual void UpdateNewVikingRequest() {
 		if (vikingRequestEnabled && requestingVikings && SceneDefs.instance.VikingRequestEnabled()) {
 			float deltaTime = Time.deltaTime;
 			requestVikingDelay -= deltaTime;
@@ -383,7 +383,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override bool RequestNewVikingEnabled() {
+	public virtual bool RequestNewVikingEnabled() {
 		switch(state) {
 			case VikingCatapultState.CATAPULT_READY:
 			case VikingCatapultState.CATAPULT_ATTACK:
@@ -394,7 +394,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void RequestNewViking() {
+	public virtual void RequestNewViking() {
 		// Resets the countdown to a full period, so a direct call also pushes back the next timed
 		// request.
 		requestVikingDelay = requestVikingMaxDelay;
@@ -412,21 +412,21 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override int GetVikingSlot() {
+	public virtual int GetVikingSlot() {
 		for(int i = 0; i < vikingQueue.Length; i++)
 			if (vikingQueue[i] == null)
 				return i;
 		return -1;
 	}
 
-	public override void AddViking(int i, Viking viking) {
+	public virtual void AddViking(int i, Viking viking) {
 		vikingQueue[i] = viking;
 	}
-	public override void RemoveViking(int i) {
+	public virtual void RemoveViking(int i) {
 		vikingQueue[i] = null;
 	}
 
-	public override void ClearVikingQueue() {
+	public virtual void ClearVikingQueue() {
 		for(int i = 0; i < vikingQueue.Length; i++)
 			if (vikingQueue[i]) {
 				vikingQueue[i].ClearVikingCatapult();
@@ -434,7 +434,7 @@ public class VikingCatapult : Character {
 			}
 	}
 
-	public override void CheckVikingQueue() {
+	public virtual void CheckVikingQueue() {
 		for(int i = 0; i < vikingQueue.Length; i++)
 			if (vikingQueue[i])
 				if (vikingQueue[i].trans.position.x > GetFetchPos()) {
@@ -451,11 +451,11 @@ public class VikingCatapult : Character {
 				}
 	}
 
-	public override float GetFetchPos() {
+	public virtual float GetFetchPos() {
 		return trans.position.x + ConstData.instance.vikingCatapultFetchOffset;
 	}
 
-	public override void StartRunAnim() {
+	public virtual void StartRunAnim() {
 		OnFetchedObjDrop();
 		
 		float blend = ((meshType != VikingCatapult.MeshType.SIDE) ? 0.25f : 0.1f);
@@ -475,12 +475,12 @@ public class VikingCatapult : Character {
 			Run(blend);
 	}
 
-    public override void StartIdleAnim() {
+    public virtual void StartIdleAnim() {
     	SetMesh(VikingCatapult.MeshType.FRONT);
 		CrossFade("Idle", 0.33f, PlayMode.StopAll);
     }
 
-	public override void StartMoveToCatapult() {
+	public virtual void StartMoveToCatapult() {
 		if (catapult) {
 			state = VikingCatapultState.MOVE_TO_ATTACK_POINT;
 			Link2Catapult(false);
@@ -488,7 +488,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void StartMoveToAttackPoint(float catapultAttackPoint) {
+	public virtual void StartMoveToAttackPoint(float catapultAttackPoint) {
 		if (catapult) {
 			catapult.StartMoveToAttackPoint(catapultAttackPoint);
 			state = VikingCatapultState.MOVE_TO_ATTACK_POINT;
@@ -497,7 +497,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override bool UpdateMoveToAttackPointAux() {
+	public virtual bool UpdateMoveToAttackPointAux() {
 		bool ret = false;
 		Vector3 newPos = new Vector3();
 		if (linked2Catapult) {
@@ -554,14 +554,14 @@ public class VikingCatapult : Character {
 		return ret;
 	}
 
-	public override void UpdateMoveToAttackPoint() {
+	public virtual void UpdateMoveToAttackPoint() {
 		if (UpdateMoveToAttackPointAux()) {
 			EnableIK(false);
 			StartCatapultReady();
 		}
 	}
 
-	public override bool StartCatapultReady() {
+	public virtual bool StartCatapultReady() {
 		// Only valid from moving to the attack point or from attacking. Returns false otherwise,
 		// so callers can fall back to walking to the catapult.
 		if (state != VikingCatapultState.MOVE_TO_ATTACK_POINT && state != VikingCatapultState.CATAPULT_ATTACK)
@@ -593,7 +593,7 @@ public class VikingCatapult : Character {
 		return true;
 	}
 
-	public override void UpdateCatapultReady() {
+	public virtual void UpdateCatapultReady() {
 		if (catapult == null) {
 			linked2Catapult = false;
 			NoCatapultDecide();
@@ -607,7 +607,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void SelectTargetViking(float time2Event, bool preSelect) {
+	public virtual void SelectTargetViking(float time2Event, bool preSelect) {
 		if (!vikingFetchEnabled)
 			return;
 		OnColMoved();
@@ -655,14 +655,14 @@ public class VikingCatapult : Character {
 		CheckVikingQueue();
 	}
 
-	public override void ReleaseVikingCandidate() {
+	public virtual void ReleaseVikingCandidate() {
 		if (vikingCandidate) {
 			vikingCandidate.lockedMovingSpeed = 0;
 			vikingCandidate = null;
 		}
 	}
 
-	public override void StartCatapultAttack(Viking viking) {
+	public virtual void StartCatapultAttack(Viking viking) {
 		if (viking) {
 			vikingCandidate = viking;
 			// Signed speed, so a viking ahead of the fetch point is pulled back. It starts running
@@ -675,7 +675,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void StartCatapultAttack() {
+	public virtual void StartCatapultAttack() {
 		// Select target viking if it's possible
 		SelectTargetViking(ConstData.instance.vikingCatapultFetchTime, false);
 		state = VikingCatapultState.CATAPULT_ATTACK;
@@ -692,7 +692,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void UpdateCatapultAttack() {
+	public virtual void UpdateCatapultAttack() {
 			if (catapult == null) {
 				linked2Catapult = false;
 				NoCatapultDecide();
@@ -702,7 +702,7 @@ public class VikingCatapult : Character {
 			}
 	}
 
-	public override void StartImpact(Vector3 impactDir) {
+	public virtual void StartImpact(Vector3 impactDir) {
 		float force = impactDir.magnitude;
 		// Normalizes by the magnitude; a zero vector would give NaN. The force is kept for the
 		// thresholds below.
@@ -743,7 +743,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void UpdateImpact() {
+	public virtual void UpdateImpact() {
 		Vector3 currentPos = trans.position;
 		int floorIndex = SceneDefs.instance.GetFloorIndex( currentPos.x );
 		if (floorIndex >= 0 && floorIndex < SceneDefs.instance.groundHeightSampleCount - 1)
@@ -762,11 +762,11 @@ public class VikingCatapult : Character {
 			nextAttack = 0;
 	}
 
-	public override void OnImpactEnd() {
+	public virtual void OnImpactEnd() {
 		Decide();
 	}
 
-	public override void Decide() {
+	public virtual void Decide() {
 		if (pushVehicle)
 			OnStartPush();
 		else if (catapult) {
@@ -779,7 +779,7 @@ public class VikingCatapult : Character {
 			NoCatapultDecide();
 	}
 
-	public override void StartRetreat() {
+	public virtual void StartRetreat() {
 		state = VikingCatapultState.RETREAT;
 		OnFetchedObjDrop();
 		MovSpeed = 6;
@@ -787,7 +787,7 @@ public class VikingCatapult : Character {
 		FaceLeft();
 	}
 
-	public override void UpdateRetreatFromGround(Vector3 currentPos, float groundHitHeight) {
+	public virtual void UpdateRetreatFromGround(Vector3 currentPos, float groundHitHeight) {
 		float speedRatio = MovSpeed / MaxSpeed;
 		speedRatio *= speedRatio;
 		// Maps trans.right.y from -1..1 to 0..1. Going downhill gives a speed factor up to 3, and
@@ -807,7 +807,7 @@ public class VikingCatapult : Character {
 		trans.position = new Vector3(currentPos.x - ((lockedMovingSpeed == 0) ? movingSpeed : lockedMovingSpeed) * Time.smoothDeltaTime, groundHitHeight, currentPos.z);
 	}
 
-	public override void UpdateRetreat() {
+	public virtual void UpdateRetreat() {
 		Vector3 currentPos = trans.position;
 		if (currentPos.x < SceneDefs.instance.vMinScene.x - 2) {
 			Kill();
@@ -831,7 +831,7 @@ public class VikingCatapult : Character {
 		return base.GetPoints() + ConstData.instance.largeVikingKillPoints;
 	}
 
-	public override void StartDead(Vector3 dir, bool computeDeathDir, DamageType damageType) {
+	public virtual void StartDead(Vector3 dir, bool computeDeathDir, DamageType damageType) {
 		// Statistics and StartCharDead run only on the first death. Later calls, such as a bolt on
 		// a corpse, still redo the cleanup and the death animation.
 		if (state != VikingCatapultState.DEAD) {
@@ -879,7 +879,7 @@ public class VikingCatapult : Character {
 		prevDeadPos = trans.position;
 	}
 
-	public override void UpdateDead() {
+	public virtual void UpdateDead() {
 		Vector3 currentPos = trans.position;
 		int floorIndex = SceneDefs.instance.GetFloorIndex(currentPos.x);
 		if (floorIndex >= 0 && floorIndex < SceneDefs.instance.groundHeightSampleCount - 1) {
@@ -906,23 +906,23 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void OnStopPushingCatapult() {
+	public virtual void OnStopPushingCatapult() {
 		if (catapult && catapult.state == Catapult.CatapultState.MOVE_TO_ATTACK_POINT) {
 			catapult.SetMoving(false);
 			Link2Catapult(false);
 		}
 	}
 
-	public override void StartIdle() {
+	public virtual void StartIdle() {
 		state = VikingCatapultState.IDLE;
 	}
 
-	public override void StartRun() {
+	public virtual void StartRun() {
 		state = VikingCatapultState.RUN;
 		StartRunAnim();
 	}
 
-	public override void UpdateRunningFromGround(Vector3 currentPos, float groundHitHeight) {
+	public virtual void UpdateRunningFromGround(Vector3 currentPos, float groundHitHeight) {
 		float RealMovSpeed = MovSpeed * speedMult;
 		float speedRatio = RealMovSpeed / MaxSpeed;
 		speedRatio *= speedRatio;
@@ -939,7 +939,7 @@ public class VikingCatapult : Character {
 		trans.position = new Vector3(currentPos.x + movingSpeed * Time.smoothDeltaTime, groundHitHeight, currentPos.z);
 	}
 
-	public override void UpdateRun() {
+	public virtual void UpdateRun() {
 		Vector3 currentPos = trans.position;
 		int floorIndex = SceneDefs.instance.GetFloorIndex(currentPos.x);
 		if (floorIndex < 0 || floorIndex >= SceneDefs.instance.groundHeightSampleCount - 1) {
@@ -984,7 +984,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void StartRam() {
+	public virtual void StartRam() {
 		state = VikingCatapultState.RAM;
 	}
 
@@ -1062,7 +1062,7 @@ public class VikingCatapult : Character {
 			pRock.Explode(false);
 	}
 
-	public override void StartAngry() {
+	public virtual void StartAngry() {
 		if (IsAlive() && !angry && state != VikingCatapultState.TO_ANGRY) {
 			ReleaseCatapult();
 			angry = true;
@@ -1076,11 +1076,11 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void OnAngry() {
+	public virtual void OnAngry() {
 		Enrage();
 	}
 
-	public override void OnAngryDecide() {
+	public virtual void OnAngryDecide() {
 		Decide();
 	}
 
@@ -1165,7 +1165,7 @@ public class VikingCatapult : Character {
 		}
 	}	
 
-	public override void SpawnDynamicProp(Arrow pArrow, Vector3 vVelocity) {
+	public virtual void SpawnDynamicProp(Arrow pArrow, Vector3 vVelocity) {
 		float rnd = UnityEngine.Random.Range(0.0f, 1.0f);
 		bool drop = helmetOn;
 
@@ -1177,30 +1177,30 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override bool RunRamEnabled() {
+	public virtual bool RunRamEnabled() {
 		return (	enraged || 
 					trans.position.x < Fortress.instance.GetPos().x && Fortress.instance.GetPos().x - trans.position.x < 16);
 	}
 
-	public override void OnBreakThroughDoorEnd() {
+	public virtual void OnBreakThroughDoorEnd() {
 		StartRunAnim();
 		anim.Stop("BreakThroughDoor");
 	}
 
-	public override void OnRunLoop() {
+	public virtual void OnRunLoop() {
 		if (RunRamEnabled()) {
 			MovSpeed = 9;
 			CrossFade("Run_Naruto", 0.2f);
 		}
 	}
 
-	public override void OnRam() {
+	public virtual void OnRam() {
 		// Angry giants ram for double damage.
 		if (Fortress.instance.OnMeleeHit(ConstData.instance.vikingCatapultRamDamage * (!angry ? 1 : 2), DoorOpenType.DESTROY_RAM))
 			AudioMgr.instance.PlayClip(SoundType.LARGE_VIKING_ATTACK, trans.position.x);
 	}
 
-	public override void OnCatapultDestroyed() {
+	public virtual void OnCatapultDestroyed() {
 		switch(state) {
 			case VikingCatapultState.MOVE_TO_ATTACK_POINT:
 			case VikingCatapultState.CATAPULT_READY:
@@ -1217,7 +1217,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void OnFetchedObjDrop() {
+	public virtual void OnFetchedObjDrop() {
 		if (vikingCandidate) {
 			vikingCandidate.OnFetchedVikingDrop();
 			vikingCandidate = null;
@@ -1228,16 +1228,16 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void OnDig() {
+	public virtual void OnDig() {
 		AudioMgr.instance.PlayClip(SoundType.CATAPULT_DIG, trans.position.x);
 	}
 
-	public override bool NeedGliding() {
+	public virtual bool NeedGliding() {
 		// Vikings glide only when their landing point lies past the fortress position.
 		return ((catapult && catapult.catapultObstacle) ? (catapult.catapultObstacle.catapultTargetPoint.x > Fortress.instance.GetPos().x) : (Fortress.instance.gliderVikingAttackPos.x > Fortress.instance.GetPos().x));
 	}
 
-	public override void OnVikingFetch() {
+	public virtual void OnVikingFetch() {
 		if (state == VikingCatapultState.CATAPULT_ATTACK)
 			if (vikingCandidate) {
 				if (vikingCandidate.IsAlive()) {
@@ -1273,31 +1273,31 @@ public class VikingCatapult : Character {
 			}
 	}
 
-	public override void OnVikingLoad() {
+	public virtual void OnVikingLoad() {
 	}
 
-	public override void OnAttackEnd() {
+	public virtual void OnAttackEnd() {
 		if (state != VikingCatapultState.CATAPULT_READY)
 			StartCatapultReady();
 	}
 
-	public override void OnFastAttackReady() {
+	public virtual void OnFastAttackReady() {
 		// Faster attack modes end the throw early at the matching animation event. FAST ends at
 		// OnFastAttackReady, FASTER at OnFasterAttackReady, and FASTEST at the release.
 		if (((int)attackMode) > 0 && state != VikingCatapultState.CATAPULT_READY)
 			StartCatapultReady();
 	}
 
-	public override void OnFasterAttackReady() {
+	public virtual void OnFasterAttackReady() {
 		if (((int)attackMode) > 1 && state != VikingCatapultState.CATAPULT_READY)
 			StartCatapultReady();
 	}
 
-	public override void OnCatapultImpactEnd() {
+	public virtual void OnCatapultImpactEnd() {
 		OnCatapultImpactDecide();
 	}
 
-	public override void OnCatapultImpactDecide() {
+	public virtual void OnCatapultImpactDecide() {
 		if (catapult) {
 			if (linked2Catapult) {
 				// If he cannot go straight to ready, he walks back to the catapult.
@@ -1311,7 +1311,7 @@ public class VikingCatapult : Character {
 			NoCatapultDecide();
 	}
 
-	public override void NoCatapultDecide() {
+	public virtual void NoCatapultDecide() {
 		Obstacle o = SceneDefs.instance.GetNearestObstacle(transform.position.x, 0);
 		if (o != null) {
 			CatapultObstacle c = o as CatapultObstacle;
@@ -1323,18 +1323,18 @@ public class VikingCatapult : Character {
 		StartRun();
 	}
 
-	public override void OnCatapultReload() {
+	public virtual void OnCatapultReload() {
 		catapultHeld = true;
 		if (catapult)
 			catapult.StartReload();
 	}
 
-	public override void OnCatapultRelease() {
+	public virtual void OnCatapultRelease() {
 		if (((int)attackMode) > 2 && state != VikingCatapultState.CATAPULT_READY)
 			StartCatapultReady();
 	}
 
-	public override void OnCatapultRockRelease() {
+	public virtual void OnCatapultRockRelease() {
 		if (rock) {
 			if (catapult)
 				catapult.SetRock(rock);
@@ -1346,7 +1346,7 @@ public class VikingCatapult : Character {
 			StartCatapultReady();
 	}
 
-	public override void OnCatapultRelease_() {
+	public virtual void OnCatapultRelease_() {
 		// The catapult fires only after a reload event has set catapultHeld, and only once per
 		// reload.
 		if (catapultHeld) {
@@ -1368,7 +1368,7 @@ public class VikingCatapult : Character {
 		MovSpeed = 2;
 	}
 
-	public override void UpdatePush() {
+	public virtual void UpdatePush() {
 		if (!pushVehicle)
 			Decide();
 		else {
@@ -1378,7 +1378,7 @@ public class VikingCatapult : Character {
 		}
 	}
 
-	public override void UpdatePushSpeed() {
+	public virtual void UpdatePushSpeed() {
 		// Wheel speed from -50 to -300 maps the push animation speed from 0.5 to 1.55.
 		float f = Mathf.InverseLerp(-50, -300, pushVehicle.currentWheelSpeed);
 		currentMainAnimState.speed = Mathf.Lerp(0.5f, 1.55f, Mathf.Clamp(f, 0, 1));
@@ -1402,20 +1402,20 @@ public class VikingCatapult : Character {
 	}
 
 	private float waitTime = 0;
-	public override void StartWait(float time) {
+	public virtual void StartWait(float time) {
 		waitTime = time;
 		state = VikingCatapultState.WAIT;
 		SetMesh(VikingCatapult.MeshType.FRONT);
 		CrossFade("Idle", 0.33f, PlayMode.StopAll);
 	}
 
-	public override void UpdateWait() {
+	public virtual void UpdateWait() {
 		waitTime -= Time.deltaTime;
 		if (waitTime <= 0)
 			Decide();
 	}
 
-	public override void SetCatapult(Catapult _catapult) {
+	public virtual void SetCatapult(Catapult _catapult) {
 		// Unbinding the old catapult first removes the IK that points at its handle.
 		if (catapult) {
 			Link2Catapult(false);
@@ -1426,11 +1426,11 @@ public class VikingCatapult : Character {
 			catapult.SetVikingCatapult(this);
 	}
 
-	public override void ReleaseCatapult() {
+	public virtual void ReleaseCatapult() {
 		SetCatapult(null);
 	}
 
-	public override void ObstacleSetup() {
+	public virtual void ObstacleSetup() {
 		Link2Catapult(true);
 		vikingRequestEnabled = true;
 	}
@@ -1467,7 +1467,7 @@ public class VikingCatapult : Character {
 		threatLevel = armor * 5;
 	}
 
-	public override int CheckWallCol() {
+	public virtual int CheckWallCol() {
 		if (trans.position.y < Fortress.instance.fortressWallTop.y) {
 			// Returns 1 when the giant crosses the left wall boundary moving right, and -1 when
 			// crossing the right boundary moving left, only while below the wall top.
@@ -1479,43 +1479,43 @@ public class VikingCatapult : Character {
 		return 0;
 	}
 
-	public override void CatapultImpactAnim(string animName, float blend)
+	public virtual void CatapultImpactAnim(string animName, float blend)
 	{
 		CrossFadeQueued(animName, blend);
 		SetMainEvent(OnCatapultImpactEnd, currentAnimState.state.clip.length);
 	}
 
-	public override void ThrowStone(float blend)
+	public virtual void ThrowStone(float blend)
 	{
 		CrossFadeQueued("ThrowStone", blend, PlayMode.StopAll);
 		currentMainAnimState.speed = attackModeSpeed[(int)attackMode];
 		// Event times are in seconds of clip time, in increasing order. The last event always
 		// fires at the clip end.
-		SetMainEventData(new GenericFunc[]{OnDig, OnVikingFetch, OnCatapultReload,OnCatapultRockRelease,OnFasterAttackReady,OnFastAttackReady, OnAttackEnd},
+		SetMainEventData(new IBltFunction[]{OnDig, OnVikingFetch, OnCatapultReload,OnCatapultRockRelease,OnFasterAttackReady,OnFastAttackReady, OnAttackEnd},
 			new float[]{0.366666675f, 0.566666663f, 1.16666663f, 1.63333333f, 1.79999995f, 1.96666670f, currentAnimState.state.clip.length});
 	}
 
-	public override void ThrowViking(float blend)
+	public virtual void ThrowViking(float blend)
 	{
 		CrossFadeQueued("ThrowViking", blend, PlayMode.StopAll);
 		currentMainAnimState.speed = attackModeSpeed[(int)attackMode];
-		SetMainEventData(new GenericFunc[]{OnVikingFetch, OnCatapultReload, OnCatapultRelease, OnFasterAttackReady,OnFastAttackReady, OnAttackEnd}, new float[]{0.333333343f, 0.7f, 1.39999998f, 1.63333333f, 1.76666665f, currentAnimState.state.clip.length});
+		SetMainEventData(new IBltFunction[]{OnVikingFetch, OnCatapultReload, OnCatapultRelease, OnFasterAttackReady,OnFastAttackReady, OnAttackEnd}, new float[]{0.333333343f, 0.7f, 1.39999998f, 1.63333333f, 1.76666665f, currentAnimState.state.clip.length});
 	}
 
-	public override void Ram(float blend)
+	public virtual void Ram(float blend)
 	{
 		CrossFade("Ram", blend);
 		SetMainEvent(OnRam, 0.233333334f);
 	}
 
-	public override void BreakThroughDoor(float blend)
+	public virtual void BreakThroughDoor(float blend)
 	{
 		AudioMgr.instance.PlayClip(SoundType.LARGE_VIKING_ATTACK, trans.position.x);
 		CrossFade("BreakThroughDoor", blend);
 		SetMainEvent(OnRam, currentAnimState.state.clip.length);
 	}
 
-	public override void Run(float blend)
+	public virtual void Run(float blend)
 	{
 		CrossFade("Run", blend, PlayMode.StopAll);
 		// The run-loop event at time 0 lets OnRunLoop switch to the ram run once he is close to
@@ -1523,13 +1523,13 @@ public class VikingCatapult : Character {
 		SetMainEvent(OnRunLoop, 0);
 	}
 
-	public override void ToAngry()
+	public virtual void ToAngry()
 	{
 		SetMesh(MeshType.SIDE);
 		CrossFade("To_Angry", 0.1f);
 		// Rage takes effect partway through the animation, and the next action is decided at the
 		// end of the clip.
-		SetMainEventData(new GenericFunc[]{OnAngry, OnAngryDecide}, new float[]{1.36666667f, currentAnimState.state.clip.length});
+		SetMainEventData(new IBltFunction[]{OnAngry, OnAngryDecide}, new float[]{1.36666667f, currentAnimState.state.clip.length});
 	}
 
 	public override void SpawnFadeFX()

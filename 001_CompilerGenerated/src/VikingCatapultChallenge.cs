@@ -80,7 +80,7 @@ public class VikingCatapultChallenge : ChallengeScene
         StartCoroutine(DoCheckChallengeSuceeded());
     }
 
-    public override IEnumerator SpawnAirborneCharacter()
+    public virtual IEnumerator SpawnAirborneCharacter()
     {
         yield return new WaitForSeconds(airborneDelay);
         if (AbortCheck())
@@ -105,7 +105,7 @@ public class VikingCatapultChallenge : ChallengeScene
         }
     }
 
-    public override void DoChallenge()
+    public virtual void DoChallenge()
     {
         StartCoroutine_Auto(SpawnAirborneCharacter());
         // groundDelay has no value set here, so unless set elsewhere it is zero and the ground
@@ -118,7 +118,7 @@ public class VikingCatapultChallenge : ChallengeScene
         , 0f));
     }
 
-    public override IEnumerator DoCheckChallengeSuceeded()
+    public virtual IEnumerator DoCheckChallengeSuceeded()
     {
         // Only airborne kills count; the ground dragons are not part of the target.
         int targetKillCount = (airborneCount);

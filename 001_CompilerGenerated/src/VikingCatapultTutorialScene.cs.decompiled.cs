@@ -78,12 +78,12 @@ public class VikingCatapultTutorialScene : SpringScene
         }
     }
 
-    public override void Assault05()
+    public virtual void Assault05()
     {
         StartCoroutine_Auto(StartVikingCatapultAssault());
     }
 
-    public override IEnumerator StartVikingCatapultAssault()
+    public virtual IEnumerator StartVikingCatapultAssault()
     {
         assaultState = AssaultState.RUN;
         VikingSpawnPoint.instance.ComputeDefSpawnPos(true);
@@ -104,7 +104,7 @@ public class VikingCatapultTutorialScene : SpringScene
         StartCoroutine_Auto(base.Assault08());
     }
 
-    public override void SpawnVikingTutBunch()
+    public virtual void SpawnVikingTutBunch()
     {
         if (!vikingBunchSpawned)
         {
@@ -124,7 +124,7 @@ public class VikingCatapultTutorialScene : SpringScene
         }
     }
 
-    public override IEnumerator OnVikingCatapultTut()
+    public virtual IEnumerator OnVikingCatapultTut()
     {
         // A fixed seed makes the random raider spacing the same on every run of the tutorial.
         UnityEngine.Random.seed = 0;
@@ -367,7 +367,7 @@ public class VikingCatapultTutorialScene : SpringScene
         }
     }
 
-    public override void VikingBunchRetreat()
+    public virtual void VikingBunchRetreat()
     {
         // The raider array is still null if the player skips before the raiders appear.
         if (!RuntimeServices.EqualityOperator(vikingBunch, null))
@@ -384,7 +384,7 @@ public class VikingCatapultTutorialScene : SpringScene
         }
     }
 
-    public override void VikingCatapultTutSkip()
+    public virtual void VikingCatapultTutSkip()
     {
         SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.VIKING_CATAPULT, true);
         // This only stops coroutines started by that name string. The tutorial here is started
@@ -432,7 +432,7 @@ public class VikingCatapultTutorialScene : SpringScene
         LookoutFlee();
     }
 
-    public override void LookoutFlee()
+    public virtual void LookoutFlee()
     {
         // The lookout reference is cleared after it flees, so repeated calls from the tutorial and
         // from skip trigger the flee only once.

@@ -26,8 +26,27 @@ public class VikingSpawnPoint : SwarmItemManager
 		BOMB_REGULAR_WARRIOR,
 		REGULAR_AIRBORNE_WARRIOR,
 		WEAK_WARRIOR,
-		VIKING_COUNT
+		VIKING_COUNT,
+		// Other names the scenes use for the prefab slots above. AutumnScene.cs Assault01-07 name
+		// the slots its generator copies (AutumnScene.6/.7) give by number; the endless assault
+		// spawns its airborne attacks and its two bomb warriors under these names.
+		BAZOOKA = REGULAR_WARRIOR,
+		LEADER_WARRIOR = RAM_01,
+		VEHICLE_1 = RAM_04,
+		SMALL_VIKING = FAST_WARRIOR,
+		ARMORED_WARRIOR = STRONG_WARRIOR,
+		WARRIOR_3 = REGULAR_AIRBORNE_WARRIOR,
+		BOMB_FAST_WARRIOR = REGULAR_AIRBORNE_WARRIOR,
+		GIANT_WARRIOR = STRONG_AIRBORNE_WARRIOR,
+		BOMB_WEAK_WARRIOR = BOMB_STRONG_WARRIOR,
+		WARRIOR_LVL_1 = REGULAR_WARRIOR
 	}
+
+	// The prefab slots the challenges spawn by these names: the strong dragon rider, the catapult's
+	// crewman (SpawnVehicle spawns the catapult through prefab 6) and the strong ground warrior.
+	public const int AIRBORNE_DRAGON = (int)VikingType.STRONG_AIRBORNE_WARRIOR;
+	public const int GROUND_CATAPULT = (int)VikingType.LARGE_VIKING;
+	public const int GROUND_DRAGON = (int)VikingType.STRONG_WARRIOR;
 
 	[Serializable]
 	public class PrefabData
@@ -86,7 +105,29 @@ public class VikingSpawnPoint : SwarmItemManager
 		TRANSPORT_08_SPIKY,
 		TRANSPORT_07_TURTLE,
 		TRANSPORT_06_SHIP,
-		VEHICLE_COUNT
+		VEHICLE_COUNT,
+		// Names the endless assault uses for its vehicle slots. No file fixes their slots (the
+		// vehicle arrays are sized 22, so they can only be slots above): the two of the shield
+		// attack are the shields, those that get a crew drawn are the crewed machines, and the
+		// rest the remaining vehicles. ValidVehiclePrefab skips any slot the scene leaves empty.
+		RAM_3 = SHIELD,
+		RAM_4 = SHIELD_HARD,
+		RAM_1 = RAM_MACHINE,
+		RAM_2 = RAM_MACHINE_02,
+		RAM_5 = RAM_MACHINE_03,
+		TIME_TRAVELER = WAR_MACHINE,
+		GREAT_SHIP = WAR_MACHINE_02,
+		TOWER_MID_MEGA = TOWER_LARGE_STRONG,
+		VIKING_WAR_ROOM_1 = TRANSPORT_01,
+		VIKING_WAR_ROOM_2 = TRANSPORT_02,
+		VIKING_TANK_1 = TRANSPORT_03_BARREL,
+		VIKING_TANK_2 = TRANSPORT_04_BARREL,
+		VIKING_SLED_SKELETON_CREW = TRANSPORT_05,
+		SHIP_1 = TRANSPORT_06_SHIP,
+		BARNACLE = TRANSPORT_07_TURTLE,
+		SHIP_2 = TRANSPORT_08_SPIKY,
+		SHIP_3 = SHIELD_2X,
+		SHIP_4 = SHIELD_3X
 	}
 
 	[Serializable]
@@ -177,7 +218,7 @@ public class VikingSpawnPoint : SwarmItemManager
 			forceDefInitPos = false;
 		}
 
-		public TypeInitPosData(InitPosData[] _initPosData, bool _forceDefInitPos, int _selectedInitPos, ListChangeMode _initPosMode)
+		public TypeInitPosData(InitPosData[] _initPosData, bool _forceDefInitPos, int _selectedInitPos = -1, ListChangeMode _initPosMode = ListChangeMode.NO_CHANGE)
 		{
 			selectedInitPos = -1;
 			maxLeftBorderX = float.MaxValue;
@@ -257,7 +298,7 @@ public class VikingSpawnPoint : SwarmItemManager
 
 		public int param;
 
-		public PrefabSetupData(int _type, int _maxSpawnCount, float _fSpawnMinTime, float _fSpawnMaxTime, bool _spawnDisabled)
+		public PrefabSetupData(int _type, int _maxSpawnCount, float _fSpawnMinTime, float _fSpawnMaxTime, bool _spawnDisabled = false)
 		{
 			maxSpawnCount = -1;
 			fSpawnMaxTime = 1f;
@@ -783,7 +824,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	/// and drops by 2, wrapping to maxLayerSlots - 1. With 10 slots and the selector starting
 	/// false, calls return 9, 0, 7, 2, 5, 4, ...
 	/// </summary>
-	public override int GetSlot()
+	public virtual int GetSlot()
 	{
 		int result = default(int);
 		if (enemySlotSelector)
@@ -839,7 +880,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	/// Snaps the spawner to the floor, then puts the default spawn 5 units left of the scene's
 	/// minimum x.
 	/// </summary>
-	public override void OnSceneReady()
+	public virtual void OnSceneReady()
 	{
 		float floorHeight = SceneDefs.instance.GetFloorHeight(base.transform.position.x);
 		Vector3 position = base.transform.position;
@@ -1961,7 +2002,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		prefabData.maxSpawnCount = maxSpawnCount;
 	}
 
-	public virtual void SetupPrefabs(PrefabSetupData[] prefabSetupData)
+	public virtual void SetupPrefabs(params PrefabSetupData[] prefabSetupData)
 	{
 		DoSetupPrefabs(prefabSetupData, prefabData);
 	}
@@ -1989,7 +2030,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		}
 	}
 
-	public virtual void SetupPrefabsEx(PrefabSetupData[] prefabSetupData)
+	public virtual void SetupPrefabsEx(params PrefabSetupData[] prefabSetupData)
 	{
 		DoSetupPrefabsEx(prefabSetupData, prefabData);
 	}
@@ -2021,7 +2062,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		}
 	}
 
-	public virtual IEnumerator WaitSetupPrefabsEx(float waitTime, PrefabSetupData[] prefabSetupData, float minThreat)
+	public virtual IEnumerator WaitSetupPrefabsEx(float waitTime, PrefabSetupData[] prefabSetupData, float minThreat = 0f)
 	{
 		// Runs until waitTime elapses. It ends early once scene threat falls to minThreat or
 		// below; a negative minThreat disables the early end.
@@ -2415,7 +2456,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		return num;
 	}
 
-	public virtual void SetProgressBarWaves(WaveSpawner.WaveData[] waves, float targetProgress)
+	public virtual void SetProgressBarWaves(WaveSpawner.WaveData[] waves, float targetProgress = 1f)
 	{
 		if (!(GlobalObj.instance != null) || !(GlobalObj.instance.progressBar != null) || GlobalObj.instance.progressBar.GetStateCount() <= 0)
 		{
@@ -2546,7 +2587,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		GlobalObj.instance.progressBar.GetState(0).StartTime(num, targetProgress);
 	}
 
-	public virtual void SetProgressBarTimeEx(PrefabSetupData[] prefabSetupData, float targetProgress)
+	public virtual void SetProgressBarTimeEx(PrefabSetupData[] prefabSetupData, float targetProgress = 1f)
 	{
 		if (!(GlobalObj.instance != null) || !(GlobalObj.instance.progressBar != null) || GlobalObj.instance.progressBar.GetStateCount() <= 0)
 		{

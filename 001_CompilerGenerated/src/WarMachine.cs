@@ -17,7 +17,7 @@ public class WarMachine : Vehicle {
 		DESTROYED,
 	}
 
-	public override void FrameUpdate(){
+	public virtual void FrameUpdate(){
 		switch (state) {
 			case WarMachineState.WAIT:
 				UpdateWait();
@@ -37,24 +37,24 @@ public class WarMachine : Vehicle {
 		}
 	}
 	
-	public override void StartWait(){
+	public virtual void StartWait(){
 		state = WarMachineState.WAIT;
 		// waitTimer is set here, but UpdateWait counts down delay itself.
 		waitTimer = delay;
 	}
 	
-	public override void UpdateWait(){
+	public virtual void UpdateWait(){
 		// Because delay is consumed, a later StartWait begins from whatever remains.
 		delay -= Time.deltaTime;
 		if(delay <= 0)
 			StartMove();
 	}
 	
-	public override void StartMove(){
+	public virtual void StartMove(){
 		state = WarMachineState.MOVE;
 	}
 
-	public override void UpdateMove(){
+	public virtual void UpdateMove(){
 		
 	}
 	
@@ -66,15 +66,15 @@ public class WarMachine : Vehicle {
 
 	}
 
-	public override void StartArrived(){
+	public virtual void StartArrived(){
 		state = WarMachineState.ARRIVED;
 	}
 
-	public override void UpdateArrived(){
+	public virtual void UpdateArrived(){
 		
 	}
 	
-	public override void StartDestroyed(){
+	public virtual void StartDestroyed(){
 		state = WarMachineState.DESTROYED;
 	}
 }

@@ -78,7 +78,7 @@ public class WarriorWave : Wave
 		base.ReInit(offset);
 		InitializeObjs();
 	}
-	public override void InitializeObjs()
+	public virtual void InitializeObjs()
 	{
 		int i;
 		i = 0;
@@ -115,7 +115,7 @@ public class WarriorWave : Wave
 	/// First pass freezes every member at speed 0, so the ones not yet released stand still while
 	/// earlier ones start moving.
 	/// </summary>
-	public override IEnumerator DoInitializeObjs()
+	public virtual IEnumerator DoInitializeObjs()
 	{
 		int i;
 		percentage = 1f;
@@ -163,7 +163,7 @@ public class WarriorWave : Wave
 		// The per-frame update stays enabled after spawning only when cohesion is on.
 		base.enabled = KeepTogether();
 	}
-	public override bool KeepTogether()
+	public virtual bool KeepTogether()
 	{
 		return cohesionAccel > 0;
 	}
@@ -225,7 +225,7 @@ public class WarriorWave : Wave
 	/// <summary>
 	/// Only Viking and VikingCatapult members have a speed to set; any other character is ignored.
 	/// </summary>
-	public override void SetCharSpeed(int i, float speed)
+	public virtual void SetCharSpeed(int i, float speed)
 	{
 		if (viking[i])
 		{
@@ -239,7 +239,7 @@ public class WarriorWave : Wave
 			}
 		}
 	}
-	public override void RestoreCharSpeed(int i)
+	public virtual void RestoreCharSpeed(int i)
 	{
 		if (viking[i])
 		{
@@ -253,7 +253,7 @@ public class WarriorWave : Wave
 			}
 		}
 	}
-	public override void UpdateCharSpeed(int i, float targetSpeed)
+	public virtual void UpdateCharSpeed(int i, float targetSpeed)
 	{
 		if (viking[i])
 		{
@@ -271,7 +271,7 @@ public class WarriorWave : Wave
 	/// Moves speed toward the target by at most cohesionAccel per second and clamps so it never
 	/// overshoots.
 	/// </summary>
-	public override float UpdateSpeed(float speed, float targetSpeed)
+	public virtual float UpdateSpeed(float speed, float targetSpeed)
 	{
 		if (speed > targetSpeed)
 		{

@@ -47,11 +47,11 @@ public class Wave : SwarmItem
 		base.Clear();
 		ClearWave();
 	}
-	public override void ClearWave()
+	public virtual void ClearWave()
 	{
 		percentage = 0f;
 	}
-	public override int FindObjIndex(SwarmItem obj)
+	public virtual int FindObjIndex(SwarmItem obj)
 	{
 		int i;
 		i = 0;
@@ -69,7 +69,7 @@ public class Wave : SwarmItem
 	/// A negative index means the caller does not know the slot, so it is looked up; an object not
 	/// found in the wave is ignored.
 	/// </summary>
-	public override void OnObjDie(SwarmItem obj, int index)
+	public virtual void OnObjDie(SwarmItem obj, int index)
 	{
 		if (index < 0)
 		{
@@ -91,7 +91,7 @@ public class Wave : SwarmItem
 			}
 		}
 	}
-	public override bool DecreaseActiveObjects()
+	public virtual bool DecreaseActiveObjects()
 	{
 		activeObjects -= 1;
 		if (activeObjects <= 0)
@@ -102,7 +102,7 @@ public class Wave : SwarmItem
 		UpdatePercentage();
 		return false;
 	}
-	public override void UpdatePercentage()
+	public virtual void UpdatePercentage()
 	{
 		int cnt;
 		cnt = objects.Length;
@@ -110,7 +110,7 @@ public class Wave : SwarmItem
 		// wave gives 0 instead of dividing by zero.
 		percentage = ((cnt == 0) ? 0f : (UnityBuiltins.parseFloat(activeObjects) / cnt));
 	}
-	public override void OnObjEscape(SwarmItem obj, int index)
+	public virtual void OnObjEscape(SwarmItem obj, int index)
 	{
 		if (index < 0)
 		{
@@ -127,7 +127,7 @@ public class Wave : SwarmItem
 			}
 		}
 	}
-	public override void OnWaveEnd(SwarmItem obj, int index)
+	public virtual void OnWaveEnd(SwarmItem obj, int index)
 	{
 		if (aliveObjects <= 0)
 		{
@@ -139,7 +139,7 @@ public class Wave : SwarmItem
 		}
 		OnWaveEndCommon();
 	}
-	public override void OnWaveFullyDestroyed(SwarmItem obj, int index)
+	public virtual void OnWaveFullyDestroyed(SwarmItem obj, int index)
 	{
 		PickObject item;
 		if (SceneDefs.instance)
@@ -157,14 +157,14 @@ public class Wave : SwarmItem
 			}
 		}
 	}
-	public override void OnWaveEscaped(SwarmItem obj, int index)
+	public virtual void OnWaveEscaped(SwarmItem obj, int index)
 	{
 		if (SceneDefs.instance)
 		{
 			SceneDefs.instance.OnWaveEnd(this, false);
 		}
 	}
-	public override void OnWaveEndCommon()
+	public virtual void OnWaveEndCommon()
 	{
 		// Runs after the outcome has been reported, so the reporting handlers can still use this
 		// wave.
@@ -174,7 +174,7 @@ public class Wave : SwarmItem
 	{
 		ReInit(Vector3.zero);
 	}
-	public override void ReInit(Vector3 offset)
+	public virtual void ReInit(Vector3 offset)
 	{
 		UpdatePercentage();
 		if (SceneDefs.instance)
@@ -186,29 +186,29 @@ public class Wave : SwarmItem
 			SceneDefs.instance.AddSpawnedPoints(GetPoints());
 		}
 	}
-	public override int GetPoints()
+	public virtual int GetPoints()
 	{
 		// Points come from the reward item, using the same minus-one shift as the drop; a wave
 		// with no reward is worth 0.
 		return (int)((pickObj == PickObjMgr.PickObjectPropType.PICK_OBJ_NONE) ? 0 : (PickObjMgr.GetPoints((PickObjMgr.PickObjectPropType)(UnityBuiltins.parseInt((int)pickObj) - 1))));
 	}
-	public override int GetItemTypeCount()
+	public virtual int GetItemTypeCount()
 	{
 		return 1;
 	}
-	public override VikingSpawnPoint.VikingType GetItemType(int i)
+	public virtual VikingSpawnPoint.VikingType GetItemType(int i)
 	{
 		return VikingSpawnPoint.VikingType.REGULAR_WARRIOR;
 	}
-	public override int GetItemTypeObjCount(int i)
+	public virtual int GetItemTypeObjCount(int i)
 	{
 		return (objects != null) ? objects.Length : 0;
 	}
-	public override VikingSpawnPoint.VikingType GetObjItemType(int i)
+	public virtual VikingSpawnPoint.VikingType GetObjItemType(int i)
 	{
 		return GetItemType(0);
 	}
-	public override float ComputeThreatLevel()
+	public virtual float ComputeThreatLevel()
 	{
 		return 0f;
 	}

@@ -77,15 +77,15 @@ public class WaveSpawner : SwarmItemManager {
 		}
 	}
 
-	public override Wave SpawnWave( int prefabIndex ) {
+	public virtual Wave SpawnWave( int prefabIndex ) {
 		return IsFull( prefabIndex ) ? null : DefSpawn( prefabIndex ) as Wave;
 	}
 	
-	public override Wave DefSpawn( int prefabIndex ) {
+	public virtual Wave DefSpawn( int prefabIndex ) {
 		return DefSpawn( prefabIndex, null ) as Wave;
 	}
 
-	public override Wave DefSpawn( int prefabIndex, SwarmItem item ) {
+	public virtual Wave DefSpawn( int prefabIndex, SwarmItem item ) {
 		// The countdown restarts before the item is activated, so a spawn that yields no Wave
 		// still waits a full new delay.
 		prefabData[ prefabIndex ].fLastTime = 0;
@@ -161,7 +161,7 @@ public class WaveSpawner : SwarmItemManager {
 		return pWave;
 	}
 	
-	public override Wave SpawnPrefab( int prefabIndex ) {
+	public virtual Wave SpawnPrefab( int prefabIndex ) {
 		return IsFull( prefabIndex ) ? null : DefSpawn( prefabIndex );
 	}
 	
@@ -234,8 +234,8 @@ public class WaveSpawner : SwarmItemManager {
 			dge = true;
 		}
 		
-		public WaveData( int _regularWarriorCount, int _fastWarriorCount, int _strongWarriorCount, int _rangeWarriorCount, int _bombStrongWarriorCount, int _bombRegularWarriorCount, int _largeVikingCount, int _weakWarriorCount, PickObjMgr.PickObjectPropType _pickObj,
-						 float	_meanSpeed, float _meanSpeedVariation, float _spawnDelay, float _cohesionAccel ) {
+		public WaveData( int _regularWarriorCount, int _fastWarriorCount, int _strongWarriorCount = 0, int _rangeWarriorCount = 0, int _bombStrongWarriorCount = 0, int _bombRegularWarriorCount = 0, int _largeVikingCount = 0, int _weakWarriorCount = 0, PickObjMgr.PickObjectPropType _pickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_NONE,
+						 float	_meanSpeed = -1.0f, float _meanSpeedVariation = 0.0f, float _spawnDelay = 0.5f, float _cohesionAccel = 0.0f ) {
 			if( ! dge ) {
 				dge = true;
 				
@@ -277,7 +277,7 @@ public class WaveSpawner : SwarmItemManager {
 		private bool dge;
 	};
 
-	public override WarriorWave SpawnWarriorWave( WaveData waveData ) {
+	public virtual WarriorWave SpawnWarriorWave( WaveData waveData ) {
 		return SpawnWarriorWave(
 			waveData.regularWarriorCount,
 			waveData.fastWarriorCount,
@@ -295,7 +295,7 @@ public class WaveSpawner : SwarmItemManager {
 		);
 	}
 	
-	public override WarriorWave SpawnWarriorWave( int regularWarriorCount, int fastWarriorCount, int strongWarriorCount, int rangeWarriorCount, int bombStrongWarriorCount, int bombRegularWarriorCount, int largeVikingCount, int weakWarriorCount, PickObjMgr.PickObjectPropType pickObj ) {
+	public virtual WarriorWave SpawnWarriorWave( int regularWarriorCount, int fastWarriorCount, int strongWarriorCount, int rangeWarriorCount, int bombStrongWarriorCount, int bombRegularWarriorCount, int largeVikingCount, int weakWarriorCount, PickObjMgr.PickObjectPropType pickObj ) {
 		// These defaults match the ones a default WaveData gets.
 		return SpawnWarriorWave( regularWarriorCount, fastWarriorCount, strongWarriorCount, rangeWarriorCount, bombStrongWarriorCount, bombRegularWarriorCount, largeVikingCount, weakWarriorCount,
 								6f,		// meanSpeed
@@ -306,7 +306,7 @@ public class WaveSpawner : SwarmItemManager {
 		);
 	}
 
-	public override WarriorWave SpawnWarriorWave( VikingSpawnPoint.VikingType[] itemType, PickObjMgr.PickObjectPropType pickObj ) {
+	public virtual WarriorWave SpawnWarriorWave( VikingSpawnPoint.VikingType[] itemType, PickObjMgr.PickObjectPropType pickObj ) {
 		return SpawnWarriorWave( itemType,
 								6f,		// meanSpeed
 								0f,		// meanSpeedVariation
@@ -316,7 +316,7 @@ public class WaveSpawner : SwarmItemManager {
 		);
 	}
 		
-	public override WarriorWave SpawnWarriorWave( int regularWarriorCount, int fastWarriorCount, int strongWarriorCount, int rangeWarriorCount, int bombStrongWarriorCount, int bombRegularWarriorCount, int largeVikingCount, int weakWarriorCount, float meanSpeed, float meanSpeedVariation, float spawnDelay, float cohesionAccel, PickObjMgr.PickObjectPropType pickObj ) {
+	public virtual WarriorWave SpawnWarriorWave( int regularWarriorCount, int fastWarriorCount, int strongWarriorCount, int rangeWarriorCount, int bombStrongWarriorCount, int bombRegularWarriorCount, int largeVikingCount, int weakWarriorCount, float meanSpeed, float meanSpeedVariation, float spawnDelay, float cohesionAccel, PickObjMgr.PickObjectPropType pickObj ) {
 		// The type list is built in a fixed order: regular, fast, bomb strong, bomb regular,
 		// strong, range, large, weak. This is not the parameter order.
 		VikingSpawnPoint.VikingType[ ] itemType = new VikingSpawnPoint.VikingType[ regularWarriorCount + fastWarriorCount + strongWarriorCount + rangeWarriorCount + bombStrongWarriorCount + bombRegularWarriorCount + largeVikingCount + weakWarriorCount ];
@@ -351,7 +351,7 @@ public class WaveSpawner : SwarmItemManager {
 		return SpawnWarriorWave( itemType, meanSpeed, meanSpeedVariation, spawnDelay, cohesionAccel, pickObj );
 	}
 	
-	public override WarriorWave SpawnWarriorWave( VikingSpawnPoint.VikingType[]  itemType, float meanSpeed, float meanSpeedVariation, float spawnDelay, float cohesionAccel, PickObjMgr.PickObjectPropType pickObj ) {
+	public virtual WarriorWave SpawnWarriorWave( VikingSpawnPoint.VikingType[]  itemType, float meanSpeed, float meanSpeedVariation, float spawnDelay, float cohesionAccel, PickObjMgr.PickObjectPropType pickObj ) {
 		// A negative warriorWaveIndex means no warrior wave can be activated, and null is
 		// returned.
 		if( warriorWaveIndex < 0 )

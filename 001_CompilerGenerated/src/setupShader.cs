@@ -19,11 +19,11 @@ public class setupShader : MonoBehaviour
 		layer = RenderLayer.ENV_FG_PROP;
 		depthMult = 1f;
 	}
-	public override void Start()
+	public virtual void Start()
 	{
 		Setup();
 	}
-	public override void Setup()
+	public virtual void Setup()
 	{
 		Component[] rendList;
 		int i;
@@ -43,7 +43,7 @@ public class setupShader : MonoBehaviour
 		// Destroying only the component leaves the configured materials in place.
 		UnityEngine.Object.Destroy(this);
 	}
-	public override void SetupShader(Renderer render)
+	public virtual void SetupShader(Renderer render)
 	{
 		int i;
 		i = 0;
@@ -55,7 +55,7 @@ public class setupShader : MonoBehaviour
 			i += 1;
 		}
 	}
-	public override void Main()
+	public virtual void Main()
 	{
 	}
 }

@@ -24,7 +24,7 @@ public class Victory_01 : Link2HUD
     
     private float prevTime;
     
-    public override void Update()
+    public virtual void Update()
     {
         if (!animReady)
         {
@@ -56,7 +56,7 @@ public class Victory_01 : Link2HUD
         UpdateHearts();
     }
     
-    public override void UpdateHearts()
+    public virtual void UpdateHearts()
     {
         // Wrapped into one clip length so the crossing test below fires once per loop of the
         // princess animation.

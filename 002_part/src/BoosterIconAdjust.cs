@@ -9,7 +9,13 @@ public class BoosterIconAdjust : MonoBehaviour {
 		LOBBY_SMALL_ICON,
 		IN_GAME,
 		REWARD,
-		NONE
+		NONE,
+		// One past the placements: the icon keeps the parent's layout (MenuPlankData level update).
+		COUNT,
+		// Other names the lobby and the shop use for the placements above.
+		SHOP_ICON = SHOP,
+		OnLobby = LOBBY_SELECTED_BOOSTER,
+		LOBBY_SPREAD = LOBBY_SMALL_ICON
 	}
 	
 	[System.Serializable]

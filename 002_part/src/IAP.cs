@@ -119,6 +119,12 @@ public class IAP : MonoBehaviour
         INITIALIZED,
         INIT_FAILED,
         DESTROYED,
+        // Other names Shop.UpdateIAPState uses for the states above.
+        PURCHASING = INITIALIZING,
+        ALLOWED = INITIALIZED,
+        FAILED = INIT_FAILED,
+        UNAVAILABLE = UNINITIALIZED,
+        UNALLOWED = DESTROYED,
     }
     public State state;
 
@@ -140,7 +146,8 @@ public class IAP : MonoBehaviour
         NONE,
         PURCHASING,
         PURCHASE_COMPLETE,
-        PURCHASE_FAILED
+        PURCHASE_FAILED,
+        FAILED = PURCHASE_FAILED
     };
     public PurchaseState purchaseState = PurchaseState.NONE;
 
@@ -164,12 +171,12 @@ public class IAP : MonoBehaviour
 		if (state == State.UNINITIALIZED || state == State.INIT_FAILED)
 		{
 			Debug.Log("\nIAP Create");
-            UnisocialNativeBinding.ForceInstance();
+            UnisocialNativeBindingCM.ForceInstance();
 
             // add our callback handler
-            if (UnisocialNativeBinding.instance != null)
+            if (UnisocialNativeBindingCM.instance != null)
             {
-				UnisocialNativeBinding.instance.OnCallBack += new UnisocialNativeBinding.CallBack(this.OnAPICallBack);
+				UnisocialNativeBindingCM.instance.OnEGameCallBack += new UnisocialNativeBindingCM.EGameCallBack(this.OnAPICallBack);
             }
 
 			state = State.INITIALIZED;
@@ -184,9 +191,9 @@ public class IAP : MonoBehaviour
             state = State.DESTROYED;
 
             // remove our callback handler
-            if (UnisocialNativeBinding.instance != null)
+            if (UnisocialNativeBindingCM.instance != null)
             {
-                UnisocialNativeBinding.instance.OnCallBack -= new UnisocialNativeBinding.CallBack(this.OnAPICallBack);
+                UnisocialNativeBindingCM.instance.OnEGameCallBack -= new UnisocialNativeBindingCM.EGameCallBack(this.OnAPICallBack);
             }
         }
     }
@@ -210,7 +217,7 @@ public class IAP : MonoBehaviour
 
 		    ProductData productData = GetProductData(purchaseID);
 
-		    UnisocialNativeBinding.instance.EGameBuyProduct(purchaseID, productData.description, ComputePayload(true));
+		    UnisocialNativeBindingCM.instance.EGameBuyProduct(purchaseID, productData.description, ComputePayload(true));
         }
     }
 

@@ -26,7 +26,10 @@ public class Leaderboard
             GETTING_LEADERBOARDS,
             GETTING_USERS,
             SUCCESS,
-            ERROR
+            ERROR,
+            // Other names LeaderboardMgr waits on: a score query started, a user query pending.
+            STARTED = GETTING_LEADERBOARDS,
+            PENDING = GETTING_USERS
         }
         public State state = State.GETTING_LEADERBOARDS;
 

@@ -8,7 +8,12 @@ public class RecordAnimation : MonoBehaviour
         NONE,
         AUTO_RECORD_PHYSICS,
         AUTO_PLAY_PHYSICS,
-        COUNT
+        COUNT,
+        // Other names the tutorial scenes use for the modes above.
+        NO_RECORD = NONE,
+        RECORD = AUTO_RECORD_PHYSICS,
+        PLAYBACK = AUTO_PLAY_PHYSICS,
+        RECORD_REPLAY = AUTO_PLAY_PHYSICS
     }
     #endregion
 

@@ -5,6 +5,9 @@ public class UnisocialNativeBindingCM : MonoBehaviour
 {
 	public delegate void CallBack(MMResponse response);
 	public event CallBack OnCallBack;
+	// The other carrier's SDK (IAP buys through it): its answers come as EGamePlugin.APIResponse.
+	public delegate void EGameCallBack(EGamePlugin.APIResponse response);
+	public event EGameCallBack OnEGameCallBack;
 	private static UnisocialNativeBindingCM s_instance=null;
 	void Start()
 	{
@@ -56,6 +59,23 @@ public class UnisocialNativeBindingCM : MonoBehaviour
 			}
 		}
 	}
+	// Asks the payment service for payCode and hands its answer to the OnEGameCallBack listeners.
+	public void EGameBuyProduct(string payCode, string description, string payload)
+	{
+		EGamePlugin.APIResponse response = BillingStandIn.EGameBuyProduct(payCode, description, payload);
+		if (OnEGameCallBack != null)
+			OnEGameCallBack(response);
+	}
+	public void EGameExit()
+	{
+		Application.Quit();
+	}
+	// Drops every listener: nothing is to be answered once the app quits.
+	public void OnAppQuit()
+	{
+		OnCallBack = null;
+		OnEGameCallBack = null;
+	}
 	void MMIapHandler(String info) 
 	{
         Debug.Log ("info=" + info);
@@ -105,5 +125,6 @@ public class UnisocialNativeBindingCM : MonoBehaviour
 				OnCallBack -= d as CallBack;
 			}
 		}
+		OnEGameCallBack = null;
 	}
 }

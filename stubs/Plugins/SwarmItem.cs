@@ -66,6 +66,12 @@ public class SwarmItem : MonoBehaviour
 
     public virtual void FrameLateUpdate() { }
 
+    // True once the item is back in its pool (or was never handed out and got killed).
+    public bool IsInactive()
+    {
+        return m_State == STATE.INACTIVE || !gameObject.activeSelf;
+    }
+
     // Returns the item to its pool at the end of its manager's update. An item outside any pool has
     // nobody to do that later, so it is killed at once.
     public void RequestKill()

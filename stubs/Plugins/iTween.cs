@@ -227,6 +227,7 @@ public class iTween : MonoBehaviour
     }
 
     // A running tween of the same kind that drives any of the same axes (or colour channels) stops.
+    // Kind lists the punches and shakes last.
     void Replace(Tween tween)
     {
         foreach (Tween other in m_Tweens.ToArray())
@@ -240,6 +241,9 @@ public class iTween : MonoBehaviour
                 overlap |= other.channel[i] && tween.channel[i];
             if (overlap)
             {
+                // A punch or shake cut short puts the object back first, so the new one starts at rest.
+                if (other.started && other.kind >= Kind.PunchPosition)
+                    Set(other, other.start);
                 other.done = true;
                 m_Tweens.Remove(other);
             }

@@ -43,6 +43,9 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 
+        // Nothing to close on the desktop: the objects get OnApplicationQuit, as when the app ends.
+        public static void Quit() { EngineHost.ApplicationQuit(); }
+
         public static void CaptureScreenshot(string filename, int superSize) { }
 
         static string TempFolder(string kind)

@@ -1,0 +1,9 @@
+using System;
+
+namespace CompilerGenerated
+{
+	/// <summary>
+	/// A callable taking any object.
+	/// </summary>
+	public delegate void adl(object obj);
+}
