@@ -34,7 +34,7 @@ public static class Boot
         const float dt = 1f / 30f;
         for (int frame = 0; frame * dt < maxSeconds; frame++)
         {
-            RunFrame(dt);
+            EngineHost.RunFrames(1, dt);
             if (MainMenuWaits()) return true;
         }
         return false;
@@ -43,23 +43,6 @@ public static class Boot
     public static bool MainMenuWaits()
     {
         return MainMenu.instance != null && MainMenu.instance.state == State.WAIT_FOR_SELECT && Logos.instance == null;
-    }
-
-    // One frame, then what the engine calls while it renders: OnPreCull, OnPreRender and OnPostRender
-    // on the scripts beside each enabled camera, lowest depth first (LoadingScreen fades there). The
-    // engine stand-in's frame has no render step yet; once it has one, this loop goes.
-    public static void RunFrame(float dt)
-    {
-        EngineHost.RunFrames(1, dt);
-        Camera[] cameras = Camera.allCameras;
-        Array.Sort(cameras, (a, b) => a.depth.CompareTo(b.depth));
-        foreach (Camera cam in cameras)
-        {
-            if (!cam || !cam.enabled) continue;
-            cam.gameObject.SendMessage("OnPreCull", null, SendMessageOptions.DontRequireReceiver);
-            cam.gameObject.SendMessage("OnPreRender", null, SendMessageOptions.DontRequireReceiver);
-            cam.gameObject.SendMessage("OnPostRender", null, SendMessageOptions.DontRequireReceiver);
-        }
     }
 
     // ------------------------------------------------------------------ first scene

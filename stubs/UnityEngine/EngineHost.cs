@@ -175,8 +175,25 @@ namespace UnityEngine
             ResumeCoroutines(false);
             FireInvokes();
             ForEachScript(true, "LateUpdate");
+            RenderMessages();
             ResumeCoroutines(true);
             ProcessDestroys();
+        }
+
+        // Nothing is drawn, but each enabled camera's scripts get the messages of its render, lowest
+        // depth first (screen fades run in OnPostRender).
+        static void RenderMessages()
+        {
+            Camera[] cameras = Camera.allCameras;
+            Array.Sort(cameras, (a, b) => a.depth.CompareTo(b.depth));
+            foreach (Camera cam in cameras)
+            {
+                if (!cam || !cam.enabled) continue;
+                foreach (string message in new[] { "OnPreCull", "OnPreRender", "OnPostRender" })
+                    foreach (MonoBehaviour mb in Scripts(cam.gameObject))
+                        if (mb.awoken && mb.enabled && !mb.destroyed && cam && cam.gameObject.activeInScene)
+                            CallMessage(mb, message);
+            }
         }
 
         // Calls the message on every (started, if asked) enabled script of every active object.
