@@ -1,5 +1,5 @@
 // Stand-in for the third-party carrier billing SDKs (EGamePlugin with its APIResponse and ReturnCode,
-// MMResponse, FakePurchase) and for the native payment plugin the game's bindings reach: written from the
+// MMResponse, FakePurchase) and for the payment service the game's binding reaches: written from the
 // game's calls. BillingStandIn answers every purchase request "not paid", so the game runs its failure
 // path; only a test may set AnswerPaidForTests. Nothing here grants anything.
 using System;
@@ -71,19 +71,6 @@ public static class BillingStandIn
             response.Desc = "not paid: no payment service on this desktop";
         }
         return response;
-    }
-
-    // A purchase through the other SDK's native plugin (Unity_purchase(payCode, cpParams)): the text the
-    // plugin sends back to the binding's MMIapHandler ("key=value" pairs joined by '&').
-    public static string Unity_purchase(string payCode, string cpParams)
-    {
-        Record(payCode);
-        bool paid = AnswerPaidForTests;
-        return "tradeID=" + (paid ? "test-" + RequestCount : string.Empty)
-            + "&paycode=" + payCode
-            + "&orderID=" + (paid ? "test-" + RequestCount : string.Empty)
-            + "&result=" + (paid ? "1" : "0")
-            + "&code=" + (paid ? "0" : "1");
     }
 
     static void Record(string payCode)
