@@ -9,20 +9,13 @@ using Xunit;
 // Fortress, AudioMgr) sit on a prefab object, so they exist as a level holds them without running
 // their level start-up, which needs a whole built level; the ground is flat at y = 0, the fortress
 // at the origin, sounds are off in the profile.
-public class CombatTests : IDisposable
+public class CombatTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "combat-tests-" + Guid.NewGuid().ToString("N"));
 	readonly GameObject level;
 
 	public CombatTests()
 	{
-		EngineHost.Reset();
-		EngineHost.SetPersistentDataPath(folder);
-		GameObject constDataPrefab = EngineHost.CreatePrefab("ConstData");
-		constDataPrefab.AddComponent<ConstData>();
-		constDataPrefab.AddComponent<SaveData>();
-		UnityEngine.Object.Instantiate(constDataPrefab);
-		SaveData.instance.Load();
+		StartProfile();
 		Current().SetAudioEnabled(false);
 
 		level = EngineHost.CreatePrefab("Level");
@@ -35,18 +28,6 @@ public class CombatTests : IDisposable
 		vikingAnimMgr.AddComponent<AnimMgr>().locomotionAnim = new Locomotion[0];
 		GlobalObj.instance.vikingAnimMgr = vikingAnimMgr;
 		EngineHost.RunFrames(1, 0.1f);
-	}
-
-	public void Dispose()
-	{
-		EngineHost.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
-
-	static Profile Current()
-	{
-		return SaveData.instance.CurrentProfile();
 	}
 
 	// A warrior with the clips its rock death plays, on the ground at x.

@@ -5,31 +5,11 @@ using Xunit;
 
 // The tuning tables through the game's own code, with ConstData created as GlobalObj.InitOnce does:
 // an instance of the constDataPrefab object, which carries ConstData and SaveData.
-public class ConstDataTests : IDisposable
+public class ConstDataTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "const-data-tests-" + Guid.NewGuid().ToString("N"));
-
 	public ConstDataTests()
 	{
-		EngineHost.Reset();
-		EngineHost.SetPersistentDataPath(folder);
-		GameObject constDataPrefab = EngineHost.CreatePrefab("ConstData");
-		constDataPrefab.AddComponent<ConstData>();
-		constDataPrefab.AddComponent<SaveData>();
-		UnityEngine.Object.Instantiate(constDataPrefab);
-		SaveData.instance.Load();
-	}
-
-	public void Dispose()
-	{
-		EngineHost.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
-
-	static Profile Current()
-	{
-		return SaveData.instance.CurrentProfile();
+		StartProfile();
 	}
 
 	// A GlobalObj that is not started (a prefab's), for the methods that only read the tables.

@@ -8,10 +8,8 @@ using Xunit;
 // shop goes through IAP to the billing service, a rock goes from the level's rock pool to a viking
 // and back, and the level select scrolls with a tween and waits for its callback. Only the objects
 // each path looks up are made here; they carry the game's own components.
-public class PluginJobTests : IDisposable
+public class PluginJobTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "plugin-job-tests-" + Guid.NewGuid().ToString("N"));
-
 	public PluginJobTests()
 	{
 		Boot.Setup(folder);
@@ -19,12 +17,10 @@ public class PluginJobTests : IDisposable
 		SaveData.instance.CurrentProfile().SetAudioEnabled(false);
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		BillingStandIn.AnswerPaidForTests = false;
-		EngineHost.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
+		base.Dispose();
 	}
 
 	static void RunSeconds(float seconds)

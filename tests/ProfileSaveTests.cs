@@ -5,37 +5,11 @@ using Xunit;
 
 // The save slots through the game's own SaveData and Profile, created as GlobalObj.InitOnce does:
 // an instance of the constDataPrefab object, which carries ConstData and SaveData.
-public class ProfileSaveTests : IDisposable
+public class ProfileSaveTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "profile-save-tests-" + Guid.NewGuid().ToString("N"));
-
 	public ProfileSaveTests()
 	{
-		StartGame();
-	}
-
-	public void Dispose()
-	{
-		EngineHost.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
-
-	// A fresh engine whose saves go to this test's folder, then GlobalObj.InitOnce's steps.
-	void StartGame()
-	{
-		EngineHost.Reset();
-		EngineHost.SetPersistentDataPath(folder);
-		GameObject constDataPrefab = EngineHost.CreatePrefab("ConstData");
-		constDataPrefab.AddComponent<ConstData>();
-		constDataPrefab.AddComponent<SaveData>();
-		UnityEngine.Object.Instantiate(constDataPrefab);
-		SaveData.instance.Load();
-	}
-
-	static Profile Current()
-	{
-		return SaveData.instance.CurrentProfile();
+		StartProfile();
 	}
 
 	// What GlobalObj.OnWin does with a won level: the win, the stage moving on, the stars and the score.
@@ -63,7 +37,7 @@ public class ProfileSaveTests : IDisposable
 		Current().SetRightHanded(false);
 		SaveData.instance.Save();
 
-		StartGame();
+		StartProfile();
 
 		Profile profile = Current();
 		Assert.Equal(1, profile.valid);
@@ -107,7 +81,7 @@ public class ProfileSaveTests : IDisposable
 		SaveData.instance.SetCurrentProfile(0);
 
 		SaveData.instance.DeleteProfile(1);
-		StartGame();
+		StartProfile();
 
 		Profile deleted = SaveData.instance.GetProfile(1);
 		Assert.Equal(0, deleted.valid);

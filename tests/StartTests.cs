@@ -4,17 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // The boot through the start example's own code (Boot): from the logo to the main menu.
-public class StartTests : IDisposable
+public class StartTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		EngineHost.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
-
 	[Fact]
 	public void BootReachesTheMainMenuWaitingForAChoice()
 	{
