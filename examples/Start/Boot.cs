@@ -68,6 +68,7 @@ public static class Boot
     // GlobalObj with its music source and listener; children AudioMgr (its sounds, and
     // OnLevelWasLoaded) and the three pool managers SetupPools finds by name and uses without a
     // check; constDataPrefab (ConstData, SaveData: ProfileLoad) and one HUD prefab for InitHUD.
+    // planksTitlePrefab is an inspector list (every level load reads its Length): empty, not null.
     public static GameObject CreateGlobalObjPrefab()
     {
         GameObject root = EngineHost.CreatePrefab("GlobalObj");
@@ -80,6 +81,7 @@ public static class Boot
         hud.aspect = 16f / 9f;
         hud.prefab = CreateHudPrefab();
         global.aspect2Prefab = new Aspect2Prefab[] { hud };
+        global.planksTitlePrefab = new GameObject[0];
 
         GameObject audio = Child(root, "AudioMgr");
         audio.AddComponent<AudioSource>();
