@@ -42,7 +42,7 @@ namespace UnityEngine
         }
 
         // Ends every object (OnDisable/OnDestroy), then clears time, input, screen, layers,
-        // resources, scenes, paths and Errors back to their start values.
+        // resources, scenes, paths, the random sequence and Errors back to their start values.
         public static void Reset()
         {
             foreach (GameObject go in objects.ToArray())
@@ -70,6 +70,7 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             Application.Reset();
+            Random.seed = 0;
             Errors.Clear();
         }
 
