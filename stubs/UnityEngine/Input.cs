@@ -1,6 +1,7 @@
 // Stand-in for the engine's Input: written from the game's calls. All state is set by the host
 // through EngineHost (SetMousePosition, SetMouseButton, SetKey, SetTouches, SetAxis); a button or key
-// reads as Down/Up during the one frame after it changed.
+// reads as Down/Up during the one frame after it changed. As on a touch screen, the first finger also
+// works the mouse: its position is the mouse position, and while it is down so is mouse button 0.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -53,7 +54,7 @@ namespace UnityEngine
     {
         internal static Vector3 mouse;
         internal static readonly HashSet<int> buttons = new HashSet<int>(), keys = new HashSet<int>();
-        static readonly HashSet<int> prevButtons = new HashSet<int>(), prevKeys = new HashSet<int>();
+        static readonly HashSet<int> heldButtons = new HashSet<int>(), prevButtons = new HashSet<int>(), prevKeys = new HashSet<int>();
         static readonly HashSet<int> buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
         static readonly HashSet<int> keysDown = new HashSet<int>(), keysUp = new HashSet<int>();
         internal static Touch[] touchList = new Touch[0];
@@ -67,7 +68,7 @@ namespace UnityEngine
 
         public static Touch GetTouch(int index) { return touchList[index]; }
 
-        public static bool GetMouseButton(int button) { return buttons.Contains(button); }
+        public static bool GetMouseButton(int button) { return heldButtons.Contains(button); }
 
         public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
 
@@ -88,7 +89,15 @@ namespace UnityEngine
         // Compares the held buttons and keys with the previous frame's.
         internal static void BeginFrame()
         {
-            Edges(buttons, prevButtons, buttonsDown, buttonsUp);
+            heldButtons.Clear();
+            heldButtons.UnionWith(buttons);
+            if (touchList.Length > 0)
+            {
+                mouse = touchList[0].position;
+                if (touchList[0].phase != TouchPhase.Ended && touchList[0].phase != TouchPhase.Canceled)
+                    heldButtons.Add(0);
+            }
+            Edges(heldButtons, prevButtons, buttonsDown, buttonsUp);
             Edges(keys, prevKeys, keysDown, keysUp);
         }
 
@@ -105,7 +114,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             mouse = Vector3.zero;
-            foreach (HashSet<int> s in new[] { buttons, keys, prevButtons, prevKeys, buttonsDown, buttonsUp, keysDown, keysUp }) s.Clear();
+            foreach (HashSet<int> s in new[] { buttons, heldButtons, keys, prevButtons, prevKeys, buttonsDown, buttonsUp, keysDown, keysUp }) s.Clear();
             touchList = new Touch[0];
             axes.Clear();
         }
