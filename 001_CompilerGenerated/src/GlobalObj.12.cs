@@ -21,12 +21,14 @@ public partial class GlobalObj : MonoBehaviour
 
 	/// <summary>
 	/// The briefing coroutine (BriefingShowAsync, started by LoadLevel when a briefing is shown).
-	/// The loading screen covers the view, then the level starts loading with the briefing flag
-	/// (OnLoadNewLevelSB keeps the HUD on); the briefing planks and, where the level has one, the
-	/// lobby come down. When the player starts the level from the lobby (or at once without one),
-	/// the coroutine waits for a background load to finish, clears the loading sign, hides the
-	/// planks (their hide brings back the in-game drop-down), waits for the lobby to go and
-	/// switches the HUD to the game.
+	/// The briefing planks and, where the level has one, the lobby come down over the current
+	/// screen. When the lobby ends (at once without one), a back press (Lobby.OnBack sets
+	/// backPushed, GlobalObj.OnBack has pointed currentLevel at the select screen) loads that screen
+	/// the normal way once the lobby is gone; otherwise the level loads with the briefing flag
+	/// (OnLoadNewLevelSB keeps the HUD on), so its SceneDefs.Start sees the boosters picked in the
+	/// lobby. Once the level is loaded the loading sign clears, the planks go up (their hide brings
+	/// back the in-game drop-down), the coroutine waits for the lobby to go and switches the HUD to
+	/// the game.
 	/// </summary>
 	[Serializable]
 	internal sealed class ci : GenericGenerator<object>
@@ -44,18 +46,10 @@ public partial class GlobalObj : MonoBehaviour
 		[Serializable]
 		internal sealed class cj : GenericGeneratorEnumerator<object>, IEnumerator
 		{
-			internal bool loadStarted;
 			internal GlobalObj self;
 			public cj(GlobalObj self_)
 			{
 				self = self_;
-			}
-
-			// Runs when the loading screen has covered the view.
-			private void OnCovered(object obj)
-			{
-				loadStarted = true;
-				self.OnLoadNewLevelSB(obj);
 			}
 
 			public override bool MoveNext()
@@ -65,22 +59,23 @@ public partial class GlobalObj : MonoBehaviour
 				default:
 				{
 					self.briefingShowing = true;
-					loadStarted = false;
-					LoadingScreen.instance.FadeIn(new Action<object>(OnCovered));
-					return Yield(2, null);
-				}
-				case 2:
-				{
-					if (!loadStarted)
-						return Yield(2, null);
+					self.backPushed = false;
 					self.ShowBriefingPlanks();
 					if (self.GetLobbyEnabled())
 						self.InitLobby();
-					return Yield(3, self.StartCoroutine(self.WaitForLobby()));
+					return Yield(2, self.StartCoroutine(self.WaitForLobby()));
+				}
+				case 2:
+				{
+					// The lobby shrinks away first: the load turns the HUD off, which would stop it.
+					if (self.backPushed)
+						return Yield(5, self.StartCoroutine(self.WaitForLobbyDestroyed()));
+					self.OnLoadNewLevelSB(null);
+					return Yield(3, null);
 				}
 				case 3:
 				{
-					// A background load (RTT_Process) may still be running after the player started.
+					// A background load (RTT_Process) finishes in a later frame.
 					if (self.asyncLoad != null && !self.asyncLoad.isDone)
 						return Yield(3, null);
 					self.FadeoutLoading();
@@ -92,6 +87,13 @@ public partial class GlobalObj : MonoBehaviour
 					self.briefingShowing = false;
 					self.InitHUD();
 					self.OnLoadCompleteCB(null);
+					YieldDefault(1);
+					return false;
+				}
+				case 5:
+				{
+					self.briefingShowing = false;
+					LoadingScreen.instance.FadeIn(new Action<object>(self.OnLoadNewLevel));
 					YieldDefault(1);
 					return false;
 				}

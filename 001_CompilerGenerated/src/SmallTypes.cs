@@ -36,16 +36,17 @@ public delegate string GetGoalString(object data);
 public delegate bool CheckStarGoal(object data, ConstData.StarData starData);
 
 /// <summary>
-/// The n a DelegateDialogSelect receives: button 0 (accept) gives SELECT_ACCEPT, button 1
-/// (cancel), button 2 and the back button give 0. The handlers read any n other than 0 as a yes
-/// (GlobalObj.DoDeleteProfileChoice, MainMenu.DoLeaveApp, FortressRepairAlert.DoPurchaseBooster),
-/// so a cancel must be 0.
+/// The n a DelegateDialogSelect receives, by the dialog button hit (GlobalObj.dialogButtonTypeName):
+/// button 0 ("Accept") gives SELECT_ACCEPT, button 1 ("Accept_02", the second choice of the repair
+/// popup) gives SELECT_CANCEL, which FortressRepairAlert.DoGoldIap reads as 2 (the IAP choice);
+/// button 2 ("Cancel") and the back button give NONE. The yes/no handlers read any n other than 0
+/// as a yes (GlobalObj.DoDeleteProfileChoice, MainMenu.DoLeaveApp), so NONE must be 0.
 /// </summary>
 public static class DialogSelectResult
 {
 	public const int NONE = 0;
 	public const int SELECT_ACCEPT = 1;
-	public const int SELECT_CANCEL = 0;
+	public const int SELECT_CANCEL = 2;
 }
 
 /// <summary>
