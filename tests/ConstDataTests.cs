@@ -31,17 +31,14 @@ public class ConstDataTests : GameTest
 		Assert.Equal(3, stars.Length);
 		Profile profile = Current();
 
-		// Star 0 counts the vikings killed in the level, stars 1 and 2 the fortress HP kept, in percent.
-		profile.SetStat((int)stars[0].stat, stars[0].count - 1);
-		profile.SetStat((int)Profile.Stat.FORTRESS_GOAL_HP, 100);
-		profile.SetStat((int)Profile.Stat.FORTRESS_HP, stars[1].count);
-		Assert.False(judge.CheckGoal(0));
-		Assert.True(judge.CheckGoal(1));
+		// The stars count the vikings killed in the level, each a few more than the one before.
+		profile.SetStat((int)stars[0].stat, stars[1].count - 1);
+		Assert.True(judge.CheckGoal(0));
+		Assert.False(judge.CheckGoal(1));
 		Assert.False(judge.CheckGoal(2));
 
-		profile.SetStat((int)stars[0].stat, stars[0].count);
-		profile.SetStat((int)Profile.Stat.FORTRESS_HP, stars[2].count);
-		Assert.True(judge.CheckGoal(0));
+		profile.SetStat((int)stars[0].stat, stars[2].count);
+		Assert.True(judge.CheckGoal(1));
 		Assert.True(judge.CheckGoal(2));
 	}
 

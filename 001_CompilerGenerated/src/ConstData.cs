@@ -57,13 +57,6 @@ public class ConstData : MonoBehaviour
             equation = e;
             count = c;
         }
-
-        public StarData(StarType t, CompareEquation e, int c)
-        {
-            type = t;
-            equation = e;
-            count = c;
-        }
     }
 
     /// <summary>A timed goal of the endless assault (EndlessAssault.SetupNextGoal).</summary>
@@ -444,8 +437,9 @@ public class ConstData : MonoBehaviour
         tableCRC = ComputeCRC();
     }
 
-    // A stage of 40 assaults (the scene classes run Assault01-40), each with three stars: kill
-    // vikings, keep half the fortress and keep nine tenths of it.
+    // A stage of 40 assaults (the scene classes run Assault01-40), each with three stars for the
+    // vikings killed in the level, each a few more than the one before. (The fortress-HP goal,
+    // StarType.PRESTIGE, reads stats 27 and 56, which nothing in the game feeds.)
     private static StageStaticData NewStage(string name, int minStars)
     {
         StageStaticData stage = new StageStaticData();
@@ -457,8 +451,8 @@ public class ConstData : MonoBehaviour
             AssaultStaticData level = new AssaultStaticData();
             level.starData = new StarData[] {
                 new StarData(StarType.STAT, Profile.Stat.KILLS, CompareEquation.GET, 10 + i),
-                new StarData(StarType.PRESTIGE, CompareEquation.GET, 50),
-                new StarData(StarType.PRESTIGE, CompareEquation.GET, 90) };
+                new StarData(StarType.STAT, Profile.Stat.KILLS, CompareEquation.GET, 15 + i),
+                new StarData(StarType.STAT, Profile.Stat.KILLS, CompareEquation.GET, 20 + i) };
             stage.levelData[i] = level;
         }
         return stage;

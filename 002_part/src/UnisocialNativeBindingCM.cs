@@ -62,7 +62,12 @@ public class UnisocialNativeBindingCM : MonoBehaviour
 	// Asks the payment service for payCode and hands its answer to the OnEGameCallBack listeners.
 	public void EGameBuyProduct(string payCode, string description, string payload)
 	{
-		EGamePlugin.APIResponse response = BillingStandIn.EGameBuyProduct(payCode, description, payload);
+		StartCoroutine(EGameAnswer(BillingStandIn.EGameBuyProduct(payCode, description, payload)));
+	}
+	// The SDK's answer comes back as a message on a later frame, never inside the request.
+	System.Collections.IEnumerator EGameAnswer(EGamePlugin.APIResponse response)
+	{
+		yield return null;
 		if (OnEGameCallBack != null)
 			OnEGameCallBack(response);
 	}

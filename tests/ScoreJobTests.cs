@@ -1,0 +1,365 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The end of a won level through the game's own code: from the main menu the start example's Boot
+// reaches, GlobalObj.LoadLevel loads a registered level (no briefing) for stage 1, level 1. During
+// the fight the level scores: the kills a fight leaves on the profile, a special event's points, and
+// a trophy that a dying warrior drops (GlobalObj.TrophyOnDeath, once a level) and the runner the
+// player sends brings home (TrophyItem: the trophy event's reward, SaveData.AddTrophy). When the
+// last wave is out and the field is clear, SceneDefs.UpdateScene's pool check runs DelayedVictory,
+// then GlobalObj.OnLevelEnd(true): the winner planks (OnWin: the level won, the next one opened, the
+// stars judged from ConstData's goals, the level-up and its booster, the points), the coin reward,
+// the save; then the stars and the points bar play out. The profile is read back from the save as
+// GlobalObj.InitOnce reads it. The scene and HUD hold only the objects this code looks up, with
+// blank art and the inspector values it reads.
+public class ScoreJobTests : GameTest
+{
+	const string Level = "Baked_06_Autumn_Assault_01";
+	const float dt = 1f / 30f;
+	const Profile.Trophy Trophy = Profile.Trophy.CAMOUFLAGE_KILL;
+	const VikingSpawnPoint.VikingType Warrior = VikingSpawnPoint.VikingType.SMALL_VIKING;
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	static GameObject Path(GameObject root, string path)
+	{
+		GameObject go = root;
+		foreach (string name in path.Split('/'))
+		{
+			Transform t = go.transform.Find(name);
+			go = t ? t.gameObject : Child(go, name);
+		}
+		return go;
+	}
+
+	static void Clips(GameObject go, params string[] names)
+	{
+		Animation anim = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+		foreach (string name in names)
+		{
+			AnimationClip clip = new AnimationClip();
+			clip.name = name;
+			clip.length = 1;
+			anim.AddClip(clip, name);
+		}
+	}
+
+	static Material Blank()
+	{
+		return new Material(Shader.Find("Unlit/Texture"));
+	}
+
+	static void Text(GameObject go)
+	{
+		go.AddComponent<MeshRenderer>().sharedMaterial = Blank();
+		go.AddComponent<TextMesh>();
+	}
+
+	// The level: its camera, the seven managers SceneDefs.Awake finds (the points event pool
+	// holding its popup), the scene (no scripted assault: the test plays the fight and the end),
+	// input, collisions, a spawn point holding warriors that spawns none, the soldier pool and the
+	// fortress.
+	static void CreateLevel()
+	{
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0, 5, -20);
+		cam.AddComponent<Camera>();
+
+		foreach (string mgrName in SceneDefs.mgrName)
+			new GameObject(mgrName).AddComponent<SwarmItemManager>();
+		GameObject pointsEvent = EngineHost.CreatePrefab("PointsEvent");
+		Clips(pointsEvent, "Standard", "Trophy", "Sum");
+		Text(Child(Child(pointsEvent, "NumberPivot"), "Number"));
+		Child(pointsEvent, "LinkObj");
+		pointsEvent.AddComponent<PointsEvent>();
+		GameObject.Find(SceneDefs.mgrName[(int)MgrType.POINTS_EVENT_MGR]).GetComponent<SwarmItemManager>().itemPrefabs =
+			new[] { new SwarmItemManager.PrefabItem { prefab = pointsEvent } };
+
+		SceneDefs scene = new GameObject("SceneDefs").AddComponent<SceneDefs>();
+		scene.vMinScene = new Vector3(-30, -5, 0);
+		scene.vMaxScene = new Vector3(30, 30, 0);
+		scene.groundLeft = -100;
+		scene.groundRight = 100;
+		scene.groundDelta = 200f / (scene.groundHeightSampleCount - 1);
+		scene.rockData = new RockData[0];
+		scene.srcTextures = new ProcessTexData[0];
+
+		new GameObject("InputMgr").AddComponent<InputMgr>();
+		ColSphereMgr colSpheres = new GameObject("ColSphereMgr").AddComponent<ColSphereMgr>();
+		// The collision layers as serialized: every sphere slot holds a sphere.
+		for (int i = 0; i < colSpheres.colLayer.Length; i++)
+		{
+			colSpheres.colLayer[i] = new ColSphereMgr.ColSphereLayer();
+			for (int j = 0; j < colSpheres.colLayer[i].sphereArray.Length; j++)
+				colSpheres.colLayer[i].sphereArray[j] = new ColSphereMgr.Sphere();
+		}
+
+		int types = (int)VikingSpawnPoint.VikingType.VIKING_COUNT;
+		VikingSpawnPoint spawn = new GameObject("VikingSpawnPoint").AddComponent<VikingSpawnPoint>();
+		spawn.itemPrefabs = new SwarmItemManager.PrefabItem[types];
+		spawn.prefabData = new VikingSpawnPoint.PrefabData[types];
+		for (int i = 0; i < types; i++)
+		{
+			spawn.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
+			spawn.prefabData[i] = new VikingSpawnPoint.PrefabData();
+			spawn.prefabData[i].maxSpawnCount = 0;
+		}
+		GameObject warrior = EngineHost.CreatePrefab("Viking_" + Warrior);
+		warrior.AddComponent<Viking>().vikingType = Warrior;
+		spawn.itemPrefabs[(int)Warrior].prefab = warrior;
+		spawn.vehiclePrefabData = new VikingSpawnPoint.PrefabData[0];
+
+		// The soldier pool: archers, gunners and runners; the fortress sends out its runners.
+		GameObject runner = EngineHost.CreatePrefab("Runner");
+		Clips(runner, "Run", "Runner_Idle", "Waving", "CarryRun");
+		runner.AddComponent<Runner>();
+		GameObject.Find(SceneDefs.mgrName[(int)MgrType.SOLDIER_MGR]).GetComponent<SwarmItemManager>().itemPrefabs = new[] {
+			new SwarmItemManager.PrefabItem { prefab = EngineHost.CreatePrefab("Archer") },
+			new SwarmItemManager.PrefabItem { prefab = EngineHost.CreatePrefab("Gunner") },
+			new SwarmItemManager.PrefabItem { prefab = runner } };
+
+		GameObject fortress = new GameObject("Fortress");
+		fortress.transform.position = new Vector3(20, 0, 0);
+		Child(fortress, "Fortress_2D_Doors_BreakMesh");
+		GameObject gunnerData = Child(fortress, "GunnerData");
+		Child(gunnerData, "Gunner_path").AddComponent<Path2D>();
+		Child(gunnerData, "SpawnPos");
+		Child(gunnerData, "RockHeap");
+		Child(fortress, "SiegeMgr").AddComponent<SiegeMgr>();
+		fortress.AddComponent<Fortress>();
+	}
+
+	// The start example's GlobalObj prefab with what a level and its end read of it: inspector
+	// lists (trophy data and rewards), the viking animation managers, the trophy pickup in the pick
+	// object pool, and in the HUD the points text, the in-game message, the door bar, the pause
+	// menus and the menu planks with the star and level update planks the end screen puts in.
+	void Setup()
+	{
+		EngineHost.Reset();
+		EngineHost.SetPersistentDataPath(folder);
+		GameObject prefab = Boot.CreateGlobalObjPrefab();
+		GlobalObj global = prefab.GetComponent<GlobalObj>();
+		global.showBriefing = false;
+		global.texCache = new PreProcessTexData[0];
+		global.inGamePauseTrans = new Transform[GlobalObj.inGamePauseTransName.Length];
+		global.trophyType2Points = new[] { 100, 200, 400, 800 };
+		// The trophies before ours come with vikings this level has none of; ours drops from the
+		// warrior, every time (chance 1).
+		global.trophyData = new TrophyData[(int)Trophy + 1];
+		for (int i = 0; i < global.trophyData.Length; i++)
+		{
+			global.trophyData[i] = new TrophyData();
+			global.trophyData[i].vikingType = new[] { i == (int)Trophy ? Warrior : VikingSpawnPoint.VikingType.BAZOOKA };
+			global.trophyData[i].sceneCategory = new SceneCategory[0];
+			global.trophyData[i].sceneOverride = new string[0];
+			global.trophyData[i].charTrophyData = new CharTrophyData.CharTrophyProp[0];
+		}
+		global.trophyData[(int)Trophy].chance = 1;
+		GameObject animMgr = Child(prefab, "AnimMgr");
+		foreach (string name in new[] { "VikingAnimMgr", "VikingCatapultAnimMgr" })
+			Child(animMgr, name).AddComponent<AnimMgr>().locomotionAnim = new Locomotion[0];
+
+		GameObject trophy = EngineHost.CreatePrefab("Trophy_" + Trophy);
+		trophy.AddComponent<TrophyItem>().trophyType = Trophy;
+		PickObjMgr pickObjMgr = prefab.transform.Find("PickObjMgr").GetComponent<PickObjMgr>();
+		pickObjMgr.itemPrefabs = new SwarmItemManager.PrefabItem[(int)Trophy + 11];
+		for (int i = 0; i < pickObjMgr.itemPrefabs.Length; i++)
+			pickObjMgr.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
+		pickObjMgr.itemPrefabs[(int)Trophy + 10].prefab = trophy;
+
+		GameObject hud = global.aspect2Prefab[0].prefab.transform.Find("HUD").gameObject;
+		GameObject inGame = hud.transform.Find("InGame").gameObject;
+		Text(Child(Child(inGame, "PointsPivot"), "Points"));
+		Text(Child(inGame, "InGameMsg"));
+		GameObject door = Child(inGame, "HUD_Door");
+		foreach (string name in new[] { "Joint_BarBaseLeft", "Joint_BarBaseRight", "Joint_BarLiveLeft", "Joint_BarLiveRight" })
+			Child(door, name);
+		Clips(Child(hud, "PauseMenu"), "Start", "ShowMenu", "MenuLoop");
+		Child(hud, "Pause_NoJoints");
+		Clips(Child(hud, "PauseMenu_ChallengeEnd"), "ShowMenu", "MenuLoop");
+		Child(hud, "PauseMenu_Return");
+		GameObject planks = Child(hud, "Menu_Planks");
+		Clips(planks, "Start", "Loop", "Hit");
+		Path(planks, MenuPlankData.plank2RootName);
+		Path(planks, MenuPlankData.titleRootName);
+
+		GameObject starMenu = EngineHost.CreatePrefab("StarMenu");
+		foreach (string name in new[] { "Star_Up", "Star_Middle", "Star_Down" })
+			foreach (string part in new[] { "", "_Hole", "_Semitransparent" })
+				Child(starMenu, name + part).AddComponent<MeshRenderer>().sharedMaterial = Blank();
+		foreach (string name in new[] { "Text_Challenge_01", "Text_Challenge_02", "Text_Challenge_03" })
+			Text(Child(starMenu, name));
+		global.planksDownPrefabs = new GameObject[(int)MenuPlankData.PlanksDownType.PLANKS_DOWN_TYPE_COUNT];
+		global.planksDownPrefabs[(int)MenuPlankData.PlanksDownType.PLANKS_STARS] = starMenu;
+		GameObject levelUpdate = EngineHost.CreatePrefab("LevelUpdate");
+		AudioClip fill = new AudioClip();
+		fill.length = 1;
+		levelUpdate.AddComponent<AudioSource>().clip = fill;
+		foreach (string name in new[] { "Text_Points", "Text_Points_Count", "Text_Next_Level", "Text_Reward" })
+			Text(Child(levelUpdate, name));
+		foreach (string path in MenuPlankData.menuPlankLevelUpdateElementName)
+			Path(levelUpdate, path);
+		global.planksDownPrefabs[(int)MenuPlankData.PlanksDownType.PLANKS_LEVEL_UPDATE] = levelUpdate;
+
+		EngineHost.RegisterResource("Prefabs/GlobalObj", prefab);
+		EngineHost.RegisterScene(Boot.MenuLevel, Boot.CreateMenuMain);
+		EngineHost.RegisterScene(Level, CreateLevel);
+		EngineHost.Build(Boot.CreateFirstScene);
+	}
+
+	// A warrior of the level's spawn point on the field at x, with the clips his death plays.
+	static Viking NewViking(float x)
+	{
+		Viking viking = null;
+		EngineHost.Build(delegate {
+			GameObject go = new GameObject("Warrior");
+			go.transform.position = new Vector3(x, 0, 0);
+			Clips(go, "Run", "Die", "Impact_Front_Soft");
+			viking = go.AddComponent<Viking>();
+			viking.vikingType = Warrior;
+			viking.spawnPoint = VikingSpawnPoint.instance;
+		});
+		return viking;
+	}
+
+	// The level select's choice of stage 1, level 1 (the briefing is off), played until the scene
+	// is ready.
+	static void StartLevel()
+	{
+		GlobalObj.instance.currentStageIndex = 0;
+		GlobalObj.instance.currentLevelIndex = 0;
+		GlobalObj.instance.LoadLevel(Level, false);
+		for (int i = 0; i < 300 && !(SceneDefs.instance && SceneDefs.instance.assaultState == AssaultState.RUN); i++)
+			EngineHost.RunFrames(1, dt);
+		Assert.Equal(AssaultState.RUN, SceneDefs.instance.assaultState);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void AWonLevelKeepsItsWinStarsPointsCoinsLevelUpAndTrophyAfterAReload()
+	{
+		Setup();
+		Assert.True(Boot.RunToMainMenu(30f));
+		Current().SetAudioEnabled(false);
+		// The shop icons of ConstData's booster and gold tables, which the level-up reward shows.
+		GameObject icon = EngineHost.CreatePrefab("ShopIcon");
+		foreach (Profile.BoosterData booster in ConstData.instance.booster)
+			booster.shopIconPrefab = icon;
+		foreach (Profile.GoldData gold in ConstData.instance.gold)
+			gold.shopIconPrefab = icon;
+
+		int restarts = Current().GetBoosterCount((int)Profile.Booster.RESTART);
+		Assert.Equal(0, Current().GetPlayerLevel());
+
+		StartLevel();
+
+		// The fight: ten kills (level 1's first star asks for ten), a jump kill's special event, and
+		// two warriors killed: the first drops the trophy, the second none (a trophy drops once a
+		// level).
+		for (int i = 0; i < 10; i++)
+			Current().AddKillCount((int)Profile.Stat.KILLS);
+		GlobalObj.instance.SpecialEvent(SpecialEventType.JUMP_KILL, Vector3.zero);
+		int eventPoints = GlobalObj.instance.GetLevelPoints();
+		Assert.True(eventPoints > 0);
+		Viking first = NewViking(-10);
+		Viking second = NewViking(-5);
+		Assert.True(first.OnHitCommon(first.armor + 1, Vector3.left));
+		Assert.True(second.OnHitCommon(second.armor + 1, Vector3.left));
+		List<TrophyItem> trophies = new List<TrophyItem>();
+		PickObjMgr.GetMgr().ForAllActiveItems(item => { if (item is TrophyItem) trophies.Add((TrophyItem)item); return false; });
+		Assert.Single(trophies);
+		Assert.Equal(Trophy, trophies[0].trophyType);
+		Assert.Equal(1, SceneDefs.instance.pickItemCount);
+
+		// The player taps the waiting runner, who fetches the trophy and brings it home: the trophy
+		// event's reward (the points of its type) and the trophy on the profile.
+		int fightPoints = GlobalObj.instance.GetLevelPoints();
+		Runner runner = Fortress.instance.GetRunner();
+		for (int i = 0; i < 300 && runner.state != Runner.RunnerState.WAIT_FOR_ORDERS; i++)
+			EngineHost.RunFrames(1, dt);
+		Assert.True(runner.OnTouch());
+		for (int i = 0; i < 900 && !Current().HasTrophy(Trophy); i++)
+			EngineHost.RunFrames(1, dt);
+		Assert.True(Current().HasTrophy(Trophy));
+		int levelPoints = GlobalObj.instance.GetLevelPoints();
+		Assert.Equal(fightPoints + GlobalObj.instance.trophyType2Points[(int)TrophyType.REGULAR], levelPoints);
+		// Enough for player level 1, not for level 2.
+		Assert.InRange(levelPoints, ConstData.instance.Level2Points(1), ConstData.instance.Level2Points(2) - 1);
+
+		// The last wave is out: the scene's own check ends the level once the field is clear.
+		SceneDefs.instance.assaultState = AssaultState.FINAL_WAVE;
+		for (int i = 0; i < 600 && !GlobalObj.instance.OnLevelEndScreen(); i++)
+			EngineHost.RunFrames(1, dt);
+		Assert.True(GlobalObj.instance.OnLevelEndScreen());
+		// The planks show the stars, then the points bar fills past the level-up on the level
+		// update plank, then the winner's drop-down menu comes.
+		MenuPlankData planks = GlobalObj.instance.menuPlankData;
+		Assert.Equal("StarMenu(Clone)", planks.planksDownPrefab.name);
+		EngineHost.RunFrames(600, dt);
+		Assert.Equal("LevelUpdate(Clone)", planks.planksDownPrefab.name);
+		Assert.Equal(MenuPlankData.MenuPlankMode.PLANK_WINNER, planks.menuPlankMode);
+		Assert.Empty(EngineHost.Errors);
+
+		// What the save holds.
+		StartProfile();
+		Profile profile = Current();
+		Profile.StageData stage = profile.stageData[0];
+		Assert.Equal(Profile.PlayState.WON, stage.levelData[0].state);
+		Assert.Equal(1, (int)stage.currentLevel);
+		Assert.Equal(new[] { true, false, false }, stage.levelData[0].stars);
+		Assert.Equal(levelPoints, stage.levelData[0].bestScore);
+		Assert.Equal(levelPoints, profile.GetPoints());
+		Assert.Equal(levelPoints, profile.GetCoins());
+		Assert.True(profile.HasTrophy(Trophy));
+		// The level-up: player level 1, whose reward is the first booster of the level-up table.
+		Assert.Equal(1, profile.GetPlayerLevel());
+		Assert.Equal(restarts + 1, profile.GetBoosterCount((int)Profile.Booster.RESTART));
+		Assert.True(profile.GetTutorial(Profile.Tutorial.LEVEL_UP_BOOSTERS));
+		Assert.Equal(1, profile.GetStat((int)Profile.Stat.LEVELS_PLAYED));
+		Assert.Equal(1, profile.GetStat((int)Profile.Stat.LEVEL_WON));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void ALostLevelKeepsNoPointsCoinsOrProgress()
+	{
+		Setup();
+		Assert.True(Boot.RunToMainMenu(30f));
+		Current().SetAudioEnabled(false);
+		StartLevel();
+
+		// Points scored, then the fortress falls: the scene's defeat (what its invasion runs) ends
+		// the level.
+		for (int i = 0; i < 10; i++)
+			Current().AddKillCount((int)Profile.Stat.KILLS);
+		GlobalObj.instance.SpecialEvent(SpecialEventType.JUMP_KILL, Vector3.zero);
+		Assert.True(GlobalObj.instance.GetLevelPoints() > 0);
+		SceneDefs.instance.DelayedDefeat();
+		for (int i = 0; i < 300 && !GlobalObj.instance.OnLevelEndScreen(); i++)
+			EngineHost.RunFrames(1, dt);
+		Assert.True(GlobalObj.instance.OnLevelEndScreen());
+		EngineHost.RunFrames(300, dt);
+		Assert.Equal(MenuPlankData.MenuPlankMode.PLANK_LOSER, GlobalObj.instance.menuPlankData.menuPlankMode);
+		Assert.Empty(EngineHost.Errors);
+
+		StartProfile();
+		Profile profile = Current();
+		Profile.StageData stage = profile.stageData[0];
+		Assert.NotEqual(Profile.PlayState.WON, stage.levelData[0].state);
+		Assert.Equal(0, (int)stage.currentLevel);
+		Assert.Equal(new[] { false, false, false }, stage.levelData[0].stars);
+		Assert.Equal(0, profile.GetPoints());
+		Assert.Equal(0, profile.GetCoins());
+		Assert.Equal(1, profile.GetStat((int)Profile.Stat.LEVELS_PLAYED));
+		Assert.Equal(0, profile.GetStat((int)Profile.Stat.LEVEL_WON));
+		Assert.Empty(EngineHost.Errors);
+	}
+}
