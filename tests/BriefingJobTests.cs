@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -14,38 +13,6 @@ public class BriefingJobTests : GameTest
 {
 	const string Level = "Baked_06_Spring_Assault_02";
 	const string LevelSelect = "Baked_05_Spring_Assault_Select";
-	const float dt = 1f / 30f;
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	static void Clips(GameObject go, params string[] names)
-	{
-		Animation anim = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
-		foreach (string name in names)
-		{
-			AnimationClip clip = new AnimationClip();
-			clip.name = name;
-			clip.length = 0.5f;
-			anim.AddClip(clip, name);
-		}
-	}
-
-	static Material Blank()
-	{
-		return new Material(Shader.Find("Unlit/Texture"));
-	}
-
-	static void Text(GameObject go)
-	{
-		go.AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		go.AddComponent<TextMesh>();
-	}
 
 	// A button a finger can hit on the HUD camera: a box on the HUD_Handle layer.
 	static void Hittable(GameObject go, float size)
@@ -106,52 +73,10 @@ public class BriefingJobTests : GameTest
 		return mgr;
 	}
 
+	// The level's scene, with no boosters of its own.
 	static void CreateLevel()
 	{
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.position = new Vector3(0, 5, -20);
-		cam.AddComponent<Camera>();
-
-		foreach (string mgrName in SceneDefs.mgrName)
-			new GameObject(mgrName).AddComponent<SwarmItemManager>();
-
-		SceneDefs scene = new GameObject("SceneDefs").AddComponent<SceneDefs>();
-		scene.vMinScene = new Vector3(-30, -5, 0);
-		scene.vMaxScene = new Vector3(30, 30, 0);
-		scene.groundLeft = -100;
-		scene.groundRight = 100;
-		scene.groundDelta = 200f / (scene.groundHeightSampleCount - 1);
-		scene.rockData = new RockData[0];
-		scene.srcTextures = new ProcessTexData[0];
-		scene.sceneBooster = new Profile.Booster[0];
-
-		new GameObject("InputMgr").AddComponent<InputMgr>();
-		ColSphereMgr colSpheres = new GameObject("ColSphereMgr").AddComponent<ColSphereMgr>();
-		for (int i = 0; i < colSpheres.colLayer.Length; i++)
-			colSpheres.colLayer[i] = new ColSphereMgr.ColSphereLayer();
-
-		int types = (int)VikingSpawnPoint.VikingType.VIKING_COUNT;
-		VikingSpawnPoint spawn = new GameObject("VikingSpawnPoint").AddComponent<VikingSpawnPoint>();
-		spawn.itemPrefabs = new SwarmItemManager.PrefabItem[types];
-		spawn.prefabData = new VikingSpawnPoint.PrefabData[types];
-		for (int i = 0; i < types; i++)
-		{
-			spawn.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
-			spawn.prefabData[i] = new VikingSpawnPoint.PrefabData();
-			spawn.prefabData[i].maxSpawnCount = 0;
-		}
-		spawn.vehiclePrefabData = new VikingSpawnPoint.PrefabData[0];
-
-		GameObject fortress = new GameObject("Fortress");
-		fortress.transform.position = new Vector3(20, 0, 0);
-		Child(fortress, "Fortress_2D_Doors_BreakMesh");
-		GameObject gunnerData = Child(fortress, "GunnerData");
-		Child(gunnerData, "Gunner_path").AddComponent<Path2D>();
-		Child(gunnerData, "SpawnPos");
-		Child(gunnerData, "RockHeap");
-		Child(fortress, "SiegeMgr").AddComponent<SiegeMgr>();
-		fortress.AddComponent<Fortress>();
+		CreateLevelScene<SceneDefs>().sceneBooster = new Profile.Booster[0];
 	}
 
 	// The start example's GlobalObj prefab with what a level and the briefing read of it (inspector
@@ -161,34 +86,22 @@ public class BriefingJobTests : GameTest
 	// the in-game pause button, the in-game booster root and the back button.
 	void Setup()
 	{
-		EngineHost.Reset();
-		EngineHost.SetPersistentDataPath(folder);
-		GameObject prefab = Boot.CreateGlobalObjPrefab();
-		GlobalObj global = prefab.GetComponent<GlobalObj>();
-		global.texCache = new PreProcessTexData[0];
-		global.trophyData = new TrophyData[0];
+		ResetEngine();
+		GlobalObj global = CreateLevelGlobalObjPrefab();
 		global.planksDownPrefabs = new GameObject[(int)MenuPlankData.PlanksDownType.PLANKS_STARS + 1];
 		global.planksDownPrefabs[(int)MenuPlankData.PlanksDownType.PLANKS_STARS] = StarMenuPrefab();
-		global.inGamePauseTrans = new Transform[GlobalObj.inGamePauseTransName.Length];
 		global.lobbyPrefab = LobbyPrefab();
 		global.boosterSlotPrefab = BoosterSlotPrefab();
 		global.boosterMgrPrefab = BoosterMgrPrefab();
 
-		GameObject hud = global.aspect2Prefab[0].prefab.transform.Find("HUD").gameObject;
-		GameObject inGame = hud.transform.Find("InGame").gameObject;
-		GameObject door = Child(inGame, "HUD_Door");
-		foreach (string name in new[] { "Joint_BarBaseLeft", "Joint_BarBaseRight", "Joint_BarLiveLeft", "Joint_BarLiveRight" })
-			Child(door, name);
-		Child(inGame, "InGameMsg").AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		Text(Child(inGame, "Counter"));
-		Clips(Child(hud, "PauseMenu"), "Start");
+		GameObject hud = AddLevelHud(global);
+		Text(Child(hud.transform.Find("InGame").gameObject, "Counter"));
+		Clips(hud.transform.Find("PauseMenu").gameObject, 0.5f, "Start");
 		Child(hud, "PauseMenu_Return");
-		Child(hud, "PauseMenu_ChallengeEnd");
-		GameObject planks = Child(hud, "Menu_Planks");
-		Clips(planks, "Start", "Loop", "End");
+		GameObject planks = hud.transform.Find("Menu_Planks").gameObject;
+		Clips(planks, 0.5f, "Start", "Loop", "End");
 		GameObject planksUp = Child(Child(planks, "Planks_Up_01"), "Planks_Up_02");
 		Child(planksUp, "Planks_Down_02");
-		Child(hud, "Pause_NoJoints");
 		Child(hud, "Lobby_Booster_Slot").transform.localPosition = new Vector3(3, -2, 10);
 		GameObject back = Child(hud, "Back");
 		back.transform.localPosition = new Vector3(-4, 2, 0);
@@ -197,35 +110,14 @@ public class BriefingJobTests : GameTest
 		backButton.buttonTag = "Back";
 		backButton.buttonActive = true;
 
-		EngineHost.RegisterResource("Prefabs/GlobalObj", prefab);
-		EngineHost.RegisterScene(Boot.MenuLevel, Boot.CreateMenuMain);
-		EngineHost.RegisterScene(Level, CreateLevel);
+		BuildGame(global, Level, CreateLevel);
 		EngineHost.RegisterScene(LevelSelect, delegate { new GameObject("LevelSelect"); });
-		EngineHost.Build(Boot.CreateFirstScene);
 	}
 
-	// A tap where the HUD camera shows the object: the finger goes down, lifts and is gone, one frame
-	// each. The engine passes a touch on as the mouse too, and the booster fans read the mouse.
+	// A tap where the HUD camera shows the object.
 	static void Tap(GameObject target)
 	{
-		Vector3 screen = GlobalObj.instance.currentHudCam.WorldToScreenPoint(target.transform.position);
-		Vector2 pos = new Vector2(screen.x, screen.y);
-		EngineHost.SetMousePosition(screen);
-		EngineHost.SetMouseButton(0, true);
-		EngineHost.SetTouches(new Touch(0, pos, Vector2.zero, TouchPhase.Began));
-		EngineHost.RunFrames(1, dt);
-		EngineHost.SetTouches(new Touch(0, pos, Vector2.zero, TouchPhase.Ended));
-		EngineHost.SetMouseButton(0, false);
-		EngineHost.RunFrames(1, dt);
-		EngineHost.SetTouches();
-		EngineHost.RunFrames(1, dt);
-	}
-
-	static void RunUntil(Func<bool> done, float seconds)
-	{
-		for (int i = 0; i * dt < seconds && !done(); i++)
-			EngineHost.RunFrames(1, dt);
-		Assert.True(done(), string.Join("\n", EngineHost.Errors));
+		Tap(GlobalObj.instance.currentHudCam, target);
 	}
 
 	// From the booted main menu, with two of the booster owned, the level select's choice of stage

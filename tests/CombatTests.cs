@@ -30,27 +30,6 @@ public class CombatTests : GameTest
 		EngineHost.RunFrames(1, 0.1f);
 	}
 
-	// A warrior with the clips its rock death plays, on the ground at x.
-	Viking NewViking(float x)
-	{
-		Viking viking = null;
-		EngineHost.Build(delegate {
-			GameObject go = new GameObject("Warrior");
-			go.transform.position = new Vector3(x, 0, 0);
-			Animation anim = go.AddComponent<Animation>();
-			foreach (string clipName in new[] { "Run", "Impact_GoBack_Init", "Impact_GoBack_Loop", "Die" })
-			{
-				AnimationClip clip = new AnimationClip();
-				clip.name = clipName;
-				clip.length = 1;
-				anim.AddClip(clip, clipName);
-			}
-			viking = go.AddComponent<Viking>();
-			viking.spawnPoint = level.AddComponent<VikingSpawnPoint>();
-		});
-		return viking;
-	}
-
 	static Rock NewRock()
 	{
 		Rock rock = null;
@@ -67,7 +46,7 @@ public class CombatTests : GameTest
 	{
 		SlingShot sling = new GameObject("SlingShot").AddComponent<SlingShot>();
 		Rock rock = NewRock();
-		Viking viking = NewViking(10);
+		Viking viking = NewViking(level, 10);
 		viking.armor = 1;
 		int kills = Current().GetStat((int)Profile.Stat.KILLS);
 		int rockKills = Current().GetStat((int)Profile.Stat.ROCK_KILLS);

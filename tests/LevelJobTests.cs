@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -10,97 +8,25 @@ using Xunit;
 // drives them each frame. The scene holds only the objects the level's code looks up, with the
 // inspector values it reads: flat baked ground at y = 0, the fortress to the right, a viking prefab
 // in each of the three pools Assault01 spawns from (the other types' slots are empty and off).
-public class LevelJobTests : IDisposable
+public class LevelJobTests : GameTest
 {
 	const string Level = "Baked_06_Autumn_Assault_01";
-	const float FortressX = 20f;
-
-	readonly string folder = Path.Combine(Path.GetTempPath(), "level-job-tests-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		EngineHost.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	static void Clip(GameObject go, string name)
-	{
-		AnimationClip clip = new AnimationClip();
-		clip.name = name;
-		clip.length = 1;
-		Animation anim = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
-		anim.AddClip(clip, name);
-	}
 
 	// A warrior of one type: the clip his walk plays, a collider, his Viking.
 	static GameObject VikingPrefab(VikingSpawnPoint.VikingType type)
 	{
 		GameObject go = EngineHost.CreatePrefab("Viking_" + type);
-		Clip(go, "Run");
+		Clips(go, 1, "Run");
 		go.AddComponent<CapsuleCollider>();
 		go.AddComponent<Viking>().vikingType = type;
 		return go;
 	}
 
+	// The autumn scene, with a viking prefab in each of the three pools Assault01 spawns from.
 	static void CreateLevel()
 	{
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.position = new Vector3(0, 5, -20);
-		cam.AddComponent<Camera>();
-
-		foreach (string mgrName in SceneDefs.mgrName)
-			new GameObject(mgrName).AddComponent<SwarmItemManager>();
-
-		AutumnScene scene = new GameObject("SceneDefs").AddComponent<AutumnScene>();
-		scene.vMinScene = new Vector3(-30, -5, 0);
-		scene.vMaxScene = new Vector3(30, 30, 0);
-		scene.groundLeft = -100;
-		scene.groundRight = 100;
-		scene.groundDelta = 200f / (scene.groundHeightSampleCount - 1);
-		scene.rockData = new RockData[0];
-		scene.srcTextures = new ProcessTexData[0];
-
-		new GameObject("InputMgr").AddComponent<InputMgr>();
-		ColSphereMgr colSpheres = new GameObject("ColSphereMgr").AddComponent<ColSphereMgr>();
-		for (int i = 0; i < colSpheres.colLayer.Length; i++)
-			colSpheres.colLayer[i] = new ColSphereMgr.ColSphereLayer();
-
-		// The spawn point's pools, one per viking type; nothing spawns until the level's script
-		// sets a wave up.
-		int types = (int)VikingSpawnPoint.VikingType.VIKING_COUNT;
-		VikingSpawnPoint spawn = new GameObject("VikingSpawnPoint").AddComponent<VikingSpawnPoint>();
-		spawn.itemPrefabs = new SwarmItemManager.PrefabItem[types];
-		spawn.prefabData = new VikingSpawnPoint.PrefabData[types];
-		for (int i = 0; i < types; i++)
-		{
-			spawn.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
-			spawn.prefabData[i] = new VikingSpawnPoint.PrefabData();
-			spawn.prefabData[i].maxSpawnCount = 0;
-		}
-		foreach (VikingSpawnPoint.VikingType type in new[] { VikingSpawnPoint.VikingType.SMALL_VIKING,
-			VikingSpawnPoint.VikingType.BAZOOKA, VikingSpawnPoint.VikingType.ARMORED_WARRIOR })
-			spawn.itemPrefabs[(int)type].prefab = VikingPrefab(type);
-		spawn.vehiclePrefabData = new VikingSpawnPoint.PrefabData[0];
-
-		GameObject fortress = new GameObject("Fortress");
-		fortress.transform.position = new Vector3(FortressX, 0, 0);
-		Child(fortress, "Fortress_2D_Doors_BreakMesh");
-		GameObject gunnerData = Child(fortress, "GunnerData");
-		Child(gunnerData, "Gunner_path").AddComponent<Path2D>();
-		Child(gunnerData, "SpawnPos");
-		Child(gunnerData, "RockHeap");
-		Child(fortress, "SiegeMgr").AddComponent<SiegeMgr>();
-		fortress.AddComponent<Fortress>();
+		CreateLevelScene<AutumnScene>(VikingPrefab(VikingSpawnPoint.VikingType.SMALL_VIKING),
+			VikingPrefab(VikingSpawnPoint.VikingType.BAZOOKA), VikingPrefab(VikingSpawnPoint.VikingType.ARMORED_WARRIOR));
 	}
 
 	// The start example's GlobalObj prefab with what a level reads of it, then the first scene: the
@@ -110,32 +36,14 @@ public class LevelJobTests : IDisposable
 	// door health bar, the in-game message, the pause menus, the menu planks).
 	void Setup()
 	{
-		EngineHost.Reset();
-		EngineHost.SetPersistentDataPath(folder);
-		GameObject prefab = Boot.CreateGlobalObjPrefab();
-		GlobalObj global = prefab.GetComponent<GlobalObj>();
+		ResetEngine();
+		GlobalObj global = CreateLevelGlobalObjPrefab();
 		global.showBriefing = false;
 		global.planksTitlePrefab = new GameObject[0];
-		global.texCache = new PreProcessTexData[0];
-		global.trophyData = new TrophyData[0];
-		global.inGamePauseTrans = new Transform[GlobalObj.inGamePauseTransName.Length];
-		GameObject animMgr = Child(prefab, "AnimMgr");
-		foreach (string name in new[] { "VikingAnimMgr", "VikingCatapultAnimMgr" })
-			Child(animMgr, name).AddComponent<AnimMgr>().locomotionAnim = new Locomotion[0];
-		GameObject hud = global.aspect2Prefab[0].prefab.transform.Find("HUD").gameObject;
-		GameObject inGame = hud.transform.Find("InGame").gameObject;
-		GameObject door = Child(inGame, "HUD_Door");
-		foreach (string name in new[] { "Joint_BarBaseLeft", "Joint_BarBaseRight", "Joint_BarLiveLeft", "Joint_BarLiveRight" })
-			Child(door, name);
-		Child(inGame, "InGameMsg").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
-		Clip(Child(hud, "PauseMenu"), "Start");
-		Child(hud, "Pause_NoJoints");
-		Child(hud, "PauseMenu_ChallengeEnd");
-		Child(hud, "Menu_Planks");
-		EngineHost.RegisterResource("Prefabs/GlobalObj", prefab);
-		EngineHost.RegisterScene(Boot.MenuLevel, Boot.CreateMenuMain);
-		EngineHost.RegisterScene(Level, CreateLevel);
-		EngineHost.Build(Boot.CreateFirstScene);
+		AddAnimMgrs(global);
+		GameObject hud = AddLevelHud(global);
+		Clips(hud.transform.Find("PauseMenu").gameObject, 1, "Start");
+		BuildGame(global, Level, CreateLevel);
 	}
 
 	[Fact]
@@ -156,9 +64,7 @@ public class LevelJobTests : IDisposable
 
 		// Assault01's first wave spreads 20 vikings over 30 s: within 6 s some have come out.
 		VikingSpawnPoint spawn = VikingSpawnPoint.instance;
-		for (int i = 0; i < 180 && spawn.GetActiveItemCount() == 0; i++)
-			EngineHost.RunFrames(1);
-		Assert.True(spawn.GetActiveItemCount() > 0);
+		RunUntil(() => spawn.GetActiveItemCount() > 0, 6f);
 		Viking viking = null;
 		spawn.ForAllActiveItems(item => (viking = item as Viking) != null);
 		Assert.NotNull(viking);

@@ -1,36 +1,17 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The main menu job through the start example's own code (Boot): from the booted menu a finger
 // presses and lifts over a button where the menu camera shows it, and the game goes where the
 // button leads. GlobalObj reads touches (its Awake sets touchInput), so the press is a touch.
-public class MainMenuJobTests : IDisposable
+public class MainMenuJobTests : GameTest
 {
 	const string StageSelectLevel = "02_Stage_Select_6_Opt";
 
-	readonly string folder = Path.Combine(Path.GetTempPath(), "main-menu-job-tests-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		EngineHost.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
-
-	// A tap on the button: the finger goes down, lifts, and is gone, one frame each.
+	// A tap on the button where the menu camera shows it.
 	static void Tap(string buttonName)
 	{
-		Camera cam = GameObject.Find("Main Camera").camera;
-		Vector3 screen = cam.WorldToScreenPoint(GameObject.Find(buttonName).transform.position);
-		Vector2 pos = new Vector2(screen.x, screen.y);
-		EngineHost.SetTouches(new Touch(0, pos, Vector2.zero, TouchPhase.Began));
-		EngineHost.RunFrames(1, 1f / 30f);
-		EngineHost.SetTouches(new Touch(0, pos, Vector2.zero, TouchPhase.Ended));
-		EngineHost.RunFrames(1, 1f / 30f);
-		EngineHost.SetTouches();
-		EngineHost.RunFrames(1, 1f / 30f);
+		Tap(GameObject.Find("Main Camera").camera, GameObject.Find(buttonName));
 	}
 
 	[Fact]

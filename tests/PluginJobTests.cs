@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -23,63 +21,20 @@ public class PluginJobTests : GameTest
 		base.Dispose();
 	}
 
-	static void RunSeconds(float seconds)
-	{
-		EngineHost.RunFrames((int)Math.Ceiling(seconds * 30f), 1f / 30f);
-	}
-
-	// A child made and parented before it gets components, as Boot makes them.
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
 	// ------------------------------------------------------------------ the shop's gold packs
-
-	// GlobalObj.dialogPrefab, as InitDialog and HideDialog find it: the "Dialog" text, the
-	// "MenuButtonBlocker", the "Accept" and "Cancel" buttons on the DialogButton layer, and
-	// DestroyUtility for the hide tween's DestroyOnTweenComplete.
-	static GameObject CreateDialogPrefab()
-	{
-		GameObject dialog = EngineHost.CreatePrefab("Dialog");
-		dialog.AddComponent<DestroyUtility>();
-		GameObject text = Child(dialog, "Dialog");
-		text.AddComponent<MeshRenderer>();
-		text.AddComponent<TextMesh>().characterSize = 0.1f;
-		Child(dialog, "MenuButtonBlocker");
-		DialogButton(dialog, "Accept", -1.5f);
-		DialogButton(dialog, "Cancel", 1.5f);
-		return dialog;
-	}
-
-	static void DialogButton(GameObject dialog, string name, float x)
-	{
-		GameObject go = Child(dialog, name);
-		go.layer = LayerMask.NameToLayer("DialogButton");
-		go.transform.localPosition = new Vector3(x, -1f, 0f);
-		go.AddComponent<Button>().buttonTag = name;
-		go.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 0.5f);
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
-	}
 
 	static string DialogText()
 	{
 		return GlobalObj.instance.dialog.transform.Find("Dialog").GetComponent<TextMesh>().text;
 	}
 
-	// A tap on the open dialog's Accept button, seen through the HUD camera: down, then up.
+	// A tap on the open dialog's Accept button, seen through the HUD camera: down, then up; the
+	// finger is gone with no frame of its own (the wait after the tap runs on from there).
 	static void TapAccept()
 	{
-		Transform accept = GlobalObj.instance.dialog.transform.Find("Accept");
-		Vector3 screen = GlobalObj.instance.currentHudCam.WorldToScreenPoint(accept.position);
-		Vector2 pos = new Vector2(screen.x, screen.y);
-		EngineHost.SetTouches(new Touch(0, pos, Vector2.zero, TouchPhase.Began));
-		EngineHost.RunFrames(1);
-		EngineHost.SetTouches(new Touch(0, pos, Vector2.zero, TouchPhase.Ended));
-		EngineHost.RunFrames(1);
+		Vector2 pos = OnScreen(GlobalObj.instance.currentHudCam, GlobalObj.instance.dialog.transform.Find("Accept").position);
+		Finger(pos, TouchPhase.Began, Vector2.zero);
+		Finger(pos, TouchPhase.Ended, Vector2.zero);
 		EngineHost.SetTouches();
 	}
 
@@ -133,27 +88,6 @@ public class PluginJobTests : GameTest
 	}
 
 	// ------------------------------------------------------------------ the rock pool
-
-	// A warrior on the ground at x, with the clips its death plays (as CombatTests makes it).
-	static Viking NewViking(GameObject level, float x)
-	{
-		Viking viking = null;
-		EngineHost.Build(delegate {
-			GameObject go = new GameObject("Warrior");
-			go.transform.position = new Vector3(x, 0, 0);
-			Animation anim = go.AddComponent<Animation>();
-			foreach (string clipName in new[] { "Run", "Impact_GoBack_Init", "Impact_GoBack_Loop", "Die" })
-			{
-				AnimationClip clip = new AnimationClip();
-				clip.name = clipName;
-				clip.length = 1;
-				anim.AddClip(clip, clipName);
-			}
-			viking = go.AddComponent<Viking>();
-			viking.spawnPoint = level.AddComponent<VikingSpawnPoint>();
-		});
-		return viking;
-	}
 
 	[Fact]
 	public void ARockAVikingTakesFromThePoolGoesBackWhenHeDiesAndIsTakenAgain()

@@ -16,17 +16,8 @@ using Xunit;
 public class ScoreJobTests : GameTest
 {
 	const string Level = "Baked_06_Autumn_Assault_01";
-	const float dt = 1f / 30f;
 	const Profile.Trophy Trophy = Profile.Trophy.CAMOUFLAGE_KILL;
 	const VikingSpawnPoint.VikingType Warrior = VikingSpawnPoint.VikingType.SMALL_VIKING;
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
 
 	static GameObject Path(GameObject root, string path)
 	{
@@ -39,102 +30,38 @@ public class ScoreJobTests : GameTest
 		return go;
 	}
 
-	static void Clips(GameObject go, params string[] names)
-	{
-		Animation anim = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
-		foreach (string name in names)
-		{
-			AnimationClip clip = new AnimationClip();
-			clip.name = name;
-			clip.length = 1;
-			anim.AddClip(clip, name);
-		}
-	}
-
-	static Material Blank()
-	{
-		return new Material(Shader.Find("Unlit/Texture"));
-	}
-
-	static void Text(GameObject go)
-	{
-		go.AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		go.AddComponent<TextMesh>();
-	}
-
 	// The level: its camera, the seven managers SceneDefs.Awake finds (the points event pool
 	// holding its popup), the scene (no scripted assault: the test plays the fight and the end),
 	// input, collisions, a spawn point holding warriors that spawns none, the soldier pool and the
 	// fortress.
 	static void CreateLevel()
 	{
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.position = new Vector3(0, 5, -20);
-		cam.AddComponent<Camera>();
+		GameObject warrior = EngineHost.CreatePrefab("Viking_" + Warrior);
+		warrior.AddComponent<Viking>().vikingType = Warrior;
+		CreateLevelScene<SceneDefs>(warrior);
 
-		foreach (string mgrName in SceneDefs.mgrName)
-			new GameObject(mgrName).AddComponent<SwarmItemManager>();
 		GameObject pointsEvent = EngineHost.CreatePrefab("PointsEvent");
-		Clips(pointsEvent, "Standard", "Trophy", "Sum");
+		Clips(pointsEvent, 1, "Standard", "Trophy", "Sum");
 		Text(Child(Child(pointsEvent, "NumberPivot"), "Number"));
 		Child(pointsEvent, "LinkObj");
 		pointsEvent.AddComponent<PointsEvent>();
 		GameObject.Find(SceneDefs.mgrName[(int)MgrType.POINTS_EVENT_MGR]).GetComponent<SwarmItemManager>().itemPrefabs =
 			new[] { new SwarmItemManager.PrefabItem { prefab = pointsEvent } };
 
-		SceneDefs scene = new GameObject("SceneDefs").AddComponent<SceneDefs>();
-		scene.vMinScene = new Vector3(-30, -5, 0);
-		scene.vMaxScene = new Vector3(30, 30, 0);
-		scene.groundLeft = -100;
-		scene.groundRight = 100;
-		scene.groundDelta = 200f / (scene.groundHeightSampleCount - 1);
-		scene.rockData = new RockData[0];
-		scene.srcTextures = new ProcessTexData[0];
-
-		new GameObject("InputMgr").AddComponent<InputMgr>();
-		ColSphereMgr colSpheres = new GameObject("ColSphereMgr").AddComponent<ColSphereMgr>();
 		// The collision layers as serialized: every sphere slot holds a sphere.
+		ColSphereMgr colSpheres = GameObject.Find("ColSphereMgr").GetComponent<ColSphereMgr>();
 		for (int i = 0; i < colSpheres.colLayer.Length; i++)
-		{
-			colSpheres.colLayer[i] = new ColSphereMgr.ColSphereLayer();
 			for (int j = 0; j < colSpheres.colLayer[i].sphereArray.Length; j++)
 				colSpheres.colLayer[i].sphereArray[j] = new ColSphereMgr.Sphere();
-		}
-
-		int types = (int)VikingSpawnPoint.VikingType.VIKING_COUNT;
-		VikingSpawnPoint spawn = new GameObject("VikingSpawnPoint").AddComponent<VikingSpawnPoint>();
-		spawn.itemPrefabs = new SwarmItemManager.PrefabItem[types];
-		spawn.prefabData = new VikingSpawnPoint.PrefabData[types];
-		for (int i = 0; i < types; i++)
-		{
-			spawn.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
-			spawn.prefabData[i] = new VikingSpawnPoint.PrefabData();
-			spawn.prefabData[i].maxSpawnCount = 0;
-		}
-		GameObject warrior = EngineHost.CreatePrefab("Viking_" + Warrior);
-		warrior.AddComponent<Viking>().vikingType = Warrior;
-		spawn.itemPrefabs[(int)Warrior].prefab = warrior;
-		spawn.vehiclePrefabData = new VikingSpawnPoint.PrefabData[0];
 
 		// The soldier pool: archers, gunners and runners; the fortress sends out its runners.
 		GameObject runner = EngineHost.CreatePrefab("Runner");
-		Clips(runner, "Run", "Runner_Idle", "Waving", "CarryRun");
+		Clips(runner, 1, "Run", "Runner_Idle", "Waving", "CarryRun");
 		runner.AddComponent<Runner>();
 		GameObject.Find(SceneDefs.mgrName[(int)MgrType.SOLDIER_MGR]).GetComponent<SwarmItemManager>().itemPrefabs = new[] {
 			new SwarmItemManager.PrefabItem { prefab = EngineHost.CreatePrefab("Archer") },
 			new SwarmItemManager.PrefabItem { prefab = EngineHost.CreatePrefab("Gunner") },
 			new SwarmItemManager.PrefabItem { prefab = runner } };
-
-		GameObject fortress = new GameObject("Fortress");
-		fortress.transform.position = new Vector3(20, 0, 0);
-		Child(fortress, "Fortress_2D_Doors_BreakMesh");
-		GameObject gunnerData = Child(fortress, "GunnerData");
-		Child(gunnerData, "Gunner_path").AddComponent<Path2D>();
-		Child(gunnerData, "SpawnPos");
-		Child(gunnerData, "RockHeap");
-		Child(fortress, "SiegeMgr").AddComponent<SiegeMgr>();
-		fortress.AddComponent<Fortress>();
 	}
 
 	// The start example's GlobalObj prefab with what a level and its end read of it: inspector
@@ -143,13 +70,10 @@ public class ScoreJobTests : GameTest
 	// menus and the menu planks with the star and level update planks the end screen puts in.
 	void Setup()
 	{
-		EngineHost.Reset();
-		EngineHost.SetPersistentDataPath(folder);
-		GameObject prefab = Boot.CreateGlobalObjPrefab();
-		GlobalObj global = prefab.GetComponent<GlobalObj>();
+		ResetEngine();
+		GlobalObj global = CreateLevelGlobalObjPrefab();
+		GameObject prefab = global.gameObject;
 		global.showBriefing = false;
-		global.texCache = new PreProcessTexData[0];
-		global.inGamePauseTrans = new Transform[GlobalObj.inGamePauseTransName.Length];
 		global.trophyType2Points = new[] { 100, 200, 400, 800 };
 		// The trophies before ours come with vikings this level has none of; ours drops from the
 		// warrior, every time (chance 1).
@@ -163,9 +87,7 @@ public class ScoreJobTests : GameTest
 			global.trophyData[i].charTrophyData = new CharTrophyData.CharTrophyProp[0];
 		}
 		global.trophyData[(int)Trophy].chance = 1;
-		GameObject animMgr = Child(prefab, "AnimMgr");
-		foreach (string name in new[] { "VikingAnimMgr", "VikingCatapultAnimMgr" })
-			Child(animMgr, name).AddComponent<AnimMgr>().locomotionAnim = new Locomotion[0];
+		AddAnimMgrs(global);
 
 		GameObject trophy = EngineHost.CreatePrefab("Trophy_" + Trophy);
 		trophy.AddComponent<TrophyItem>().trophyType = Trophy;
@@ -175,19 +97,14 @@ public class ScoreJobTests : GameTest
 			pickObjMgr.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
 		pickObjMgr.itemPrefabs[(int)Trophy + 10].prefab = trophy;
 
-		GameObject hud = global.aspect2Prefab[0].prefab.transform.Find("HUD").gameObject;
-		GameObject inGame = hud.transform.Find("InGame").gameObject;
-		Text(Child(Child(inGame, "PointsPivot"), "Points"));
-		Text(Child(inGame, "InGameMsg"));
-		GameObject door = Child(inGame, "HUD_Door");
-		foreach (string name in new[] { "Joint_BarBaseLeft", "Joint_BarBaseRight", "Joint_BarLiveLeft", "Joint_BarLiveRight" })
-			Child(door, name);
-		Clips(Child(hud, "PauseMenu"), "Start", "ShowMenu", "MenuLoop");
-		Child(hud, "Pause_NoJoints");
-		Clips(Child(hud, "PauseMenu_ChallengeEnd"), "ShowMenu", "MenuLoop");
+		GameObject hud = AddLevelHud(global);
+		Text(Child(Path(hud, "InGame/PointsPivot"), "Points"));
+		Path(hud, "InGame/InGameMsg").AddComponent<TextMesh>();
+		Clips(Path(hud, "PauseMenu"), 1, "Start", "ShowMenu", "MenuLoop");
+		Clips(Path(hud, "PauseMenu_ChallengeEnd"), 1, "ShowMenu", "MenuLoop");
 		Child(hud, "PauseMenu_Return");
-		GameObject planks = Child(hud, "Menu_Planks");
-		Clips(planks, "Start", "Loop", "Hit");
+		GameObject planks = Path(hud, "Menu_Planks");
+		Clips(planks, 1, "Start", "Loop", "Hit");
 		Path(planks, MenuPlankData.plank2RootName);
 		Path(planks, MenuPlankData.titleRootName);
 
@@ -209,10 +126,7 @@ public class ScoreJobTests : GameTest
 			Path(levelUpdate, path);
 		global.planksDownPrefabs[(int)MenuPlankData.PlanksDownType.PLANKS_LEVEL_UPDATE] = levelUpdate;
 
-		EngineHost.RegisterResource("Prefabs/GlobalObj", prefab);
-		EngineHost.RegisterScene(Boot.MenuLevel, Boot.CreateMenuMain);
-		EngineHost.RegisterScene(Level, CreateLevel);
-		EngineHost.Build(Boot.CreateFirstScene);
+		BuildGame(global, Level, CreateLevel);
 	}
 
 	// A warrior of the level's spawn point on the field at x, with the clips his death plays.
@@ -222,7 +136,7 @@ public class ScoreJobTests : GameTest
 		EngineHost.Build(delegate {
 			GameObject go = new GameObject("Warrior");
 			go.transform.position = new Vector3(x, 0, 0);
-			Clips(go, "Run", "Die", "Impact_Front_Soft");
+			Clips(go, 1, "Run", "Die", "Impact_Front_Soft");
 			viking = go.AddComponent<Viking>();
 			viking.vikingType = Warrior;
 			viking.spawnPoint = VikingSpawnPoint.instance;
@@ -237,9 +151,7 @@ public class ScoreJobTests : GameTest
 		GlobalObj.instance.currentStageIndex = 0;
 		GlobalObj.instance.currentLevelIndex = 0;
 		GlobalObj.instance.LoadLevel(Level, false);
-		for (int i = 0; i < 300 && !(SceneDefs.instance && SceneDefs.instance.assaultState == AssaultState.RUN); i++)
-			EngineHost.RunFrames(1, dt);
-		Assert.Equal(AssaultState.RUN, SceneDefs.instance.assaultState);
+		RunUntil(() => SceneDefs.instance && SceneDefs.instance.assaultState == AssaultState.RUN, 10f);
 		Assert.Empty(EngineHost.Errors);
 	}
 
@@ -286,9 +198,7 @@ public class ScoreJobTests : GameTest
 		for (int i = 0; i < 300 && runner.state != Runner.RunnerState.WAIT_FOR_ORDERS; i++)
 			EngineHost.RunFrames(1, dt);
 		Assert.True(runner.OnTouch());
-		for (int i = 0; i < 900 && !Current().HasTrophy(Trophy); i++)
-			EngineHost.RunFrames(1, dt);
-		Assert.True(Current().HasTrophy(Trophy));
+		RunUntil(() => Current().HasTrophy(Trophy), 30f);
 		int levelPoints = GlobalObj.instance.GetLevelPoints();
 		Assert.Equal(fightPoints + GlobalObj.instance.trophyType2Points[(int)TrophyType.REGULAR], levelPoints);
 		// Enough for player level 1, not for level 2.
@@ -296,9 +206,7 @@ public class ScoreJobTests : GameTest
 
 		// The last wave is out: the scene's own check ends the level once the field is clear.
 		SceneDefs.instance.assaultState = AssaultState.FINAL_WAVE;
-		for (int i = 0; i < 600 && !GlobalObj.instance.OnLevelEndScreen(); i++)
-			EngineHost.RunFrames(1, dt);
-		Assert.True(GlobalObj.instance.OnLevelEndScreen());
+		RunUntil(() => GlobalObj.instance.OnLevelEndScreen(), 20f);
 		// The planks show the stars, then the points bar fills past the level-up on the level
 		// update plank, then the winner's drop-down menu comes.
 		MenuPlankData planks = GlobalObj.instance.menuPlankData;
@@ -343,9 +251,7 @@ public class ScoreJobTests : GameTest
 		GlobalObj.instance.SpecialEvent(SpecialEventType.JUMP_KILL, Vector3.zero);
 		Assert.True(GlobalObj.instance.GetLevelPoints() > 0);
 		SceneDefs.instance.DelayedDefeat();
-		for (int i = 0; i < 300 && !GlobalObj.instance.OnLevelEndScreen(); i++)
-			EngineHost.RunFrames(1, dt);
-		Assert.True(GlobalObj.instance.OnLevelEndScreen());
+		RunUntil(() => GlobalObj.instance.OnLevelEndScreen(), 10f);
 		EngineHost.RunFrames(300, dt);
 		Assert.Equal(MenuPlankData.MenuPlankMode.PLANK_LOSER, GlobalObj.instance.menuPlankData.menuPlankMode);
 		Assert.Empty(EngineHost.Errors);

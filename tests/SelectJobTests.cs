@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -25,27 +24,6 @@ public class SelectJobTests : GameTest
 		Current().SetAudioEnabled(false);
 		GlobalObj.instance.showBriefing = false;
 		GlobalObj.instance.dialogPrefab = CreateDialogPrefab();
-	}
-
-	static void RunSeconds(float seconds)
-	{
-		EngineHost.RunFrames((int)Math.Ceiling(seconds * 30f), 1f / 30f);
-	}
-
-	// A child made and parented before it gets components, as Boot makes them.
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	static Material Blank(string name)
-	{
-		Material mat = new Material(Shader.Find("Unlit/Texture"));
-		mat.name = name;
-		return mat;
 	}
 
 	// The scene's camera: orthographic, 768 units high, so two stages (or five towers) fit across.
@@ -145,61 +123,7 @@ public class SelectJobTests : GameTest
 		go.AddComponent<LevelSelect>();
 	}
 
-	// ------------------------------------------------------------------ dialogs
-
-	// GlobalObj.dialogPrefab as InitDialog and HideDialog use it: the "Dialog" text, the blocker,
-	// the Accept and Cancel buttons on the DialogButton layer, DestroyUtility for the hide tween.
-	static GameObject CreateDialogPrefab()
-	{
-		GameObject dialog = EngineHost.CreatePrefab("Dialog");
-		dialog.AddComponent<DestroyUtility>();
-		GameObject text = Child(dialog, "Dialog");
-		text.AddComponent<MeshRenderer>();
-		text.AddComponent<TextMesh>().characterSize = 0.1f;
-		Child(dialog, "MenuButtonBlocker");
-		foreach (string name in new[] { "Accept", "Cancel" })
-		{
-			GameObject go = Child(dialog, name);
-			go.layer = LayerMask.NameToLayer("DialogButton");
-			go.transform.localPosition = new Vector3(name == "Accept" ? -1.5f : 1.5f, -1f, 0f);
-			go.AddComponent<Button>().buttonTag = name;
-			go.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 0.5f);
-			go.AddComponent<MeshRenderer>().sharedMaterial = Blank(name);
-		}
-		return dialog;
-	}
-
 	// ------------------------------------------------------------------ the finger
-
-	// A finger on the screen, one frame per step. The device's engine also reports the first
-	// finger as mouse button 0 (the select screens' drags read it), so each step sets both.
-	static void Finger(Vector2 pos, TouchPhase phase, Vector2 delta)
-	{
-		EngineHost.SetTouches(new Touch(0, pos, delta, phase));
-		EngineHost.SetMousePosition(new Vector3(pos.x, pos.y, 0f));
-		EngineHost.SetMouseButton(0, phase != TouchPhase.Ended);
-		EngineHost.RunFrames(1, 1f / 30f);
-	}
-
-	static void Lift()
-	{
-		EngineHost.SetTouches();
-		EngineHost.RunFrames(1, 1f / 30f);
-	}
-
-	static Vector2 OnScreen(Camera cam, Transform trans)
-	{
-		Vector3 screen = cam.WorldToScreenPoint(trans.position);
-		return new Vector2(screen.x, screen.y);
-	}
-
-	static void Tap(Camera cam, Transform trans)
-	{
-		Vector2 pos = OnScreen(cam, trans);
-		Finger(pos, TouchPhase.Began, Vector2.zero);
-		Finger(pos, TouchPhase.Ended, Vector2.zero);
-		Lift();
-	}
 
 	// A drag across the screen in eight moves, then the snap tween runs out.
 	static void Drag(float fromX, float toX)
@@ -220,7 +144,7 @@ public class SelectJobTests : GameTest
 	static void RunUntilLoaded(string level)
 	{
 		for (int i = 0; i < 300 && Application.loadedLevelName != level; i++)
-			EngineHost.RunFrames(1, 1f / 30f);
+			EngineHost.RunFrames(1, dt);
 		RunSeconds(1f);
 	}
 
@@ -272,7 +196,7 @@ public class SelectJobTests : GameTest
 		Assert.False(springButton.buttonActive);
 
 		// Autumn's gate is closed: the game says so in a dialog and loads nothing.
-		Tap(cam, Stage(1));
+		Tap(cam, Stage(1).position);
 		RunSeconds(1f);
 		Assert.NotNull(GlobalObj.instance.dialog);
 		Assert.Equal(LocMgr.GetText("#STAGE_LOCKED"), GlobalObj.instance.dialog.transform.Find("Dialog").GetComponent<TextMesh>().text);
@@ -281,7 +205,7 @@ public class SelectJobTests : GameTest
 		Assert.Equal(-1, GlobalObj.instance.currentStageIndex);
 
 		// Its OK closes the dialog and the stages take presses again; still nothing loaded.
-		Tap(GlobalObj.instance.currentHudCam, GlobalObj.instance.dialog.transform.Find("Accept"));
+		Tap(GlobalObj.instance.currentHudCam, GlobalObj.instance.dialog.transform.Find("Accept").position);
 		RunSeconds(1f);
 		Assert.Null(GlobalObj.instance.dialog);
 		Assert.True(buttons.buttonPressEnabled);
@@ -293,7 +217,7 @@ public class SelectJobTests : GameTest
 		Drag(Screen.width * 0.25f, Screen.width * 0.75f);
 		Assert.Equal(0f, Stage(0).position.x, 1);
 		Assert.True(springButton.buttonActive);
-		Tap(cam, Stage(0));
+		Tap(cam, Stage(0).position);
 		Assert.Equal(0, GlobalObj.instance.currentStageIndex);
 		RunUntilLoaded(SpringLevelSelect);
 		Assert.Equal(SpringLevelSelect, Application.loadedLevelName);
@@ -314,13 +238,13 @@ public class SelectJobTests : GameTest
 		cam = Camera.main;
 
 		// A locked tower takes no tap.
-		Tap(cam, towers[3].transform);
+		Tap(cam, towers[3].transform.position);
 		RunSeconds(1f);
 		Assert.Equal(0f, LoadingScreen.instance.GetAlpha());
 		Assert.Equal(-1, GlobalObj.instance.currentLevelIndex);
 
 		// Level 8's tower loads Spring's eighth assault.
-		Tap(cam, towers[2].transform);
+		Tap(cam, towers[2].transform.position);
 		Assert.Equal(7, GlobalObj.instance.currentLevelIndex);
 		RunUntilLoaded("Spring_Assault_08");
 		Assert.Equal("Spring_Assault_08", Application.loadedLevelName);
