@@ -23,6 +23,7 @@ namespace UnityEngine
         static readonly List<PendingLoad> pendingLoads = new List<PendingLoad>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<string> levelNames = new List<string>();
+        static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
         static bool inEndOfFrame;
         static double fixedAccum;
 
@@ -59,6 +60,7 @@ namespace UnityEngine
             pendingLoads.Clear();
             scenes.Clear();
             levelNames.Clear();
+            executionOrder.Clear();
             loading = 0;
             batch = 0;
             pendingMain.Clear();
@@ -143,6 +145,10 @@ namespace UnityEngine
 
         public static void ApplicationQuit() { Broadcast("OnApplicationQuit", false, null); }
 
+        // The project's script execution order: scripts of a type with a lower order run their
+        // FixedUpdate, Update and LateUpdate before the others (default 0, then creation order).
+        public static void SetExecutionOrder(Type type, int order) { executionOrder[type] = order; }
+
         static void Set(HashSet<int> set, int key, bool down)
         {
             if (down) set.Add(key); else set.Remove(key);
@@ -200,10 +206,12 @@ namespace UnityEngine
         // Calls the message on every (started, if asked) enabled script of every active object.
         static void ForEachScript(bool startedOnly, string message)
         {
-            foreach (GameObject go in objects.ToArray())
-                foreach (MonoBehaviour mb in Scripts(go))
-                    if (mb.awoken && (mb.started || !startedOnly) && mb.enabled && !mb.destroyed && go.activeInScene)
-                        CallMessage(mb, message);
+            IEnumerable<MonoBehaviour> scripts = objects.ToArray().SelectMany(Scripts);
+            if (executionOrder.Count > 0)
+                scripts = scripts.OrderBy(mb => { int order; return executionOrder.TryGetValue(mb.GetType(), out order) ? order : 0; }).ToArray();
+            foreach (MonoBehaviour mb in scripts)
+                if (mb.awoken && (mb.started || !startedOnly) && mb.enabled && !mb.destroyed && mb.gameObject.activeInScene)
+                    CallMessage(mb, message);
         }
 
         static void Broadcast(string message, bool hasArg, object arg)
