@@ -43,18 +43,6 @@ public class BriefingJobTests : GameTest
 		return lobby;
 	}
 
-	// The planks' goal board: the three goal texts and the stars with their holes and shades.
-	static GameObject StarMenuPrefab()
-	{
-		GameObject stars = EngineHost.CreatePrefab("StarMenu");
-		for (int i = 1; i <= 3; i++)
-			Text(Child(stars, "Text_Challenge_0" + i));
-		foreach (string star in new[] { "Star_Up", "Star_Middle", "Star_Down" })
-			foreach (string part in new[] { "", "_Hole", "_Semitransparent" })
-				Child(stars, star + part).AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		return stars;
-	}
-
 	// A booster button (the lobby's slots, their fans, the in-game fan): a LobbyBoosterButton.
 	static GameObject BoosterSlotPrefab()
 	{
@@ -88,8 +76,6 @@ public class BriefingJobTests : GameTest
 	{
 		ResetEngine();
 		GlobalObj global = CreateLevelGlobalObjPrefab();
-		global.planksDownPrefabs = new GameObject[(int)MenuPlankData.PlanksDownType.PLANKS_STARS + 1];
-		global.planksDownPrefabs[(int)MenuPlankData.PlanksDownType.PLANKS_STARS] = StarMenuPrefab();
 		global.lobbyPrefab = LobbyPrefab();
 		global.boosterSlotPrefab = BoosterSlotPrefab();
 		global.boosterMgrPrefab = BoosterMgrPrefab();
@@ -97,11 +83,7 @@ public class BriefingJobTests : GameTest
 		GameObject hud = AddLevelHud(global);
 		Text(Child(hud.transform.Find("InGame").gameObject, "Counter"));
 		Clips(hud.transform.Find("PauseMenu").gameObject, 0.5f, "Start");
-		Child(hud, "PauseMenu_Return");
-		GameObject planks = hud.transform.Find("Menu_Planks").gameObject;
-		Clips(planks, 0.5f, "Start", "Loop", "End");
-		GameObject planksUp = Child(Child(planks, "Planks_Up_01"), "Planks_Up_02");
-		Child(planksUp, "Planks_Down_02");
+		AddMenuPlanks(global, hud);
 		Child(hud, "Lobby_Booster_Slot").transform.localPosition = new Vector3(3, -2, 10);
 		GameObject back = Child(hud, "Back");
 		back.transform.localPosition = new Vector3(-4, 2, 0);

@@ -19,39 +19,12 @@ public class ChallengeJobTests : GameTest
 	// The profile's upgrade levels before the challenge.
 	int[] upgrades;
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	static void Clip(GameObject go, string name)
-	{
-		AnimationClip clip = new AnimationClip();
-		clip.name = name;
-		clip.length = 1;
-		Animation anim = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
-		anim.AddClip(clip, name);
-	}
-
-	static Material Blank()
-	{
-		return new Material(Shader.Find("Unlit/Texture"));
-	}
-
-	// A level: flat baked ground at y = 0, the fortress to the right, the pools, and the level's
-	// SceneDefs of type T with the inspector values the code reads, which setup completes.
+	// A level (GameTest's level scene) with its SceneDefs of type T, which setup completes, and what
+	// a challenge's code also reads: the rock pool, the scene's inspector values, the sling, the
+	// collision spheres, the vehicle slots and the fortress door.
 	static void CreateLevel<T>(Action<T> setup) where T : SceneDefs
 	{
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.position = new Vector3(0, 5, -20);
-		cam.AddComponent<Camera>();
-
-		foreach (string mgrName in SceneDefs.mgrName)
-			new GameObject(mgrName).AddComponent<SwarmItemManager>();
+		T scene = CreateLevelScene<T>();
 		// The rock pool holds one prefab per rock type; the gunner's standard rock is the one used.
 		GameObject rockPrefab = EngineHost.CreatePrefab("Rock");
 		rockPrefab.layer = LayerMask.NameToLayer("Projectiles");
@@ -64,57 +37,20 @@ public class ChallengeJobTests : GameTest
 			rocks.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
 		rocks.itemPrefabs[(int)Rock.RockType.STANDARD_ROCK].prefab = rockPrefab;
 
-		T scene = new GameObject("SceneDefs").AddComponent<T>();
-		scene.vMinScene = new Vector3(-30, -5, 0);
-		scene.vMaxScene = new Vector3(30, 30, 0);
-		scene.groundLeft = -100;
-		scene.groundRight = 100;
-		scene.groundDelta = 200f / (scene.groundHeightSampleCount - 1);
-		scene.rockData = new RockData[0];
-		scene.srcTextures = new ProcessTexData[0];
 		scene.sceneCategory = new SceneCategory[0];
 		VikingSpawnPoint.SpawnPosData spawnPos = new VikingSpawnPoint.SpawnPosData();
 		spawnPos.spawnPos = new Vector3(-25, 0, 0);
 		scene.spawnPos = new[] { spawnPos };
 		setup(scene);
 
-		new GameObject("InputMgr").AddComponent<InputMgr>();
 		new GameObject("SlingShot").AddComponent<SlingShot>();
-		ColSphereMgr colMgr = new GameObject("ColSphereMgr").AddComponent<ColSphereMgr>();
-		// The layers and their sphere slots as the engine deserializes them: every element made.
+		ColSphereMgr colMgr = GameObject.Find("ColSphereMgr").GetComponent<ColSphereMgr>();
+		// The layers' sphere slots as the engine deserializes them: every element made.
 		for (int i = 0; i < colMgr.colLayer.Length; i++)
-		{
-			colMgr.colLayer[i] = new ColSphereMgr.ColSphereLayer();
 			for (int j = 0; j < colMgr.colLayer[i].sphereArray.Length; j++)
 				colMgr.colLayer[i].sphereArray[j] = new ColSphereMgr.Sphere();
-		}
-
-		int types = (int)VikingSpawnPoint.VikingType.VIKING_COUNT;
-		VikingSpawnPoint spawn = new GameObject("VikingSpawnPoint").AddComponent<VikingSpawnPoint>();
-		spawn.itemPrefabs = new SwarmItemManager.PrefabItem[types];
-		spawn.prefabData = new VikingSpawnPoint.PrefabData[types];
-		for (int i = 0; i < types; i++)
-		{
-			spawn.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
-			spawn.prefabData[i] = new VikingSpawnPoint.PrefabData();
-			spawn.prefabData[i].maxSpawnCount = 0;
-		}
-		spawn.vehiclePrefabData = new VikingSpawnPoint.PrefabData[0];
-		spawn.vehiclePrefab = new GameObject[(int)VikingSpawnPoint.VehicleType.VEHICLE_COUNT];
-
-		GameObject fortress = new GameObject("Fortress");
-		fortress.transform.position = new Vector3(20, 0, 0);
-		GameObject door = Child(fortress, "Fortress_2D_Doors");
-		foreach (string clip in new[] { "Hit", "Open", "Close", "Breaks", "BreaksByRam" })
-			Clip(door, clip);
-		door.AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		Child(fortress, "Fortress_2D_Doors_BreakMesh");
-		GameObject gunnerData = Child(fortress, "GunnerData");
-		Child(gunnerData, "Gunner_path").AddComponent<Path2D>();
-		Child(gunnerData, "SpawnPos");
-		Child(gunnerData, "RockHeap");
-		Child(fortress, "SiegeMgr").AddComponent<SiegeMgr>();
-		fortress.AddComponent<Fortress>().canBeInvaded = true;
+		GameObject.Find("VikingSpawnPoint").GetComponent<VikingSpawnPoint>().vehiclePrefab = new GameObject[(int)VikingSpawnPoint.VehicleType.VEHICLE_COUNT];
+		AddFortressDoor("Hit", "Open", "Close", "Breaks", "BreaksByRam");
 	}
 
 	// The challenge select screen: its camera carries ChallengeSelect and the button manager; a
@@ -140,11 +76,7 @@ public class ChallengeJobTests : GameTest
 			tower.layer = LayerMask.NameToLayer("Handles");
 			tower.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
 			foreach (string name in new[] { "Number", "Challenge_Name", "Challenge_Desc", "Required_Stars" })
-			{
-				GameObject text = Child(tower, name);
-				text.AddComponent<MeshRenderer>().sharedMaterial = Blank();
-				text.AddComponent<TextMesh>();
-			}
+				Text(Child(tower, name));
 			ChallengeButton button = tower.AddComponent<ChallengeButton>();
 			button.buttonTag = "ChallengeSelect";
 			button.buttonActive = true;
@@ -154,52 +86,26 @@ public class ChallengeJobTests : GameTest
 		Child(hud, "Arrow_Down").AddComponent<PunchOnSelectButton>();
 	}
 
-	// The start example's GlobalObj prefab with what a level and its end read of it (inspector lists
-	// the engine never leaves null, the viking animation managers, the HUD's door bar, message and
-	// the pause and challenge-end drop-downs), the menu, the challenge scene, then the first scene.
+	// GameTest's level GlobalObj prefab (its pause drop-down with the clips it plays) with what a
+	// challenge's end reads too (inspector lists the engine never leaves null, the HUD door's live
+	// bar, the message's text, the points, the challenge-end and return drop-downs' and the planks'
+	// clips), the menu, the challenge select, then the first scene.
 	void Setup()
 	{
-		EngineHost.Reset();
-		EngineHost.SetPersistentDataPath(folder);
-		GameObject prefab = Boot.CreateGlobalObjPrefab();
-		GlobalObj global = prefab.GetComponent<GlobalObj>();
-		global.showBriefing = false;
-		global.texCache = new PreProcessTexData[0];
-		global.trophyData = new TrophyData[0];
+		string[] dropDownClips = { "Start", "ShowMenu", "MenuLoop", "HideMenu" };
+		GlobalObj global = StartLevelGlobalObjPrefab(1, dropDownClips);
 		global.planksDownPrefabs = new GameObject[0];
-		// Serialized with the prefab: one slot per name InitInGameHUD looks up under Pause_NoJoints.
-		global.inGamePauseTrans = new Transform[GlobalObj.inGamePauseTransName.Length];
-		GameObject animMgr = Child(prefab, "AnimMgr");
-		foreach (string name in new[] { "VikingAnimMgr", "VikingCatapultAnimMgr" })
-			Child(animMgr, name).AddComponent<AnimMgr>().locomotionAnim = new Locomotion[0];
-		GameObject hud = global.aspect2Prefab[0].prefab.transform.Find("HUD").gameObject;
+		GameObject hud = LevelHud(global);
 		GameObject inGame = hud.transform.Find("InGame").gameObject;
-		GameObject door = Child(inGame, "HUD_Door");
-		foreach (string name in new[] { "Joint_BarBaseLeft", "Joint_BarBaseRight", "Joint_BarLiveLeft", "Joint_BarLiveRight" })
-			Child(door, name);
-		Child(door, "Live_Bar").AddComponent<SkinnedMeshRenderer>().sharedMaterial = Blank();
-		GameObject inGameMsg = Child(inGame, "InGameMsg");
-		inGameMsg.AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		inGameMsg.AddComponent<TextMesh>();
-		GameObject points = Child(Child(inGame, "PointsPivot"), "Points");
-		points.AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		points.AddComponent<TextMesh>();
-		foreach (string name in new[] { "PauseMenu", "PauseMenu_ChallengeEnd", "PauseMenu_Return" })
-		{
-			GameObject menu = Child(hud, name);
-			foreach (string clip in new[] { "Start", "ShowMenu", "MenuLoop", "HideMenu" })
-				Clip(menu, clip);
-		}
-		Child(hud, "Pause_NoJoints");
-		GameObject planks = Child(hud, "Menu_Planks");
-		Clip(planks, "Start");
-		Clip(planks, "End");
-		EngineHost.RegisterResource("Prefabs/GlobalObj", prefab);
+		Child(inGame.transform.Find("HUD_Door").gameObject, "Live_Bar").AddComponent<SkinnedMeshRenderer>().sharedMaterial = Blank();
+		inGame.transform.Find("InGameMsg").gameObject.AddComponent<TextMesh>();
+		Text(Child(Child(inGame, "PointsPivot"), "Points"));
+		Clips(hud.transform.Find("PauseMenu_ChallengeEnd").gameObject, 1, dropDownClips);
+		Clips(Child(hud, "PauseMenu_Return"), 1, dropDownClips);
+		Clips(hud.transform.Find("Menu_Planks").gameObject, 1, "Start", "End");
 		// The camouflage pool the endless assault's attacks load (the first stage's).
 		EngineHost.RegisterResource(SceneDefs.camouflageMgrName[0], EngineHost.CreatePrefab("CamouflageMgr").AddComponent<SwarmItemManager>().gameObject);
-		EngineHost.RegisterScene(Boot.MenuLevel, Boot.CreateMenuMain);
-		EngineHost.RegisterScene(ChallengeSelectLevel, CreateChallengeSelect);
-		EngineHost.Build(Boot.CreateFirstScene);
+		BuildGame(global, ChallengeSelectLevel, CreateChallengeSelect);
 	}
 
 	// Boots to the menu with the profile's upgrade levels noted and the stars the challenge asks

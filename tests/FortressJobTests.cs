@@ -27,11 +27,7 @@ public class FortressJobTests : GameTest
 	{
 		CreateLevelScene<SceneDefs>();
 		new GameObject("SlingShot").AddComponent<SlingShot>();
-		GameObject fortress = GameObject.Find("Fortress");
-		GameObject door = Child(fortress, "Fortress_2D_Doors");
-		Clips(door, 1, "Hit", "Breaks");
-		door.AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		fortress.GetComponent<Fortress>().canBeInvaded = true;
+		AddFortressDoor("Hit", "Breaks");
 	}
 
 	// The repair alert GlobalObj.InitializeFortressRepair puts on the door bar (a collider for its
@@ -76,23 +72,17 @@ public class FortressJobTests : GameTest
 	// The GlobalObj prefab of a level (no briefing), with the carrier SDK's binding object (kept
 	// across loads with it), the repair alert and the default dialog, the HUD camera facing the
 	// spot where dialogs open, the door bar in front of it with the live bar it flashes on a hit.
-	// The project's script execution order runs InputMgr first: a dialog's buttons read the HUD
-	// finger InputMgr's Update has just released, before GlobalObj's pause button clears the
+	// The project's script execution order (Boot's) runs InputMgr first: a dialog's buttons read the
+	// HUD finger InputMgr's Update has just released, before GlobalObj's pause button clears the
 	// button they share. Then the main menu, and with the first wall upgrade bought, the level for
 	// stage 1, level 1, run until its assault runs and its in-game menu has come down.
 	public FortressJobTests()
 	{
-		ResetEngine();
-		EngineHost.SetExecutionOrder(typeof(InputMgr), -100);
-		GlobalObj global = CreateLevelGlobalObjPrefab();
-		global.showBriefing = false;
-		global.planksTitlePrefab = new GameObject[0];
+		GlobalObj global = StartLevelGlobalObjPrefab(1, "Start");
 		Child(global.gameObject, "UnisocialNativeBinding").AddComponent<UnisocialNativeBindingCM>();
 		global.fortressRepairPrefab = CreateRepairAlertPrefab();
 		global.dialogPrefab = BlockTaps(CreateDialogPrefab());
-		AddAnimMgrs(global);
-		GameObject hud = AddLevelHud(global);
-		Clips(hud.transform.Find("PauseMenu").gameObject, 1, "Start");
+		GameObject hud = LevelHud(global);
 		hud.transform.parent.position = new Vector3(GlobalObj.g_DefDialogPos.x, GlobalObj.g_DefDialogPos.y, 0f);
 		GameObject doorBar = hud.transform.Find("InGame/HUD_Door").gameObject;
 		doorBar.transform.localPosition = new Vector3(-4f, 2f, 5f);

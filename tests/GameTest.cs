@@ -5,7 +5,7 @@ using Xunit;
 
 // What the tests share: a fresh engine whose saves go to a folder of the test's own, removed at the end;
 // frames of 1/30 s and a finger on the screen; the objects a level, its HUD and the GlobalObj prefab
-// hold for the level's own code, as the tests that play a level make them.
+// hold for the level's own code, as the tests that play a level make them; a level select's rows.
 public abstract class GameTest : IDisposable
 {
 	protected const float dt = 1f / 30f;
@@ -15,10 +15,12 @@ public abstract class GameTest : IDisposable
 
 	protected readonly string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-	// A fresh engine whose saves go to the test's folder.
+	// A fresh engine, with the project's script order as the start example's Boot sets it, whose
+	// saves go to the test's folder.
 	protected void ResetEngine()
 	{
 		EngineHost.Reset();
+		Boot.SetScriptOrder();
 		EngineHost.SetPersistentDataPath(folder);
 	}
 
@@ -248,6 +250,34 @@ public abstract class GameTest : IDisposable
 		return scene;
 	}
 
+	// The fortress door of CreateLevelScene's fortress, for the levels whose code hits it: its clips
+	// and a renderer to flash. The door can be invaded (inspector value).
+	protected static void AddFortressDoor(params string[] clips)
+	{
+		GameObject fortress = GameObject.Find("Fortress");
+		GameObject door = Child(fortress, "Fortress_2D_Doors");
+		Clips(door, 1, clips);
+		door.AddComponent<MeshRenderer>().sharedMaterial = Blank();
+		fortress.GetComponent<Fortress>().canBeInvaded = true;
+	}
+
+	// A warrior of one type: the clip his walk plays, a collider, his Viking.
+	protected static GameObject VikingPrefab(VikingSpawnPoint.VikingType type)
+	{
+		GameObject go = EngineHost.CreatePrefab("Viking_" + type);
+		Clips(go, 1, "Run");
+		go.AddComponent<CapsuleCollider>();
+		go.AddComponent<Viking>().vikingType = type;
+		return go;
+	}
+
+	// The autumn scene, with a viking prefab in each of the three pools Assault01 spawns from.
+	protected static void CreateAutumnLevel()
+	{
+		CreateLevelScene<AutumnScene>(VikingPrefab(VikingSpawnPoint.VikingType.SMALL_VIKING),
+			VikingPrefab(VikingSpawnPoint.VikingType.BAZOOKA), VikingPrefab(VikingSpawnPoint.VikingType.ARMORED_WARRIOR));
+	}
+
 	// The start example's GlobalObj prefab with the inspector lists a level reads that the engine
 	// never leaves null: the texture cache, the trophies, and the pause HUD's slots as serialized,
 	// one per name.
@@ -273,7 +303,7 @@ public abstract class GameTest : IDisposable
 	// the clips and parts their screens play.
 	protected static GameObject AddLevelHud(GlobalObj global)
 	{
-		GameObject hud = global.aspect2Prefab[0].prefab.transform.Find("HUD").gameObject;
+		GameObject hud = LevelHud(global);
 		GameObject inGame = hud.transform.Find("InGame").gameObject;
 		GameObject door = Child(inGame, "HUD_Door");
 		foreach (string name in new[] { "Joint_BarBaseLeft", "Joint_BarBaseRight", "Joint_BarLiveLeft", "Joint_BarLiveRight" })
@@ -285,6 +315,76 @@ public abstract class GameTest : IDisposable
 		Child(hud, "Menu_Planks");
 		return hud;
 	}
+
+	// The HUD of the GlobalObj prefab's HUD prefab.
+	protected static GameObject LevelHud(GlobalObj global)
+	{
+		return global.aspect2Prefab[0].prefab.transform.Find("HUD").gameObject;
+	}
+
+	// A fresh engine and the GlobalObj prefab of a level played without its briefing: the level's
+	// inspector lists, the viking animation managers and the in-game HUD, whose pause menu holds the
+	// given clips, each of the given length.
+	protected GlobalObj StartLevelGlobalObjPrefab(float pauseMenuClipLength, params string[] pauseMenuClips)
+	{
+		ResetEngine();
+		GlobalObj global = CreateLevelGlobalObjPrefab();
+		global.showBriefing = false;
+		AddAnimMgrs(global);
+		GameObject hud = AddLevelHud(global);
+		Clips(hud.transform.Find("PauseMenu").gameObject, pauseMenuClipLength, pauseMenuClips);
+		return global;
+	}
+
+	// The menu planks the pause and end menus bring down: their clips, the joints the planks hang
+	// from, the goal board in the planks-down slot of the stars, and the return drop-down.
+	protected static void AddMenuPlanks(GlobalObj global, GameObject hud)
+	{
+		global.planksDownPrefabs = new GameObject[(int)MenuPlankData.PlanksDownType.PLANKS_STARS + 1];
+		global.planksDownPrefabs[(int)MenuPlankData.PlanksDownType.PLANKS_STARS] = StarMenuPrefab();
+		Child(hud, "PauseMenu_Return");
+		GameObject planks = hud.transform.Find("Menu_Planks").gameObject;
+		Clips(planks, 0.5f, "Start", "Loop", "End");
+		Child(Child(Child(planks, "Planks_Up_01"), "Planks_Up_02"), "Planks_Down_02");
+	}
+
+	// The planks' goal board: the three goal texts and the stars with their holes and shades.
+	protected static GameObject StarMenuPrefab()
+	{
+		GameObject stars = EngineHost.CreatePrefab("StarMenu");
+		for (int i = 1; i <= 3; i++)
+			Text(Child(stars, "Text_Challenge_0" + i));
+		foreach (string star in new[] { "Star_Up", "Star_Middle", "Star_Down" })
+			foreach (string part in new[] { "", "_Hole", "_Semitransparent" })
+				Child(stars, star + part).AddComponent<MeshRenderer>().sharedMaterial = Blank();
+		return stars;
+	}
+
+	// ------------------------------------------------------------------ a level select
+
+	// What LevelSelect.Start finds under GUI_Root/Stone: RowRoot's three rows, 245 apart, of
+	// LevelSelect.towersPerRow towers, each at x = towerX(its number, from 1) with its Number text
+	// and what addTower puts on it. Returns Stone's HUD, for the arrows.
+	protected static GameObject CreateLevelSelectRows(Func<int, float> towerX, Action<GameObject> addTower)
+	{
+		GameObject stone = Child(new GameObject("GUI_Root"), "Stone");
+		GameObject rowRoot = Child(stone, "RowRoot");
+		for (int i = 1; i <= 3; i++)
+		{
+			GameObject row = Child(rowRoot, "Row_" + i);
+			row.transform.localPosition = new Vector3(0f, (1 - i) * 245f, 0f);
+			for (int j = 1; j <= LevelSelect.towersPerRow; j++)
+			{
+				GameObject tower = Child(row, "Tower_0" + j);
+				tower.transform.localPosition = new Vector3(towerX(j), 0f, 0f);
+				Child(tower, "Number").AddComponent<TextMesh>();
+				addTower(tower);
+			}
+		}
+		return Child(stone, "HUD");
+	}
+
+	// ------------------------------------------------------------------ the game
 
 	// The game with the prefab as its "Prefabs/GlobalObj", the main menu and the level as levels,
 	// from its first scene.

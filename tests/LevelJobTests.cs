@@ -12,38 +12,11 @@ public class LevelJobTests : GameTest
 {
 	const string Level = "Baked_06_Autumn_Assault_01";
 
-	// A warrior of one type: the clip his walk plays, a collider, his Viking.
-	static GameObject VikingPrefab(VikingSpawnPoint.VikingType type)
-	{
-		GameObject go = EngineHost.CreatePrefab("Viking_" + type);
-		Clips(go, 1, "Run");
-		go.AddComponent<CapsuleCollider>();
-		go.AddComponent<Viking>().vikingType = type;
-		return go;
-	}
-
-	// The autumn scene, with a viking prefab in each of the three pools Assault01 spawns from.
-	static void CreateLevel()
-	{
-		CreateLevelScene<AutumnScene>(VikingPrefab(VikingSpawnPoint.VikingType.SMALL_VIKING),
-			VikingPrefab(VikingSpawnPoint.VikingType.BAZOOKA), VikingPrefab(VikingSpawnPoint.VikingType.ARMORED_WARRIOR));
-	}
-
-	// The start example's GlobalObj prefab with what a level reads of it, then the first scene: the
-	// inspector lists the engine never leaves null (planks titles, texture cache, trophies, and the
-	// pause HUD's slots as serialized, one per name), the viking animation managers SetupPools finds
-	// under AnimMgr, and the in-game HUD parts SetupHUD finds and the level then uses unchecked (the
-	// door health bar, the in-game message, the pause menus, the menu planks).
+	// The start example's GlobalObj prefab with what a level reads of it (GameTest's level prefab,
+	// its pause menu's clip), then the first scene and the autumn level.
 	void Setup()
 	{
-		ResetEngine();
-		GlobalObj global = CreateLevelGlobalObjPrefab();
-		global.showBriefing = false;
-		global.planksTitlePrefab = new GameObject[0];
-		AddAnimMgrs(global);
-		GameObject hud = AddLevelHud(global);
-		Clips(hud.transform.Find("PauseMenu").gameObject, 1, "Start");
-		BuildGame(global, Level, CreateLevel);
+		BuildGame(StartLevelGlobalObjPrefab(1, "Start"), Level, CreateAutumnLevel);
 	}
 
 	[Fact]

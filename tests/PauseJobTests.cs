@@ -17,22 +17,6 @@ public class PauseJobTests : GameTest
 	const string Level = "Baked_06_Autumn_Assault_01";
 	const string LevelSelect = "Baked_05_Spring_Assault_Select";
 
-	static GameObject VikingPrefab(VikingSpawnPoint.VikingType type)
-	{
-		GameObject go = EngineHost.CreatePrefab("Viking_" + type);
-		Clips(go, 1, "Run");
-		go.AddComponent<CapsuleCollider>();
-		go.AddComponent<Viking>().vikingType = type;
-		return go;
-	}
-
-	// The autumn scene, with a viking prefab in each of the three pools Assault01 spawns from.
-	static void CreateLevel()
-	{
-		CreateLevelScene<AutumnScene>(VikingPrefab(VikingSpawnPoint.VikingType.SMALL_VIKING),
-			VikingPrefab(VikingSpawnPoint.VikingType.BAZOOKA), VikingPrefab(VikingSpawnPoint.VikingType.ARMORED_WARRIOR));
-	}
-
 	// A drop-down button a finger can hit on the HUD camera: Button{buttonTag}, a box on the
 	// HUD_Handle layer, a renderer.
 	static void HudButton(GameObject parent, string tag, Vector3 position)
@@ -45,44 +29,22 @@ public class PauseJobTests : GameTest
 		go.AddComponent<MeshRenderer>().sharedMaterial = Blank(tag);
 	}
 
-	// The planks' goal board the pause planks put down: the goal texts, the stars and their holes.
-	static GameObject StarMenuPrefab()
-	{
-		GameObject stars = EngineHost.CreatePrefab("StarMenu");
-		for (int i = 1; i <= 3; i++)
-			Text(Child(stars, "Text_Challenge_0" + i));
-		foreach (string star in new[] { "Star_Up", "Star_Middle", "Star_Down" })
-			foreach (string part in new[] { "", "_Hole", "_Semitransparent" })
-				Child(stars, star + part).AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		return stars;
-	}
-
 	// The level GlobalObj prefab with, in the HUD: the in-game pause button, the pause drop-down
 	// with its clips and its Resume, Restart and Menu buttons, the menu planks with their clips and
-	// the goal board, and the return drop-down. The project's script execution order runs InputMgr
-	// first: GlobalObj's Update reads the HUD finger InputMgr's Update has just claimed (a press
-	// counts only on its first frame) and released.
+	// the goal board, and the return drop-down. The project's script execution order (Boot's) runs
+	// InputMgr first: GlobalObj's Update reads the HUD finger InputMgr's Update has just claimed (a
+	// press counts only on its first frame) and released.
 	void Setup()
 	{
-		ResetEngine();
-		EngineHost.SetExecutionOrder(typeof(InputMgr), -100);
-		GlobalObj global = CreateLevelGlobalObjPrefab();
-		global.showBriefing = false;
-		global.planksDownPrefabs = new GameObject[(int)MenuPlankData.PlanksDownType.PLANKS_STARS + 1];
-		global.planksDownPrefabs[(int)MenuPlankData.PlanksDownType.PLANKS_STARS] = StarMenuPrefab();
-		AddAnimMgrs(global);
-		GameObject hud = AddLevelHud(global);
+		GlobalObj global = StartLevelGlobalObjPrefab(0.5f, "Start", "ShowMenu", "MenuLoop", "HideMenu");
+		GameObject hud = LevelHud(global);
 		HudButton(hud.transform.Find("Pause_NoJoints").gameObject, "Pause", new Vector3(4, 2, 10));
 		GameObject pauseMenu = hud.transform.Find("PauseMenu").gameObject;
-		Clips(pauseMenu, 0.5f, "Start", "ShowMenu", "MenuLoop", "HideMenu");
 		HudButton(pauseMenu, "Resume", new Vector3(-2, 0, 10));
 		HudButton(pauseMenu, "Restart", new Vector3(0, 0, 10));
 		HudButton(pauseMenu, "Menu", new Vector3(2, 0, 10));
-		Child(hud, "PauseMenu_Return");
-		GameObject planks = hud.transform.Find("Menu_Planks").gameObject;
-		Clips(planks, 0.5f, "Start", "Loop", "End");
-		Child(Child(Child(planks, "Planks_Up_01"), "Planks_Up_02"), "Planks_Down_02");
-		BuildGame(global, Level, CreateLevel);
+		AddMenuPlanks(global, hud);
+		BuildGame(global, Level, CreateAutumnLevel);
 		EngineHost.RegisterScene(LevelSelect, delegate { new GameObject("LevelSelect"); });
 	}
 

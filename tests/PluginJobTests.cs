@@ -159,21 +159,7 @@ public class PluginJobTests : GameTest
 	{
 		GameObject handler = new GameObject("Handler");
 		handler.AddComponent<LevelSelectHandlerDispatcher>();
-		GameObject stone = Child(new GameObject("GUI_Root"), "Stone");
-		GameObject rowRoot = Child(stone, "RowRoot");
-		for (int i = 1; i <= 3; i++)
-		{
-			GameObject row = Child(rowRoot, "Row_" + i);
-			row.transform.localPosition = new Vector3(0f, (1 - i) * 245f, 0f);
-			for (int j = 1; j <= LevelSelect.towersPerRow; j++)
-			{
-				GameObject tower = Child(row, "Tower_0" + j);
-				tower.transform.localPosition = new Vector3(j * 100f, 0f, 0f);
-				Child(tower, "Number").AddComponent<TextMesh>();
-				tower.AddComponent<TowerButton>().buttonTag = "LevelSelect";
-			}
-		}
-		GameObject hud = Child(stone, "HUD");
+		GameObject hud = CreateLevelSelectRows(j => j * 100f, tower => tower.AddComponent<TowerButton>().buttonTag = "LevelSelect");
 		PunchOnSelectButton up = Child(hud, "Arrow_Up").AddComponent<PunchOnSelectButton>();
 		up.buttonTag = "Scroll";
 		up.param = 1;

@@ -70,10 +70,8 @@ public class ScoreJobTests : GameTest
 	// menus and the menu planks with the star and level update planks the end screen puts in.
 	void Setup()
 	{
-		ResetEngine();
-		GlobalObj global = CreateLevelGlobalObjPrefab();
+		GlobalObj global = StartLevelGlobalObjPrefab(1, "Start", "ShowMenu", "MenuLoop");
 		GameObject prefab = global.gameObject;
-		global.showBriefing = false;
 		global.trophyType2Points = new[] { 100, 200, 400, 800 };
 		// The trophies before ours come with vikings this level has none of; ours drops from the
 		// warrior, every time (chance 1).
@@ -87,7 +85,6 @@ public class ScoreJobTests : GameTest
 			global.trophyData[i].charTrophyData = new CharTrophyData.CharTrophyProp[0];
 		}
 		global.trophyData[(int)Trophy].chance = 1;
-		AddAnimMgrs(global);
 
 		GameObject trophy = EngineHost.CreatePrefab("Trophy_" + Trophy);
 		trophy.AddComponent<TrophyItem>().trophyType = Trophy;
@@ -97,10 +94,9 @@ public class ScoreJobTests : GameTest
 			pickObjMgr.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
 		pickObjMgr.itemPrefabs[(int)Trophy + 10].prefab = trophy;
 
-		GameObject hud = AddLevelHud(global);
+		GameObject hud = LevelHud(global);
 		Text(Child(Path(hud, "InGame/PointsPivot"), "Points"));
 		Path(hud, "InGame/InGameMsg").AddComponent<TextMesh>();
-		Clips(Path(hud, "PauseMenu"), 1, "Start", "ShowMenu", "MenuLoop");
 		Clips(Path(hud, "PauseMenu_ChallengeEnd"), 1, "ShowMenu", "MenuLoop");
 		Child(hud, "PauseMenu_Return");
 		GameObject planks = Path(hud, "Menu_Planks");
@@ -108,14 +104,8 @@ public class ScoreJobTests : GameTest
 		Path(planks, MenuPlankData.plank2RootName);
 		Path(planks, MenuPlankData.titleRootName);
 
-		GameObject starMenu = EngineHost.CreatePrefab("StarMenu");
-		foreach (string name in new[] { "Star_Up", "Star_Middle", "Star_Down" })
-			foreach (string part in new[] { "", "_Hole", "_Semitransparent" })
-				Child(starMenu, name + part).AddComponent<MeshRenderer>().sharedMaterial = Blank();
-		foreach (string name in new[] { "Text_Challenge_01", "Text_Challenge_02", "Text_Challenge_03" })
-			Text(Child(starMenu, name));
 		global.planksDownPrefabs = new GameObject[(int)MenuPlankData.PlanksDownType.PLANKS_DOWN_TYPE_COUNT];
-		global.planksDownPrefabs[(int)MenuPlankData.PlanksDownType.PLANKS_STARS] = starMenu;
+		global.planksDownPrefabs[(int)MenuPlankData.PlanksDownType.PLANKS_STARS] = StarMenuPrefab();
 		GameObject levelUpdate = EngineHost.CreatePrefab("LevelUpdate");
 		AudioClip fill = new AudioClip();
 		fill.length = 1;

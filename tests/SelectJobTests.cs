@@ -97,24 +97,12 @@ public class SelectJobTests : GameTest
 		MainCamera();
 		new GameObject("Handler").AddComponent<LevelSelectHandlerDispatcher>();
 
-		GameObject stone = Child(new GameObject("GUI_Root"), "Stone");
-		GameObject rowRoot = Child(stone, "RowRoot");
-		for (int i = 1; i <= 3; i++)
-		{
-			GameObject row = Child(rowRoot, "Row_" + i);
-			row.transform.localPosition = new Vector3(0f, (1 - i) * 245f, 0f);
-			for (int j = 1; j <= LevelSelect.towersPerRow; j++)
-			{
-				GameObject tower = Child(row, "Tower_0" + j);
-				tower.transform.localPosition = new Vector3((j - 3) * 200f, 0f, 0f);
-				foreach (string element in new[] { "Tower", "Tower_Disabled", "Flag",
-					"Star_Left_Empty", "Star_Empty", "Star_Right_Empty", "Star_Left", "Star", "Star_Right" })
-					Child(tower, element);
-				Child(tower, "Number").AddComponent<TextMesh>();
-				Button<TowerButton>(tower, "LevelSelect", -1).buttonActive = true;
-			}
-		}
-		GameObject hud = Child(stone, "HUD");
+		GameObject hud = CreateLevelSelectRows(j => (j - 3) * 200f, delegate(GameObject tower) {
+			foreach (string element in new[] { "Tower", "Tower_Disabled", "Flag",
+				"Star_Left_Empty", "Star_Empty", "Star_Right_Empty", "Star_Left", "Star", "Star_Right" })
+				Child(tower, element);
+			Button<TowerButton>(tower, "LevelSelect", -1).buttonActive = true;
+		});
 		Child(hud, "Arrow_Up").AddComponent<PunchOnSelectButton>().buttonTag = "Scroll";
 		Child(hud, "Arrow_Down").AddComponent<PunchOnSelectButton>().buttonTag = "Scroll";
 

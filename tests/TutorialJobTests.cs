@@ -40,18 +40,13 @@ public class TutorialJobTests : GameTest
 	}
 
 	// The GlobalObj prefab with what a level reads of it, as the level test makes it, the text of the
-	// HUD's in-game message and the HUD's pause button. The project's script execution order runs InputMgr first: GlobalObj's Update reads the HUD
-	// finger InputMgr's Update has just claimed (a press counts only on its first frame) and released.
+	// HUD's in-game message and the HUD's pause button. The project's script execution order (Boot's)
+	// runs InputMgr first: GlobalObj's Update reads the HUD finger InputMgr's Update has just claimed
+	// (a press counts only on its first frame) and released.
 	void Setup()
 	{
-		ResetEngine();
-		EngineHost.SetExecutionOrder(typeof(InputMgr), -100);
-		GlobalObj global = CreateLevelGlobalObjPrefab();
-		global.showBriefing = false;
-		global.planksTitlePrefab = new GameObject[0];
-		AddAnimMgrs(global);
-		GameObject hud = AddLevelHud(global);
-		Clips(hud.transform.Find("PauseMenu").gameObject, 1, "Start");
+		GlobalObj global = StartLevelGlobalObjPrefab(1, "Start");
+		GameObject hud = LevelHud(global);
 		// The lesson's lines are written into the in-game message's text.
 		hud.transform.Find("InGame").Find("InGameMsg").gameObject.AddComponent<TextMesh>();
 		// The in-game pause button, a skip button while a lesson plays: its two icons and the

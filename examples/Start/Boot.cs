@@ -20,11 +20,18 @@ public static class Boot
     public static void Setup(string savesFolder)
     {
         EngineHost.Reset();
+        SetScriptOrder();
         LevelsBuilt.Clear();
         EngineHost.SetPersistentDataPath(savesFolder);
         EngineHost.RegisterResource("Prefabs/GlobalObj", CreateGlobalObjPrefab());
         EngineHost.RegisterScene(MenuLevel, delegate { LevelsBuilt.Add(MenuLevel); CreateMenuMain(); });
         EngineHost.Build(CreateFirstScene);
+    }
+
+    // The project's script execution order (a project setting): InputMgr updates before GlobalObj.
+    public static void SetScriptOrder()
+    {
+        EngineHost.SetExecutionOrder(typeof(InputMgr), -100);
     }
 
     // Runs frames of 1/30 s until the main menu waits for a choice with the logo scene gone, or for
