@@ -43,7 +43,8 @@ namespace UnityEngine
         }
 
         // Ends every object (OnDisable/OnDestroy), then clears time, input, screen, layers,
-        // resources, scenes, paths, the random sequence and Errors back to their start values.
+        // resources, scenes, paths, the random sequence, the audio listener, the render globals and
+        // Errors back to their start values.
         public static void Reset()
         {
             foreach (GameObject go in objects.ToArray())
@@ -72,6 +73,11 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             Application.Reset();
+            AudioListener.volume = 1f;
+            AudioListener.pause = false;
+            RenderTexture.active = null;
+            GUI.color = Color.white;
+            RenderSettings.ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
             Random.seed = 0;
             Errors.Clear();
         }
