@@ -489,7 +489,7 @@ public class ConstData : MonoBehaviour
             case Profile.Improvement.ARROW_DELAY: values = new float[] { 1.0f, 0.8f, 0.6f, 0.5f }; break;
             case Profile.Improvement.DATA_ROCK_DAMAGE: values = new float[] { 1, 2, 4, 6 }; break;
             case Profile.Improvement.DOOR_ENERGY: values = new float[] { 0, 0.5f, 1, 2 }; break;
-            case Profile.Improvement.ARROW_RANGE: values = new float[] { 40, 45, 50, 60 }; break;
+            case Profile.Improvement.ARROW_RANGE: values = new float[] { 120, 130, 140, 150 }; break;
             case Profile.Improvement.ARROW_SLOWDOWN: values = new float[] { 1.0f, 0.9f, 0.8f, 0.7f }; break;
             case Profile.Improvement.FIRE_ITEM:
             case Profile.Improvement.CHARGE_ITEM:

@@ -54,4 +54,25 @@ public partial class Viking : Character
 			return;
 		Fortress.instance.OnMeleeHit(meleeAttackDamage);
 	}
+
+	/// <summary>
+	/// An arrow reaches the viking's collision sphere. Unless he is arrow-proof (the base bounces
+	/// it off), it hurts him (Character.OnArrowHit, which counts the kill) and a sticky arrow stays
+	/// in his arrow bone; an arrow that does him no harm glances off.
+	/// </summary>
+	public override bool OnArrowHit(Arrow arrow, SphereRayHit sphereHit)
+	{
+		if (!base.OnArrowHit(arrow, sphereHit))
+			return false;
+		AudioMgr.instance.PlayArrowImpactVsChar(trans.position.x);
+		if (OnArrowHit(arrow)) {
+			if (arrow.Sticky() && arrowBone)
+				arrow.trans.parent = arrowBone;
+			else
+				arrow.StartRicochet(sphereHit.point, sphereHit.point);
+			return true;
+		}
+		arrow.StartRicochet(sphereHit.point, sphereHit.point, false);
+		return false;
+	}
 }

@@ -28,9 +28,11 @@ public static class Boot
         EngineHost.Build(CreateFirstScene);
     }
 
-    // The project's script execution order (a project setting): InputMgr updates before GlobalObj.
+    // The project's script execution order (a project setting): Fortress starts before InputMgr
+    // (which reads its position), and InputMgr updates before GlobalObj.
     public static void SetScriptOrder()
     {
+        EngineHost.SetExecutionOrder(typeof(Fortress), -200);
         EngineHost.SetExecutionOrder(typeof(InputMgr), -100);
     }
 

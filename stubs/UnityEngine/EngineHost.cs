@@ -177,13 +177,16 @@ namespace UnityEngine
                 finally { Time.inFixed = false; }
             }
 
-            foreach (GameObject go in objects.ToArray())
-                foreach (MonoBehaviour mb in Scripts(go))
-                    if (mb.awoken && !mb.started && mb.enabled && !mb.destroyed && go.activeInScene)
-                    {
-                        mb.started = true;
-                        CallMessage(mb, "Start");
-                    }
+            // Start follows the script execution order too.
+            IEnumerable<MonoBehaviour> starting = objects.ToArray().SelectMany(Scripts);
+            if (executionOrder.Count > 0)
+                starting = starting.OrderBy(mb => { int order; return executionOrder.TryGetValue(mb.GetType(), out order) ? order : 0; }).ToArray();
+            foreach (MonoBehaviour mb in starting)
+                if (mb.awoken && !mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInScene)
+                {
+                    mb.started = true;
+                    CallMessage(mb, "Start");
+                }
             ForEachScript(true, "Update");
             ResumeCoroutines(false);
             FireInvokes();
