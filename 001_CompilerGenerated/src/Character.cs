@@ -194,17 +194,26 @@ public class Character : MovingObject
 	{
 		if (!IsAlive())
 			return false;
+		if (TakeDamage(damage))
+			StartDead(hitVel, null, damageType);
+		return true;
+	}
+
+	/// <summary>
+	/// Takes damage off the armor of a living unit: it flashes and, while armor is left, plays its
+	/// impact. True when the armor ran out (it is then -1); the caller starts the death.
+	/// </summary>
+	public virtual bool TakeDamage(float damage)
+	{
 		if (matMgr != null)
 			matMgr.StartHighlight();
 		armor -= damage;
 		if (armor > 0) {
 			if (currentMainAnimState)
 				PlaySecondaryAnim("Impact", 0.1f);
+			return false;
 		}
-		else {
-			armor = -1;
-			StartDead(hitVel, null, damageType);
-		}
+		armor = -1;
 		return true;
 	}
 
@@ -249,15 +258,8 @@ public class Character : MovingObject
 				pRock.Explode(false);
 			return;
 		}
-		if (matMgr != null)
-			matMgr.StartHighlight();
-		armor -= damage;
-		if (armor > 0) {
-			if (currentMainAnimState)
-				PlaySecondaryAnim("Impact", 0.1f);
+		if (!TakeDamage(damage))
 			return;
-		}
-		armor = -1;
 		DamageType damageType = (pRock && pRock.burning) ? DamageType.FIRE : DamageType.IMPACT;
 		if (pRock)
 			pRock.AddVikingKill();
