@@ -69,9 +69,8 @@ public class FortressJobTests : GameTest
 		return dialog;
 	}
 
-	// The GlobalObj prefab of a level (no briefing), with the carrier SDK's binding object (kept
-	// across loads with it), the repair alert and the default dialog, the HUD camera facing the
-	// spot where dialogs open, the door bar in front of it with the live bar it flashes on a hit.
+	// The GlobalObj prefab of a level (no briefing), with the repair alert and the default dialog,
+	// the HUD camera facing the spot where dialogs open, the door bar in front of it with the live bar it flashes on a hit.
 	// The project's script execution order (Boot's) runs InputMgr first: a dialog's buttons read the
 	// HUD finger InputMgr's Update has just released, before GlobalObj's pause button clears the
 	// button they share. Then the main menu, and with the first wall upgrade bought, the level for
@@ -79,7 +78,6 @@ public class FortressJobTests : GameTest
 	public FortressJobTests()
 	{
 		GlobalObj global = StartLevelGlobalObjPrefab(1, "Start");
-		Child(global.gameObject, "UnisocialNativeBinding").AddComponent<UnisocialNativeBindingCM>();
 		global.fortressRepairPrefab = CreateRepairAlertPrefab();
 		global.dialogPrefab = BlockTaps(CreateDialogPrefab());
 		GameObject hud = LevelHud(global);

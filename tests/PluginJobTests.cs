@@ -87,6 +87,40 @@ public class PluginJobTests : GameTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
+	// The carrier SDK's binding object that IAP makes at boot outlives a level load, so a gold pack
+	// bought after one still gets its answer, and the shop lets the back button work again.
+	[Fact]
+	public void AGoldPackBoughtAfterALevelLoadStillGetsTheBillingServicesAnswer()
+	{
+		GlobalObj.instance.dialogPrefab = CreateDialogPrefab();
+		Profile profile = SaveData.instance.CurrentProfile();
+		profile.SetCoins(120);
+		GlobalObj.instance.LoadStageSelect();
+		RunUntil(() => Application.loadedLevelName == GlobalObj.instance.GetStageSelectLevelName(), 10f);
+		RunSeconds(1f);
+		int requests = BillingStandIn.RequestCount;
+		Shop shop = new GameObject("Shop").AddComponent<Shop>();
+		shop.SetShopMode(ShopMode.GOLD_MODE);
+
+		shop.StartCoroutine(shop.OnBuyGold((int)IAP.PurchaseID.GOLD_02, null));
+		RunSeconds(0.5f);
+
+		Assert.Equal(requests + 1, BillingStandIn.RequestCount);
+		Assert.Equal(IAP.PurchaseState.PURCHASE_FAILED, IAP.instance.purchaseState);
+		Assert.Equal(LocMgr.GetText("#PURCHASE_FAILED"), DialogText());
+		TapAccept();
+		RunSeconds(1f);
+
+		Assert.Null(GlobalObj.instance.dialog);
+		Assert.Equal(IAP.PurchaseState.NONE, IAP.instance.purchaseState);
+		Assert.Equal(120, profile.GetCoins());
+		EngineHost.SetKey(KeyCode.Escape, true);
+		EngineHost.RunFrames(1);
+		Assert.True(GlobalObj.instance.BackButtonPressed());
+		EngineHost.SetKey(KeyCode.Escape, false);
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	// ------------------------------------------------------------------ the rock pool
 
 	[Fact]

@@ -31,6 +31,7 @@ public class UnisocialNativeBindingCM : MonoBehaviour
         {
             GameObject go = new GameObject("UnisocialNativeBinding");
             s_instance = go.AddComponent(typeof(UnisocialNativeBindingCM)) as UnisocialNativeBindingCM;
+            DontDestroyOnLoad(go);
             Debug.Log("Could not locate an UnisocialNativeBinding object. UnisocialNativeBindingCM was Generated Automaticly");
         }
     }
