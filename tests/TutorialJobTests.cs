@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // A tutorial level runs its lesson once: from the main menu the start example's Boot reaches,
-// GlobalObj.LoadLevel loads a registered spring level (no briefing) for stage 1, level 33, whose
+// GlobalObj.OnLevelSelect loads a registered spring level (no briefing) for stage 1, level 33, whose
 // scene is the GarryTutorialScene (of the tutorials, the one with the fewest objects of its own).
 // SpringScene.OnSceneReady starts Assault33, which runs the Garry lesson (the profile has not seen
 // it): the lookout sleeps at his post, the archer and the princess talk, each line held until its
@@ -11,13 +11,13 @@ using Xunit;
 // back and the profile records the lesson as seen. Back at the menu (the load saves, as the game's
 // end does again) and booted again from the saves, the same level skips the lesson. The HUD's skip
 // button ends the lesson early and records it as skipped. The scene holds only the objects the
-// level's code looks up: those of the level test, the scene's first assault variant (sceneParam 0,
-// the one with the lesson), the lookout prefab the lesson instantiates, the sling whose aim it
+// level's code looks up: those of the level test, the scene's first assault variant (the one with
+// the lesson, the variant ConstData's level table gives level 33), the lookout prefab the lesson instantiates, the sling whose aim it
 // holds, and the wave spawner its reconnaissance wave comes from (no wave prefab: no aircraft). Art
 // is blank, sounds are off in the profile.
 public class TutorialJobTests : GameTest
 {
-	const string Level = "Baked_06_Spring_Assault_33";
+	const string Level = "Spring_Assault_33";
 
 	// The lookout prefab: the Lookout on its first child, with the clips it plays.
 	static GameObject LookoutPrefab()
@@ -32,7 +32,6 @@ public class TutorialJobTests : GameTest
 	static void CreateLevel()
 	{
 		GarryTutorialScene scene = CreateLevelScene<GarryTutorialScene>();
-		scene.sceneParam = 0;
 		scene.lookOutPrefab = LookoutPrefab();
 		new GameObject("SlingShot").AddComponent<SlingShot>();
 		WaveSpawner waves = new GameObject("WaveSpawner").AddComponent<WaveSpawner>();
@@ -63,15 +62,14 @@ public class TutorialJobTests : GameTest
 		BuildGame(global, Level, CreateLevel);
 	}
 
-	// Boots the game from the saves in the test's folder and loads the level as the level select
-	// does for stage 1, level 33; returns once the scene has started its assault.
+	// Boots the game from the saves in the test's folder and picks stage 1, level 33 as the level
+	// select does; returns once the scene has started its assault.
 	static SceneDefs BootAndLoadLevel()
 	{
 		Assert.True(Boot.RunToMainMenu(30f));
 		Current().SetAudioEnabled(false);
 		GlobalObj.instance.currentStageIndex = 0;
-		GlobalObj.instance.currentLevelIndex = 32;
-		GlobalObj.instance.LoadLevel(Level, false);
+		GlobalObj.instance.OnLevelSelect(32);
 		RunUntil(() => SceneDefs.instance is GarryTutorialScene && SceneDefs.instance.assaultState != AssaultState.NONE, 20f);
 		Assert.Equal(Level, Application.loadedLevelName);
 		return SceneDefs.instance;

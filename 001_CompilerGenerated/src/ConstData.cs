@@ -455,6 +455,18 @@ public class ConstData : MonoBehaviour
                 new StarData(StarType.STAT, Profile.Stat.KILLS, CompareEquation.GET, 20 + i) };
             stage.levelData[i] = level;
         }
+        // The lesson levels' variants: CactusTutorialScene plays Assault22-25 for 0-3 (its lesson at
+        // 1); ChasmTutorialScene (27), GarryTutorialScene (33) and DoorTutorialScene (Autumn 20)
+        // teach at 0.
+        if (name == "Spring")
+        {
+            for (int i = 0; i < 4; i++)
+                stage.levelData[21 + i].sceneParam = i;
+            stage.levelData[26].sceneParam = 0;
+            stage.levelData[32].sceneParam = 0;
+        }
+        else
+            stage.levelData[19].sceneParam = 0;
         return stage;
     }
 
