@@ -317,4 +317,53 @@ public class ChallengeJobTests : GameTest
 		Assert.Equal(40, Current().GetBestEndlessAssaultScore());
 		Assert.Empty(EngineHost.Errors);
 	}
+
+	// The endless assault's accuracy goals count the sling's rocks: from the first day's start (the
+	// stats backed up as a new goal does it) a rock flies into the sling, a finger pulls it back and
+	// lets go, twice; the first rock hits two warriors, the second nothing. Two shots, one
+	// rock that hit: the accuracy goal (50%) holds, the ten-hits goal does not.
+	[Fact]
+	public void TheSlingsShotsAndTheRocksThatHitAreCountedForTheEndlessGoals()
+	{
+		Setup();
+		Assert.True(Boot.RunToMainMenu(30f));
+		Current().SetAudioEnabled(false);
+		GiveStars(ConstData.instance.endlessAssaultModeMinStars);
+		EngineHost.RegisterScene(ConstData.instance.endlessAssaultData[0].sceneName, delegate { CreateLevel<EndlessAssault>(delegate { }); });
+		GlobalObj.instance.OnEndlessAssaultMode();
+		RunUntil(() => SceneDefs.instance is EndlessAssault && SceneDefs.instance.assaultState == AssaultState.RUN);
+		EndlessAssault scene = (EndlessAssault)SceneDefs.instance;
+		GlobalObj.instance.BackupStats();
+		GameObject spawn = EngineHost.CreatePrefab("Spawn");
+		Viking[] warriors = { NewViking(spawn, 0), NewViking(spawn, 2) };
+
+		for (int shot = 0; shot < 2; shot++)
+		{
+			// A gunner's reload: a rock from the pool flies into the pouch.
+			SlingShot sling = SlingShot.instance;
+			Rock rock = SceneDefs.instance.GetMgr(0).ActivateItem((int)Rock.RockType.STANDARD_ROCK) as Rock;
+			rock.ReloadSlingshot(0.1f);
+			RunUntil(() => sling.slingshotState == SlingshotState.LOADED, 1f);
+			Vector2 pouch = OnScreen(InputMgr.instance.currentCam, sling.vSlingshotCenter.position);
+			Vector2 back = OnScreen(InputMgr.instance.currentCam, sling.vSlingshotCenter.position + new Vector3(-sling.fMaxSlingshotLength, -1, 0));
+			Finger(pouch, TouchPhase.Began, Vector2.zero);
+			Finger(back, TouchPhase.Moved, back - pouch);
+			Finger(back, TouchPhase.Ended, Vector2.zero);
+			Lift();
+			RunUntil(() => rock.state == Rock.RockState.FLYING, 1f);
+			if (shot == 0)
+				foreach (Viking warrior in warriors)
+					rock.OnObjTriggerEnter(warrior.gameObject);
+		}
+
+		Assert.False(warriors[0].IsAlive());
+		Assert.False(warriors[1].IsAlive());
+		Assert.Equal(2, Current().GetStat((int)Profile.Stat.ROCKS_SHOT) - GlobalObj.instance.initStats[(int)Profile.Stat.ROCKS_SHOT]);
+		Assert.Equal(1, Current().GetStat((int)Profile.Stat.ROCKS_HIT) - GlobalObj.instance.initStats[(int)Profile.Stat.ROCKS_HIT]);
+		ConstData.FeatData[] feats = ConstData.instance.featData;
+		Assert.Equal(ConstData.StarType.ACCURACY, feats[1].type);
+		Assert.True(scene.CheckStarGoal(feats[1]));
+		Assert.False(scene.CheckStarGoal(feats[0]));
+		Assert.Empty(EngineHost.Errors);
+	}
 }

@@ -12,9 +12,9 @@ using Xunit;
 // end does again) and booted again from the saves, the same level skips the lesson. The HUD's skip
 // button ends the lesson early and records it as skipped. The scene holds only the objects the
 // level's code looks up: those of the level test, the scene's first assault variant (the one with
-// the lesson, the variant ConstData's level table gives level 33), the lookout prefab the lesson instantiates, the sling whose aim it
-// holds, and the wave spawner its reconnaissance wave comes from (no wave prefab: no aircraft). Art
-// is blank, sounds are off in the profile.
+// the lesson, the variant ConstData's level table gives level 33), the lookout prefab the lesson
+// instantiates, the sling whose aim it holds, and the wave spawner its reconnaissance wave comes
+// from (no wave prefab: no aircraft). Art is blank, sounds are off in the profile.
 public class TutorialJobTests : GameTest
 {
 	const string Level = "Spring_Assault_33";

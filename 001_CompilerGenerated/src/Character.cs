@@ -238,13 +238,20 @@ public class Character : MovingObject
 	}
 
 	/// <summary>
-	/// A rock (or, with no rock, a vehicle) runs into the unit. Slow rocks only explode; a hit
-	/// takes rockDamage times the rock's multiplier off the armor and kills when it runs out.
+	/// A rock (or, with no rock, a vehicle) runs into the unit. A player's rock counts a hit
+	/// (NUM_HIT_BY_ROCK) and, once per rock, a rock that hit (ROCKS_HIT). Slow rocks only explode; a
+	/// hit takes rockDamage times the rock's multiplier off the armor and kills when it runs out.
 	/// </summary>
 	public virtual void Crush(Rock pRock, Vector3 impactDir, bool spawnAllProps)
 	{
 		if (!IsAlive())
 			return;
+		if (pRock && pRock.rockOwner == Rock.RockOwner.PLAYER) {
+			SaveData.instance.CurrentProfile().AddStat(Profile.Stat.NUM_HIT_BY_ROCK, 1);
+			if (!pRock.hitCounted)
+				SaveData.instance.CurrentProfile().AddStat(Profile.Stat.ROCKS_HIT, 1);
+			pRock.hitCounted = true;
+		}
 		float force = impactDir.magnitude;
 		if (pRock && force < pRock.GetSlowRockSpeed()) {
 			pRock.Explode(false);

@@ -487,6 +487,9 @@ public class Rock : ColObject
 	private float maxHeight = float.MinValue;
 	[HideInInspector]
 	public int killCount;
+	/// <summary>Set once the rock has hit a character (ROCKS_HIT counts each rock once).</summary>
+	[HideInInspector]
+	public bool hitCounted;
 	/// <summary>
 	/// -1 means no combo is active. AddKill sets it from SceneDefs.OnRockKill, and OnComboEnd
 	/// resets it.
@@ -588,6 +591,7 @@ public class Rock : ColObject
 		linkedFlyTime = 0;
 		caromShotCount = 0;
 		killCount = 0;
+		hitCounted = false;
 		comboIndex = -1;
 		jumpCount = 0;
 		vikingKillCount = 0;

@@ -211,6 +211,7 @@ public class SlingShot : MonoBehaviour
 		rock.trans.parent = null;
 		rock.StartReleased();
 		slingshotState = SlingshotState.RELEASED;
+		SaveData.instance.CurrentProfile().AddStat(Profile.Stat.ROCKS_SHOT, 1);
 		if (AudioMgr.instance)
 			AudioMgr.instance.PlayClip(SoundType.SLINGSHOT_RELEASE, trans.position.x);
 	}
