@@ -87,14 +87,14 @@ public class TutorialJobTests : GameTest
 	// at least) is over the lesson has moved on.
 	static void TapThrough(string line, Func<bool> movedOn)
 	{
-		RunUntil(() => GlobalObj.instance.GetInGameText() == line, 20f);
+		RunUntil(() => GlobalObj.instance.GetInGameText() == LocMgr.GetText(line), 20f);
 		Tap();
 		RunUntil(movedOn, 0.5f);
 	}
 
 	static void TapThrough(string line)
 	{
-		TapThrough(line, () => GlobalObj.instance.GetInGameText() != line);
+		TapThrough(line, () => GlobalObj.instance.GetInGameText() != LocMgr.GetText(line));
 	}
 
 	[Fact]
@@ -117,7 +117,7 @@ public class TutorialJobTests : GameTest
 		foreach (string line in new[] { "#GARRY_TUT_01", "#GARRY_TUT_02", "#GARRY_TUT_02b", "#GARRY_TUT_02c", "#GARRY_TUT_03", "#GARRY_TUT_04" })
 			TapThrough(line);
 		// The princess's alarm: the lookout is awake.
-		RunUntil(() => GlobalObj.instance.GetInGameText() == "#GARRY_TUT_05", 20f);
+		RunUntil(() => GlobalObj.instance.GetInGameText() == LocMgr.GetText("#GARRY_TUT_05"), 20f);
 		Assert.Equal(Lookout.LookoutState.ALERT, lookout.state);
 		TapThrough("#GARRY_TUT_05");
 		// After her order he turns away for a moment (a tap cuts it short) and runs to the fortress.
@@ -161,7 +161,7 @@ public class TutorialJobTests : GameTest
 	{
 		Setup();
 		SceneDefs scene = BootAndLoadLevel();
-		RunUntil(() => GlobalObj.instance.GetInGameText() == "#GARRY_TUT_01", 10f);
+		RunUntil(() => GlobalObj.instance.GetInGameText() == LocMgr.GetText("#GARRY_TUT_01"), 10f);
 		Lookout lookout = (Lookout)UnityEngine.Object.FindObjectOfType(typeof(Lookout));
 		Assert.Equal(Lookout.LookoutState.ASLEEP, lookout.state);
 

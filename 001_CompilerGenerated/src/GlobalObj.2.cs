@@ -830,6 +830,7 @@ public partial class GlobalObj : MonoBehaviour
 	public virtual void ProfileLoad()
 	{
 		SaveData.instance.Load();
+		LocMgr.LoadLanguage(SaveData.instance.GetLanguage());
 		currentProfile = SaveData.instance.CurrentProfile();
 		EnableAudio(currentProfile.AudioEnabled());
 	}

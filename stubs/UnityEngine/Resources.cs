@@ -1,8 +1,10 @@
-// Stand-in for the engine's Resources: written from the game's calls. There are no asset files: Load
-// returns what the host registered under that path (EngineHost.RegisterResource), or null like a
-// missing asset.
+// Stand-in for the engine's Resources: written from the game's calls. Load returns what the host
+// registered under that path (EngineHost.RegisterResource), else a TextAsset of the text file at the
+// path in the Resources folder beside the running program (Resources/<path>.txt, as the engine loads
+// a project's Resources text files), else null like a missing asset.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -13,7 +15,10 @@ namespace UnityEngine
         public static Object Load(string path)
         {
             Object o;
-            return assets.TryGetValue(path, out o) && o ? o : null;
+            if (assets.TryGetValue(path, out o) && o)
+                return o;
+            string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
+            return File.Exists(file) ? new TextAsset(File.ReadAllText(file)) : null;
         }
 
         public static Object Load(string path, Type systemTypeInstance)
