@@ -1106,4 +1106,20 @@ public partial class Viking : Character
 		if (brake)
 			StartCoroutine(DoBrake(VikingState.SHELTER_WAIT));
 	}
+
+	public virtual void UpdateShelterWait()
+	{
+		if (vehicleBulwark == null)
+			Decide();
+		// The vehicle moves on (the threshold UpdateShelterRun stops at): the viking runs with it.
+		else if (vehicleBulwark.meanVelocity.x >= 0.03f)
+			StartShelterRun();
+		else
+		{
+			// Stopped too long, the viking leaves the shelter and goes on alone.
+			removeShelterCounter -= Time.deltaTime;
+			if (removeShelterCounter <= 0)
+				vehicleBulwark.RemoveBulwarkViking(this);
+		}
+	}
 }

@@ -7,9 +7,10 @@ public partial class Viking : Character
 	/// Animation events fire first, then the current state's update runs. DEAD hands its
 	/// sub-states (roll, ground move, squash run) on from UpdateDead. States worked by a
 	/// coroutine, a tween, an obstacle, the catapult or an animation have no update here. After
-	/// the state come the fade, the root motion and the collision sector. Last, the frame's move
-	/// feeds meanVelocity (the momentum a drop from the catapult keeps and the climb's terminal
-	/// velocity uses) and prevPos (the position UpdateDeadGroundMove steps back to).
+	/// the state come the follow step (a tower viking on the shield below), the fade, the root
+	/// motion and the collision sector. Last, the frame's move feeds meanVelocity (the momentum a
+	/// drop from the catapult keeps and the climb's terminal velocity uses) and prevPos (the
+	/// position UpdateDeadGroundMove steps back to).
 	/// </summary>
 	public override void FrameLateUpdate()
 	{
@@ -84,6 +85,9 @@ public partial class Viking : Character
 		case VikingState.SHELTER_RUN:
 			UpdateShelterRun();
 			break;
+		case VikingState.SHELTER_WAIT:
+			UpdateShelterWait();
+			break;
 		case VikingState.RETREAT:
 			UpdateRetreat();
 			break;
@@ -97,6 +101,7 @@ public partial class Viking : Character
 			UpdateTaunt();
 			break;
 		}
+		UpdatePosParent();
 		if (matMgr != null)
 			matMgr.Update();
 		UpdateRoot();

@@ -322,6 +322,8 @@ public partial class Viking : Character
 
 	public virtual void  ReInit ()
 	{
+		// A bomb carrier comes out with his one barrel (OnBombAttack throws it).
+		bombCount = bombAttackEnabled ? 1 : 0;
 		InitMatMgr ();	
 		
 		InitializeAnim ();
@@ -378,6 +380,17 @@ public partial class Viking : Character
 		targetOffset.z = 0;
 		posParentOffsetTarget = posParentOffset + targetOffset;
 		posParentOffsetTarget.z = 0;
+	}
+ 
+	// The follow step: the offset eases from posParentOffset to posParentOffsetTarget as
+	// posParentOffsetTime runs down, and the viking stands at posParent plus it, z kept.
+	public virtual void  UpdatePosParent ()
+	{
+		if (!posParent)
+			return;
+		posParentOffsetTime = Mathf.Max (0, posParentOffsetTime - Time.deltaTime);
+		Vector3 offset = Vector3.Lerp (posParentOffsetTarget, posParentOffset, posParentOffsetTime / posParentOffsetMaxTime);
+		trans.position = new Vector3 (posParent.position.x + offset.x, posParent.position.y + offset.y, trans.position.z);
 	}
  
 	public virtual void  Snap2Root ()
