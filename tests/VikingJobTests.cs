@@ -104,7 +104,10 @@ public class VikingJobTests : GameTest
 
 	public VikingJobTests()
 	{
+		// The GlobalObj prefab of a level (no briefing), with the live bar the HUD's door bar flashes
+		// on a hit.
 		GlobalObj global = StartLevelGlobalObjPrefab(1, "Start");
+		Child(LevelHud(global).transform.Find("InGame/HUD_Door").gameObject, "Live_Bar").AddComponent<SkinnedMeshRenderer>().sharedMaterial = Blank();
 		GameObject[] vikings = { WarriorPrefab(VikingSpawnPoint.VikingType.REGULAR_WARRIOR),
 			WarriorPrefab(VikingSpawnPoint.VikingType.FAST_WARRIOR), WarriorPrefab(VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR) };
 		GameObject shield = ShieldPrefab();
@@ -174,6 +177,80 @@ public class VikingJobTests : GameTest
 		Assert.Same(vehicle, escort.vehicleBulwark);
 		Assert.True(escort.trans.position.x > x + 0.5f);
 		Assert.True(escort.trans.position.x < vehicle.GetRootTrans().position.x);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	static Rock ActiveBomb()
+	{
+		Rock bomb = null;
+		SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ForAllActiveItems(item => (bomb = item as Rock) != null);
+		return bomb;
+	}
+
+	[Fact]
+	public void ABombWarriorReachesHisAttackPlaceAndThrowsABombAtTheFortress()
+	{
+		Fortress fortress = Fortress.instance;
+		SiegeMgr siege = fortress.siegeMgr;
+		int hp = fortress.GetDoorHP();
+
+		// The level's spawn of a bomb carrier from his pool, put short of the bomb range: he
+		// carries his bomb.
+		Viking viking = VikingSpawnPoint.instance.SpawnPrefab((int)VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR) as Viking;
+		Assert.NotNull(viking);
+		viking.trans.position = new Vector3(siege.bombAttackDist.x - 3f, 0f, 0f);
+		Assert.True(viking.HasBombs());
+		Assert.True(viking.animation.IsPlaying("CarryRun"));
+
+		// In the range the SiegeMgr gives him his place; there he throws his bomb at the fortress.
+		RunUntil(() => ActiveBomb() != null, 20f);
+		Assert.Same(siege, viking.bombSiegeMgr);
+		Assert.Equal(Viking.VikingState.BOMB_ATTACK, viking.state);
+		Assert.InRange(viking.trans.position.x, viking.bombAttackPos - 0.15f, viking.bombAttackPos + 0.15f);
+		Assert.InRange(viking.bombAttackPos, siege.bombAttackDist.x, siege.bombAttackDist.y);
+		Assert.False(viking.HasBombs());
+		Rock bomb = ActiveBomb();
+		Assert.Equal(Rock.RockType.ENEMY_BOMB, bomb.rockType);
+		Assert.Equal(Rock.RockState.CATAPULT_ATTACK, bomb.state);
+		Assert.True(bomb.rigidbody.velocity.x > 0);
+
+		// The bomb flies to the door and blows there.
+		bomb.trans.position = fortress.airborneAttackPos;
+		EngineHost.RunFrames(1, dt);
+		Assert.Equal(hp - (int)ConstData.instance.bombAttackDamage, fortress.GetDoorHP());
+
+		// Without bombs, at his next round he goes back.
+		RunUntil(() => viking.state == Viking.VikingState.RETREAT, 3f);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void ATowerVikingEndsOnTheShieldOfTheVikingBelowAndMovesWithHim()
+	{
+		// Four shield warriors placed before the gate run into the SiegeMgr's melee, which builds
+		// its shield tower of them.
+		SiegeMgr siege = Fortress.instance.siegeMgr;
+		for (int i = 0; i < 4; i++)
+			EngineHost.Build(delegate {
+				GameObject go = new GameObject("Warrior");
+				go.transform.position = new Vector3(FortressX - 5f - i, 0f, 0f);
+				Warrior(go, VikingSpawnPoint.VikingType.REGULAR_WARRIOR);
+			});
+		RunUntil(() => siege.towerStep >= TowerStep.VIKING_1_READY, 20f);
+
+		// The second jumped onto the first's shield and stands on it (his root 0.25 above it).
+		Viking below = siege.towerViking[0];
+		Viking above = siege.towerViking[1];
+		Assert.Equal(Viking.VikingState.BUILD_TOWER, above.state);
+		Vector3 onShield = below.shield.position + new Vector3(0f, 0.25f, 0f);
+		Assert.Equal(onShield.x, above.root.position.x, 3);
+		Assert.Equal(onShield.y, above.root.position.y, 3);
+
+		// The first moves: the second goes with him.
+		below.trans.position += new Vector3(-0.5f, 0.2f, 0f);
+		EngineHost.RunFrames(1, dt);
+		Assert.Equal(onShield.x - 0.5f, above.root.position.x, 3);
+		Assert.Equal(onShield.y + 0.2f, above.root.position.y, 3);
 		Assert.Empty(EngineHost.Errors);
 	}
 }
