@@ -5,7 +5,8 @@ using Xunit;
 // Cheats: a tap on a drakkar shield reaches DragRigidbody.OnHit, then MainMenu.OnTouchShield, which
 // turns the shield's place in MainMenu.shield (the "Shield…" rigidbodies its Start collects) into an
 // input through shieldIndex2ID and feeds GlobalObj.UpdateCheatInput; four matching inputs toggle a
-// cheat. Music: GlobalObj.SetMusic stops the track playing and loads Audio/Music/<name> with
+// cheat, and GlobalObj.EnableCheat runs the handler of a cheat turned on and saves the profile.
+// Music: GlobalObj.SetMusic stops the track playing and loads Audio/Music/<name> with
 // Resources.Load onto its own AudioSource, only while the profile has audio and music on.
 public class CheatAudioJobTests : GameTest
 {
@@ -50,12 +51,13 @@ public class CheatAudioJobTests : GameTest
 			TapShield(input);
 	}
 
-	// Cheat 1 (unlock all stages) is 3, 2, 2, 0. Begun and then broken by a second 3, it is not
-	// taken up again from there (a mismatch goes back to the start without counting itself); typed
-	// whole, it turns on, and nothing else does; typed again it turns off. The code only toggles
-	// the cheat: nothing in the game reads it, so the profile is left as it was.
+	// A wrong sequence, the unlock-all-stages code 3, 2, 2, 0 broken by a second 3 (a mismatch goes
+	// back to the start without counting itself), turns nothing on and leaves the profile. The gold
+	// code 1, 2, 3, 1 adds its 30000 coins; the max-level code 0, 3, 0, 2 raises the points to the
+	// top level's and each improvement to its last level; both are saved. Typed again, the gold code
+	// turns its cheat off and adds nothing.
 	[Fact]
-	public void AShieldCodeTogglesItsCheatAndLeavesTheProfile()
+	public void AShieldCodeRunsItsCheatAndSavesTheProfile()
 	{
 		Boot.Setup(folder);
 		EngineHost.RegisterScene(Boot.MenuLevel, CreateMenuWithShields);
@@ -64,29 +66,29 @@ public class CheatAudioJobTests : GameTest
 		Profile profile = Current();
 		int coins = profile.GetCoins();
 		int points = profile.GetPoints();
-		int stages = profile.stageData.Length;
+		Assert.True(points < ConstData.instance.maxLevelPoints);
 
 		TapShields(3, 3, 2, 2, 0);
 		for (int i = 0; i < (int)Cheat.CHEAT_COUNT; i++)
 			Assert.False(GlobalObj.instance.GetCheat((Cheat)i));
-
-		TapShields(3, 2, 2);
-		Assert.False(GlobalObj.instance.GetCheat(Cheat.CHEAT_UNLOCK_ALL_STAGES));
-		TapShield(0);
-		for (int i = 0; i < (int)Cheat.CHEAT_COUNT; i++)
-			Assert.Equal(i == (int)Cheat.CHEAT_UNLOCK_ALL_STAGES, GlobalObj.instance.GetCheat((Cheat)i));
-
-		Assert.Same(profile, Current());
 		Assert.Equal(coins, profile.GetCoins());
 		Assert.Equal(points, profile.GetPoints());
-		Assert.Equal(stages, profile.stageData.Length);
-		foreach (Profile.StageData stage in profile.stageData)
-			if (stage != null && stage.levelData != null)
-				foreach (Profile.LevelData level in stage.levelData)
-					Assert.True(level == null || level.state != Profile.PlayState.COMPLETE);
+		Assert.All(profile.stageData, stage => Assert.False(stage.StageComplete()));
 
-		TapShields(3, 2, 2, 0);
-		Assert.False(GlobalObj.instance.GetCheat(Cheat.CHEAT_UNLOCK_ALL_STAGES));
+		TapShields(1, 2, 3, 1);
+		Assert.True(GlobalObj.instance.GetCheat(Cheat.CHEAT_GOLD));
+		TapShields(0, 3, 0, 2);
+		Assert.True(GlobalObj.instance.GetCheat(Cheat.CHEAT_MAX_LEVEL));
+		SaveData.instance.Load();
+		profile = Current();
+		Assert.Equal(coins + 30000, profile.GetCoins());
+		Assert.Equal(ConstData.instance.maxLevelPoints, profile.GetPoints());
+		for (int i = 0; i < ConstData.instance.improvement.Length; i++)
+			Assert.Equal(ConstData.instance.improvement[i].data.Length - 1, profile.GetLevel(i));
+
+		TapShields(1, 2, 3, 1);
+		Assert.False(GlobalObj.instance.GetCheat(Cheat.CHEAT_GOLD));
+		Assert.Equal(coins + 30000, Current().GetCoins());
 		Assert.Equal(State.WAIT_FOR_SELECT, MainMenu.instance.state);
 		Assert.Empty(EngineHost.Errors);
 	}

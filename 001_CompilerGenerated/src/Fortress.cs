@@ -574,8 +574,8 @@ public class Fortress : MonoBehaviour
 	
 	public virtual void DamageDoor(float damage, DoorOpenType destroyType)
 	{
-		// In open-door scenes the door never takes damage.
-		if (SceneDefs.instance.openDoors) return;
+		// In open-door scenes, or with the invincible cheat on, the door never takes damage.
+		if (SceneDefs.instance.openDoors || GlobalObj.instance.GetCheat(Cheat.CHEAT_INVENCIBLE)) return;
 		
 		float realDmg = (float)Math.Floor(damage);
 		// The statistic records the floored damage, but at least 1 per hit.

@@ -474,15 +474,43 @@ public partial class GlobalObj : MonoBehaviour
     }
     
     /// <summary>
-    /// Changing a cheat's state also restarts its sequence match.
+    /// Changing a cheat's state also restarts its sequence match. The flag cheats flip their flag on
+    /// each toggle, so the flag follows the cheat; any other cheat turned on runs its handler and
+    /// saves the profile. CHEAT_INVENCIBLE has no handler: Fortress.DamageDoor reads it.
     /// </summary>
     public virtual void EnableCheat(Cheat cheat, bool b)
     {
         if (!cheatsEnabled)        {
             return;
         }
+        bool toggled = cheatData[(int) cheat].enabled != b;
         cheatData[(int) cheat].enabled = b;
         cheatData[(int) cheat].index = 0;
+        switch (cheat)
+        {
+            case Cheat.CHEAT_AUTO_LEVEL: if (toggled) OnAutoLevelCheat(); return;
+            case Cheat.CHEAT_GAMEPLAY: if (toggled) OnGameplayCheat(); return;
+            case Cheat.CHEAT_TROPHY_CHANCE: if (toggled) OnTrophyChanceCheat(); return;
+            case Cheat.CHEAT_INVENCIBLE: return;
+        }
+        if (!b)        {
+            return;
+        }
+        switch (cheat)
+        {
+            case Cheat.CHEAT_UNLOCK_ALL: OnUnlockAllStagesCheat(); OnUnlockAllTrophiesCheat(); break;
+            case Cheat.CHEAT_UNLOCK_ALL_STAGES: OnUnlockAllStagesCheat(); break;
+            case Cheat.CHEAT_MAX_LEVEL: OnMaxLevelCheat(); break;
+            case Cheat.CHEAT_WIN_ASSAULT: OnWinAssaultCheat(); break;
+            case Cheat.CHEAT_TEST_ACHIEVEMENTS: OnTestAchievements_01(); break;
+            case Cheat.CHEAT_COMPLETE_CHALLENGE: OnNextChallenge(); break;
+            case Cheat.CHEAT_RESET_ACHIEVEMENTS: OnResetAchievements(); break;
+            case Cheat.CHEAT_GOLD: OnAddCoinsCheat(); break;
+            case Cheat.CHEAT_TEST_REWARD: OnTestReward(false); break;
+            case Cheat.CHEAT_TEST_REWARD_REPEATED: OnTestReward(true); break;
+            case Cheat.CHEAT_TEST_VGP: OnTestVGP(); break;
+        }
+        OnSave();
     }
     
     public virtual void OnAddCoinsCheat()

@@ -37,9 +37,20 @@ public class SaveData : MonoBehaviour
 		public int delta;
 	}
 
-	// The files hold no achievement identifiers, so the table is empty until the platform's ids
-	// are entered.
-	public static AchievementData[] achievementData = new AchievementData[0];
+	// One achievement per stat that the Add...Stat methods follow; the ids are placeholders, like
+	// the leaderboards' (Leaderboard.ID), until the platform's ids are entered.
+	public static AchievementData[] achievementData = new AchievementData[] {
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_COMBO_KILLS", achievementType = AchievementType.SP, statType = (int)Profile.Stat.COMBO_KILLS, count = 10, delta = 1 },
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_ARROW_SHOT", achievementType = AchievementType.SP, statType = (int)Profile.Stat.ARROW_SHOT, count = 1000, delta = 100 },
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_GIANT_VIKINGS", achievementType = AchievementType.SP, statType = (int)Profile.Stat.GIANT_VIKINGS, count = 50, delta = 10 },
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_JUMPADOOS_KILLED_JUST", achievementType = AchievementType.SP, statType = (int)Profile.Stat.JUMPADOOS_KILLED_JUST, count = 50, delta = 10 },
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_CAROM_SHOTS", achievementType = AchievementType.SP, statType = (int)Profile.Stat.CAROM_SHOTS, count = 50, delta = 10 },
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_VIKINGS_SQUASHED", achievementType = AchievementType.SP, statType = (int)Profile.Stat.VIKINGS_SQUASHED, count = 100, delta = 10 },
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_VIKINGS_CATAPULTED_IN_AIR", achievementType = AchievementType.SP, statType = (int)Profile.Stat.VIKINGS_CATAPULTED_IN_AIR, count = 50, delta = 10 },
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_FURIOUS_VIKINGS", achievementType = AchievementType.SP, statType = (int)Profile.Stat.FURIOUS_VIKINGS, count = 100, delta = 10 },
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_ITEMS_PICKED", achievementType = AchievementType.SP, statType = (int)Profile.Stat.ITEMS_PICKED, count = 50, delta = 10 },
+		new AchievementData { id = "YOUR_ACHIEVEMENT_ID_COIN_COLLECTED", achievementType = AchievementType.SP, statType = (int)Profile.Stat.COIN_COLLECTED, count = 1000, delta = 100 },
+	};
 
 	// Signed in to the social platform.
 	public bool socialConnect;

@@ -1,6 +1,9 @@
 // Stand-in for the engine's social platform (leaderboards, users): written from the game's calls. It
 // answers as a platform with nobody signed in: every request calls back with failure or no data.
+// Only a test may set Social.SignedInForTests: then the local user is signed in. The achievement
+// progress the game reports is kept in Social.reportedProgress, for tests to check what arrived.
 using System;
+using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 // In the global namespace, not UnityEngine.SocialPlatforms: a file that imports both System and that
@@ -55,9 +58,9 @@ namespace UnityEngine.SocialPlatforms
         public string userName { get { return ""; } }
         public string id { get { return ""; } }
         public bool isFriend { get { return false; } }
-        public bool authenticated { get { return false; } }
+        public bool authenticated { get { return Social.SignedInForTests; } }
         public IUserProfile[] friends { get { return new IUserProfile[0]; } }
-        public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
+        public void Authenticate(Action<bool> callback) { if (callback != null) callback(authenticated); }
     }
 
     class OfflineScore : IScore
@@ -86,11 +89,20 @@ namespace UnityEngine
     {
         static readonly ILocalUser s_LocalUser = new OfflineLocalUser();
 
+        // Tests only: while true, the local user is signed in. Nothing in the game or the stand-ins sets it.
+        public static bool SignedInForTests;
+        // The last progress reported for each achievement.
+        public static readonly Dictionary<string, double> reportedProgress = new Dictionary<string, double>();
+
         public static ILocalUser localUser { get { return s_LocalUser; } }
         public static ILeaderboard CreateLeaderboard() { return new OfflineLeaderboard(); }
         public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback) { if (callback != null) callback(new IUserProfile[0]); }
         public static void ReportScore(long score, string board, Action<bool> callback) { if (callback != null) callback(false); }
-        public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { if (callback != null) callback(false); }
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            reportedProgress[achievementID] = progress;
+            if (callback != null) callback(SignedInForTests);
+        }
         public static void ShowLeaderboardUI() { }
         public static void ShowAchievementsUI() { }
     }
