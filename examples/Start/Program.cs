@@ -25,6 +25,7 @@ if (menu != null)
 }
 Profile profile = GlobalObj.instance != null ? GlobalObj.instance.currentProfile : null;
 Console.WriteLine("Current profile: " + (profile != null ? "loaded" : "none"));
+Console.WriteLine("Language " + SaveData.instance.GetLanguage() + ": #PLAY_CN reads \"" + LocMgr.GetText("#PLAY_CN") + "\"");
 Console.WriteLine("Exceptions in game code: " + EngineHost.Errors.Count);
 Console.WriteLine(reached ? "The main menu waits for a choice." : "The main menu was not reached.");
 return reached && EngineHost.Errors.Count == 0 ? 0 : 1;
