@@ -22,10 +22,13 @@ public class Character : MovingObject
 	}
 
 	/// <summary>
-	/// Hit points left. The spawner rolls it between vikingMinArmor and vikingMaxArmor; a negative
-	/// value means dead.
+	/// Hit points left. The spawner rolls it between vikingMinArmor and vikingMaxArmor (-1 keeps
+	/// the prefab's); a negative value means dead.
 	/// </summary>
 	public float armor = 1;
+
+	/// <summary>The prefab's armor, which the unit has again each time the pool hands it out.</summary>
+	[HideInInspector] public float initArmor;
 
 	/// <summary>Rock damage of a full-strength hit (times the rock's CharDamageMultiplier).</summary>
 	[NonSerialized]
@@ -56,6 +59,7 @@ public class Character : MovingObject
 			trans = transform;
 		if (charTrophyData == null)
 			charTrophyData = new CharTrophyData();
+		initArmor = armor;
 	}
 
 	public override void Start()
@@ -65,6 +69,7 @@ public class Character : MovingObject
 	public override void Recycle()
 	{
 		base.Recycle();
+		armor = initArmor;
 		burnt = false;
 		angry = false;
 		validBeeTarget = true;
@@ -280,11 +285,13 @@ public class Character : MovingObject
 
 	/// <summary>
 	/// Bookkeeping common to every death, run once when the unit dies: points, threat, reward
-	/// drop and the trophy check.
+	/// drop, the trophy check and the report to its wave.
 	/// </summary>
 	public virtual void StartCharDead()
 	{
 		validBeeTarget = false;
+		if (wave)
+			wave.OnObjDie(this, waveIndex);
 		if (GlobalObj.instance) {
 			GlobalObj.instance.AddCharPoints(GetPoints());
 			GlobalObj.instance.TrophyOnDeath(this);
@@ -306,9 +313,14 @@ public class Character : MovingObject
 		}
 	}
 
-	/// <summary>The unit left the field alive: it is no longer a threat and gives nothing.</summary>
+	/// <summary>
+	/// The unit left the field alive: it is no longer a threat, gives nothing and counts as
+	/// escaped in its wave.
+	/// </summary>
 	public virtual void OnCharEscape()
 	{
+		if (wave)
+			wave.OnObjEscape(this, waveIndex);
 		RemoveThreat();
 		pickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_NONE;
 	}

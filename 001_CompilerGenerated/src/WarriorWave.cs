@@ -63,11 +63,13 @@ public class WarriorWave : Wave
 		WARRIOR_COUNT
 	}
 	/// <summary>
-	/// Only the first Start builds the objects; later reuse goes through ReInit.
+	/// Only a wave that nothing has set up builds its objects here: a pooled wave, or one that
+	/// ReInit has already set up (SceneDefs.SpawnNextWave), goes through ReInit alone, so each
+	/// member counts once.
 	/// </summary>
 	public override void Start()
 	{
-		if (_swarmItemManager == null)
+		if (_swarmItemManager == null && character == null)
 		{
 			InitializeObjs();
 		}
