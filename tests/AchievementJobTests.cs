@@ -24,12 +24,8 @@ public class AchievementJobTests : GameTest
 	public void AStatPassingItsAchievementsCountReportsItOnlyWhenSignedIn()
 	{
 		BuildGame(StartLevelGlobalObjPrefab(1, "Start"), Level, () => CreateLevelScene<SceneDefs>());
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
-		GlobalObj.instance.currentStageIndex = 0;
-		GlobalObj.instance.currentLevelIndex = 0;
-		GlobalObj.instance.LoadLevel(Level, false);
-		RunUntil(() => SceneDefs.instance && SceneDefs.instance.assaultState == AssaultState.RUN, 10f);
+		BootToMenu();
+		PlayLevel(Level, 0, 0);
 		SaveData.AchievementData jumpKills = System.Array.Find(SaveData.achievementData,
 			a => a.statType == (int)Profile.Stat.JUMPADOOS_KILLED_JUST);
 		Current().SetStat(jumpKills.statType, jumpKills.count - 2);

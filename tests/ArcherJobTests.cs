@@ -69,14 +69,8 @@ public class ArcherJobTests : GameTest
 		GameObject arrow = ArrowPrefab();
 		BuildGame(global, Level, () => CreateLevel(archer, arrow));
 
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
-		GlobalObj.instance.currentStageIndex = 0;
-		GlobalObj.instance.currentLevelIndex = 0;
-		GlobalObj.instance.LoadLevel(Level, false);
-		RunUntil(() => SceneDefs.instance && SceneDefs.instance.assaultState == AssaultState.RUN, 10f);
-		Assert.Equal(Level, Application.loadedLevelName);
-		Assert.Empty(EngineHost.Errors);
+		BootToMenu();
+		PlayLevel(Level, 0, 0);
 	}
 
 	// A warrior placed in the scene at x, arrows can hurt (inspector value): his run clip and the

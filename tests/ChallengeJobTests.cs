@@ -115,8 +115,7 @@ public class ChallengeJobTests : GameTest
 	void BootWithHoopChallenge(HoopChallenge.DragonSpawnData[] dragons, bool starsWon)
 	{
 		Setup();
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
+		BootToMenu();
 		upgrades = new int[Current().improvement.Length];
 		for (int i = 0; i < upgrades.Length; i++)
 			upgrades[i] = Current().GetLevel(i);
@@ -326,8 +325,7 @@ public class ChallengeJobTests : GameTest
 	public void TheSlingsShotsAndTheRocksThatHitAreCountedForTheEndlessGoals()
 	{
 		Setup();
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
+		BootToMenu();
 		GiveStars(ConstData.instance.endlessAssaultModeMinStars);
 		EngineHost.RegisterScene(ConstData.instance.endlessAssaultData[0].sceneName, delegate { CreateLevel<EndlessAssault>(delegate { }); });
 		GlobalObj.instance.OnEndlessAssaultMode();

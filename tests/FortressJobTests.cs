@@ -87,14 +87,9 @@ public class FortressJobTests : GameTest
 		Child(doorBar, "Live_Bar").AddComponent<SkinnedMeshRenderer>().sharedMaterial = Blank();
 		BuildGame(global, Level, CreateLevel);
 
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
+		BootToMenu();
 		Current().SetLevel((int)Profile.Improvement.WALL_HP, 1);
-		GlobalObj.instance.currentStageIndex = 0;
-		GlobalObj.instance.currentLevelIndex = 0;
-		GlobalObj.instance.LoadLevel(Level, false);
-		RunUntil(() => SceneDefs.instance && SceneDefs.instance.assaultState == AssaultState.RUN, 10f);
-		Assert.Equal(Level, Application.loadedLevelName);
+		PlayLevel(Level, 0, 0);
 		RunSeconds(2f);
 		Assert.Empty(EngineHost.Errors);
 	}

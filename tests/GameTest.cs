@@ -41,6 +41,25 @@ public abstract class GameTest : IDisposable
 		return SaveData.instance.CurrentProfile();
 	}
 
+	// The boot the start example makes, to the main menu, with sounds off in the profile.
+	protected static void BootToMenu()
+	{
+		Assert.True(Boot.RunToMainMenu(30f));
+		Current().SetAudioEnabled(false);
+	}
+
+	// The level select's choice of the stage's level (the briefing is off): the level loaded and
+	// played until its assault runs.
+	protected static void PlayLevel(string level, int stage, int levelIndex)
+	{
+		GlobalObj.instance.currentStageIndex = stage;
+		GlobalObj.instance.currentLevelIndex = levelIndex;
+		GlobalObj.instance.LoadLevel(level, false);
+		RunUntil(() => SceneDefs.instance && SceneDefs.instance.assaultState == AssaultState.RUN, 10f);
+		Assert.Equal(level, Application.loadedLevelName);
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	public virtual void Dispose()
 	{
 		EngineHost.Reset();

@@ -52,8 +52,7 @@ public class PauseJobTests : GameTest
 	Viking StartLevel()
 	{
 		Setup();
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
+		BootToMenu();
 		GlobalObj.instance.currentStageIndex = 0;
 		GlobalObj.instance.currentLevelIndex = 0;
 		GlobalObj.instance.LoadLevel(Level, false);

@@ -134,23 +134,11 @@ public class ScoreJobTests : GameTest
 		return viking;
 	}
 
-	// The level select's choice of stage 1, level 1 (the briefing is off), played until the scene
-	// is ready.
-	static void StartLevel()
-	{
-		GlobalObj.instance.currentStageIndex = 0;
-		GlobalObj.instance.currentLevelIndex = 0;
-		GlobalObj.instance.LoadLevel(Level, false);
-		RunUntil(() => SceneDefs.instance && SceneDefs.instance.assaultState == AssaultState.RUN, 10f);
-		Assert.Empty(EngineHost.Errors);
-	}
-
 	[Fact]
 	public void AWonLevelKeepsItsWinStarsPointsCoinsLevelUpAndTrophyAfterAReload()
 	{
 		Setup();
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
+		BootToMenu();
 		// The shop icons of ConstData's booster and gold tables, which the level-up reward shows.
 		GameObject icon = EngineHost.CreatePrefab("ShopIcon");
 		foreach (Profile.BoosterData booster in ConstData.instance.booster)
@@ -161,7 +149,7 @@ public class ScoreJobTests : GameTest
 		int restarts = Current().GetBoosterCount((int)Profile.Booster.RESTART);
 		Assert.Equal(0, Current().GetPlayerLevel());
 
-		StartLevel();
+		PlayLevel(Level, 0, 0);
 
 		// The fight: ten kills (level 1's first star asks for ten), a jump kill's special event, and
 		// two warriors killed: the first drops the trophy, the second none (a trophy drops once a
@@ -230,9 +218,8 @@ public class ScoreJobTests : GameTest
 	public void ALostLevelKeepsNoPointsCoinsOrProgress()
 	{
 		Setup();
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
-		StartLevel();
+		BootToMenu();
+		PlayLevel(Level, 0, 0);
 
 		// Points scored, then the fortress falls: the scene's defeat (what its invasion runs) ends
 		// the level.

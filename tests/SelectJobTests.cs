@@ -20,8 +20,7 @@ public class SelectJobTests : GameTest
 		Boot.Setup(folder);
 		EngineHost.RegisterScene(StageSelectLevel, CreateStageSelect);
 		EngineHost.RegisterScene(SpringLevelSelect, CreateLevelSelect);
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
+		BootToMenu();
 		GlobalObj.instance.showBriefing = false;
 		GlobalObj.instance.dialogPrefab = CreateDialogPrefab();
 	}

@@ -66,8 +66,7 @@ public class TutorialJobTests : GameTest
 	// select does; returns once the scene has started its assault.
 	static SceneDefs BootAndLoadLevel()
 	{
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
+		BootToMenu();
 		GlobalObj.instance.currentStageIndex = 0;
 		GlobalObj.instance.OnLevelSelect(32);
 		RunUntil(() => SceneDefs.instance is GarryTutorialScene && SceneDefs.instance.assaultState != AssaultState.NONE, 20f);

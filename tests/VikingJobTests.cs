@@ -113,14 +113,8 @@ public class VikingJobTests : GameTest
 		GameObject shield = ShieldPrefab();
 		BuildGame(global, Level, () => CreateLevel(vikings, shield));
 
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
-		GlobalObj.instance.currentStageIndex = 0;
-		GlobalObj.instance.currentLevelIndex = 0;
-		GlobalObj.instance.LoadLevel(Level, false);
-		RunUntil(() => SceneDefs.instance && SceneDefs.instance.assaultState == AssaultState.RUN, 10f);
-		Assert.Equal(Level, Application.loadedLevelName);
-		Assert.Empty(EngineHost.Errors);
+		BootToMenu();
+		PlayLevel(Level, 0, 0);
 	}
 
 	static Viking Active(VikingSpawnPoint.VikingType type)

@@ -46,13 +46,8 @@ public class WaveJobTests : GameTest
 	void StartLevel()
 	{
 		BuildGame(StartLevelGlobalObjPrefab(1, "Start"), Level, CreateLevel);
-		Assert.True(Boot.RunToMainMenu(30f));
-		Current().SetAudioEnabled(false);
-		GlobalObj.instance.currentStageIndex = 1;
-		GlobalObj.instance.currentLevelIndex = 18;
-		GlobalObj.instance.LoadLevel(Level, false);
-		RunUntil(() => SceneDefs.instance is AutumnScene && SceneDefs.instance.assaultState == AssaultState.RUN, 10f);
-		Assert.Empty(EngineHost.Errors);
+		BootToMenu();
+		PlayLevel(Level, 1, 18);
 	}
 
 	// The first active unit of the spawn point that matches.
