@@ -31,11 +31,7 @@ public class ChallengeJobTests : GameTest
 		rockPrefab.AddComponent<Rigidbody>();
 		rockPrefab.AddComponent<SphereCollider>();
 		rockPrefab.AddComponent<Rock>().rockType = Rock.RockType.STANDARD_ROCK;
-		SwarmItemManager rocks = GameObject.Find("RockMgr").GetComponent<SwarmItemManager>();
-		rocks.itemPrefabs = new SwarmItemManager.PrefabItem[(int)Rock.RockType.ROCK_TYPE_COUNT];
-		for (int i = 0; i < rocks.itemPrefabs.Length; i++)
-			rocks.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
-		rocks.itemPrefabs[(int)Rock.RockType.STANDARD_ROCK].prefab = rockPrefab;
+		FillRockPool(rockPrefab);
 
 		scene.sceneCategory = new SceneCategory[0];
 		VikingSpawnPoint.SpawnPosData spawnPos = new VikingSpawnPoint.SpawnPosData();

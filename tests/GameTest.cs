@@ -269,6 +269,17 @@ public abstract class GameTest : IDisposable
 		return scene;
 	}
 
+	// The level's rock pool (RockMgr) as the engine deserializes it, one slot per rock type, with the
+	// rock prefab in its type's slot.
+	protected static void FillRockPool(GameObject rockPrefab)
+	{
+		SwarmItemManager rocks = GameObject.Find("RockMgr").GetComponent<SwarmItemManager>();
+		rocks.itemPrefabs = new SwarmItemManager.PrefabItem[(int)Rock.RockType.ROCK_TYPE_COUNT];
+		for (int i = 0; i < rocks.itemPrefabs.Length; i++)
+			rocks.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
+		rocks.itemPrefabs[(int)rockPrefab.GetComponent<Rock>().rockType].prefab = rockPrefab;
+	}
+
 	// The fortress door of CreateLevelScene's fortress, for the levels whose code hits it: its clips
 	// and a renderer to flash. The door can be invaded (inspector value).
 	protected static void AddFortressDoor(params string[] clips)

@@ -76,11 +76,7 @@ public class VikingJobTests : GameTest
 		bomb.AddComponent<Rigidbody>();
 		bomb.AddComponent<SphereCollider>();
 		bomb.AddComponent<Rock>().rockType = Rock.RockType.ENEMY_BOMB;
-		SwarmItemManager rocks = GameObject.Find("RockMgr").GetComponent<SwarmItemManager>();
-		rocks.itemPrefabs = new SwarmItemManager.PrefabItem[(int)Rock.RockType.ROCK_TYPE_COUNT];
-		for (int i = 0; i < rocks.itemPrefabs.Length; i++)
-			rocks.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
-		rocks.itemPrefabs[(int)Rock.RockType.ENEMY_BOMB].prefab = bomb;
+		FillRockPool(bomb);
 	}
 
 	// The level: a plain SceneDefs with the pusher (REGULAR_WARRIOR), escort (FAST_WARRIOR) and
