@@ -84,12 +84,7 @@ public class ArcherJobTests : GameTest
 			go.transform.position = new Vector3(x, 0, 0);
 			Clips(go, 1, "Run", "Die", "Impact_Front_Soft", "Impact_Back", "Impact_Back_ButtDown",
 				"Impact_Back_RollFront", "Impact_Back_HeadToTheGround");
-			GameObject root = Child(Child(go, "Warrior_01"), "Root");
-			foreach (string bone in new[] { "Head_01", "Torso", "Shield", "Pelvis" })
-				Child(root, bone);
-			Child(Child(Child(root, "Arm_L"), "ForeArm_L"), "Hand_L");
-			Child(Child(root, "Arm_R"), "ForeArm_R");
-			Child(root, "Collision").transform.localPosition = new Vector3(0, 1, 0);
+			Bones(go, "Shield");
 			viking = go.AddComponent<Viking>();
 			viking.vikingType = VikingSpawnPoint.VikingType.SMALL_VIKING;
 			viking.arrowProof = false;

@@ -25,13 +25,18 @@ public class ChallengeJobTests : GameTest
 	static void CreateLevel<T>(Action<T> setup) where T : SceneDefs
 	{
 		T scene = CreateLevelScene<T>();
-		// The rock pool holds one prefab per rock type; the gunner's standard rock is the one used.
-		GameObject rockPrefab = EngineHost.CreatePrefab("Rock");
-		rockPrefab.layer = LayerMask.NameToLayer("Projectiles");
-		rockPrefab.AddComponent<Rigidbody>();
-		rockPrefab.AddComponent<SphereCollider>();
-		rockPrefab.AddComponent<Rock>().rockType = Rock.RockType.STANDARD_ROCK;
-		FillRockPool(rockPrefab);
+		// The rock pool holds one prefab per rock type; the gunner's standard rock and the explosive
+		// one are those used.
+		GameObject[] rockPrefabs = new GameObject[2];
+		for (int i = 0; i < rockPrefabs.Length; i++)
+		{
+			rockPrefabs[i] = EngineHost.CreatePrefab("Rock");
+			rockPrefabs[i].layer = LayerMask.NameToLayer("Projectiles");
+			rockPrefabs[i].AddComponent<Rigidbody>();
+			rockPrefabs[i].AddComponent<SphereCollider>();
+			rockPrefabs[i].AddComponent<Rock>().rockType = i == 0 ? Rock.RockType.STANDARD_ROCK : Rock.RockType.EXPLOSIVE_ROCK;
+		}
+		FillRockPool(rockPrefabs);
 
 		scene.sceneCategory = new SceneCategory[0];
 		VikingSpawnPoint.SpawnPosData spawnPos = new VikingSpawnPoint.SpawnPosData();
@@ -315,27 +320,39 @@ public class ChallengeJobTests : GameTest
 
 	// The endless assault's accuracy goals count the sling's rocks: from the first day's start (the
 	// stats backed up as a new goal does it) a rock flies into the sling, a finger pulls it back and
-	// lets go, twice; the first rock hits two warriors, the second nothing. Two shots, one
-	// rock that hit: the accuracy goal (50%) holds, the ten-hits goal does not.
+	// lets go, twice; the first, a standard rock, hits two warriors, the second, an explosive one,
+	// strikes a warrior whose blast kills him and the one beside him before the strike lands. Two
+	// shots, two rocks that hit: the accuracy goal holds, the ten-hits goal does not.
 	[Fact]
 	public void TheSlingsShotsAndTheRocksThatHitAreCountedForTheEndlessGoals()
 	{
 		Setup();
 		BootToMenu();
 		GiveStars(ConstData.instance.endlessAssaultModeMinStars);
-		EngineHost.RegisterScene(ConstData.instance.endlessAssaultData[0].sceneName, delegate { CreateLevel<EndlessAssault>(delegate { }); });
+		EngineHost.RegisterScene(ConstData.instance.endlessAssaultData[0].sceneName, delegate { CreateLevel<EndlessAssault>(delegate {
+			// The warriors' pool holds a warrior with the clips his rock deaths play and his bones.
+			GameObject warrior = VikingPrefab(VikingSpawnPoint.VikingType.SMALL_VIKING);
+			Clips(warrior, 1, "Impact_GoBack_Init", "Impact_GoBack_Loop", "FallingVertical", "Die");
+			Bones(warrior, "Shield");
+			GameObject.Find("VikingSpawnPoint").GetComponent<VikingSpawnPoint>().itemPrefabs[(int)VikingSpawnPoint.VikingType.SMALL_VIKING].prefab = warrior;
+		}); });
 		GlobalObj.instance.OnEndlessAssaultMode();
 		RunUntil(() => SceneDefs.instance is EndlessAssault && SceneDefs.instance.assaultState == AssaultState.RUN);
 		EndlessAssault scene = (EndlessAssault)SceneDefs.instance;
 		GlobalObj.instance.BackupStats();
-		GameObject spawn = EngineHost.CreatePrefab("Spawn");
-		Viking[] warriors = { NewViking(spawn, 0), NewViking(spawn, 2) };
+		// Four warriors from the pool: two side by side, and two more side by side farther on.
+		Viking[] warriors = new Viking[4];
+		for (int i = 0; i < warriors.Length; i++)
+		{
+			warriors[i] = VikingSpawnPoint.instance.SpawnPrefab((int)VikingSpawnPoint.VikingType.SMALL_VIKING) as Viking;
+			warriors[i].trans.position = new Vector3(i < 2 ? 2 * i : 18 + 2 * i, 0, 0);
+		}
 
 		for (int shot = 0; shot < 2; shot++)
 		{
 			// A gunner's reload: a rock from the pool flies into the pouch.
 			SlingShot sling = SlingShot.instance;
-			Rock rock = SceneDefs.instance.GetMgr(0).ActivateItem((int)Rock.RockType.STANDARD_ROCK) as Rock;
+			Rock rock = SceneDefs.instance.GetMgr(0).ActivateItem((int)(shot == 0 ? Rock.RockType.STANDARD_ROCK : Rock.RockType.EXPLOSIVE_ROCK)) as Rock;
 			rock.ReloadSlingshot(0.1f);
 			RunUntil(() => sling.slingshotState == SlingshotState.LOADED, 1f);
 			Vector2 pouch = OnScreen(InputMgr.instance.currentCam, sling.vSlingshotCenter.position);
@@ -346,14 +363,18 @@ public class ChallengeJobTests : GameTest
 			Lift();
 			RunUntil(() => rock.state == Rock.RockState.FLYING, 1f);
 			if (shot == 0)
-				foreach (Viking warrior in warriors)
-					rock.OnObjTriggerEnter(warrior.gameObject);
+				for (int i = 0; i < 2; i++)
+					rock.OnObjTriggerEnter(warriors[i].gameObject);
+			else
+			{
+				rock.trans.position = warriors[2].trans.position;
+				rock.OnObjTriggerEnter(warriors[2].gameObject);
+			}
 		}
 
-		Assert.False(warriors[0].IsAlive());
-		Assert.False(warriors[1].IsAlive());
+		Assert.All(warriors, warrior => Assert.False(warrior.IsAlive()));
 		Assert.Equal(2, Current().GetStat((int)Profile.Stat.ROCKS_SHOT) - GlobalObj.instance.initStats[(int)Profile.Stat.ROCKS_SHOT]);
-		Assert.Equal(1, Current().GetStat((int)Profile.Stat.ROCKS_HIT) - GlobalObj.instance.initStats[(int)Profile.Stat.ROCKS_HIT]);
+		Assert.Equal(2, Current().GetStat((int)Profile.Stat.ROCKS_HIT) - GlobalObj.instance.initStats[(int)Profile.Stat.ROCKS_HIT]);
 		ConstData.FeatData[] feats = ConstData.instance.featData;
 		Assert.Equal(ConstData.StarType.ACCURACY, feats[1].type);
 		Assert.True(scene.CheckStarGoal(feats[1]));

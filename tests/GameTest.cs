@@ -211,6 +211,19 @@ public abstract class GameTest : IDisposable
 		return viking;
 	}
 
+	// The bones a warrior's Awake looks up, with the shield (or a bomb carrier's barrel) held before
+	// him, and his collision sphere's bone.
+	protected static void Bones(GameObject go, string shield)
+	{
+		GameObject root = Child(Child(go, "Warrior_01"), "Root");
+		foreach (string bone in new[] { "Head_01", "Torso", "Pelvis" })
+			Child(root, bone);
+		Child(root, shield).transform.localPosition = new Vector3(0.4f, 1.2f, 0f);
+		Child(Child(Child(root, "Arm_L"), "ForeArm_L"), "Hand_L");
+		Child(Child(root, "Arm_R"), "ForeArm_R");
+		Child(root, "Collision").transform.localPosition = new Vector3(0, 1, 0);
+	}
+
 	// ------------------------------------------------------------------ a level
 
 	// A level's scene as the level's code looks it up, with the inspector values it reads: its
@@ -270,14 +283,15 @@ public abstract class GameTest : IDisposable
 	}
 
 	// The level's rock pool (RockMgr) as the engine deserializes it, one slot per rock type, with the
-	// rock prefab in its type's slot.
-	protected static void FillRockPool(GameObject rockPrefab)
+	// rock prefabs in their types' slots.
+	protected static void FillRockPool(params GameObject[] rockPrefabs)
 	{
 		SwarmItemManager rocks = GameObject.Find("RockMgr").GetComponent<SwarmItemManager>();
 		rocks.itemPrefabs = new SwarmItemManager.PrefabItem[(int)Rock.RockType.ROCK_TYPE_COUNT];
 		for (int i = 0; i < rocks.itemPrefabs.Length; i++)
 			rocks.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
-		rocks.itemPrefabs[(int)rockPrefab.GetComponent<Rock>().rockType].prefab = rockPrefab;
+		foreach (GameObject rockPrefab in rockPrefabs)
+			rocks.itemPrefabs[(int)rockPrefab.GetComponent<Rock>().rockType].prefab = rockPrefab;
 	}
 
 	// The fortress door of CreateLevelScene's fortress, for the levels whose code hits it: its clips

@@ -19,19 +19,12 @@ public class VikingJobTests : GameTest
 		"StepBack_Attack_01", "PushShield", "RegularThrow", "Shield_Tower_Init", "Shield_Tower_Idle",
 		"Shield_Tower_Impact", "Shield_Tower_Jump_Viking_2", "Shield_Tower_Jump_Viking_3", "Shield_Tower_Jump_Viking_4" };
 
-	// A warrior of the type: his clips, the bones his Awake looks up with the shield (or a bomb
-	// carrier's barrel) held before him, his collision sphere, a collider.
+	// A warrior of the type: his clips, his bones, a collider.
 	static Viking Warrior(GameObject go, VikingSpawnPoint.VikingType type)
 	{
 		Clips(go, 1, WarriorClips);
-		GameObject root = Child(Child(go, "Warrior_01"), "Root");
-		foreach (string bone in new[] { "Head_01", "Torso", "Pelvis" })
-			Child(root, bone);
 		bool bomb = type == VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR;
-		Child(root, bomb ? "Barrel" : "Shield").transform.localPosition = new Vector3(0.4f, 1.2f, 0f);
-		Child(Child(Child(root, "Arm_L"), "ForeArm_L"), "Hand_L");
-		Child(Child(root, "Arm_R"), "ForeArm_R");
-		Child(root, "Collision").transform.localPosition = new Vector3(0, 1, 0);
+		Bones(go, bomb ? "Barrel" : "Shield");
 		go.AddComponent<CapsuleCollider>();
 		Viking viking = go.AddComponent<Viking>();
 		viking.vikingType = type;

@@ -251,12 +251,7 @@ public class Character : MovingObject
 	{
 		if (!IsAlive())
 			return;
-		if (pRock && pRock.rockOwner == Rock.RockOwner.PLAYER) {
-			SaveData.instance.CurrentProfile().AddStat(Profile.Stat.NUM_HIT_BY_ROCK, 1);
-			if (!pRock.hitCounted)
-				SaveData.instance.CurrentProfile().AddStat(Profile.Stat.ROCKS_HIT, 1);
-			pRock.hitCounted = true;
-		}
+		CountRockHit(pRock);
 		float force = impactDir.magnitude;
 		if (pRock && force < pRock.GetSlowRockSpeed()) {
 			pRock.Explode(false);
@@ -276,6 +271,16 @@ public class Character : MovingObject
 		if (pRock)
 			pRock.AddVikingKill();
 		StartDead(impactDir, pRock, damageType);
+	}
+
+	public virtual void CountRockHit(Rock pRock)
+	{
+		if (pRock && pRock.rockOwner == Rock.RockOwner.PLAYER) {
+			SaveData.instance.CurrentProfile().AddStat(Profile.Stat.NUM_HIT_BY_ROCK, 1);
+			if (!pRock.hitCounted)
+				SaveData.instance.CurrentProfile().AddStat(Profile.Stat.ROCKS_HIT, 1);
+			pRock.hitCounted = true;
+		}
 	}
 
 	/// <summary>

@@ -1192,7 +1192,14 @@ public class Rock : ColObject
 		{
 			AddDamagedObj(movingObj.gameObject);
 			if (rockType == RockType.EXPLOSIVE_ROCK || rockType == RockType.BURNING_ROCK)
+			{
+				// A character the blast kills before the strike lands still counts the rock's hit.
+				Character struck = movingObj as Character;
+				bool struckAlive = struck && struck.IsAlive();
 				Detonate();
+				if (struckAlive && !struck.IsAlive())
+					struck.CountRockHit(this);
+			}
 			if (!rigidbody.isKinematic)
 				rigidbody.angularVelocity = new Vector3(0, 0, Random.Range(-15f, 15f));
 			// Slow-rock speed is -1 while RELEASED, so any speed passes this test in that state.
