@@ -163,6 +163,11 @@ public class Airborne : Character {
     public virtual void SetTargetSpeed(float targetSpeed, float time )
     {
 		curveTargetSpeed =  targetSpeed ;
+		if ( time == 0 ){
+			curveCurrentSpeed = targetSpeed;
+			curveAccel = 0;
+			return;
+		}
 		// Acceleration for UpdateSpeed, built from curveSpeed rather than curveCurrentSpeed.
 		// Example: target 1 over time 2 with curveSpeed 1 gives (1 - 2) / (2 * 2 * 2) = -0.125.
 		curveAccel =  ( targetSpeed - curveSpeed * time)/ ( 2 * time * time );
@@ -1232,7 +1237,7 @@ public class Airborne : Character {
 		Vector2 targetLocomotionValue2 = targetLocomotionValue;
 		Vector3 targetLocomotionPos2 = targetLocomotionPos;
 		srcLocomotionTime += timeToTarget;
-        Vector3 futurePos = UpdateLocomotion(finalLocomotionPos, 0);
+        Vector3 futurePos = (srcLocomotion && srcLocomotionTime >= srcLocomotion.Length()) ? finalLocomotionPos : UpdateLocomotion(finalLocomotionPos, 0);
         srcLocomotionValue = srcLocomotionValue2;
         srcLocomotionPos = srcLocomotionPos2;
         targetLocomotionValue = targetLocomotionValue2;
