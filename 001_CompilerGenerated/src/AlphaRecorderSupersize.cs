@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// Same black and white scheme, but it saves raw screenshots at superSize into Assets/Resources.
-/// The alpha frames are built only after capture ends, by loading those files back as resources.
+/// The alpha frames are built only after capture ends, by loading those files back from disk.
 /// </summary>
 public class AlphaRecorderSupersize : MonoBehaviour
 {
@@ -117,7 +117,7 @@ public class AlphaRecorderSupersize : MonoBehaviour
             string dir = realFolder.Replace("Assets/Resources/", "");
             resName = dir + "/" + resName;
             object tex = Resources.Load(resName);
-            Texture2D Btex = Resources.Load(resName) as Texture2D;
+            Texture2D Btex = LoadFrame(string.Format("{0}/{1:D04} black.png", realFolder, i));
             if (Btex == null)
             {
                 continue;
@@ -126,7 +126,7 @@ public class AlphaRecorderSupersize : MonoBehaviour
             resName = string.Format("{0:D04} white", i);
             resName = dir + "/" + resName;
             tex = Resources.Load(resName);
-            Texture2D Wtex = Resources.Load(resName) as Texture2D;
+            Texture2D Wtex = LoadFrame(string.Format("{0}/{1:D04} white.png", realFolder, i));
             if (Wtex == null)
             {
                 continue;
@@ -161,6 +161,19 @@ public class AlphaRecorderSupersize : MonoBehaviour
             System.IO.File.WriteAllBytes(name, pngShot);
         }
         ClearScreenshots();
+    }
+
+    private Texture2D LoadFrame(string path)
+    {
+        if (!System.IO.File.Exists(path))
+            return null;
+        Texture2D t = new Texture2D(2, 2);
+        if (!t.LoadImage(System.IO.File.ReadAllBytes(path)))
+        {
+            Object.Destroy(t);
+            return null;
+        }
+        return t;
     }
 
     public virtual void Update()

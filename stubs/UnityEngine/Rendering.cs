@@ -394,6 +394,25 @@ namespace UnityEngine
             return png.ToArray();
         }
 
+        // Reads a PNG (by the BigGustave package) into this texture, which takes its size; false if it is no PNG.
+        public bool LoadImage(byte[] data)
+        {
+            BigGustave.Png png;
+            try { png = BigGustave.Png.Open(data); }
+            catch (Exception) { return false; }
+            m_Width = png.Width; m_Height = png.Height;
+            m_Mips = new Color[mipmapCount = 1][];
+            for (int y = 0; y < m_Height; y++)
+            {
+                for (int x = 0; x < m_Width; x++)
+                {
+                    BigGustave.Pixel p = png.GetPixel(x, y);
+                    SetPixel(x, m_Height - 1 - y, new Color(p.R / 255f, p.G / 255f, p.B / 255f, p.A / 255f));
+                }
+            }
+            return true;
+        }
+
         static byte ToByte(float f) { return (byte)Math.Round(Math.Clamp(f, 0f, 1f) * 255f); }
 
         static void WriteBE(byte[] b, int at, uint v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
