@@ -264,7 +264,7 @@ public class Arrow : MatMgrObject
 			{
 				// Only a target that can still be targeted is tracked for the forced hit; others
 				// fall back to plain aiming at their position.
-				colObjTarget	=	cTargetObj.canBeTargeted ? cTargetObj : null;
+				colObjTarget	=	(cTargetObj && cTargetObj.canBeTargeted) ? cTargetObj : null;
 				if( cTargetObj )
 				{
 					movingObject	=	cTargetObj as MovingObject;
@@ -324,7 +324,8 @@ public class Arrow : MatMgrObject
 			else
 			{
 				homing		=	true;
-				homing		=	cTargetObj.HomingEnabled();
+				if( cTargetObj )
+					homing	=	cTargetObj.HomingEnabled();
 			}
 
 			if( cTargetObj )
@@ -1027,8 +1028,8 @@ public class Arrow : MatMgrObject
 		
 		float	sqrD		=	Mathf.Sqrt(d);
 		
-		float	t1			=	(-vPreyDotV + sqrD) / (2 * aMinusS2);
-		float	t2			=	(-vPreyDotV - sqrD) / (2 * aMinusS2);
+		float	t1			=	(-vPreyDotV + sqrD) / aMinusS2;
+		float	t2			=	(-vPreyDotV - sqrD) / aMinusS2;
 
 		return 
 		 	t1 < 0 ? t2 : (t2 < 0 ? t1 : 
