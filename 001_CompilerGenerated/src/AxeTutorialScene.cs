@@ -235,6 +235,11 @@ public class AxeTutorialScene : TutorialScene
             if (assaultState != AssaultState.INTRO || viking == null || viking.IsAlive() == false)
             {
                 StopCoroutine("OnAxeTutSoldiersProc");
+                if (assaultState == AssaultState.INTRO)
+                {
+                    InputMgr.instance.InputEnabled(true);
+                    AxeTutSkip();
+                }
                 yield break;
             }
             // axes hitting angry viking = DONE
@@ -274,7 +279,7 @@ public class AxeTutorialScene : TutorialScene
         yield return StartCoroutine(Util.ChangeTimeSpeed(timeFactor));
         // Time has already been slowed, so any abort from here on must put timeSpeed back to 1
         // before leaving.
-        if (assaultState != AssaultState.INTRO || viking == null || viking.IsAlive() == false)
+        if (assaultState != AssaultState.INTRO)
         {
             GlobalObj.instance.timeSpeed = 1.0f;
             yield break;
