@@ -250,8 +250,8 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 	/// </summary>
 	public virtual void  ChangeWindForce (float newValue, float windTime) {
 		if (windForce != newValue) {
-			// StopCoroutine by name only stops coroutines that were started by name, while this
-			// one is started by StartCoroutine_Auto.
+			// StopCoroutine by name only stops coroutines that were started by name, so this
+			// one is started by name as well.
 			StopCoroutine("DoChangeWindForce");
 			if (windTime <= 0) {
 				SetWindForce(newValue);
@@ -259,7 +259,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				fromWindForce = windForce;
 				targetWindForce = newValue;
 				targetWindForceTime = windTime;
-				StartCoroutine_Auto(DoChangeWindForce());
+				StartCoroutine("DoChangeWindForce");
 			}
 		}
 	}
@@ -298,7 +298,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				fromWindDir.x = windDir.x;
 				targetWindDir.x = newValue;
 				targetWindDirTime.x = windTime;
-				StartCoroutine_Auto(DoChangeWindDirX());
+				StartCoroutine("DoChangeWindDirX");
 			}
 		}
 	}
@@ -332,7 +332,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				fromWindDir.y = windDir.y;
 				targetWindDir.y = newValue;
 				targetWindDirTime.y = windTime;
-				StartCoroutine_Auto(DoChangeWindDirY());
+				StartCoroutine("DoChangeWindDirY");
 			}
 		}
 	}
@@ -365,7 +365,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				fromWindDir.z = windDir.z;
 				targetWindDir.z = newValue;
 				targetWindDirTime.z = windTime;
-				StartCoroutine_Auto(DoChangeWindDirZ());
+				StartCoroutine("DoChangeWindDirZ");
 			}
 		}
 	}
@@ -398,7 +398,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				fromWindDir.w = windDir.w;
 				targetWindDir.w = newValue;
 				targetWindDirTime.w = windTime;
-				StartCoroutine_Auto(DoChangeWindDirW());
+				StartCoroutine("DoChangeWindDirW");
 			}
 		}
 	}
@@ -431,7 +431,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				fromWindFrequencyScale = windFrequencyScale;
 				targetWindFrequencyScale = newValue;
 				targetWindFrequencyScaleTime = windTime;
-				StartCoroutine_Auto(DoChangeWindFrequencyScale());
+				StartCoroutine("DoChangeWindFrequencyScale");
 			}
 		}
 	}
@@ -782,11 +782,17 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 	public UnityEngine.Material[] windMaterial = new UnityEngine.Material[1024];
 	public int windMaterialCount;
 	/// <summary>
-	/// Fixed capacity of 64. SetupEnvRenderQueue writes into it without checking the bound, so
-	/// collecting more instances than that throws IndexOutOfRangeException.
+	/// Starts with a capacity of 64 and grows when SetupEnvRenderQueue collects more instances
+	/// than that.
 	/// </summary>
 	private UnityEngine.Material[] instancedMaterial = new UnityEngine.Material[64];
 	private int instancedMaterialCount;
+	private void TrackInstancedMaterial (UnityEngine.Material mat) {
+		if (instancedMaterialCount >= instancedMaterial.Length) {
+			System.Array.Resize(ref instancedMaterial, instancedMaterial.Length * 2);
+		}
+		instancedMaterial[instancedMaterialCount++]= mat;
+	}
 	public virtual void  DestroyInstancedMaterials () {
 		{
 			int i = 0;
@@ -821,7 +827,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 						curShader = curRenderer.sharedMaterial.shader;
 						if (curShader.name.Contains("opaque")) {
 							curRenderer.material.renderQueue= renderQueue;
-							instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+							TrackInstancedMaterial(curRenderer.material);
 						}
 					}
 				}
@@ -834,7 +840,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 					curRenderer = curTransform.GetComponent(typeof(UnityEngine.Renderer)) as UnityEngine.Renderer;
 					if (curRenderer) {
 						curRenderer.material.renderQueue= renderQueue;
-						instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+						TrackInstancedMaterial(curRenderer.material);
 					}
 				}
 				renderQueue+= 100;
@@ -845,7 +851,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 						curRenderer = Renderers[i] as UnityEngine.Renderer;
 						if (curRenderer && curRenderer.gameObject.name.Contains("Fill")) {
 							curRenderer.material.renderQueue= renderQueue;
-							instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+							TrackInstancedMaterial(curRenderer.material);
 						}
 					}
 				}
@@ -857,7 +863,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 						curRenderer = Renderers[i] as UnityEngine.Renderer;
 						if (curRenderer && curRenderer.sharedMaterial && curRenderer.sharedMaterial.shader.name.Contains("_fill")) {
 							curRenderer.material.renderQueue= renderQueue;
-							instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+							TrackInstancedMaterial(curRenderer.material);
 						}
 					}
 				}
@@ -869,7 +875,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 						curRenderer = Renderers[i] as UnityEngine.Renderer;
 						if (curRenderer && curRenderer.gameObject.name.Contains("Fill")) {
 							curRenderer.material.renderQueue= renderQueue;
-							instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+							TrackInstancedMaterial(curRenderer.material);
 						}
 					}
 				}
@@ -882,7 +888,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 						curRenderer = Renderers[i] as UnityEngine.Renderer;
 						if (curRenderer && curRenderer.gameObject.name.Contains("Fill")) {
 							curRenderer.material.renderQueue= renderQueue;
-							instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+							TrackInstancedMaterial(curRenderer.material);
 						}
 					}
 				}
@@ -895,7 +901,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 							// Far cloud fills are placed 200 above the current step, which is the
 							// same queue the sky gets below.
 							curRenderer.material.renderQueue= renderQueue + 200;
-							instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+							TrackInstancedMaterial(curRenderer.material);
 						}
 					}
 				}
@@ -907,14 +913,14 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 						curRenderer = Renderers[i] as UnityEngine.Renderer;
 						if (curRenderer && curRenderer.sharedMaterial && curRenderer.sharedMaterial.shader.name.Contains("_fill")) {
 							curRenderer.material.renderQueue= renderQueue;
-							instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+							TrackInstancedMaterial(curRenderer.material);
 						}
 					}
 					for (i = 0; i < Renderers.Length; i += 1) {
 						curRenderer = Renderers[i] as UnityEngine.Renderer;
 						if (curRenderer && curRenderer.sharedMaterial && curRenderer.sharedMaterial.shader.name.Contains("Moon")) {
 							curRenderer.material.renderQueue = renderQueue + 100;
-							instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+							TrackInstancedMaterial(curRenderer.material);
 							break;
 						}
 					}
@@ -925,7 +931,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 							// object, and Start later passes it to stormData.Init.
 							sky = curRenderer.gameObject;
 							curRenderer.material.renderQueue = renderQueue + 200;
-							instancedMaterial[instancedMaterialCount++]= curRenderer.material;
+							TrackInstancedMaterial(curRenderer.material);
 							break;
 						}
 					}
