@@ -276,6 +276,7 @@ public class Bolt : SwarmItem {
                         if (lineTimeLeft < 0) {
                             loopCount--;
                             if (loopCount > 0) {
+                                lineTimeLeft = maxLineTimeLeft;
                                 Strike(startPoint, endPoint);
                             }
                         }
