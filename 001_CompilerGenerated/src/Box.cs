@@ -140,7 +140,7 @@ public class Box : PickObject
 			}
 			i++;
 		}
-		return 0;
+		return num;
 	}
 
 	public override void OnCollisionEnter(Collision collision)
