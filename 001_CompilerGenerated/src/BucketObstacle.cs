@@ -91,7 +91,7 @@ public class BucketObstacle : Obstacle {
         
         if (destroyAtEnd)
             Destroy(this);
-        else
+        else if (vikingCount == 0)
             enabled = false;
     }
     
