@@ -339,7 +339,7 @@ public class CatapultObstacle : Obstacle
 		state = CatapultObstacleState.WAIT_FOR_SPAWN;
 		
 		// With no catapults left, the post re-enables itself so the release coroutine can run.
-		if(catapultCount > 0)
+		if(catapultCount == -1 || catapultCount > 0)
 			catapultSpawnTimer = catapultRespawnTime;
 		else if(vikingCount > 0){
 			enabled = true;
