@@ -187,6 +187,7 @@ public class DragRigidbody : MonoBehaviour
 	/// </summary>
 	public IEnumerator DragObject( float distance )
 	{
+		var draggedBody = springJoint.connectedBody;
 		var oldDrag = springJoint.connectedBody.drag;
 		var oldAngularDrag = springJoint.connectedBody.angularDrag;
 		springJoint.connectedBody.drag = drag;
@@ -198,12 +199,15 @@ public class DragRigidbody : MonoBehaviour
 			springJoint.transform.position = ray.GetPoint(distance);
 			yield return null;
 		}
-		// The joint may have broken under breakForce, so the body is restored only if it is still
-		// attached.
+		// The joint may have broken under breakForce, so the body is restored through its own
+		// reference and detached only if the joint still exists.
+		if ( draggedBody )
+		{
+			draggedBody.drag = oldDrag;
+			draggedBody.angularDrag = oldAngularDrag;
+		}
 		if ( springJoint && springJoint.connectedBody )
 		{
-			springJoint.connectedBody.drag = oldDrag;
-			springJoint.connectedBody.angularDrag = oldAngularDrag;
 			springJoint.connectedBody = null;
 		}
 	}
