@@ -259,7 +259,7 @@ public class EndlessAssault : SceneDefs
 				
 				VikingSpawnPoint.InitPosData[] posData = new VikingSpawnPoint.InitPosData[uu];
 				for(int j = 0; j < posData.Length; j++)
-					posData[j] = new VikingSpawnPoint.InitPosData(j-1, 1, 1, 1.0f - uu);
+					posData[j] = new VikingSpawnPoint.InitPosData(j-1, 1, 1, 1.0f - (j + 1.0f) / uu);
 
 				VikingSpawnPoint.instance.SetInitPosDataList(posData, ListChangeMode.RANDOM_FROM_LIST);
 				VikingSpawnPoint.instance.SetType2InitPosData(VikingSpawnPoint.VikingType.LARGE_VIKING, new VikingSpawnPoint.TypeInitPosData(null, true, -1, ListChangeMode.NO_CHANGE));
@@ -2072,8 +2072,6 @@ public class EndlessAssault : SceneDefs
 		{
 			SpawnBox();
 		}
-
-		nextBox -= Time.deltaTime;
 	}
 
 	/// <summary>
