@@ -109,6 +109,10 @@ public class EndlessScene : SceneDefs {
 		{
 			SetLevel(level + 1);
 		}
+		else
+		{
+			currentLevelTime = targetLevelTime;
+		}
 	}
 
 	public virtual void SetLevel ( int newLevel ) {
