@@ -876,6 +876,7 @@ public class Fortress : MonoBehaviour
 							offsetX += 0.1f;
 						}
 					}
+					gunnerSlingshotOffset[5] = -1;
 				}
 				// Without relocation this is the freed slot index. −1 means the gunner held no
 				// slot.
@@ -1170,7 +1171,8 @@ public class Fortress : MonoBehaviour
         if (!waving)
 		{
 			waving = true;
-	        // If there is no last pick-up item, the balloon type from the previous wave is reused.
+	        // If there is no last pick-up item, the balloon type from the previous wave is reused,
+	        // or the other balloon when there was no previous wave.
 	        PickObject pickObject = SceneDefs.instance.lastItem;
 			if (pickObject)
 			{
@@ -1188,6 +1190,7 @@ public class Fortress : MonoBehaviour
 						break;
 				}
 			}
+			else if (currentBalloonType == BalloonType.COUNT) currentBalloonType = BalloonType.OTHER_BALLOON;
 			Vector3 offset;
 			offset.x = 0.2f;
 			offset.y = 0;
@@ -1316,7 +1319,7 @@ public class Fortress : MonoBehaviour
 
 	public virtual bool OnReinforcementsArrive()
 	{	
-		if (OnArcherReinforcementsArrive() || OnArcherReinforcementsArrive())
+		if (OnArcherReinforcementsArrive() || OnGunnerReinforcementsArrive())
 		return true;
 		return false;
 	}
