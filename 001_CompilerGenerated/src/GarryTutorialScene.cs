@@ -232,9 +232,9 @@ public class GarryTutorialScene : SpringScene
         // The aircraft delay differs per aspect because the two camera paths differ; the 16:9 path
         // waits 5.8 s, the 4:3 path 3.2 s.
         if (selectedCamData == tutCamData16_9)
-            StartCoroutine(WaitAndSpawnReconnaissanceWave(5.8f));
+            StartCoroutine("WaitAndSpawnReconnaissanceWave", 5.8f);
         else
-            StartCoroutine(WaitAndSpawnReconnaissanceWave(3.2f));
+            StartCoroutine("WaitAndSpawnReconnaissanceWave", 3.2f);
 
         //														"And look - the bladder of one of them has been pierced. The Water Rocket is ready to launch!"
         yield return StartCoroutine(ArcherTalk(LocMgr.GetText("#GARRY_TUT_02c"), true));
@@ -285,6 +285,8 @@ public class GarryTutorialScene : SpringScene
         InputMgr.instance.SetIntroFinalCam(selectedCamData[0]);
         // Waits for the camera move back to finish before the aircraft leave and input comes back.
         yield return new WaitForSeconds(InputMgr.setCamTime);
+        if (assaultState != AssaultState.INTRO)
+            yield break;
 
         ReconnaissanceWaveAbortAttack();
 
@@ -308,6 +310,7 @@ public class GarryTutorialScene : SpringScene
         // selectedCamData is set only once the intro has begun.
         InputMgr.instance.SetIntroFinalCam(selectedCamData[0]);
 
+        StopCoroutine("WaitAndSpawnReconnaissanceWave");
         ReconnaissanceWaveAbortAttack();
 
         InputMgr.instance.SetGameMode();
