@@ -511,6 +511,7 @@ public partial class GlobalObj : MonoBehaviour
 				// values. It is laid out for mip 0, so smaller mips use the full per-pixel pass.
 				if (texData && i == 0)
 				{
+					Array.Copy(input, output, input.Length);
 					for (k = 0; k < texData.index.Length; k++)
 					{
 						index = (int)texData.index[k];
