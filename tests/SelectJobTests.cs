@@ -186,7 +186,7 @@ public class SelectJobTests : GameTest
 		Tap(cam, Stage(1).position);
 		RunSeconds(1f);
 		Assert.NotNull(GlobalObj.instance.dialog);
-		Assert.Equal(LocMgr.GetText("#STAGE_LOCKED"), GlobalObj.instance.dialog.transform.Find("Dialog").GetComponent<TextMesh>().text);
+		Assert.Equal(LocMgr.GetText("#ONE_STAR_LEFT"), GlobalObj.instance.dialog.transform.Find("Dialog").GetComponent<TextMesh>().text);
 		Assert.False(buttons.buttonPressEnabled);
 		Assert.Equal(0f, LoadingScreen.instance.GetAlpha());
 		Assert.Equal(-1, GlobalObj.instance.currentStageIndex);
@@ -248,7 +248,7 @@ public class SelectJobTests : GameTest
 	{
 		Profile profile = Current();
 		WinStars(profile, 19);
-		Assert.Equal(StageState.STAGE_UNAVAILABLE, GlobalObj.instance.OnStageSelect(1));
+		Assert.Equal(StageState.NOT_ENOUGH_STARS, GlobalObj.instance.OnStageSelect(1));
 		RunSeconds(1f);
 		Assert.Equal(0f, LoadingScreen.instance.GetAlpha());
 		Assert.NotNull(MainMenu.instance);

@@ -184,9 +184,9 @@ public partial class GlobalObj:MonoBehaviour{
                 int playerStars = SaveData.instance.CurrentProfile().ComputeStarCount();
                 if(playerStars<starsNeeded){
                     Debug.Log("Not enough stars!");
-                    // This path also returns STAGE_WAIT_ASSETLOAD, not NOT_ENOUGH_STARS, so
-                    // callers that test for NOT_ENOUGH_STARS never see it from stage selection.
-                    return StageState.STAGE_WAIT_ASSETLOAD;
+                    // This path returns NOT_ENOUGH_STARS, so callers can tell the player why the
+                    // stage won't open.
+                    return StageState.NOT_ENOUGH_STARS;
                 }            
             }
 
