@@ -144,9 +144,8 @@ public partial class GlobalObj : MonoBehaviour
 
 	public virtual void UpdateHP()
 	{
-		int HP = Fortress.instance.GetDoorHP();
-		// Fortress.instance is already dereferenced above, so this null test comes too late to
-		// guard GetDoorHP.
+		int HP = Fortress.instance ? Fortress.instance.GetDoorHP() : 0;
+		// Without a fortress HP stays 0 and this null test skips the bar update.
 		if (Fortress.instance && HP != lastHP)
 		{
 			if (HP <= 0)
