@@ -661,8 +661,13 @@ public partial class GlobalObj : MonoBehaviour
         // Every slot is deactivated except the requested one, so a negative type hides them all
         // and leaves dropDown null.
         for (int index = 0; index < 5; ++index)
-            this.dropDownArray[index].SetActive(index == (int)type);
+        {
+            if (index != (int)type)
+                this.dropDownArray[index].SetActive(false);
+        }
         this.dropDown = (int)type < 0 ? (GameObject)null : this.dropDownArray[(int)type];
+        if ((bool)(UnityEngine.Object)this.dropDown)
+            this.dropDown.SetActive(true);
         switch (type)
         {
             case DropDownType.DROP_DOWN_LOSE:
