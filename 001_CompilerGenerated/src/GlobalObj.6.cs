@@ -342,11 +342,11 @@ public partial class GlobalObj : MonoBehaviour
 		}
 		if(showMenuPlanks)
 		{
-			// Plays the intro clips only when the planks are already active; the layout is set up
-			// in either case.
+			// Activates the planks, then plays the intro clips when they are in the active
+			// hierarchy; the layout is set up in either case.
+			menuPlankData.menuPlanks.SetActive(true);
 			if(menuPlankData.menuPlanks.activeInHierarchy)
 			{
-				menuPlankData.menuPlanks.SetActive(true);
 				menuPlankData.menuPlanks.animation.Play("Start");
 				menuPlankData.menuPlanks.animation["Start"].speed = 1.0f;
 				menuPlankData.menuPlanks.animation.Sample();
