@@ -74,9 +74,9 @@ public partial class GlobalObj : MonoBehaviour {
 		}
 		if (selected) {
 			Ray ray;
-			// The ray uses GetInputPos(), not pos, so the HUD touch position read above is not
-			// what gets tested.
-			ray = instance.currentHudCam.ScreenPointToRay(GetInputPos());
+			// The ray uses pos, so the HUD touch position read above is what gets
+			// tested.
+			ray = instance.currentHudCam.ScreenPointToRay(pos);
 			RaycastHit hit;
 			hit = default(RaycastHit);
 			if (Physics.Raycast(ray, out hit, float.PositiveInfinity, layer)) {
