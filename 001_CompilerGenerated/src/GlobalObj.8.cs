@@ -402,8 +402,11 @@ public partial class GlobalObj : MonoBehaviour
         for (var i = 0; i<((Array) customButtonData).Length; i++)
         {
             bakButtonEnabled[i] = customButtonData[i] != null && customButtonData[i].active;
-            // Unlike DisableButtons, this calls DisableButton on null entries too.
-            DisableButton(customButtonData[i]);
+            // Like DisableButtons, this skips null entries.
+            if (customButtonData[i] != null)
+            {
+                DisableButton(customButtonData[i]);
+            }
         }
     }
     
