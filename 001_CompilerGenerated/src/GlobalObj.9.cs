@@ -45,7 +45,7 @@ public partial class GlobalObj : MonoBehaviour
 	
 	/// <summary>
 	/// Rebuilds the active trophy list from scratch. The count is reset but the array isn't
-	/// cleared, and enabled flags are only ever set here, never cleared.
+	/// cleared, and each enabled flag is cleared and then set again here.
 	/// </summary>
 	public virtual void InitTrophies()
 	{
@@ -59,6 +59,7 @@ public partial class GlobalObj : MonoBehaviour
 		// add to queue stack
 		for (i=0;i<trophyData.Length;i++)
 		{
+			trophyData[i].enabled = false;
 			TrophyData t = trophyData[i];
 			
 			// viking check
@@ -121,7 +122,7 @@ public partial class GlobalObj : MonoBehaviour
 			// sucessfully passed everything so add it
 			TrophyCB cb = trophyDataCB[i];
 			// A trophy without a callback, or one whose callback reports it unavailable, is
-			// skipped. It stays out of the active list and keeps its enabled flag unchanged.
+			// skipped. It stays out of the active list and its enabled flag stays cleared.
 			if (cb != null && cb.CheckAvailable())
 			{
 				trophyCbData[trophyCbDataCount++] = cb;
