@@ -302,7 +302,9 @@ public class GroundVColorDarken : MonoBehaviour
 				destMesh.uv = filter.sharedMesh.uv;
 				destMesh.uv1 = filter.sharedMesh.uv1;
 				//Copy faces
-				destMesh.triangles = filter.sharedMesh.triangles;
+				destMesh.subMeshCount = filter.sharedMesh.subMeshCount;
+				for (int s = 0; s < filter.sharedMesh.subMeshCount; ++s)
+					destMesh.SetTriangles(filter.sharedMesh.GetTriangles(s), s);
 			
 					Vector3 worldPos;
 				float tmpLightFactor;

@@ -165,6 +165,18 @@ namespace UnityEngine
             set { m_Triangles = new List<int[]> { Copy(value) }; }
         }
 
+        public int subMeshCount
+        {
+            get { return m_Triangles.Count; }
+            set
+            {
+                while (m_Triangles.Count < value) m_Triangles.Add(new int[0]);
+                if (value >= 1 && m_Triangles.Count > value) m_Triangles.RemoveRange(value, m_Triangles.Count - value);
+            }
+        }
+
+        public int[] GetTriangles(int submesh) { return (int[])m_Triangles[submesh].Clone(); }
+
         public void SetTriangles(int[] triangles, int submesh)
         {
             while (m_Triangles.Count <= submesh) m_Triangles.Add(new int[0]);
