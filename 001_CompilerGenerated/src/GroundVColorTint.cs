@@ -177,10 +177,10 @@ public class GroundVColorTint  : MonoBehaviour
 	                    {
 	                        // Vector3.Angle is unsigned. If rotating by +angle increased the
 	                        // error, the second call turns back to the other side.
-	                        child.Rotate(0,0,vecAngle);
+	                        child.Rotate(0,0,vecAngle, Space.World);
 	                        float vecAngle2 = Vector3.Angle(normal, child.forward);
 	                        if(vecAngle2 > vecAngle)
-	                            child.Rotate(0,0,-vecAngle2);
+	                            child.Rotate(0,0,-vecAngle2, Space.World);
 	                    }
 	                }
 	            }
@@ -273,7 +273,7 @@ public class GroundVColorTint  : MonoBehaviour
                     if (useUV1 && (mesh.sharedMesh.uv1.Length>0)) {
 				        color *= hit.textureCoord2.x;
                     }
-                    else if (mesh.sharedMesh.colors!=null)
+                    else if (mesh.sharedMesh.colors!=null && hit.triangleIndex >= 0)
                     {
                         // Ground meshes with too few colours are given white colours in place.
                         // This edits the ground's shared mesh, not a copy.

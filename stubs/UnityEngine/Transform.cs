@@ -165,6 +165,11 @@ namespace UnityEngine
             Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
         }
 
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
+        {
+            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
+        }
+
         public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 
         public void Rotate(Vector3 eulerAngles, Space relativeTo)
