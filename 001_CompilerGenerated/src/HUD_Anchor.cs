@@ -59,7 +59,7 @@ public class HUD_Anchor : MonoBehaviour
 			case AnchorTypeH.ALIGN_LEFT:
 			{
 				Vector3 leftPos = transform.position;
-				leftPos.x = (x + desiredOffset.x);
+				leftPos.x = (-x + desiredOffset.x + 2f * size * refAspect);
 				transform.position = leftPos;
 				break;
 			}
