@@ -634,6 +634,8 @@ public class HUD_Camera : MonoBehaviour
 			}
 
 			// The backup is dropped whether or not the blit ran; a later pause makes a new one.
+			if (screenRTBak != null)
+				UnityEngine.Object.Destroy(screenRTBak);
 			screenRTBak = null;
 		}
 	}
