@@ -263,11 +263,13 @@ public class Hoop : MonoBehaviour
 						OnHoop(candidate[i].rock);
 						return true;
 					}
-					// A rock not touched for more than one frame frees its slot. This test runs
-					// only while ValidRock holds, so a slot whose rock stops flying keeps it.
+					// A rock not touched for more than one frame frees its slot. A slot whose
+					// rock stops flying is freed as well.
 					if((GlobalObj.instance.frameCount - candidate[i].lastFrame) > 1)
 						candidate[i].rock = null;
 				}
+				else
+					candidate[i].rock = null;
 			}
 		}
 		
