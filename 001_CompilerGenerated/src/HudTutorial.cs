@@ -115,7 +115,7 @@ public class HudTutorial : MonoBehaviour
 	public virtual void EnableFilterCol(bool b)
 	{
 		if (filterCol)
-			filterCol.enabled = false;
+			filterCol.enabled = b;
 	}
 	
 		
