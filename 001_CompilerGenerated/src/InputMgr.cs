@@ -207,7 +207,7 @@ public class InputMgr : MonoBehaviour
     }
     public virtual void Start()
     {
-        this.touchInput = true;
+        this.touchInput = GlobalObj.ForceGlobalObjCreation().touchInput;
         // maxArrowX is 2 units left of the fortress. Without a fortress it falls back to this
         // object's x.
         this.maxArrowX = !Fortress.instance ? transform.position.x : Fortress.instance.GetPos().x - 2;
@@ -314,6 +314,7 @@ public class InputMgr : MonoBehaviour
             if (!this.tweening) //cancelled tween
                 break;
         }
+        this.tweening = false;
     }
 
     /// <summary>
@@ -489,9 +490,9 @@ public class InputMgr : MonoBehaviour
         hash.Add("y", targetPos.y);
         hash.Add("z", targetPos.z);
         hash.Add("time", time);
+        hash.Add("oncomplete", "onTweenComplete");//call OnTweenComplete when movement is complete
 
-
-        iTween.MoveTo(obj, hash);
+        iTween.MoveBy(obj, hash);
     }
 
     public virtual void StopCinematic()

@@ -31,7 +31,7 @@ public class iTween : MonoBehaviour
         public string name;
         public float time = 1f, delay, elapsed;
         public EaseType ease = EaseType.easeOutExpo;
-        public bool local, ignoreTimeScale, started, done;
+        public bool local, ignoreTimeScale, started, done, by;
         public float lastRealTime;
         public bool[] axis = new bool[3];
         public float[] to = new float[3], amount = new float[3], start = new float[3];
@@ -60,6 +60,7 @@ public class iTween : MonoBehaviour
     }
 
     public static void MoveTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Move, false); }
+    public static void MoveBy(GameObject target, Hashtable args) { Launch(target, args, Kind.Move, false).by = true; }
     public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Scale, false); }
     public static void ScaleFrom(GameObject target, Hashtable args) { Launch(target, args, Kind.Scale, true); }
     public static void RotateTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Rotate, false); }
@@ -151,11 +152,11 @@ public class iTween : MonoBehaviour
         return runner;
     }
 
-    static void Launch(GameObject target, Hashtable args, Kind kind, bool from)
+    static Tween Launch(GameObject target, Hashtable args, Kind kind, bool from)
     {
         iTween runner = Runner(target, true);
         if (runner == null)
-            return;
+            return new Tween();
         Dictionary<string, object> a = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         if (args != null)
         {
@@ -224,6 +225,7 @@ public class iTween : MonoBehaviour
 
         runner.Replace(tween);
         runner.m_Tweens.Add(tween);
+        return tween;
     }
 
     // A running tween of the same kind that drives any of the same axes (or colour channels) stops.
@@ -301,6 +303,9 @@ public class iTween : MonoBehaviour
         }
         else
             tween.start = Get(tween);
+        // MoveBy: the given values are an offset from where the object is when the tween starts.
+        for (int i = 0; i < 3 && tween.by; i++)
+            tween.to[i] += tween.start[i];
     }
 
     void Finish(Tween tween)
