@@ -233,25 +233,32 @@ public class LeaderboardMgr : MonoBehaviour {
     public virtual void OnGlobal(ButtonEx button) {
         Debug.Log("\n\n OnGlobal");
         this.leaderboardButtonMgr.SetHighlighted(button.buttonIndex);
-        // Stopping every coroutine also ends the connecting animation and the range updater.
-        // StartOnline is then ignored if this mode is already active.
-        this.StopAllCoroutines();
-        this.StartCoroutine_Auto(this.StartOnline(LeaderboardMgrState.GLOBAL));
+        // Stopping every coroutine also ends the connecting animation and the range updater,
+        // so it is skipped if this mode is already active.
+        if(this.state != LeaderboardMgrState.GLOBAL) {
+            this.StopAllCoroutines();
+            this.StartCoroutine_Auto(this.StartOnline(LeaderboardMgrState.GLOBAL));
+        }
     }
 
     public virtual void OnFriends(ButtonEx button) {
         Debug.Log("\n\n OnFriends");
         this.leaderboardButtonMgr.SetHighlighted(button.buttonIndex);
-        this.StopAllCoroutines();
-        this.StartCoroutine_Auto(this.StartOnline(LeaderboardMgrState.FRIENDS));
+        if(this.state != LeaderboardMgrState.FRIENDS) {
+            this.StopAllCoroutines();
+            this.StartCoroutine_Auto(this.StartOnline(LeaderboardMgrState.FRIENDS));
+        }
     }
 
     public virtual IEnumerator StartNone() {
         if(this.state != LeaderboardMgrState.NONE) {
+            this.state = LeaderboardMgrState.NONE;
             // Waiting for the rows to leave before hiding both roots lets the exit animation play.
             yield return this.StartCoroutine(this.DoEndLeaderboard());
+            if(this.state != LeaderboardMgrState.NONE) {
+                yield break;
+            }
             int i = 0;
-            this.state = LeaderboardMgrState.NONE;
             i = 0;
             while(i < 2) {
                 this.EnableRoot((LeaderboardRoot)i, false);
