@@ -189,7 +189,7 @@ public class LevelSelect : MonoBehaviour
 				    // Keeps the last row from being the top row, because the view needs a second
 				    // row under it. With 5 rows, reaching level 22 gives topRow 4, which is moved
 				    // back to 3.
-				    if (topRow >= SlotCount() - 1)
+				    if (topRow >= SlotCount() - 1 && topRow > 0)
 				    	topRow--;
 				    float targetY = topRow * rowHeight;
 				    Vector3 pos = handlerTrans.localPosition;
