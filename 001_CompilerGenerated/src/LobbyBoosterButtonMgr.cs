@@ -64,6 +64,7 @@ public class LobbyBoosterButtonMgr : FanSpreadButtonMgr				// lobby booster butt
 		{
 			change = true;			// change!
 			dirty = false;
+			if( boosterData.Length != profile.GetBoosterCount() ) boosterData = new int[profile.GetBoosterCount()];	// new array just for memory (different booster count)
 		}
 		else
 		{
