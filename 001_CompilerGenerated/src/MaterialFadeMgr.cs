@@ -51,7 +51,7 @@ public class MaterialFadeMgr
     /// </summary>
     public float targetTransX;  // pos.x obj must reach before resetting the lighting using this system
     /// <summary>
-    /// Added to the render queue each time the instanced material is swapped in.
+    /// Added to the standard material's render queue each time the instanced material is swapped in.
     /// </summary>
     public int matOffset;
 
@@ -253,9 +253,9 @@ public class MaterialFadeMgr
         {
             state = MaterialFadeMgrState.BURN_OUT;
 
-            // Written before the swap, so this black lands on the backup material, not the copy.
-            SetBlendColorParam(Color.black);
+            // Written after the swap, so this black lands on the copy, not the backup material.
             InstantiateMaterials(true);
+            SetBlendColorParam(Color.black);
             SetColorParam("_Tint", Color.black);
             SetFloatParam("_AlphaRange", alphaRange);
             // Zero or negative time falls back to fadeOutTime.
@@ -302,7 +302,7 @@ public class MaterialFadeMgr
             if (render)
             {
                 InstantiateMaterials(true);
-                SetBlendColorParam(permanentBlendColor);
+                SetColorParam("_Blend", permanentBlendColor);
                 SetColorParam("_Tint", Color.white);
                 SetFloatParam("_AlphaRange", alphaRange);
                 // A running effect keeps its state; StartIdle switches to PERMANENT_BLEND when it
@@ -373,14 +373,14 @@ public class MaterialFadeMgr
             timer = 0;
             // The renderer stays hidden after a fade-out; only Reset enables it again.
             render.enabled = false;
-            StartIdle();
         }
 
         Color col = Color.white;
-        // Computed after StartIdle, so on the last frame alpha 0 is written into the copy even
-        // when the material has swapped back.
+        // Written before StartIdle, so on the last frame alpha 0 lands on the copy before any
+        // swap back.
         col.a = timer / maxTimer;
         SetColorParam("_Tint", col); // col.a = 0 should have equal result "visually"
+        if (timer <= 0) StartIdle();
     }
 
     virtual public void UpdateWhiteOut()
@@ -391,7 +391,6 @@ public class MaterialFadeMgr
         {
             timer = 0;
             render.enabled = false;
-            StartIdle();
         }
 
         // White out for first half of transition
@@ -415,6 +414,8 @@ public class MaterialFadeMgr
             SetColorParam("_Tint", col);
             SetBlendColorParam(Color.grey);
         }
+
+        if (timer <= 0) StartIdle();
     }
 
     virtual public void UpdateBurnOut()
@@ -431,7 +432,6 @@ public class MaterialFadeMgr
             {
                 timer = 0;
                 render.enabled = false;
-                StartIdle();
             }
 
             Color col = Color.black;
@@ -439,6 +439,7 @@ public class MaterialFadeMgr
             // starts near 0.3.
             col.a = timer / maxTimer;
             SetColorParam("_Tint", col); // col.a = 0 should have equal result "visually"
+            if (timer <= 0) StartIdle();
         }
         else
         {
@@ -477,7 +478,7 @@ public class MaterialFadeMgr
             if (materialInstantiated)
             {
                 render.sharedMaterial = instancedMaterial;
-                instancedMaterial.renderQueue = render.sharedMaterial.renderQueue + matOffset;
+                instancedMaterial.renderQueue = stdMaterial.renderQueue + matOffset;
 
                 // Shadows are set up once per copy, the first time it is swapped in.
                 if (!shadowsSetup && typeof(GlobalObj) != null && GlobalObj.instance.shadowSegments)
