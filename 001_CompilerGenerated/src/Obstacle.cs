@@ -168,8 +168,11 @@ public class Obstacle : MonoBehaviour
 	
 	public virtual void SetQueueLength (int count)
 	{
+		// Shrinking first removes attackers past the new length, from the back.
+		for(int i = vikingCount - 1; i >= count; i--)
+			RemoveViking(vikings[i]);
+		
 		Viking[] newVik = new Viking[count];
-		// Shrinking drops attackers past the new length without updating vikingCount.
 		for(int i = 0; i < Mathf.Min(newVik.Length, vikings.Length); i++)
 			newVik[i] = vikings[i];
 		
