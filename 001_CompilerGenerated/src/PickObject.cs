@@ -204,9 +204,9 @@ public class PickObject : SimplePhysicObj
 				velocity.x = -5f;
 			}
 		}
-		// This branch always overwrites the velocity set above; only items left of the minimum
-		// runner x keep a computed velocity, capped at 5.
-		if (position.x >= SceneDefs.instance.GetMinRunnerX())
+		// Items short of the fortress and at or right of the minimum runner x drift slightly; items
+		// left of the minimum runner x get a computed velocity, capped at 5.
+		else if (position.x >= SceneDefs.instance.GetMinRunnerX())
 		{
 			velocity.x = UnityEngine.Random.Range(-0.5f, 0f);
 		}
