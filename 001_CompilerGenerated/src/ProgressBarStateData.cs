@@ -169,6 +169,10 @@ public class ProgressBarStateData
     {
         if (b)
         {
+            if (state != ProgressBarState.PAUSED)
+            {
+                prevState = state;
+            }
             state = ProgressBarState.PAUSED;
         }
         else
@@ -182,9 +186,17 @@ public class ProgressBarStateData
         ProgressBarState tmpState = state;
         switch (tmpState)
         {
-            // PAUSED shares the time branch, so a paused bar still advances toward its last time
+            // A bar paused during a time update still advances toward its last time
             // target.
             case ProgressBarState.PAUSED:
+                {
+                    if (prevState == ProgressBarState.TIME_UPDATE)
+                    {
+                        UpdateTime();
+                    }
+                }
+                break;
+
             case ProgressBarState.TIME_UPDATE:
                 {
                     UpdateTime();
