@@ -251,9 +251,9 @@ public class Ram : MatMgrObject {
 	}
 	
 	public virtual void AddViking(Viking viking) {
-		// Capacity is checked against maxRamVikings, not vikings.Length. A ram with fewer
-		// Warrior_0N children than the maximum has a shorter array.
-		if(vikingCount>=maxRamVikings) 
+		// Capacity is checked against vikings.Length. A ram with fewer Warrior_0N children
+		// than the maximum has a shorter array, or none at all.
+		if(vikings==null || vikingCount>=vikings.Length) 
 			return;
 		vikings[vikingCount]=viking;
 		viking.SetRam(this,vikingCount,trans.TransformPoint(initPos[vikingCount]));
@@ -292,7 +292,8 @@ public class Ram : MatMgrObject {
 				//normal layering
 				SceneDefs.SetupLayerTrans(trans,newSlot,2);
 				newSlot+=2;
-				vikings[i].SetSlot(newSlot);
+				if(vikingCount>0)
+					vikings[i].SetSlot(newSlot);
 				newSlot+=2;
 			} else {
 				//use determined layering where viking are rendered correctly in the ram.
