@@ -1896,14 +1896,14 @@ public class Rock : ColObject
 		{
 			return new Vector3(
 				trans.position.x + rigidbody.velocity.x * timeToTarget,
-				trans.position.y + rigidbody.velocity.y * timeToTarget + Physics.gravity.y * timeToTarget * timeToTarget,
+				trans.position.y + rigidbody.velocity.y * timeToTarget + 0.5f * Physics.gravity.y * timeToTarget * timeToTarget,
 				trans.position.z);
 		}
 		if (state == RockState.DROPPED)
 		{
 			return new Vector3(
 				trans.position.x + velocity.x * timeToTarget,
-				trans.position.y + velocity.y * timeToTarget + simpleGravity * timeToTarget * timeToTarget,
+				trans.position.y + velocity.y * timeToTarget + 0.5f * simpleGravity * timeToTarget * timeToTarget,
 				trans.position.z);
 		}
 		return trans.position;
