@@ -270,6 +270,8 @@ public class RubbleTutorialScene : SpringScene {
 			
 		
 		yield return StartCoroutine(Util.WaitForSecondsOrTouch(3f));
+		if (assaultState != AssaultState.INTRO)
+			yield break;
 		
 		InputMgr.instance.SetCurrentCam(selectedCamData[2]);
 		
@@ -287,6 +289,8 @@ public class RubbleTutorialScene : SpringScene {
 		GlobalObj.instance.ShowInGameMsg(LocMgr.GetText("#RUBBLE_TUT_09"), true, ConstData.instance.princessColor);
 		gunner.Turn_AroundEx(0.1f);
 		yield return new WaitForSeconds(0.6f);
+		if (assaultState != AssaultState.INTRO)
+			yield break;
 		
 		gunner.CrossFade("Runner_Idle", 0.1f);
 		yield return StartCoroutine(Util.WaitForSecondsOrTouch(0.5f));
