@@ -110,7 +110,7 @@ public ProcessTexData[] srcTextures;
 public virtual void Awake()
 {
 	if(!GlobalObj.instance.RTT_Process)
-		gameObject.SetActive(false);
+		enabled = false;
 }
 
 public virtual void Go(Renderer _skyRenderer)
