@@ -26,10 +26,10 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     {
         ScreenGrab.instance = this;
         this.state = ScreenGrabState.NONE;
-        // Without a HUD camera the grab has nowhere to go, so the object removes itself.
+        // Without a HUD camera the grab has nowhere to go, so the component removes itself.
         if (!this.InitHudCamera())
         {
-            UnityEngine.Object.Destroy(this.gameObject);
+            UnityEngine.Object.Destroy(this);
         }
     }
     
@@ -225,7 +225,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
                     grab = (camObj.AddComponent(typeof(ScreenGrab_NoRTT)) as ScreenGrab);
                 }
             }
-            if ((bool)grab)
+            if ((bool)grab && grab.InitHudCamera())
             {
                 grab.RequestGrab(fadeMode, fadeInCB, fadeInCBData, bgDelay);
             }
