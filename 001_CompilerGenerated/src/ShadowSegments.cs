@@ -24,9 +24,9 @@ public class ShadowSegments : UnityEngine.MonoBehaviour {
 	
 	public virtual int GetShadowSegment (UnityEngine.Vector2 pos) {
 		for (var i = 0; i < shadowSegments.Length; i++) {
-			// The first segment in array order whose x range holds pos and whose ground line lies
-			// above pos wins; later overlaps are never checked.
-			if (pos.x >= shadowSegments[i].start.x && pos.x <= shadowSegments[i].end.x && pos.y < UnityEngine.Mathf.Lerp(shadowSegments[i].start.y, shadowSegments[i].end.y, 0.5f)) return i;
+			// The first segment in array order whose x range holds pos and where pos lies less than
+			// shadowSegmentEndHeight above its ground line wins; later overlaps are never checked.
+			if (pos.x >= shadowSegments[i].start.x && pos.x <= shadowSegments[i].end.x && pos.y < UnityEngine.Mathf.Lerp(shadowSegments[i].start.y, shadowSegments[i].end.y, 0.5f) + shadowSegmentEndHeight) return i;
 
 		}
 
