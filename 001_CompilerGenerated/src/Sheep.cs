@@ -389,6 +389,7 @@ public class Sheep : PickObject
         }
         // Stops earlier tweens first so the spring moves do not fight a running return.
         iTween.Stop(this.gameObject);
+        this.sheepState = Sheep.SheepState.NONE;
         GameObject moveTarget = this.gameObject;
         Hash hash = new Hash();
         hash.Add("x", vector.x);
