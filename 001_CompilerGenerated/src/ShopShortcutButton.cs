@@ -235,8 +235,8 @@ public class ShopShortcutButton : ButtonEx {
 	}
 
 	public virtual void ForceHide() {
-		// No tween and showState is unchanged, so a following StartShowIn is ignored while the
-		// state is still SHOW_IN.
+		// No tween; showState becomes SHOW_OUT, so a following StartShowIn always runs.
+		showState = ShowState.SHOW_OUT;
 		transform.localScale = Vector3.zero;
 		gameObject.SetActive(false);
 	}
