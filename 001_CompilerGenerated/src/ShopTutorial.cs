@@ -131,12 +131,21 @@ public class ShopTutorial : HudTutorial
 				
 				shopTrans.position = new Vector3(shopTrans.position.x, shopTrans.position.y, depthBak);
 				
-				// Leaving here when nothing in DAMAGE is affordable also leaves the tutorial
-				// unfinished and the shop locked.
+				// When nothing in DAMAGE is affordable, the shop is unlocked and the tutorial
+				// ends here.
 				ShopItemButton shopItem = GlobalObj.instance.shop.FindFirstBuyableImprovement(Profile.Improvement.DAMAGE);
 				
 				if (!shopItem)
+				{
+					if(filterCol)
+						filterCol.enabled = false;
+					GlobalObj.instance.shop.SetDisableDrag(false);
+					GlobalObj.instance.shop.EnableScroll(true);
+					SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.SHOP_TUT, false);
+					GlobalObj.instance.DestroyHand();
+					UnityEngine.Object.Destroy(this.gameObject);
 					yield break;
+				}
 				
 				// depthBak is reused: the shop button depth is already restored, so it now holds
 				// the item's original depth.
