@@ -603,7 +603,7 @@ public class SiegeMgr : MonoBehaviour
 					climbingVikingCount = 0;
 				}
 
-				if (climbingVikingIndex == viking.climbIndex)
+				if (climbingVikingIndex == index && climbingViking[index] == viking)
 					climbingVikingIndex = -1;
 
 				viking.climbIndex = -1;
@@ -637,8 +637,8 @@ public class SiegeMgr : MonoBehaviour
 			// Ranged range runs from siegeStartX-maxRangeAttackOffset to
 			// siegeStartX-minRangeAttackOffset. There is one slot per rangedAttackSlotOffset of
 			// width and always at least 1.
-			rangedAttackDist.x = siegeStartX - maxRangeAttackOffset;
-			rangedAttackDist.y = siegeStartX - minRangeAttackOffset;
+			rangedAttackDist.x = siegeStartX - Mathf.Max(minRangeAttackOffset, maxRangeAttackOffset);
+			rangedAttackDist.y = siegeStartX - Mathf.Min(minRangeAttackOffset, maxRangeAttackOffset);
 			float dist = Mathf.Abs(minRangeAttackOffset - maxRangeAttackOffset);
 			int numSlots = Mathf.Max(1,(int)(dist / rangedAttackSlotOffset ));
 			rangedAttackSlot = new int[numSlots];
@@ -671,9 +671,12 @@ public class SiegeMgr : MonoBehaviour
 		// Unregisters only if this manager was registered, so the count is decremented once.
 		if (siegeMgrIndex >= 0)
 		{
-			g_aSiegeMgr[siegeMgrIndex] = null;
-			siegeMgrIndex = -1;
 			g_uSiegeMgrCount -- ;
+			g_aSiegeMgr[siegeMgrIndex] = g_aSiegeMgr[g_uSiegeMgrCount];
+			if (g_aSiegeMgr[siegeMgrIndex] != null)
+				g_aSiegeMgr[siegeMgrIndex].siegeMgrIndex = siegeMgrIndex;
+			g_aSiegeMgr[g_uSiegeMgrCount] = null;
+			siegeMgrIndex = -1;
 		}
 	}
 
