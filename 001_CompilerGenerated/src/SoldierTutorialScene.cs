@@ -1150,7 +1150,10 @@ public class SoldierTutorialScene : TutorialScene
             {
                 Coin coin = PickObjMgr.GetMgr().GetFirstActiveItem((int)PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_SILVER) as Coin;
                 if (coin)
+                {
                     StartCoroutine(OnRunnerTut(coin));
+                    yield break;
+                }
             }
 
             yield return null;
