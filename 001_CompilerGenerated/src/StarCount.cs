@@ -140,8 +140,8 @@ public class StarCount : MonoBehaviour {
 	}
 
 	public virtual void ForceHide() {
-		// Instant hide with no tween. showState is kept, so a repeat call in the same direction is
-		// ignored.
+		// Instant hide with no tween. showState is set to SHOW_OUT, so a later show-in is not ignored.
+		showState = ShowState.SHOW_OUT;
 		transform.localScale = Vector3.zero;
 		gameObject.SetActive(false);
 	}
