@@ -66,6 +66,7 @@ public class Util : MonoBehaviour
       }
       else {
         DestroyImmediateOffspring(obj.transform.GetChild(i).gameObject);
+        --i;
       }
     }
     // Destroys at once rather than at frame end; the same pool hand-off happens first.
@@ -103,7 +104,7 @@ public class Util : MonoBehaviour
       SetRenderOffspring(obj.transform.GetChild(i).gameObject, b);
     }
     if (obj.renderer)
-      obj.renderer.gameObject.SetActive(false);
+      obj.renderer.enabled = b;
   }
 
 
