@@ -1001,7 +1001,8 @@ public class Vehicle : MonoBehaviour
 					// Initialize catapults things
 					StartCatapultWaitForRange( index );
 
-					catapultRefForward[index] = catapult[index].transform.forward;
+					if(catapult[index])
+						catapultRefForward[index] = catapult[index].transform.forward;
 				}
 			}
 
@@ -1228,7 +1229,7 @@ public class Vehicle : MonoBehaviour
 						// Check catapult ref reference
 						for(int k = 8; connectedBody && connectedBody != _root && k > 0; k--)
 						{
-							if(connectedBody == joint)
+							if(connectedBody == joint.rigidbody)
 							{
 								StartCatapultIdle( i );
 								break;
@@ -2131,7 +2132,7 @@ public class Vehicle : MonoBehaviour
 		if(fixedAnchorIndex != null)
 		{
 			for(int i = 0; i < fixedAnchorIndex.Length; i++)
-				if(fixedAnchorRun[i]) vikings[fixedAnchorIndex[i]].UpdateCharHeight();
+				if(fixedAnchorRun[i] && vikings[fixedAnchorIndex[i]] != null) vikings[fixedAnchorIndex[i]].UpdateCharHeight();
 		}
 	}
 
