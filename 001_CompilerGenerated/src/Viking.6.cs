@@ -63,7 +63,7 @@ public partial class Viking : Character
 		// Clip names are zero-padded to two digits: type 0 plays "Attack_01", type 9 plays
 		// "Attack_10".
 		string animName = "Attack_";
-		if( meleeAttackType < 10 )
+		if( meleeAttackType + 1 < 10 )
 			animName += "0";
 		animName += ( meleeAttackType + 1 );
 
