@@ -1054,11 +1054,11 @@ public class VikingCatapult : Character {
 
 	public override void Crush(Rock pRock, Vector3 impactDir) {
 		CheckTint(pRock);
-		// Rocks slower than the slow threshold explode without hurting him. With no rock, this
-		// branch would dereference null.
+		// Rocks slower than the slow threshold explode without hurting him. With no rock, a slow
+		// impact does nothing.
 		if (pRock ? impactDir.magnitude >= pRock.GetSlowRockSpeed() : impactDir.magnitude >= ConstData.instance.slowRockSpeed)
 			Crush(pRock, impactDir, false);
-		else
+		else if (pRock)
 			pRock.Explode(false);
 	}
 
