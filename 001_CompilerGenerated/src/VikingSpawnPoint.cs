@@ -2397,7 +2397,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	public virtual void EnableSpawnAtLeftBorder(float maxX)
 	{
 		defTypeData.spawnAtLeftBorder = true;
-		defTypeData.maxLeftBorderX = 9.5f;
+		defTypeData.maxLeftBorderX = maxX;
 	}
 
 	public virtual void DisableSpawnAtLeftBorder()
