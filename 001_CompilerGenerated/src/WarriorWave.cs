@@ -340,9 +340,9 @@ public class WarriorWave : Wave
 				cnt = 0;
 				break;
 			case WarriorType.REGULAR_WARRIOR:
-				// The regular count is the remainder after the other types, but the two bomb
-				// counts are not subtracted.
-				cnt = objects.Length - largeVikingCount - rangeVikingCount - strongVikingCount - fastVikingCount;
+				// The regular count is the remainder after the other types, including the two
+				// bomb counts.
+				cnt = objects.Length - largeVikingCount - rangeVikingCount - strongVikingCount - fastVikingCount - bombStrongVikingCount - bombRegularVikingCount;
 				break;
 			case WarriorType.BOMB_STRONG_WARRIOR:
 				cnt = bombStrongVikingCount;
