@@ -591,7 +591,8 @@ public class AudioMgr : MonoBehaviour
                     LoopAudioSource l = loopAudioSource[index];
                     l.maxVolume = vol;
                     l.trans = trans;
-                    AddActiveLoop(l);
+                    if (l.activeLoopIndex < 0)
+                        AddActiveLoop(l);
                     if (trans)
                     {
                         // With a transform, the volume is set from position right away rather than
