@@ -53,7 +53,8 @@ public class Victory_01 : Link2HUD
                 }
             }
         }
-        UpdateHearts();
+        if (princessAnimState != null)
+            UpdateHearts();
     }
     
     public virtual void UpdateHearts()
