@@ -127,7 +127,7 @@ public class Leaderboard
             for (int i = 0; i < Social.localUser.friends.Length; i++)
             {
                 IUserProfile friendProfile = Social.localUser.friends[i];
-                if (userID == friendProfile.userName && friendProfile.isFriend)
+                if (userID == friendProfile.id && friendProfile.isFriend)
                 {
                     return true;
                 }
@@ -394,7 +394,7 @@ public class Leaderboard
     private static void LeaderboardCheckMaxRange(int targetScoreCount)
     {
         int scoreCount = GetEaScoreCount();
-        if (scoreCount < targetScoreCount)
+        if (scoreCount < targetScoreCount && g_EaLeaderboard.userScope == UserScope.Global)
         {
             Debug.Log("\n\n Not enough scores received");
             if (scoreCount > 0)
