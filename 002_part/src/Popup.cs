@@ -42,6 +42,10 @@ public class Popup
 			
 			case EventType.mouseUp:
 			{
+				if (GUIUtility.hotControl == controlID)
+				{
+					GUIUtility.hotControl = 0;
+				}
 				// In non-toggle mode releasing the mouse confirms the highlighted entry and closes
 				// the list.
 				if(!toggle)
