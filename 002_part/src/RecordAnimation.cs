@@ -119,7 +119,7 @@ public class RecordAnimation : MonoBehaviour
     {
         // Playback starts whenever the body is non-kinematic, and PlayRecordedAnim then makes it
         // kinematic, so this fires once per hand-over rather than every frame.
-        if(AutoPlayPhysics() && targetBody && !targetBody.isKinematic)
+        if(AutoPlayPhysics() && targetAnim && targetBody && !targetBody.isKinematic)
         {
             PlayRecordedAnim();
         }
