@@ -187,9 +187,9 @@ public class TextWrapper {
                     textWidth = mesh.renderer.bounds.extents.x * 2.0f;
                     mesh.text = temp;
                 } else {
-                    // Doubled here but not in ComputeSize, so the two paths give different widths
-                    // for the same text.
-                    textWidth = 2.0f * (style.CalcSize(new GUIContent(tmpLine)).x * .1f * mesh.characterSize * 1.25f);
+                    // Same scaling as ComputeSize, so the two paths give the same widths for the
+                    // same text.
+                    textWidth = (style.CalcSize(new GUIContent(tmpLine)).x * .1f * mesh.characterSize * 1.25f);
                 }
 
                 if (textWidth > lineLength) {
