@@ -13,9 +13,12 @@ public class UmengManager : MonoBehaviour {
 		Analytics.onResume (Analytics.AppKey, Analytics.ChannelId);
 	}
 
-	void OnApplicationPause()
+	void OnApplicationPause(bool pauseStatus)
 	{
-		// Calls alternate: the first pauses the session Awake resumed, the next resumes it.
+		// Acts only when the status changes: a pause stops the session Awake resumed, the next resume starts it again.
+		if (pauseStatus != isPause) {
+			return;
+		}
 		if (isPause) {
 			Analytics.onPause ();
 		} else {
