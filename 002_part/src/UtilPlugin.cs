@@ -19,11 +19,11 @@ public class UtilPlugin
 
 		public static bool IsMusicPlaying() 
 		{
-			return utilPlugin.IsMusicPlaying();
+			return utilPlugin != null && utilPlugin.IsMusicPlaying();
 		}
 
 		public static bool IsTraditionalChinese() 
 		{
-			return utilPlugin.IsTraditionalChinese();
+			return utilPlugin != null && utilPlugin.IsTraditionalChinese();
 		}
 }
