@@ -42,7 +42,7 @@ public class TutorialJobTests : GameTest
 	// HUD's in-game message and the HUD's pause button. The project's script execution order (Boot's)
 	// runs InputMgr first: GlobalObj's Update reads the HUD finger InputMgr's Update has just claimed
 	// (a press counts only on its first frame) and released.
-	void Setup()
+	void Setup(Action createLevel = null)
 	{
 		GlobalObj global = StartLevelGlobalObjPrefab(1, "Start");
 		GameObject hud = LevelHud(global);
@@ -59,7 +59,7 @@ public class TutorialJobTests : GameTest
 		button.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.05f);
 		button.AddComponent<MeshRenderer>().sharedMaterial = Blank();
 		button.AddComponent<Button>().buttonTag = "Pause";
-		BuildGame(global, Level, CreateLevel);
+		BuildGame(global, Level, createLevel ?? CreateLevel);
 	}
 
 	// Boots the game from the saves in the test's folder and picks stage 1, level 33 as the level
@@ -147,6 +147,46 @@ public class TutorialJobTests : GameTest
 		Assert.Equal(AssaultState.RUN, scene.assaultState);
 		Assert.Null((Lookout)UnityEngine.Object.FindObjectOfType(typeof(Lookout)));
 		Assert.Equal(-1, GlobalObj.instance.lastTutotial);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	// The level with the reconnaissance wave the lesson spawns on its way back to the zoom: one
+	// warrior of the wave spawner's slot 17, which only the level's script spawns.
+	static void CreateLevelWithReconnaissanceWave()
+	{
+		CreateLevel();
+		VikingSpawnPoint spawn = GameObject.Find("VikingSpawnPoint").GetComponent<VikingSpawnPoint>();
+		spawn.itemPrefabs[(int)VikingSpawnPoint.VikingType.REGULAR_WARRIOR].prefab = VikingPrefab(VikingSpawnPoint.VikingType.REGULAR_WARRIOR);
+		GameObject wavePrefab = EngineHost.CreatePrefab("ReconnaissanceWave");
+		wavePrefab.AddComponent<Wave>().objects = new SwarmItem[1];
+		WaveSpawner waves = GameObject.Find("WaveSpawner").GetComponent<WaveSpawner>();
+		waves.prefabData = new WaveSpawner.PrefabData[18];
+		waves.itemPrefabs = new SwarmItemManager.PrefabItem[18];
+		for (int i = 0; i < waves.prefabData.Length; i++)
+		{
+			waves.prefabData[i] = new WaveSpawner.PrefabData();
+			waves.prefabData[i].spawnDisabled = true;
+			waves.itemPrefabs[i] = new SwarmItemManager.PrefabItem();
+		}
+		waves.itemPrefabs[17].prefab = wavePrefab;
+	}
+
+	// A skip while the lesson waits to send its reconnaissance wave: the wave is not sent later
+	// into the game.
+	[Fact]
+	public void SkippingBeforeTheReconnaissanceWaveKeepsItFromSpawningLater()
+	{
+		Setup(CreateLevelWithReconnaissanceWave);
+		SceneDefs scene = BootAndLoadLevel();
+		foreach (string line in new[] { "#GARRY_TUT_01", "#GARRY_TUT_02", "#GARRY_TUT_02b" })
+			TapThrough(line);
+		RunUntil(() => GlobalObj.instance.GetInGameText() == LocMgr.GetText("#GARRY_TUT_02c"), 20f);
+
+		Tap(GlobalObj.instance.currentHudCam, GameObject.Find("Pause"));
+		Assert.Equal(AssaultState.RUN, scene.assaultState);
+		RunSeconds(8f);
+		Assert.Equal(0, WaveSpawner.instance.GetActiveItemCount(17));
+		Assert.Equal(0, VikingSpawnPoint.instance.GetActiveItemCount((int)VikingSpawnPoint.VikingType.REGULAR_WARRIOR));
 		Assert.Empty(EngineHost.Errors);
 	}
 
