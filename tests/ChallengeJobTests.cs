@@ -266,6 +266,52 @@ public class ChallengeJobTests : GameTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
+	// Rocks that reach the hoop and burst there before passing it (as on the flyer it hangs from)
+	// leave it; a later rock through the hoop still scores.
+	[Fact]
+	public void ARockThroughTheHoopScoresAfterRocksThatBurstAtTheHoop()
+	{
+		HoopChallenge.DragonSpawnData dragon = new HoopChallenge.DragonSpawnData(60f, false, 0.3f, 0, 0.5f, 0, 90, Vector3.zero, 0.5f, 0, 90, Vector3.zero);
+		BootWithHoopChallenge(new[] { dragon }, true);
+		GlobalObj.instance.OnChallengeSelect(Challenge);
+		Assert.True(ChallengeRuns());
+		EngineHost.Build(delegate {
+			GameObject hoop = new GameObject("Hoop");
+			hoop.transform.position = HoopPos;
+			hoop.transform.rotation = Quaternion.Euler(0, 90, 0);
+			Hoop hoopComp = hoop.AddComponent<Hoop>();
+			hoopComp.radius = 2;
+			hoopComp.matMgr = new MultiMaterialFadeMgr();
+		});
+		Rock[] rocks = new Rock[Hoop.maxCandidateCount + 1];
+		for (int i = 0; i < rocks.Length; i++)
+			rocks[i] = SceneDefs.instance.GetMgr(0).ActivateItem((int)Rock.RockType.STANDARD_ROCK) as Rock;
+
+		// Each of these flies into the hoop's ring and bursts there, short of passing it.
+		for (int i = 0; i < Hoop.maxCandidateCount; i++)
+		{
+			rocks[i].trans.position = HoopPos + new Vector3(-0.25f, 0, 0);
+			rocks[i].StartReleased();
+			rocks[i].Launch(new Vector3(7.5f, 0, 0));
+			EngineHost.RunFrames(1);
+			rocks[i].Explode();
+			EngineHost.RunFrames(1);
+		}
+		Assert.Equal(0, GlobalObj.instance.levelPoints.Get());
+
+		Rock rock = rocks[Hoop.maxCandidateCount];
+		rock.trans.position = HoopPos + new Vector3(-3, 0, 0);
+		rock.StartReleased();
+		rock.Launch(new Vector3(7.5f, 0, 0));
+		for (int i = 0; i < 30 && GlobalObj.instance.levelPoints.Get() == 0; i++)
+		{
+			rock.trans.position += new Vector3(0.25f, 0, 0);
+			EngineHost.RunFrames(1);
+		}
+		Assert.Equal(1, GlobalObj.instance.levelPoints.Get());
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	// Endless assault: from the main menu GlobalObj.OnEndlessAssaultMode (star-gated) loads the
 	// first day's scene (ConstData.endlessAssaultData). A warrior hits the door and the day's kills
 	// score; the day's time runs out, the day is won and the next day's scene starts with the door
