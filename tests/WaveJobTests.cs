@@ -25,12 +25,14 @@ public class WaveJobTests : GameTest
 		return go;
 	}
 
-	// The autumn scene with the three warrior pools Assault19 spawns from, a spawn position, and its
-	// wave list: one wave prefab of three members, whose states the wave sizes itself.
-	static void CreateLevel()
+	// The autumn scene with the three warrior pools Assault19 spawns from and a bomb carriers' pool,
+	// a spawn position, and its wave list: one wave prefab of three members, whose states the wave
+	// sizes itself; that many of its members are bomb carriers.
+	static void CreateLevel(int bombCarriers)
 	{
 		AutumnScene scene = CreateLevelScene<AutumnScene>(Warrior(VikingSpawnPoint.VikingType.SMALL_VIKING),
-			Warrior(VikingSpawnPoint.VikingType.BAZOOKA), Warrior(VikingSpawnPoint.VikingType.ARMORED_WARRIOR));
+			Warrior(VikingSpawnPoint.VikingType.BAZOOKA), Warrior(VikingSpawnPoint.VikingType.ARMORED_WARRIOR),
+			Warrior(VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR));
 		VikingSpawnPoint.SpawnPosData spawnPos = new VikingSpawnPoint.SpawnPosData();
 		spawnPos.spawnPos = new Vector3(-25, 0, 0);
 		scene.spawnPos = new[] { spawnPos };
@@ -38,6 +40,7 @@ public class WaveJobTests : GameTest
 		WarriorWave warriorWave = wave.AddComponent<WarriorWave>();
 		warriorWave.objects = new SwarmItem[3];
 		warriorWave.objectState = new Wave.WaveObjectState[0];
+		warriorWave.bombRegularVikingCount = bombCarriers;
 		scene.waveList = new[] { new waveData { wave = wave } };
 	}
 
@@ -45,7 +48,12 @@ public class WaveJobTests : GameTest
 	// the scene runs.
 	void StartLevel()
 	{
-		BuildGame(StartLevelGlobalObjPrefab(1, "Start"), Level, CreateLevel);
+		StartLevel(0);
+	}
+
+	void StartLevel(int bombCarriers)
+	{
+		BuildGame(StartLevelGlobalObjPrefab(1, "Start"), Level, () => CreateLevel(bombCarriers));
 		BootToMenu();
 		PlayLevel(Level, 1, 18);
 	}
@@ -111,6 +119,22 @@ public class WaveJobTests : GameTest
 		// The wave is over, and the script sets up its next batch in the next frames, not 20 s on.
 		RunUntil(() => spawn.GetPooledCharsLeft() > 0, 0.2f);
 		Assert.True(wave.IsInactive());
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void AWaveWithABombCarrierComesOutWithItsRegularsAndTheCarrier()
+	{
+		StartLevel(1);
+
+		// The wave's three members are two warriors and the bomb carrier, each from his own pool.
+		WarriorWave wave = null;
+		RunUntil(() => FindViking(v => (wave = v.wave as WarriorWave) != null) != null, 20f);
+		RunUntil(() => Array.TrueForAll(wave.objects, member => ((Character)member).wave == wave), 5f);
+		Assert.Equal(3, wave.activeObjects);
+		Assert.Equal(VikingSpawnPoint.VikingType.REGULAR_WARRIOR, ((Viking)wave.objects[0]).vikingType);
+		Assert.Equal(VikingSpawnPoint.VikingType.REGULAR_WARRIOR, ((Viking)wave.objects[1]).vikingType);
+		Assert.Equal(VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR, ((Viking)wave.objects[2]).vikingType);
 		Assert.Empty(EngineHost.Errors);
 	}
 
