@@ -208,6 +208,29 @@ public class VikingJobTests : GameTest
 	}
 
 	[Fact]
+	public void ARangedWarriorStopsInTheRangedRangeForHisRangedAttack()
+	{
+		// A warrior who attacks from afar, placed 15 short of the gate, runs at the fortress.
+		SiegeMgr siege = Fortress.instance.siegeMgr;
+		Viking viking = null;
+		EngineHost.Build(delegate {
+			GameObject go = new GameObject("Warrior");
+			go.transform.position = new Vector3(FortressX - 15f, 0f, 0f);
+			Clips(go, 1, "RangedAttack_01", "RangedAttack_02");
+			viking = Warrior(go, VikingSpawnPoint.VikingType.RANGE_WARRIOR);
+			viking.rangeAttackEnabled = true;
+		});
+
+		// In the SiegeMgr's ranged range he takes a ranged place there, not the melee at the gate.
+		RunUntil(() => viking.rangedSiegeMgr != null || viking.siegeMgr != null, 20f);
+		Assert.Same(siege, viking.rangedSiegeMgr);
+		Assert.Null(viking.siegeMgr);
+		Assert.InRange(viking.rangedAttackPos, siege.rangedAttackDist.x, siege.rangedAttackDist.y + siege.rangedAttackSlotOffset);
+		Assert.True(viking.trans.position.x < FortressX - 5f);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
 	public void ATowerVikingEndsOnTheShieldOfTheVikingBelowAndMovesWithHim()
 	{
 		// Four shield warriors placed before the gate run into the SiegeMgr's melee, which builds
