@@ -86,6 +86,8 @@ public virtual void Update()
 		if(screenRT && screenRTBak)
 			Graphics.Blit(screenRTBak, screenRT);
 		// The backup is dropped after one restore, so each pause takes a fresh copy.
+		if(screenRTBak != null)
+			Destroy(screenRTBak);
 		screenRTBak = null;
 	}
 }
