@@ -129,7 +129,9 @@ public class GroundVColorTint  : MonoBehaviour
                 newMesh.normals = mesh.normals;
                 newMesh.uv= mesh.uv;
                 newMesh.uv1 = mesh.uv1;
-                newMesh.triangles = mesh.triangles;
+                newMesh.subMeshCount = mesh.subMeshCount;
+                for (int s = 0; s < mesh.subMeshCount; ++s)
+                    newMesh.SetTriangles(mesh.GetTriangles(s), s);
                 Color[] colors = new Color[mesh.colors.Length];
                 for (int i=0; i<colors.Length;++i)
                 {
@@ -196,7 +198,9 @@ public class GroundVColorTint  : MonoBehaviour
                 newMesh.normals = mesh.normals;
                 newMesh.uv= mesh.uv;
                 newMesh.uv1 = mesh.uv1;
-                newMesh.triangles = mesh.triangles;
+                newMesh.subMeshCount = mesh.subMeshCount;
+                for (int s = 0; s < mesh.subMeshCount; ++s)
+                    newMesh.SetTriangles(mesh.GetTriangles(s), s);
                 Color[] colors = new Color[mesh.colors.Length];
                 for (int i=0; i<colors.Length;++i)
                 {
@@ -325,7 +329,9 @@ public class GroundVColorTint  : MonoBehaviour
             newMesh.vertices = meshFilter.sharedMesh.vertices;
             newMesh.normals = meshFilter.sharedMesh.normals;
             newMesh.colors = meshFilter.sharedMesh.colors;
-            newMesh.triangles = meshFilter.sharedMesh.triangles;
+            newMesh.subMeshCount = meshFilter.sharedMesh.subMeshCount;
+            for (int s = 0; s < meshFilter.sharedMesh.subMeshCount; ++s)
+                newMesh.SetTriangles(meshFilter.sharedMesh.GetTriangles(s), s);
             newMesh.uv= meshFilter.sharedMesh.uv;
             newMesh.uv1 = meshFilter.sharedMesh.uv1;
 
