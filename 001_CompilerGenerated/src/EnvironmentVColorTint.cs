@@ -72,7 +72,9 @@ public class EnvironmentVColorTint : MonoBehaviour
                 newMesh.uv = mesh.uv;
                 newMesh.uv1 = mesh.uv1;
                 //Copy faces
-                newMesh.triangles = mesh.triangles;
+                newMesh.subMeshCount = mesh.subMeshCount;
+                for (int s = 0; s < mesh.subMeshCount; ++s)
+                    newMesh.SetTriangles(mesh.GetTriangles(s), s);
 
                 //Construct a color buffer that is the same size as the vertices buffer
                 Color ambientLightColor = RenderSettings.ambientLight;
