@@ -1640,15 +1640,15 @@ public class SceneDefs : MonoBehaviour{
 	public virtual void ChangeWindForce(float newValue, float windTime) {
 		if (windForce != newValue) {
 			// Stops any running blend first, so two coroutines never fight over windForce.
-			// StopCoroutine by name only stops coroutines started by name, and this one is started
-			// by IEnumerator.
+			// StopCoroutine by name only stops coroutines started by name, so this one is started
+			// by name as well.
 			StopCoroutine("DoChangeWindForce");
 			if (windTime > 0) {
 				fromWindForce			= windForce;
 				targetWindForce			= newValue;
 				targetWindForceTime		= windTime;
 				
-				StartCoroutine(DoChangeWindForce());
+				StartCoroutine("DoChangeWindForce");
 			}
 			else
 				SetWindForce(newValue);
@@ -1685,7 +1685,7 @@ public class SceneDefs : MonoBehaviour{
 				targetWindDir.x			= newValue;
 				targetWindDirTime.x		= windTime;
 				
-				StartCoroutine(DoChangeWindDirX());
+				StartCoroutine("DoChangeWindDirX");
 			}
 			else
 				SetWindDirX(newValue);
@@ -1720,7 +1720,7 @@ public class SceneDefs : MonoBehaviour{
 				targetWindDir.y			= newValue;
 				targetWindDirTime.y		= windTime;
 				
-				StartCoroutine(DoChangeWindDirY());
+				StartCoroutine("DoChangeWindDirY");
 			}
 			else
 				SetWindDirY(newValue);
@@ -1755,7 +1755,7 @@ public class SceneDefs : MonoBehaviour{
 				targetWindDir.z			= newValue;
 				targetWindDirTime.z		= windTime;
 				
-				StartCoroutine(DoChangeWindDirZ());
+				StartCoroutine("DoChangeWindDirZ");
 			}
 			else
 				SetWindDirZ(newValue);
@@ -1790,7 +1790,7 @@ public class SceneDefs : MonoBehaviour{
 				targetWindDir.w			= newValue;
 				targetWindDirTime.w		= windTime;
 				
-				StartCoroutine(DoChangeWindDirW());
+				StartCoroutine("DoChangeWindDirW");
 			}
 			else
 				SetWindDirW(newValue);
@@ -1825,7 +1825,7 @@ public class SceneDefs : MonoBehaviour{
 				targetWindFrequencyScale		= newValue;
 				targetWindFrequencyScaleTime	= windTime;
 				
-				StartCoroutine(DoChangeWindFrequencyScale());
+				StartCoroutine("DoChangeWindFrequencyScale");
 			}
 			else
 				SetWindFrequencyScale(newValue);
@@ -2226,6 +2226,12 @@ public class SceneDefs : MonoBehaviour{
 		}
 	}
 
+	void TrackInstancedMaterial(Material mat){
+		if (instancedMaterialCount >= instancedMaterial.Length)
+			Array.Resize(ref instancedMaterial, instancedMaterial.Length*2);
+		instancedMaterial[instancedMaterialCount++]=mat;
+	}
+
 	public virtual void DestroyInstancedMaterials(){
 		for (int i=0;i<instancedMaterialCount;i++)
 			if (instancedMaterial[i]) {
@@ -2238,8 +2244,7 @@ public class SceneDefs : MonoBehaviour{
 	/// Environment layers get render queues in steps of 100 starting at 100: fortress opaque,
 	/// ground fill, near clouds, BG fill, mid and low clouds, far clouds plus 200, then far
 	/// background with the moon at +100 and the sky at +200. Each renderer.material access makes a
-	/// per-renderer copy, which is recorded so DestroyInstancedMaterials can free it. The array
-	/// holds 64 entries with no bound check.
+	/// per-renderer copy, which is recorded so DestroyInstancedMaterials can free it.
 	/// </summary>
 	public virtual void SetupEnvRenderQueue(){
 		float defRenderQueue = 100;
@@ -2256,7 +2261,7 @@ public class SceneDefs : MonoBehaviour{
 				Shader shader=renderer.sharedMaterial.shader;
 				if(shader.name.Contains("opaque")){
 					renderer.material.renderQueue=(rederQueue);
-					instancedMaterial[instancedMaterialCount++]=renderer.material;
+					TrackInstancedMaterial(renderer.material);
 				}
 			}
 		}
@@ -2268,7 +2273,7 @@ public class SceneDefs : MonoBehaviour{
 				renderer=(Renderer)groundTrans.GetComponent(typeof(Renderer));
 				if (renderer){
 					renderer.material.renderQueue=(rederQueue);
-					instancedMaterial[instancedMaterialCount++]=renderer.material;
+					TrackInstancedMaterial(renderer.material);
 				}
 			}
 			rederQueue+=100;
@@ -2279,7 +2284,7 @@ public class SceneDefs : MonoBehaviour{
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.gameObject.name.Contains ("Fill")) {
 						renderer.material.renderQueue = (rederQueue);
-						instancedMaterial[instancedMaterialCount++]=renderer.material;
+						TrackInstancedMaterial(renderer.material);
 					}
 				}
 			}
@@ -2291,7 +2296,7 @@ public class SceneDefs : MonoBehaviour{
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.sharedMaterial && renderer.sharedMaterial.shader.name.Contains ("_fill")) {
 						renderer.material.renderQueue = (rederQueue);
-						instancedMaterial[instancedMaterialCount++]=renderer.material;
+						TrackInstancedMaterial(renderer.material);
 					}
 				}
 			}
@@ -2303,7 +2308,7 @@ public class SceneDefs : MonoBehaviour{
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.gameObject.name.Contains ("Fill")) {
 						renderer.material.renderQueue = (rederQueue);
-						instancedMaterial[instancedMaterialCount++]=renderer.material;
+						TrackInstancedMaterial(renderer.material);
 					}
 				}
 			}
@@ -2315,7 +2320,7 @@ public class SceneDefs : MonoBehaviour{
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.gameObject.name.Contains ("Fill")) {
 						renderer.material.renderQueue = (rederQueue);
-						instancedMaterial[instancedMaterialCount++]=renderer.material;
+						TrackInstancedMaterial(renderer.material);
 					}
 				}
 			}
@@ -2327,7 +2332,7 @@ public class SceneDefs : MonoBehaviour{
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.gameObject.name.Contains ("Fill")) {
 						renderer.material.renderQueue = (rederQueue+200);
-						instancedMaterial[instancedMaterialCount++]=renderer.material;
+						TrackInstancedMaterial(renderer.material);
 					}
 				}
 			}
@@ -2339,7 +2344,7 @@ public class SceneDefs : MonoBehaviour{
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.sharedMaterial && renderer.sharedMaterial.shader.name.Contains ("_fill")) {
 						renderer.material.renderQueue = (rederQueue);
-						instancedMaterial[instancedMaterialCount++]=renderer.material;
+						TrackInstancedMaterial(renderer.material);
 					}
 				}
 
@@ -2347,7 +2352,7 @@ public class SceneDefs : MonoBehaviour{
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.sharedMaterial && renderer.sharedMaterial.shader.name.Contains ("Moon")) {
 						renderer.material.renderQueue = (rederQueue+100);
-						instancedMaterial[instancedMaterialCount++]=renderer.material;
+						TrackInstancedMaterial(renderer.material);
 						break;
 					}
 				}
@@ -2357,7 +2362,7 @@ public class SceneDefs : MonoBehaviour{
 					if (renderer && renderer.sharedMaterial && renderer.sharedMaterial.shader.name.Contains ("sky")) {
 						sky=renderer.gameObject;
 						renderer.material.renderQueue = (rederQueue+200);
-						instancedMaterial[instancedMaterialCount++]=renderer.material;
+						TrackInstancedMaterial(renderer.material);
 						break;
 					}
 				}
