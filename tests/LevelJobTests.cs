@@ -19,6 +19,28 @@ public class LevelJobTests : GameTest
 		BuildGame(StartLevelGlobalObjPrefab(1, "Start"), Level, CreateAutumnLevel);
 	}
 
+	// SceneDefs.Start gives each opaque piece of the fortress a copy of its material with the
+	// fortress's render queue and keeps the copy to free it later: a fortress of 80 pieces still
+	// lets the level start.
+	[Fact]
+	public void ALevelWhoseFortressHasManyOpaquePiecesStarts()
+	{
+		BuildGame(StartLevelGlobalObjPrefab(1, "Start"), Level, () =>
+		{
+			CreateAutumnLevel();
+			GameObject fortress = GameObject.Find("Fortress");
+			Material opaque = new Material(Shader.Find("viking/Fortress/fortress_opaque"));
+			for (int i = 0; i < 80; i++)
+				Child(fortress, "Piece_" + i).AddComponent<MeshRenderer>().sharedMaterial = opaque;
+		});
+		BootToMenu();
+
+		PlayLevel(Level, 0, 0);
+		Assert.True(SceneDefs.instance is AutumnScene);
+		foreach (Renderer piece in GameObject.Find("Fortress").GetComponentsInChildren<MeshRenderer>())
+			Assert.Equal(100, piece.sharedMaterial.renderQueue);
+	}
+
 	[Fact]
 	public void TheFirstWaveOfALevelIsTakenFromThePoolAndWalksToTheFortress()
 	{
