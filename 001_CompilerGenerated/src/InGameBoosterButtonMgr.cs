@@ -270,6 +270,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 	}
 	
 	public virtual void  ForceHide (){
+		this.showState = InGameBoosterButtonMgr.ShowState.SHOW_OUT;
 		base.transform.localScale = Vector3.zero;
 		this.gameObject.renderer.enabled = false;
 	}
