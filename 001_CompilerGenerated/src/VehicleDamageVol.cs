@@ -24,11 +24,12 @@ public class VehicleDamageVol : MonoBehaviour {
 			vehicle = (Vehicle)transform.parent.gameObject.GetComponentInChildren(typeof(Vehicle));
 			if((bool)vehicle) vehicle.AddDamageVol(this);
 		}
-		// Without a vehicle this component removes itself, so Update never runs unowned.
+		// Without a vehicle this component removes itself at the end of the frame.
 		if(vehicle == null) Destroy(this);	
 	}
 
 	public void  Update (){
+		if(vehicle == null) return;
 		// The rigidbody is fetched lazily and cached once found.
 		if(vehicleRB == null) vehicleRB = vehicle._root.rigidbody;
 		if(vehicleRB != null && !vehicleRB.isKinematic){
