@@ -28,7 +28,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		WEAK_WARRIOR,
 		VIKING_COUNT,
 		// Other names the scenes use for the prefab slots above. AutumnScene.cs Assault01-07 name
-		// the slots its generator copies (AutumnScene.6/.7) give by number; the endless assault
+		// the slots its generator copies (AutumnScene.Assaults39to40AndGenerators/.Generators05to11) give by number; the endless assault
 		// spawns its airborne attacks and its two bomb warriors under these names.
 		BAZOOKA = REGULAR_WARRIOR,
 		LEADER_WARRIOR = RAM_01,

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Boo.Lang;
 using UnityEngine;
 
-// The heads of the generators whose MoveNext parts are in AutumnScene.9.cs (jb, Assault17) and
-// AutumnScene.10.cs (kn, Assault33): the scene they run on, the locals their steps keep between
+// The heads of the generators whose MoveNext parts are in AutumnScene.Generators17to21.cs (jb, Assault17) and
+// AutumnScene.Generators33to37.cs (kn, Assault33): the scene they run on, the locals their steps keep between
 // resumes, and the enumerator each hands out.
 public partial class AutumnScene : TutorialScene
 {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-// Viking members that the animation events (Viking.4), the ram, the dragon, the siege manager and
+// Viking members that the animation events (Viking.ObstaclesAndAnimEvents), the ram, the dragon, the siege manager and
 // the rock call, which no file declares.
 public partial class Viking : Character
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Boo.Lang;
 using UnityEngine;
 
-// The head of the generator whose MoveNext part is in SpringScene.5.cs (uo, Assault16): the scene
+// The head of the generator whose MoveNext part is in SpringScene.Generators16to24.cs (uo, Assault16): the scene
 // it runs on, the local its steps keep between resumes, and the enumerator it hands out.
 public partial class SpringScene : TutorialScene
 {
