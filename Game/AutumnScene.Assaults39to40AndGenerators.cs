@@ -389,24 +389,24 @@ public partial class AutumnScene : TutorialScene
 	}
 
 	[System.Serializable]
-	internal sealed partial class AssaultGenerator : GenericGenerator<YieldInstruction>
+	internal sealed partial class Assault05Generator : GenericGenerator<YieldInstruction>
 	{
 		internal AutumnScene self;
-		public AssaultGenerator(AutumnScene self_)
+		public Assault05Generator(AutumnScene self_)
 		{
 			self = self_;
 		}
 
 		public override IEnumerator<YieldInstruction> GetEnumerator()
 		{
-			return new AutumnScene.AssaultGenerator.AssaultEnumerator(self);
+			return new AutumnScene.Assault05Generator.Assault05Enumerator(self);
 		}
 		[System.Serializable]
-		internal sealed partial class AssaultEnumerator : GenericGeneratorEnumerator<YieldInstruction>, IEnumerator
+		internal sealed partial class Assault05Enumerator : GenericGeneratorEnumerator<YieldInstruction>, IEnumerator
 		{
 			internal float remainingTime;
 			internal AutumnScene self;
-			public AssaultEnumerator(AutumnScene self_)
+			public Assault05Enumerator(AutumnScene self_)
 			{
 				self = self_;
 			}

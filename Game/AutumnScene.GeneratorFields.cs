@@ -3,27 +3,27 @@ using System.Collections.Generic;
 using Boo.Lang;
 using UnityEngine;
 
-// The heads of the generators whose MoveNext parts are in AutumnScene.Generators17to21.cs (jb, Assault17) and
-// AutumnScene.Generators33to37.cs (kn, Assault33): the scene they run on, the locals their steps keep between
+// The heads of the generators whose MoveNext parts are in AutumnScene.Generators17to21.cs (Assault17Generator) and
+// AutumnScene.Generators33to37.cs (Assault33Generator): the scene they run on, the locals their steps keep between
 // resumes, and the enumerator each hands out.
 public partial class AutumnScene : TutorialScene
 {
 	[Serializable]
-	internal sealed partial class jb : GenericGenerator<YieldInstruction>
+	internal sealed partial class Assault17Generator : GenericGenerator<YieldInstruction>
 	{
 		internal AutumnScene self;
-		public jb(AutumnScene self_)
+		public Assault17Generator(AutumnScene self_)
 		{
 			self = self_;
 		}
 
 		public override IEnumerator<YieldInstruction> GetEnumerator()
 		{
-			return new AutumnScene.jb.jc(self);
+			return new AutumnScene.Assault17Generator.Assault17Enumerator(self);
 		}
 
 		[Serializable]
-		internal sealed partial class jc : GenericGeneratorEnumerator<YieldInstruction>
+		internal sealed partial class Assault17Enumerator : GenericGeneratorEnumerator<YieldInstruction>
 		{
 			// The JumpBase found on "FG_Peak" (null without one), and that object.
 			internal JumpBase bgp;
@@ -32,7 +32,7 @@ public partial class AutumnScene : TutorialScene
 			internal float bgr;
 			internal float bgs;
 			internal AutumnScene bgt;
-			public jc(AutumnScene self_)
+			public Assault17Enumerator(AutumnScene self_)
 			{
 				bgt = self_;
 			}
@@ -40,26 +40,26 @@ public partial class AutumnScene : TutorialScene
 	}
 
 	[Serializable]
-	internal sealed partial class kn : GenericGenerator<YieldInstruction>
+	internal sealed partial class Assault33Generator : GenericGenerator<YieldInstruction>
 	{
 		internal AutumnScene self;
-		public kn(AutumnScene self_)
+		public Assault33Generator(AutumnScene self_)
 		{
 			self = self_;
 		}
 
 		public override IEnumerator<YieldInstruction> GetEnumerator()
 		{
-			return new AutumnScene.kn.ko(self);
+			return new AutumnScene.Assault33Generator.Assault33Enumerator(self);
 		}
 
 		[Serializable]
-		internal sealed partial class ko : GenericGeneratorEnumerator<YieldInstruction>
+		internal sealed partial class Assault33Enumerator : GenericGeneratorEnumerator<YieldInstruction>
 		{
 			// The duration of the current spawn setup.
 			internal float biz;
 			internal AutumnScene bja;
-			public ko(AutumnScene self_)
+			public Assault33Enumerator(AutumnScene self_)
 			{
 				bja = self_;
 			}

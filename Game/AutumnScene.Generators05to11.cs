@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 public partial class AutumnScene : TutorialScene {
 
-  internal sealed partial class AssaultGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
-    internal sealed partial class AssaultEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
+  internal sealed partial class Assault05Generator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
+    internal sealed partial class Assault05Enumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
       public override bool MoveNext()
       {
         switch (_state)
@@ -72,19 +72,19 @@ public partial class AutumnScene : TutorialScene {
   }
 
   [System.Serializable]
-  internal sealed class hz : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
+  internal sealed class Assault06Generator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
     internal AutumnScene scene;
-    public hz(AutumnScene self_) { this.scene = self_; }
+    public Assault06Generator(AutumnScene self_) { this.scene = self_; }
     public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
     {
-      return new AutumnScene.hz.ia(this.scene);
+      return new AutumnScene.Assault06Generator.Assault06Enumerator(this.scene);
     }
 
     [System.Serializable]
-    internal sealed class ia : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
+    internal sealed class Assault06Enumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
       internal float timer;
       internal AutumnScene scene;
-      public ia(AutumnScene self_) { this.scene = self_; }
+      public Assault06Enumerator(AutumnScene self_) { this.scene = self_; }
       public override bool MoveNext()
       {
         switch (_state)
@@ -137,19 +137,19 @@ public partial class AutumnScene : TutorialScene {
   }
 
   [System.Serializable]
-  internal sealed class ib : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
+  internal sealed class Assault08Generator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
     internal AutumnScene scene;
-    public ib(AutumnScene self_) { this.scene = self_; }
+    public Assault08Generator(AutumnScene self_) { this.scene = self_; }
     public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
     {
-      return new AutumnScene.ib.ic(this.scene);
+      return new AutumnScene.Assault08Generator.Assault08Enumerator(this.scene);
     }
 
     [System.Serializable]
-    internal sealed class ic : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
+    internal sealed class Assault08Enumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
       internal float timer;
       internal AutumnScene scene;
-      public ic(AutumnScene self_) { this.scene = self_; }
+      public Assault08Enumerator(AutumnScene self_) { this.scene = self_; }
       public override bool MoveNext()
       {
         switch (_state)
@@ -207,19 +207,19 @@ public partial class AutumnScene : TutorialScene {
   }
 
   [System.Serializable]
-  internal sealed class id : Boo.Lang.GenericGenerator<UnityEngine.Coroutine> {
+  internal sealed class Assault09Generator : Boo.Lang.GenericGenerator<UnityEngine.Coroutine> {
     internal AutumnScene scene;
-    public id(AutumnScene self_) { this.scene = self_; }
+    public Assault09Generator(AutumnScene self_) { this.scene = self_; }
     public override System.Collections.Generic.IEnumerator<UnityEngine.Coroutine> GetEnumerator()
     {
-      return new AutumnScene.id.ie(this.scene);
+      return new AutumnScene.Assault09Generator.Assault09Enumerator(this.scene);
     }
 
     [System.Serializable]
-    internal sealed class ie : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, System.Collections.IEnumerator {
+    internal sealed class Assault09Enumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, System.Collections.IEnumerator {
       internal float timer;
       internal AutumnScene scene;
-      public ie(AutumnScene self_) { this.scene = self_; }
+      public Assault09Enumerator(AutumnScene self_) { this.scene = self_; }
       public override bool MoveNext()
       {
         switch (_state)
@@ -249,20 +249,20 @@ public partial class AutumnScene : TutorialScene {
   }
 
   [System.Serializable]
-  internal sealed class ig : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
+  internal sealed class Assault10Generator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction> {
     internal AutumnScene scene;
-    public ig(AutumnScene self_) { this.scene = self_; }
+    public Assault10Generator(AutumnScene self_) { this.scene = self_; }
     public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
     {
-      return new AutumnScene.ig.ih(this.scene);
+      return new AutumnScene.Assault10Generator.Assault10Enumerator(this.scene);
     }
 
     [System.Serializable]
-    internal sealed class ih : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
+    internal sealed class Assault10Enumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator {
       internal float timer;
       internal Vehicle vehicle;
       internal AutumnScene scene;
-      public ih(AutumnScene self_) { this.scene = self_; }
+      public Assault10Enumerator(AutumnScene self_) { this.scene = self_; }
       public override bool MoveNext()
       {
         switch (_state)
@@ -344,19 +344,19 @@ public partial class AutumnScene : TutorialScene {
   }
 
   [System.Serializable]
-  internal sealed class ii : Boo.Lang.GenericGenerator<UnityEngine.Coroutine> {
+  internal sealed class Assault11Generator : Boo.Lang.GenericGenerator<UnityEngine.Coroutine> {
     internal AutumnScene scene;
-    public ii(AutumnScene self_) { this.scene = self_; }
+    public Assault11Generator(AutumnScene self_) { this.scene = self_; }
     public override System.Collections.Generic.IEnumerator<UnityEngine.Coroutine> GetEnumerator()
     {
-      return new AutumnScene.ii.ij(this.scene);
+      return new AutumnScene.Assault11Generator.Assault11Enumerator(this.scene);
     }
 
     [System.Serializable]
-    internal sealed class ij : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, System.Collections.IEnumerator {
+    internal sealed class Assault11Enumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, System.Collections.IEnumerator {
       internal VikingSpawnPoint.PrefabSetupData[] prefabSetup;
       internal AutumnScene scene;
-      public ij(AutumnScene self_) { this.scene = self_; }
+      public Assault11Enumerator(AutumnScene self_) { this.scene = self_; }
       public override bool MoveNext()
       {
         switch (_state)

@@ -5,9 +5,9 @@ using UnityEngine;
 
 public partial class AutumnScene : TutorialScene
 {
-	internal sealed partial class jb : Boo.Lang.GenericGenerator<YieldInstruction>
+	internal sealed partial class Assault17Generator : Boo.Lang.GenericGenerator<YieldInstruction>
 	{
-		internal sealed partial class jc : Boo.Lang.GenericGeneratorEnumerator<YieldInstruction>, System.Collections.IEnumerator
+		internal sealed partial class Assault17Enumerator : Boo.Lang.GenericGeneratorEnumerator<YieldInstruction>, System.Collections.IEnumerator
 		{
 			/// <summary>
 			/// Each case is one resume point. State 1 is never resumed: YieldDefault(1) followed by

@@ -7,10 +7,10 @@ using UnityEngine;
 
 public partial class AutumnScene : TutorialScene
 {
-    internal sealed partial class kn :
+    internal sealed partial class Assault33Generator :
         GenericGenerator<YieldInstruction>
     {
-        internal sealed partial class ko : GenericGeneratorEnumerator<YieldInstruction>,
+        internal sealed partial class Assault33Enumerator : GenericGeneratorEnumerator<YieldInstruction>,
             IEnumerator
         {
             /// <summary>
@@ -47,7 +47,7 @@ public partial class AutumnScene : TutorialScene
 
                         // Passing null with true appears to send LARGE_VIKING to the shared
                         // position list just set, rather than to a list of its own. The same call
-                        // is repeated in kq and in ky's loop.
+                        // is repeated in Assault34Enumerator and in Assault37Enumerator's loop.
                         VikingSpawnPoint.instance.SetType2InitPosData(
                             VikingSpawnPoint.VikingType.LARGE_VIKING,
                                 new VikingSpawnPoint.TypeInitPosData(
@@ -220,12 +220,12 @@ public partial class AutumnScene : TutorialScene
     /// delayed reinforcements are scheduled, and a short burst comes before the final wave.
     /// </summary>
     [Serializable]
-    internal sealed class kp :
+    internal sealed class Assault34Generator :
         GenericGenerator<YieldInstruction>
     {
         internal AutumnScene scene;
 
-        public kp(AutumnScene self_)
+        public Assault34Generator(AutumnScene self_)
         {
             scene = self_;
         }
@@ -236,11 +236,11 @@ public partial class AutumnScene : TutorialScene
         /// </summary>
         public override IEnumerator<YieldInstruction> GetEnumerator()
         {
-            return new kq(scene);
+            return new Assault34Enumerator(scene);
         }
 
         [Serializable]
-        internal sealed class kq : GenericGeneratorEnumerator<YieldInstruction>,
+        internal sealed class Assault34Enumerator : GenericGeneratorEnumerator<YieldInstruction>,
             IEnumerator
         {
             /// <summary>
@@ -255,7 +255,7 @@ public partial class AutumnScene : TutorialScene
 
             internal AutumnScene scene;
 
-            public kq(AutumnScene self_)
+            public Assault34Enumerator(AutumnScene self_)
             {
                 scene = self_;
             }
@@ -400,29 +400,29 @@ public partial class AutumnScene : TutorialScene
     /// and the final wave follows after that.
     /// </summary>
     [Serializable]
-    internal sealed class kr : GenericGenerator<YieldInstruction>
+    internal sealed class Assault35Generator : GenericGenerator<YieldInstruction>
     {
         internal AutumnScene scene;
 
-        public kr(AutumnScene self_)
+        public Assault35Generator(AutumnScene self_)
         {
             scene = self_;
         }
 
         public override IEnumerator<YieldInstruction> GetEnumerator()
         {
-            return new ks(scene);
+            return new Assault35Enumerator(scene);
         }
 
         [Serializable]
-        internal sealed class ks :
+        internal sealed class Assault35Enumerator :
             GenericGeneratorEnumerator<YieldInstruction>, IEnumerator
         {
             internal float waveTime;
 
             internal AutumnScene scene;
 
-            public ks(AutumnScene self_)
+            public Assault35Enumerator(AutumnScene self_)
             {
                 scene = self_;
             }
@@ -520,7 +520,7 @@ public partial class AutumnScene : TutorialScene
                         scene. SpawnNextWave ();
 
                         // The vehicle spawner receives three types, with the same timing pattern
-                        // as kq except that its first value is 25 s instead of 30 s.
+                        // as Assault34Enumerator except that its first value is 25 s instead of 30 s.
                         scene.StartCoroutine_Auto(
                             scene
                                 .VehicleSpawner(
@@ -544,29 +544,29 @@ public partial class AutumnScene : TutorialScene
     /// adds a 60 s mixed wave.
     /// </summary>
     [Serializable]
-    internal sealed class kt : GenericGenerator<YieldInstruction>
+    internal sealed class Assault36Generator : GenericGenerator<YieldInstruction>
     {
         internal AutumnScene scene;
 
-        public kt(AutumnScene self_)
+        public Assault36Generator(AutumnScene self_)
         {
             scene = self_;
         }
 
         public override IEnumerator<YieldInstruction> GetEnumerator()
         {
-            return new ku(scene);
+            return new Assault36Enumerator(scene);
         }
 
         [Serializable]
-        internal sealed class ku : GenericGeneratorEnumerator<YieldInstruction>,
+        internal sealed class Assault36Enumerator : GenericGeneratorEnumerator<YieldInstruction>,
             IEnumerator
         {
             internal float waveTime;
 
             internal AutumnScene scene;
 
-            public ku(AutumnScene self_)
+            public Assault36Enumerator(AutumnScene self_)
             {
                 scene = self_;
             }
@@ -660,27 +660,27 @@ public partial class AutumnScene : TutorialScene
     /// it stops prefab 6 and fills the progress bar.
     /// </summary>
     [Serializable]
-    internal sealed class kv : GenericGenerator<WaitForSeconds>
+    internal sealed class Assault37_AuxGenerator : GenericGenerator<WaitForSeconds>
     {
         internal AutumnScene scene;
 
-        public kv(AutumnScene self_)
+        public Assault37_AuxGenerator(AutumnScene self_)
         {
             scene = self_;
         }
 
         public override IEnumerator<WaitForSeconds> GetEnumerator()
         {
-            return new kw(scene);
+            return new Assault37_AuxEnumerator(scene);
         }
 
         [Serializable]
-        internal sealed class kw :
+        internal sealed class Assault37_AuxEnumerator :
             GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
         {
             internal AutumnScene scene;
 
-            public kw(AutumnScene self_)
+            public Assault37_AuxEnumerator(AutumnScene self_)
             {
                 scene = self_;
             }
@@ -758,22 +758,22 @@ public partial class AutumnScene : TutorialScene
     /// repeated bursts lead into the final wave.
     /// </summary>
     [Serializable]
-    internal sealed class kx : GenericGenerator<WaitForSeconds>
+    internal sealed class Assault37Generator : GenericGenerator<WaitForSeconds>
     {
         internal AutumnScene scene;
 
-        public kx(AutumnScene self_)
+        public Assault37Generator(AutumnScene self_)
         {
             scene = self_;
         }
 
         public override IEnumerator<WaitForSeconds> GetEnumerator()
         {
-            return new ky(scene);
+            return new Assault37Enumerator(scene);
         }
 
         [Serializable]
-        internal sealed class ky :
+        internal sealed class Assault37Enumerator :
             GenericGeneratorEnumerator<WaitForSeconds>,
             IEnumerator
         {
@@ -787,7 +787,7 @@ public partial class AutumnScene : TutorialScene
 
             internal AutumnScene scene;
 
-            public ky(AutumnScene self_)
+            public Assault37Enumerator(AutumnScene self_)
             {
                 scene = self_;
             }
@@ -941,7 +941,7 @@ public partial class AutumnScene : TutorialScene
                     return Yield(5, new WaitForSeconds(waveTime + 5f));
                 }
                 // The single -1 entry is put back before the final wave, which is the same reset
-                // ko performs in state 3.
+                // Assault33Enumerator performs in state 3.
                 VikingSpawnPoint.instance.SetInitPosDataList(
                     new VikingSpawnPoint.InitPosData[]
                     {
