@@ -3,31 +3,31 @@ using System.Collections.Generic;
 using Boo.Lang;
 using UnityEngine;
 
-// The head of the generator whose MoveNext part is in SpringScene.Generators16to24.cs (uo, Assault16): the scene
+// The head of the generator whose MoveNext part is in SpringScene.Generators16to24.cs (Assault16Generator): the scene
 // it runs on, the local its steps keep between resumes, and the enumerator it hands out.
 public partial class SpringScene : TutorialScene
 {
 	[Serializable]
-	internal sealed partial class uo : GenericGenerator<YieldInstruction>
+	internal sealed partial class Assault16Generator : GenericGenerator<YieldInstruction>
 	{
 		internal SpringScene self;
-		public uo(SpringScene self_)
+		public Assault16Generator(SpringScene self_)
 		{
 			self = self_;
 		}
 
 		public override IEnumerator<YieldInstruction> GetEnumerator()
 		{
-			return new SpringScene.uo.uq(self);
+			return new SpringScene.Assault16Generator.Assault16Enumerator(self);
 		}
 
 		[Serializable]
-		internal sealed partial class uq : GenericGeneratorEnumerator<YieldInstruction>
+		internal sealed partial class Assault16Enumerator : GenericGeneratorEnumerator<YieldInstruction>
 		{
 			// The duration shared by the spawn setup and the progress bar.
 			internal float cii;
 			internal SpringScene cij;
-			public uq(SpringScene self_)
+			public Assault16Enumerator(SpringScene self_)
 			{
 				cij = self_;
 			}

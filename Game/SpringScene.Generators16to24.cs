@@ -6,9 +6,9 @@ using System.Collections.Generic;
 
 public partial class SpringScene : TutorialScene
 {
-	internal sealed partial class uo : GenericGenerator<YieldInstruction>
+	internal sealed partial class Assault16Generator : GenericGenerator<YieldInstruction>
 	{
-		internal sealed partial class uq : GenericGeneratorEnumerator<YieldInstruction>, IEnumerator
+		internal sealed partial class Assault16Enumerator : GenericGeneratorEnumerator<YieldInstruction>, IEnumerator
 		{
 			/// <summary>
 			/// Boo-style generator state machine: _state starts outside the listed cases, so the
