@@ -26,15 +26,15 @@ public partial class AutumnScene : TutorialScene
 		internal sealed partial class Assault17Enumerator : GenericGeneratorEnumerator<YieldInstruction>
 		{
 			// The JumpBase found on "FG_Peak" (null without one), and that object.
-			internal JumpBase bgp;
-			internal GameObject bgq;
+			internal JumpBase jumpBase;
+			internal GameObject jumpBaseGO;
 			// The total wave window and the delay before the second setup.
-			internal float bgr;
-			internal float bgs;
-			internal AutumnScene bgt;
+			internal float waveTime;
+			internal float secondWaveDelay;
+			internal AutumnScene scene;
 			public Assault17Enumerator(AutumnScene self_)
 			{
-				bgt = self_;
+				scene = self_;
 			}
 		}
 	}
@@ -57,11 +57,11 @@ public partial class AutumnScene : TutorialScene
 		internal sealed partial class Assault33Enumerator : GenericGeneratorEnumerator<YieldInstruction>
 		{
 			// The duration of the current spawn setup.
-			internal float biz;
-			internal AutumnScene bja;
+			internal float waveTime;
+			internal AutumnScene scene;
 			public Assault33Enumerator(AutumnScene self_)
 			{
-				bja = self_;
+				scene = self_;
 			}
 		}
 	}

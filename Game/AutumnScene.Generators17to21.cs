@@ -18,80 +18,80 @@ public partial class AutumnScene : TutorialScene
 				switch (_state)
 				{
 					case 0:
-						bgt.SetProgressBarTime(84f, 1f);
-						bgp = null;
-						bgq = GameObject.Find("FG_Peak");
+						scene.SetProgressBarTime(84f, 1f);
+						jumpBase = null;
+						jumpBaseGO = GameObject.Find("FG_Peak");
 						// Unity's object truth test also treats a destroyed GameObject as missing,
 						// not just a null reference.
-						if (bgq)
+						if (jumpBaseGO)
 						{
-							bgp = (JumpBase)bgq.GetComponent(typeof(JumpBase));
+							jumpBase = (JumpBase)jumpBaseGO.GetComponent(typeof(JumpBase));
 						}
 						// Without a JumpBase on "FG_Peak", the assault skips straight to the final
 						// wave. The base-jumper coroutine below needs that component, so no
 						// carriers or waves are set up in that case.
-						if (bgp == null)
+						if (jumpBase == null)
 						{
-							bgt.assaultState = AssaultState.FINAL_WAVE;
+							scene.assaultState = AssaultState.FINAL_WAVE;
 							return false;
 						}
-						bgt.DefRockSetup();
+						scene.DefRockSetup();
 						// Carriers arrive at 10, 20, 30, 40 and 50 s. The first three move 1.25
 						// times faster than the scene's normal carrier speed.
-						bgt.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(10f, new Box.Reward[3]
+						scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(10f, new Box.Reward[3]
 						{
 							Box.Reward.BERSERKER_ARROW,
 							Box.Reward.SILVER_COIN,
 							Box.Reward.SILVER_COIN
-						}, bgt.ComputeBoxCarrierSpeedMult() * 1.25f));
-						bgt.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(20f, new Box.Reward[3]
+						}, scene.ComputeBoxCarrierSpeedMult() * 1.25f));
+						scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(20f, new Box.Reward[3]
 						{
 							Box.Reward.TRIPLE_ARROW,
 							Box.Reward.SILVER_COIN,
 							Box.Reward.SILVER_COIN
-						}, bgt.ComputeBoxCarrierSpeedMult() * 1.25f));
-						bgt.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(30f, new Box.Reward[2]
+						}, scene.ComputeBoxCarrierSpeedMult() * 1.25f));
+						scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(30f, new Box.Reward[2]
 						{
 							Box.Reward.TRIPLE_ARROW,
 							Box.Reward.SILVER_COIN
-						}, bgt.ComputeBoxCarrierSpeedMult() * 1.25f));
-						bgt.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(40f, new Box.Reward[2]
+						}, scene.ComputeBoxCarrierSpeedMult() * 1.25f));
+						scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(40f, new Box.Reward[2]
 						{
 							Box.Reward.BERSERKER_ARROW,
 							Box.Reward.SILVER_COIN
-						}, bgt.ComputeBoxCarrierSpeedMult()));
-						bgt.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(50f, new Box.Reward[1]
+						}, scene.ComputeBoxCarrierSpeedMult()));
+						scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(50f, new Box.Reward[1]
 						{
 							Box.Reward.TRIPLE_ARROW
-						}, bgt.ComputeBoxCarrierSpeedMult()));
+						}, scene.ComputeBoxCarrierSpeedMult()));
 						// This is started without being awaited, so base jumpers run in parallel
 						// with the waves below.
-						bgt.StartCoroutine_Auto(bgt.Assault17_BaseJumperSpawn(bgp));
-						// bgr is the total window for the assault's waves. The second setup uses
+						scene.StartCoroutine_Auto(scene.Assault17_BaseJumperSpawn(jumpBase));
+						// waveTime is the total window for the assault's waves. The second setup uses
 						// what is left of it after the first delay.
-						bgr = 70f;
+						waveTime = 70f;
 						VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[3]
 						{
-							new VikingSpawnPoint.PrefabSetupData(6, 8, bgr, 1.5f, false),
-							new VikingSpawnPoint.PrefabSetupData(2, 8, bgr, 3f, false, 8),
-							new VikingSpawnPoint.PrefabSetupData(4, 2, bgr, 15f, false)
+							new VikingSpawnPoint.PrefabSetupData(6, 8, waveTime, 1.5f, false),
+							new VikingSpawnPoint.PrefabSetupData(2, 8, waveTime, 3f, false, 8),
+							new VikingSpawnPoint.PrefabSetupData(4, 2, waveTime, 15f, false)
 						});
-						bgs = 40f;
-						// bgs has to stay below bgr, or the second wave gets a zero or negative
+						secondWaveDelay = 40f;
+						// secondWaveDelay has to stay below waveTime, or the second wave gets a zero or negative
 						// duration.
-						return Yield(2, new WaitForSeconds(bgs));
+						return Yield(2, new WaitForSeconds(secondWaveDelay));
 					case 2:
-						// The duration bgr - bgs is 70 - 40 = 30 s, so this wave fills the rest of
+						// The duration waveTime - secondWaveDelay is 70 - 40 = 30 s, so this wave fills the rest of
 						// the 70 s window.
 						VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[1]
 						{
-							new VikingSpawnPoint.PrefabSetupData(11, 5, bgr - bgs, 1.5f, false)
+							new VikingSpawnPoint.PrefabSetupData(11, 5, waveTime - secondWaveDelay, 1.5f, false)
 						});
 						// The threat wait uses the same 30 s remainder. The final wave only starts
 						// once threat has dropped to the given level.
-						return Yield(3, bgt.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(bgr - bgs, 0f)));
+						return Yield(3, scene.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(waveTime - secondWaveDelay, 0f)));
 					case 3:
-						bgt.assaultState = AssaultState.FINAL_WAVE;
+						scene.assaultState = AssaultState.FINAL_WAVE;
 						YieldDefault(1);
 						return false;
 					default:

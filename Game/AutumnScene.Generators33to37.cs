@@ -53,38 +53,38 @@ public partial class AutumnScene : TutorialScene
                                 new VikingSpawnPoint.TypeInitPosData(
                                 null, true, -1, ListChangeMode.NO_CHANGE));
 
-                        // biz is read when each PrefabSetupData is constructed, so it has to be
-                        // assigned before the array that uses it. Reassigning biz afterwards does
+                        // waveTime is read when each PrefabSetupData is constructed, so it has to be
+                        // assigned before the array that uses it. Reassigning waveTime afterwards does
                         // not change spawn setups that are already built.
-                        biz = 2f;
+                        waveTime = 2f;
 
                         VikingSpawnPoint.instance.SetupPrefabsEx(
                             new VikingSpawnPoint.PrefabSetupData[]
                             {
-                                new VikingSpawnPoint.PrefabSetupData(8, 10, biz, 0.5f, false),
-                                new VikingSpawnPoint.PrefabSetupData(0, 4, biz, 0.5f, false)
+                                new VikingSpawnPoint.PrefabSetupData(8, 10, waveTime, 0.5f, false),
+                                new VikingSpawnPoint.PrefabSetupData(0, 4, waveTime, 0.5f, false)
                             });
 
                         // This second setup is queued straight after the 2 s burst, and its 20 s
                         // spans all seven prefab groups. The last three entries take an extra
                         // trailing argument.
-                        biz = 20f;
+                        waveTime = 20f;
 
                         VikingSpawnPoint.instance.SetupPrefabsEx(
                             new VikingSpawnPoint.PrefabSetupData[]
                             {
-                                new VikingSpawnPoint.PrefabSetupData(8, 6, biz, 1f, false),
-                                new VikingSpawnPoint.PrefabSetupData(0, 5, biz, 1f, false),
-                                new VikingSpawnPoint.PrefabSetupData(9, 4, biz, 1f, false),
-                                new VikingSpawnPoint.PrefabSetupData(1, 4, biz, 1f, false),
-                                new VikingSpawnPoint.PrefabSetupData(2, 3, biz, 1f, false, 9),
-                                new VikingSpawnPoint.PrefabSetupData(3, 2, biz, 1f, false, 8),
-                                new VikingSpawnPoint.PrefabSetupData(4, 1, biz, 1f, false, 9)
+                                new VikingSpawnPoint.PrefabSetupData(8, 6, waveTime, 1f, false),
+                                new VikingSpawnPoint.PrefabSetupData(0, 5, waveTime, 1f, false),
+                                new VikingSpawnPoint.PrefabSetupData(9, 4, waveTime, 1f, false),
+                                new VikingSpawnPoint.PrefabSetupData(1, 4, waveTime, 1f, false),
+                                new VikingSpawnPoint.PrefabSetupData(2, 3, waveTime, 1f, false, 9),
+                                new VikingSpawnPoint.PrefabSetupData(3, 2, waveTime, 1f, false, 8),
+                                new VikingSpawnPoint.PrefabSetupData(4, 1, waveTime, 1f, false, 9)
                             });
 
-                        // The threat wait receives biz, which is still 20 at this point. The next
+                        // The threat wait receives waveTime, which is still 20 at this point. The next
                         // state starts only after this nested coroutine has finished.
-                        return Yield(3, bja.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual (biz, 0f)));
+                        return Yield(3, scene.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual (waveTime, 0f)));
 
                     case 3:
                         // A single entry of -1 replaces the seven-point list. NO_CHANGE keeps it
@@ -98,22 +98,22 @@ public partial class AutumnScene : TutorialScene
 
                         // Camouflage is switched on before the wave is set up, so every member of
                         // the wave spawns with it. Case 4 switches it off again.
-                        bja. InitCamouflage (1);
+                        scene. InitCamouflage (1);
 
-                        biz = 3f;
+                        waveTime = 3f;
 
                         VikingSpawnPoint.instance.SetupPrefabsEx(
                             new VikingSpawnPoint.PrefabSetupData[]
                             {
-                                new VikingSpawnPoint.PrefabSetupData(10, 8, biz, 1f, false)
+                                new VikingSpawnPoint.PrefabSetupData(10, 8, waveTime, 1f, false)
                             });
 
                         // 3 s of spawning plus 1 s of margin gives a 4 s wait before camouflage is
                         // turned off.
-                        return Yield(4, new WaitForSeconds(biz + 1f));
+                        return Yield(4, new WaitForSeconds(waveTime + 1f));
 
                     case 4:
-                        bja. InitCamouflage (0);
+                        scene. InitCamouflage (0);
 
                         // The weights fall in steps of 1/7: 6/7 ≈ 0.857, 5/7 ≈ 0.714, and so on
                         // down to 0. RANDOM_FROM_LIST picks among these seven points, using the
@@ -131,41 +131,41 @@ public partial class AutumnScene : TutorialScene
                             },
                             ListChangeMode.RANDOM_FROM_LIST);
 
-                        biz = 20f;
+                        waveTime = 20f;
 
                         VikingSpawnPoint.instance.SetupPrefabsEx(
                             new VikingSpawnPoint.PrefabSetupData[]
                             {
-                                new VikingSpawnPoint.PrefabSetupData(8, 12, biz, 1f, false),
-                                new VikingSpawnPoint.PrefabSetupData(0, 10, biz, 1f, false),
-                                new VikingSpawnPoint.PrefabSetupData(9, 8, biz, 1f, false)
+                                new VikingSpawnPoint.PrefabSetupData(8, 12, waveTime, 1f, false),
+                                new VikingSpawnPoint.PrefabSetupData(0, 10, waveTime, 1f, false),
+                                new VikingSpawnPoint.PrefabSetupData(9, 8, waveTime, 1f, false)
                             });
 
-                        // As in state 2, the threat wait is passed the 20 s that biz holds right
+                        // As in state 2, the threat wait is passed the 20 s that waveTime holds right
                         // now.
-                        return Yield(5, bja.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual (biz, 0f)));
+                        return Yield(5, scene.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual (waveTime, 0f)));
 
                     case 5:
                         // Prefab 11 and prefab 6 make up this wave. The progress bar is then reset
                         // to the same 15 s.
-                        biz = 15f;
+                        waveTime = 15f;
 
                         VikingSpawnPoint.instance.SetupPrefabsEx(
                             new VikingSpawnPoint.PrefabSetupData[]
                             {
-                                new VikingSpawnPoint.PrefabSetupData(11, 10, biz, 1f, false),
-                                new VikingSpawnPoint.PrefabSetupData(6, 4, biz, 1f, false)
+                                new VikingSpawnPoint.PrefabSetupData(11, 10, waveTime, 1f, false),
+                                new VikingSpawnPoint.PrefabSetupData(6, 4, waveTime, 1f, false)
                             });
 
-                        ((SceneDefs) bja). SetProgressBarTime (biz, 1f);
+                        ((SceneDefs) scene). SetProgressBarTime (waveTime, 1f);
                         // Once this final threat wait is over, the assault moves on to its final
                         // wave.
-                        return Yield(6, bja.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual (biz, 0f)));
+                        return Yield(6, scene.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual (waveTime, 0f)));
 
                     case 6:
                         // assaultState is set last, after every wait. Moving it earlier would
                         // report the final wave while spawns are still queued.
-                        bja.assaultState = AssaultState.FINAL_WAVE;
+                        scene.assaultState = AssaultState.FINAL_WAVE;
                         // This marks the generator as finished. Returning false ends the coroutine
                         // in the same step.
                         YieldDefault(1);
@@ -175,18 +175,18 @@ public partial class AutumnScene : TutorialScene
                     // starts Assault33_Aux alongside this script.
                     case 0:
                     default:
-                        ((SceneDefs) bja). SetProgressBarTime (80f, 0.8f);
-                        biz = 0f;
-                        ((SceneDefs) bja). DefRockSetup ();
-                        bja. StartCoroutine_Auto (bja. Assault33_Aux ());
+                        ((SceneDefs) scene). SetProgressBarTime (80f, 0.8f);
+                        waveTime = 0f;
+                        ((SceneDefs) scene). DefRockSetup ();
+                        scene. StartCoroutine_Auto (scene. Assault33_Aux ());
 
-                        bja .SpawnNextWave (VikingSpawnPoint.VikingType.STRONG_AIRBORNE_WARRIOR,
+                        scene .SpawnNextWave (VikingSpawnPoint.VikingType.STRONG_AIRBORNE_WARRIOR,
                             new Vector3(0f, -6.5f, 0f));
 
                         // Unity's int Random.Range excludes the upper bound, so this carrier waits
                         // 10 to 14 s. The speed multiplier is computed once, here, when the call
                         // is made.
-                        bja.StartCoroutine(
+                        scene.StartCoroutine(
                             VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(10, 15),
                             new Box.Reward[]
                             {
@@ -194,11 +194,11 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.GOLD_COIN,
                                 Box.Reward.FIRECRACKER_ARROW
                             },
-                            ((SceneDefs) bja). ComputeBoxCarrierSpeedMult ()));
+                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
 
                         // The second carrier waits 35 to 39 s. Both carriers run on their own
                         // coroutines and do not hold up this script.
-                        bja.StartCoroutine(
+                        scene.StartCoroutine(
                             VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(35, 40),
                             new Box.Reward[]
                             {
@@ -206,7 +206,7 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.GOLD_COIN,
                                 Box.Reward.SILVER_COIN
                             },
-                            ((SceneDefs) bja). ComputeBoxCarrierSpeedMult ()));
+                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
 
                         // A fixed 5 s passes before the spawn layout for state 2 is applied.
                         return Yield(2, new WaitForSeconds(5f));
