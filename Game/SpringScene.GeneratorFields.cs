@@ -25,11 +25,11 @@ public partial class SpringScene : TutorialScene
 		internal sealed partial class Assault16Enumerator : GenericGeneratorEnumerator<YieldInstruction>
 		{
 			// The duration shared by the spawn setup and the progress bar.
-			internal float cii;
-			internal SpringScene cij;
+			internal float spawnTime;
+			internal SpringScene scene;
 			public Assault16Enumerator(SpringScene self_)
 			{
-				cij = self_;
+				scene = self_;
 			}
 		}
 	}

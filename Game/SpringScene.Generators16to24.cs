@@ -20,31 +20,31 @@ public partial class SpringScene : TutorialScene
 				switch (_state)
 				{
 					default:
-						cij.DefRockSetup();
+						scene.DefRockSetup();
 						// Ten entries are played in order and then restart. The wind moves toward
 						// the fortress through five stages, then away from it through five.
-						cij.SetWindDataList(new WindData[] { new WindData(WindType.TO_FORTRESS_SOFT, 5f, 5f), new WindData(WindType.TO_FORTRESS_STRONG, 8f, 8f), new WindData(WindType.TO_FORTRESS_HURICANE, 5f, 5f), new WindData(WindType.TO_FORTRESS_STRONG, 8f, 8f), new WindData(WindType.TO_FORTRESS_SOFT, 3f, 3f), new WindData(WindType.FROM_FORTRESS_SOFT, 5f, 5f), new WindData(WindType.FROM_FORTRESS_STRONG, 8f, 8f), new WindData(WindType.FROM_FORTRESS_HURICANE, 3f, 3f), new WindData(WindType.FROM_FORTRESS_STRONG, 12f, 12f), new WindData(WindType.FROM_FORTRESS_SOFT, 3f, 3f) }, ListChangeMode.SEQUENCE_LOOP);
+						scene.SetWindDataList(new WindData[] { new WindData(WindType.TO_FORTRESS_SOFT, 5f, 5f), new WindData(WindType.TO_FORTRESS_STRONG, 8f, 8f), new WindData(WindType.TO_FORTRESS_HURICANE, 5f, 5f), new WindData(WindType.TO_FORTRESS_STRONG, 8f, 8f), new WindData(WindType.TO_FORTRESS_SOFT, 3f, 3f), new WindData(WindType.FROM_FORTRESS_SOFT, 5f, 5f), new WindData(WindType.FROM_FORTRESS_STRONG, 8f, 8f), new WindData(WindType.FROM_FORTRESS_HURICANE, 3f, 3f), new WindData(WindType.FROM_FORTRESS_STRONG, 12f, 12f), new WindData(WindType.FROM_FORTRESS_SOFT, 3f, 3f) }, ListChangeMode.SEQUENCE_LOOP);
 						// Each carrier runs as its own coroutine and is not awaited. The random
 						// delays in lines 24 and 25 never overlap, so the first always arrives
 						// first.
-						cij.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(12.5f, 18f), new Box.Reward[1] { Box.Reward.SILVER_COIN }, cij.ComputeBoxCarrierSpeedMult()));
-						cij.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(42.5f, 48f), new Box.Reward[1] { Box.Reward.SILVER_COIN }, cij.ComputeBoxCarrierSpeedMult()));
+						scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(12.5f, 18f), new Box.Reward[1] { Box.Reward.SILVER_COIN }, scene.ComputeBoxCarrierSpeedMult()));
+						scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(42.5f, 48f), new Box.Reward[1] { Box.Reward.SILVER_COIN }, scene.ComputeBoxCarrierSpeedMult()));
 						// This one duration feeds every prefab entry below and the progress bar,
 						// so they end together.
-						cii = 50f;
+						spawnTime = 50f;
 						VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[]
 						{
-							new VikingSpawnPoint.PrefabSetupData(9, 7, cii, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(9, 4, cii, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(8, 5, cii, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(14, 5, cii, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(1, 8, cii, 1.5f, false, 14), new VikingSpawnPoint.PrefabSetupData(2, 6, cii, 1.5f, false, 0), new VikingSpawnPoint.PrefabSetupData(3, 4, cii, 1.5f, false, 14),
+							new VikingSpawnPoint.PrefabSetupData(9, 7, spawnTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(9, 4, spawnTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(8, 5, spawnTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(14, 5, spawnTime, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(1, 8, spawnTime, 1.5f, false, 14), new VikingSpawnPoint.PrefabSetupData(2, 6, spawnTime, 1.5f, false, 0), new VikingSpawnPoint.PrefabSetupData(3, 4, spawnTime, 1.5f, false, 14),
 						});
-						cij.SetProgressBarTime(cii, 0.85f);
+						scene.SetProgressBarTime(spawnTime, 0.85f);
 						// Yielding the Coroutine from StartCoroutine suspends this level until
 						// that wait coroutine finishes, not just for one frame.
-						return Yield(2, cij.StartCoroutine(SceneDefs.instance.WaitForCharSpawnEndAndThreatLEqual(2f)));
+						return Yield(2, scene.StartCoroutine(SceneDefs.instance.WaitForCharSpawnEndAndThreatLEqual(2f)));
 					case 2:
 						// The bar covers the carrier's random delay of at most 3s plus the pick
 						// window that case 3 waits out.
-						cij.SetProgressBarTime(SceneDefs.g_WaitForPickTime + 3f, 0.9f);
-						return Yield(3, cij.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(1.5f, 3f), new Box.Reward[1] { Box.Reward.SILVER_COIN }, cij.ComputeBoxCarrierSpeedMult())));
+						scene.SetProgressBarTime(SceneDefs.g_WaitForPickTime + 3f, 0.9f);
+						return Yield(3, scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(1.5f, 3f), new Box.Reward[1] { Box.Reward.SILVER_COIN }, scene.ComputeBoxCarrierSpeedMult())));
 					case 3:
 						return Yield(4, new WaitForSeconds(SceneDefs.g_WaitForPickTime));
 					case 4:
@@ -52,8 +52,8 @@ public partial class SpringScene : TutorialScene
 						WaveSpawner.instance.SpawnWarriorWave(new WaveSpawner.WaveData(0, 6, 0, 0, 0, 0, 0, 0, PickObjMgr.PickObjectPropType.PICK_OBJ_NONE, -1f, 0f, 0.5f, 0f));
 						// FINAL_WAVE is set right after spawning, while the last 3s of the bar are
 						// still filling.
-						cij.SetProgressBarTime(3f, 1f);
-						cij.assaultState = AssaultState.FINAL_WAVE;
+						scene.SetProgressBarTime(3f, 1f);
+						scene.assaultState = AssaultState.FINAL_WAVE;
 						// Sets state 1 and returns false so the coroutine ends here. Any later
 						// MoveNext falls into case 1 and does nothing.
 						YieldDefault(1);
