@@ -3,13 +3,13 @@ using System;
 namespace CompilerGenerated
 {
 	[Serializable]
-	sealed class aea
+	sealed class ColObjectCallableAdapter
 	{
-		public aea(adz from) => target = from;
+		public ColObjectCallableAdapter(ColObjectCallable from) => target = from;
 
 		public void Invoke(object arg0)
 		{
-			adz callable = target;
+			ColObjectCallable callable = target;
 			object obj = arg0;
 			// Values that are already ColObject skip coercion; anything else goes through Boo's
 			// coercion first.
@@ -18,8 +18,8 @@ namespace CompilerGenerated
 			callable.Invoke((ColObject)obj);
 		}
 
-		public static adl Adapt(adz from) => new adl(new aea(from).Invoke);
+		public static ObjectCallable Adapt(ColObjectCallable from) => new ObjectCallable(new ColObjectCallableAdapter(from).Invoke);
 
-		protected adz target;
+		protected ColObjectCallable target;
 	}
 }

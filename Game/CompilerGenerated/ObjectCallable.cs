@@ -5,5 +5,5 @@ namespace CompilerGenerated
 	/// <summary>
 	/// A callable taking any object.
 	/// </summary>
-	public delegate void adl(object obj);
+	public delegate void ObjectCallable(object obj);
 }
