@@ -5,7 +5,7 @@ using UnityEngine;
 public partial class AutumnScene : TutorialScene
 
     {
-	IEnumerator Assault7()
+	IEnumerator Assault12Repeat()
 	{
 		SetProgressBarTime(60f, 1f);
 		float waitFor;
@@ -56,7 +56,7 @@ public partial class AutumnScene : TutorialScene
 	}
 
 
-	IEnumerator Assault8()
+	IEnumerator Assault13Repeat()
 	{
 		SetProgressBarTime(60f, 0.9f);
 		float waitFor;
@@ -311,7 +311,7 @@ public partial class AutumnScene : TutorialScene
 		}
 	}
 
-	IEnumerator Assault13_JumpBaseSpawn(JumpBase jumpBase)
+	IEnumerator Assault17_BaseJumperSpawnRepeat(JumpBase jumpBase)
 	{
 		int repeats = 0;
 		float waitForNext = 0.1f;
