@@ -3,7 +3,7 @@ using System.Collections;
 
 public partial class SpringScene : TutorialScene  {
 
-	public IEnumerator _RunScene() {
+	public IEnumerator Assault40Repeat() {
 		DefRockSetup();
 
 		SetProgressBarTime( 85f, 1f );

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 public partial class SpringScene : TutorialScene {
-    public IEnumerator<YieldInstruction> __Spawner() {
+    public IEnumerator<YieldInstruction> Assault32Repeat() {
         this.DefRockSetup();
         var cooldown = 20.0F;
         VikingSpawnPoint.instance.SetupPrefabsEx(
@@ -64,7 +64,7 @@ public partial class SpringScene : TutorialScene {
         this.assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public IEnumerator<WaitForSeconds> __Big2() {
+    public IEnumerator<WaitForSeconds> Assault33Repeat() {
         this.DefRockSetup(false);
 
         StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(15.0F, new[] { Box.Reward.GOLD_COIN }, this.ComputeBoxCarrierSpeedMult()));
@@ -86,7 +86,7 @@ public partial class SpringScene : TutorialScene {
         this.assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public IEnumerator<WaitForSeconds> __Big3() {
+    public IEnumerator<WaitForSeconds> Assault34Repeat() {
         this.DefRockSetup(false);
         // The int overload of Random.Range excludes the upper bound, so the wait is a whole number
         // of seconds from 20 to 39.
@@ -117,7 +117,7 @@ public partial class SpringScene : TutorialScene {
         this.assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public IEnumerator<Coroutine> __Big4 () {
+    public IEnumerator<Coroutine> Assault35Repeat () {
         this.DefRockSetup(false);
 
         this.SetWindDataList( new [] {
@@ -154,7 +154,7 @@ public partial class SpringScene : TutorialScene {
         this.assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public IEnumerator<Coroutine> __Big5() {
+    public IEnumerator<Coroutine> Assault36Repeat() {
         this.DefRockSetup();
         this.SetWindType(WindType.SOFT_BREEZE, 2);
         var cooldown = 60.0F;
@@ -178,7 +178,7 @@ public partial class SpringScene : TutorialScene {
         this.assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public IEnumerator<WaitForSeconds> __Big6() {
+    public IEnumerator<WaitForSeconds> Assault38Repeat() {
         this.DefRockSetup(false);
         var trench_sm = GameObject.Find("Trench_SiegeMgr");
         // The GetComponent call fails if no "Trench_SiegeMgr" object exists. The siegeMgr check
@@ -216,13 +216,13 @@ public partial class SpringScene : TutorialScene {
         this.assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public IEnumerator<WaitForSeconds> __Big7() {
+    public IEnumerator<WaitForSeconds> Assault37Repeat() {
         this.DefRockSetup(false);
         this.starManagementData = new StartManagementData[1];
         this.SetupCatapultObstacleTimedDestructionStar("Catapult_Obstacle", 0);
 
         var windUp = (int)SaveData.instance.CurrentProfile().improvement[10];
-        // Same mapping as in __Big3: 0 gives a hurricane from the fortress, 1 a strong wind,
+        // Same mapping as in Assault34Repeat: 0 gives a hurricane from the fortress, 1 a strong wind,
         // anything else a soft breeze. Every localWindUp entry below follows this one choice.
         var localWindUp = (windUp == 0 ? WindType.FROM_FORTRESS_HURICANE : windUp == 1 ? WindType.FROM_FORTRESS_STRONG : WindType.SOFT_BREEZE);
         this.SetWindDataList(new [] {
@@ -273,7 +273,7 @@ public partial class SpringScene : TutorialScene {
         this.assaultState = AssaultState.FINAL_WAVE;
     }
 
-    public IEnumerator<YieldInstruction> __Big8() {
+    public IEnumerator<YieldInstruction> Assault39Repeat() {
         // A single 64 s bar covers the whole stage. It is only reset for the final wave.
         this.SetProgressBarTime(64.0F, 1.0F);
         var cooldown = 20.0F;
@@ -286,8 +286,8 @@ public partial class SpringScene : TutorialScene {
                 new VikingSpawnPoint.PrefabSetupData((int)VikingSpawnPoint.VikingType.FAST_WARRIOR, 4, cooldown, 1.5F, false),
                 new VikingSpawnPoint.PrefabSetupData((int)VikingSpawnPoint.VikingType.MEDIUM_WARRIOR, 4, cooldown, 1.5F, false)
             });
-        // The arguments are in the reverse order from the WaitForThreatLEqual calls in __Spawner
-        // and __Big4.
+        // The arguments are in the reverse order from the WaitForThreatLEqual calls in Assault32Repeat
+        // and Assault35Repeat.
         yield return this.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(0, 25.0F));
 
         cooldown = 20.0F;
