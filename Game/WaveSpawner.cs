@@ -218,11 +218,11 @@ public class WaveSpawner : SwarmItemManager {
 		public	float	cohesionAccel;
 		
 		/// <summary>
-		/// dge makes the defaults apply only once: six regular warriors at speed 6, half a second
+		/// defaultsApplied makes the defaults apply only once: six regular warriors at speed 6, half a second
 		/// apart, dropping a silver coin.
 		/// </summary>
 		public WaveData() {
-			if( dge )
+			if( defaultsApplied )
 				return;
 			
 			regularWarriorCount	= 6;
@@ -231,13 +231,13 @@ public class WaveSpawner : SwarmItemManager {
 			meanSpeed			= 6.0f;
 			spawnDelay			= 0.5f;
 			
-			dge = true;
+			defaultsApplied = true;
 		}
 		
 		public WaveData( int _regularWarriorCount, int _fastWarriorCount, int _strongWarriorCount = 0, int _rangeWarriorCount = 0, int _bombStrongWarriorCount = 0, int _bombRegularWarriorCount = 0, int _largeVikingCount = 0, int _weakWarriorCount = 0, PickObjMgr.PickObjectPropType _pickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_NONE,
 						 float	_meanSpeed = -1.0f, float _meanSpeedVariation = 0.0f, float _spawnDelay = 0.5f, float _cohesionAccel = 0.0f ) {
-			if( ! dge ) {
-				dge = true;
+			if( ! defaultsApplied ) {
+				defaultsApplied = true;
 				
 				regularWarriorCount	= 6;
 				pickObj				= PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_SILVER;
@@ -274,7 +274,7 @@ public class WaveSpawner : SwarmItemManager {
 			return ( float ) VikingCount() * spawnDelay;
 		}
 		
-		private bool dge;
+		private bool defaultsApplied;
 	};
 
 	public virtual WarriorWave SpawnWarriorWave( WaveData waveData ) {
