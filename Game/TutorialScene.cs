@@ -28,15 +28,15 @@ public class TutorialScene : SceneDefs
 				// The mirror sign is taken from the profile's handedness: a left hand is +1 for
 				// right-handers and -1 otherwise, and the default hand is the opposite.
 				float mirror = SaveData.instance.CurrentProfile().IsRightHanded() ? 1.0f : -1.0f;
-				Vector3 pos = handGO.transform.localScale;
-				pos.x = mirror;
-				handGO.transform.localScale = pos;
+				Vector3 scale = handGO.transform.localScale;
+				scale.x = mirror;
+				handGO.transform.localScale = scale;
 			}
 			else {
 				float mirror = SaveData.instance.CurrentProfile().IsRightHanded() ? -1.0f : 1.0f;
-				Vector3 pos = handGO.transform.localScale;
-				pos.x = mirror;
-				handGO.transform.localScale = pos;
+				Vector3 scale = handGO.transform.localScale;
+				scale.x = mirror;
+				handGO.transform.localScale = scale;
 			}
 			
 			hand = (Hand)handGO.GetComponentInChildren(typeof(Hand));
