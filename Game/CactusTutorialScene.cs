@@ -56,7 +56,7 @@ public class CactusTutorialScene : SpringScene
         }
     }
         
-    int bakSlinshotRangeMult = -1;
+    int savedSlingRangeLevel = -1;
 	Gunner gunner = null;
     WarriorWave wave = null;
 
@@ -312,7 +312,7 @@ public class CactusTutorialScene : SpringScene
 
         // The player's real range upgrade is saved here and put back after the shot, or in
         // CactusTutSkip. A value of -1 means nothing is saved, so it is never restored twice.
-        bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
+        savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
         // Level 1 is the lowest range, so the pull to full length lands where the scripted wave
         // is.
         SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 1);//min range
@@ -373,10 +373,10 @@ public class CactusTutorialScene : SpringScene
         if (assaultState != AssaultState.INTRO)
             yield break;
 
-        if (bakSlinshotRangeMult >= 0)
+        if (savedSlingRangeLevel >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, bakSlinshotRangeMult);
-            bakSlinshotRangeMult = -1;
+            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, savedSlingRangeLevel);
+            savedSlingRangeLevel = -1;
         }
 
         GlobalObj.instance.SetPauseMode(PauseButtonMode.PAUSE_SKIP);
@@ -489,10 +489,10 @@ public class CactusTutorialScene : SpringScene
 		InputMgr.instance.SetIntroFinalCam(selectedCamData[5]);
         
         // Restores the range upgrade if the skip came between lowering and restoring it.
-        if (bakSlinshotRangeMult >= 0)
+        if (savedSlingRangeLevel >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, bakSlinshotRangeMult);
-            bakSlinshotRangeMult = -1;
+            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, savedSlingRangeLevel);
+            savedSlingRangeLevel = -1;
         }
 	}//CactusTutSkip
 

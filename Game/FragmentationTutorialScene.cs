@@ -8,7 +8,7 @@ public class FragmentationTutorialScene : SpringScene
 	private CustomCamData[]		tutCamData4_3;
 	private CustomCamData[]		tutCamData16_9;
 	private CustomCamData[]		selectedCamData;
-	private int					bakSlinshotRangeMult = -1;
+	private int					savedSlingRangeLevel = -1;
 	private int					bakArrowRangeMult = -1;
 	
 	
@@ -258,7 +258,7 @@ public class FragmentationTutorialScene : SpringScene
 		
 		// The current slingshot level (slot 10) is kept and replaced with 1 for the guided shot.
 		// -1 means nothing is stored, so either exit path restores it at most once.
-		bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel(10);
+		savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
 		SaveData.instance.CurrentProfile().SetLevel(10, 1);
 		
 		hand.Press(0);
@@ -364,10 +364,10 @@ public class FragmentationTutorialScene : SpringScene
 		
 		// Levels are restored right after the shots, before the dialogue, so a later skip finds -1
 		// and does not restore them twice.
-		if (bakSlinshotRangeMult >= 0)
+		if (savedSlingRangeLevel >= 0)
 		{
-			SaveData.instance.CurrentProfile().SetLevel(10,bakSlinshotRangeMult);
-			bakSlinshotRangeMult = -1;
+			SaveData.instance.CurrentProfile().SetLevel(10,savedSlingRangeLevel);
+			savedSlingRangeLevel = -1;
 		}
 		
 		if (bakArrowRangeMult >= 0)
@@ -460,10 +460,10 @@ public class FragmentationTutorialScene : SpringScene
 		
 		// Levels changed for the forced hits are restored only if still stored (>= 0), so values
 		// are never written twice.
-		if (bakSlinshotRangeMult >= 0)
+		if (savedSlingRangeLevel >= 0)
 		{
-			SaveData.instance.CurrentProfile().SetLevel(10,bakSlinshotRangeMult);
-			bakSlinshotRangeMult = -1;
+			SaveData.instance.CurrentProfile().SetLevel(10,savedSlingRangeLevel);
+			savedSlingRangeLevel = -1;
 		}
 		
 		if (bakArrowRangeMult >= 0)

@@ -38,7 +38,7 @@ public class HiveTutorialScene : AutumnScene
 		LOOKOUT_COUNT
 	};
 	
-	private int bakSlinshotRangeMult = -1;
+	private int savedSlingRangeLevel = -1;
 	
 	public GameObject lookOutPrefab;
 	public Lookout[] lookout = new Lookout[2];
@@ -318,7 +318,7 @@ public class HiveTutorialScene : AutumnScene
 		// The profile's sling range level is saved here and forced to 1 so the scripted pull lands
 		// the same way. It is restored after the launch, or in HiveTutSkip if skipped first. A
 		// value of -1 means nothing is saved, so the level is never restored twice.
-		bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel( ((int)Profile.Upgrade.SLING_RANGE));
+		savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel( ((int)Profile.Upgrade.SLING_RANGE));
 		SaveData.instance.CurrentProfile().SetLevel( ((int)Profile.Upgrade.SLING_RANGE), 1);
 		
 		hand.Press(0.0f);
@@ -425,10 +425,10 @@ public class HiveTutorialScene : AutumnScene
 			yield break;
 		
 		 
-	    if(bakSlinshotRangeMult >= 0) 
+	    if(savedSlingRangeLevel >= 0) 
 			 {
-			    SaveData.instance.CurrentProfile().SetLevel( ((int)Profile.Upgrade.SLING_RANGE), bakSlinshotRangeMult);	
-				bakSlinshotRangeMult = -1;
+			    SaveData.instance.CurrentProfile().SetLevel( ((int)Profile.Upgrade.SLING_RANGE), savedSlingRangeLevel);	
+				savedSlingRangeLevel = -1;
 			 }	
 		 
 		GlobalObj.instance.SetPauseMode(PauseButtonMode.PAUSE_SKIP);
@@ -525,9 +525,9 @@ public class HiveTutorialScene : AutumnScene
 		Fortress.instance.siegeMgr.siegeType = SiegeType.FORTRESS;
 		InputMgr.instance.SetIntroFinalCam(selectedCamData[6]);
 		
-		if(bakSlinshotRangeMult >= 0) {
- 			    SaveData.instance.CurrentProfile().SetLevel( ((int)Profile.Upgrade.SLING_RANGE),bakSlinshotRangeMult);
-				bakSlinshotRangeMult = -1;
+		if(savedSlingRangeLevel >= 0) {
+ 			    SaveData.instance.CurrentProfile().SetLevel( ((int)Profile.Upgrade.SLING_RANGE),savedSlingRangeLevel);
+				savedSlingRangeLevel = -1;
 			 }
 		
 		// Called a second time to catch any lookout spawned since the first call.

@@ -215,7 +215,7 @@ public class PigTutorialScene : SpringScene
 		}
 		// Level slot 10 is backed up and forced to 1 for the demo; a value of -1 in the backup
 		// means there is nothing to restore. Both the normal path and the skip restore it.
-		this.bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel(10);
+		this.savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
 		SaveData.instance.CurrentProfile().SetLevel(10, 1);
 		hand.Press(0f);
 		Vector3 slingshotPos = SlingShot.instance.vSlingshotCenter.transform.position;
@@ -273,9 +273,9 @@ public class PigTutorialScene : SpringScene
 		if (this.assaultState != AssaultState.INTRO) {
 			yield break;
 		}
-		if (this.bakSlinshotRangeMult >= 0) {
-			SaveData.instance.CurrentProfile().SetLevel(10, this.bakSlinshotRangeMult);
-			this.bakSlinshotRangeMult = -1;
+		if (this.savedSlingRangeLevel >= 0) {
+			SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+			this.savedSlingRangeLevel = -1;
 		}
 		GlobalObj.instance.SetPauseMode(PauseButtonMode.PAUSE_SKIP);
 		if (this.handGO != null) {
@@ -370,9 +370,9 @@ public class PigTutorialScene : SpringScene
 		InputMgr.instance.SetIntroFinalCam(this.selectedCamData[5]);
 		// The range level is restored only if the demo had changed it and it has not been restored
 		// already.
-		if (this.bakSlinshotRangeMult >= 0) {
-			SaveData.instance.CurrentProfile().SetLevel(10, this.bakSlinshotRangeMult);
-			this.bakSlinshotRangeMult = -1;
+		if (this.savedSlingRangeLevel >= 0) {
+			SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+			this.savedSlingRangeLevel = -1;
 		}
 		this.LookoutFlee();
 		return;
@@ -396,7 +396,7 @@ public class PigTutorialScene : SpringScene
 	public PigTutorialScene() {
 		this.pigTut = true;
 		// -1 means no backup of level slot 10 is held.
-		this.bakSlinshotRangeMult = -1;
+		this.savedSlingRangeLevel = -1;
 		// Both camera sets hold six shots in the same order, because OnPigTut and the skip index
 		// them from 0 to 5; only the positions differ for each aspect ratio.
 		this.pigCamData4_3 = new CustomCamData[6] {
@@ -422,7 +422,7 @@ public class PigTutorialScene : SpringScene
 	private CustomCamData[] pigCamData4_3;
 	private CustomCamData[] pigCamData16_9;
 	public CustomCamData[] selectedCamData;
-	private int bakSlinshotRangeMult;
+	private int savedSlingRangeLevel;
 	public Lookout lookout;
 	public GameObject lookOutPrefab;
 	public Gunner gunner;

@@ -14,7 +14,7 @@ public class RubbleTutorialScene : SpringScene {
 	private CustomCamData[] 	tutCamData16_9;
 	private CustomCamData[] 	selectedCamData;
 	
-	private int 			bakSlinshotRangeMult = -1;
+	private int 			savedSlingRangeLevel = -1;
 	
 	private	Lookout			lookout;
 	private Gunner			gunner;
@@ -200,10 +200,10 @@ public class RubbleTutorialScene : SpringScene {
 			yield break;
 
 		// The sling range level is saved here and forced to 1 for the demo shot; -1 in
-		// bakSlinshotRangeMult means nothing is saved. Both the normal path and RubbleTutSkip
+		// savedSlingRangeLevel means nothing is saved. Both the normal path and RubbleTutSkip
 		// restore it only when the value is 0 or more, then set it back to -1, so a double restore
 		// cannot happen.
-		bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
+		savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
 		SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 1);
 		
 		hand.Press(0f);
@@ -257,10 +257,10 @@ public class RubbleTutorialScene : SpringScene {
 		if (assaultState != AssaultState.INTRO)
 			yield break;
 		
-		if (bakSlinshotRangeMult >= 0)
+		if (savedSlingRangeLevel >= 0)
 			{
-			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, bakSlinshotRangeMult);
-			bakSlinshotRangeMult = -1;
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, savedSlingRangeLevel);
+			savedSlingRangeLevel = -1;
 			}
 		
 		GlobalObj.instance.SetPauseMode(PauseButtonMode.PAUSE_SKIP);
@@ -368,10 +368,10 @@ public class RubbleTutorialScene : SpringScene {
 		SpawnSoldiers(true);
 		Fortress.instance.siegeMgr.siegeType = SiegeType.FORTRESS;
 		InputMgr.instance.SetIntroFinalCam(selectedCamData[5]);
-		if (bakSlinshotRangeMult >= 0)
+		if (savedSlingRangeLevel >= 0)
 			{
-			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, bakSlinshotRangeMult);
-			bakSlinshotRangeMult = -1;
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, savedSlingRangeLevel);
+			savedSlingRangeLevel = -1;
 			}
 	}
 	

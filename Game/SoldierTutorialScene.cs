@@ -20,7 +20,7 @@ public class SoldierTutorialScene : TutorialScene
     private HudTutorial introTut;
     private bool princessPanic;
     public Viking introViking = null;
-    private int bakSlinshotRangeMult = -1;
+    private int savedSlingRangeLevel = -1;
     private Rock rock;
     private RecordAnimation recorder;
     private Viking slingTutViking;
@@ -946,7 +946,7 @@ public class SoldierTutorialScene : TutorialScene
         // The profile level at slot 10 is saved and forced to 0 only while the hand fires the demo
         // shot. It is put back after the launch, or in SlingshotTutSkip. A value of -1 means
         // nothing is pending restore.
-        bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel(10);
+        savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
         SaveData.instance.CurrentProfile().SetLevel(10, 0);
         // start pressing
         hand.Press(1);        
@@ -1003,10 +1003,10 @@ public class SoldierTutorialScene : TutorialScene
         yield return new WaitForSeconds(1.5f);
 
         // restore things
-        if (bakSlinshotRangeMult >= 0)
+        if (savedSlingRangeLevel >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel(10, bakSlinshotRangeMult);
-            bakSlinshotRangeMult = -1;
+            SaveData.instance.CurrentProfile().SetLevel(10, savedSlingRangeLevel);
+            savedSlingRangeLevel = -1;
         }
           
         if (assaultState != AssaultState.INTRO || handGO == null)
@@ -1133,10 +1133,10 @@ public class SoldierTutorialScene : TutorialScene
 
         // Same restore as in OnSlingshotTut. This covers a skip that happens between the level
         // change and the launch.
-        if (bakSlinshotRangeMult >= 0)
+        if (savedSlingRangeLevel >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel(10, bakSlinshotRangeMult);
-            bakSlinshotRangeMult = -1;
+            SaveData.instance.CurrentProfile().SetLevel(10, savedSlingRangeLevel);
+            savedSlingRangeLevel = -1;
         }
 
         SetSlingTutFinalCam();

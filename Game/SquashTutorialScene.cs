@@ -13,7 +13,7 @@ public class SquashTutorialScene : TutorialScene
     private  CustomCamData startCam16_9 = new CustomCamData ("Start_Cam", new Vector3 (19.36f, 6.4f, -110.49f), new Vector3 (355f, 0, 0));
     private  CustomCamData selectedStartCamData ;
     private  bool  vikingSpawned;
-    private  int  bakSlinshotRangeMult = -1;
+    private  int  savedSlingRangeLevel = -1;
     private  Rock rock;
     private  RecordAnimation recorder;
     private  Viking tutViking;
@@ -381,11 +381,11 @@ public class SquashTutorialScene : TutorialScene
             yield break;
 		}                        
 		
-        // Slot 10 of the profile levels is saved in bakSlinshotRangeMult and set to zero, so the
+        // Slot 10 of the profile levels is saved in savedSlingRangeLevel and set to zero, so the
         // scripted pull always gives the same range. Any value of 0 or more means a backup is
         // pending, and it is written back at the end or on skip, then reset to -1 so it is never
         // restored twice.
-        this.bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel(10);
+        this.savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
         SaveData.instance.CurrentProfile().SetLevel(10, 0);
 		
         hand.Press(0f);
@@ -459,9 +459,9 @@ public class SquashTutorialScene : TutorialScene
 		
         // Slot 10 is restored here, after the rock has flown, so the normal range does not change
         // the scripted throw. SquashTutSkip repeats the same restore for the skipped path.
-        if( this.bakSlinshotRangeMult >= 0 ) {
-            SaveData.instance.CurrentProfile().SetLevel(10, this.bakSlinshotRangeMult);
-            this.bakSlinshotRangeMult = -1;
+        if( this.savedSlingRangeLevel >= 0 ) {
+            SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+            this.savedSlingRangeLevel = -1;
         }
 		
 		if( this.assaultState != AssaultState.INTRO || this.handGO == null ) {
@@ -544,9 +544,9 @@ public class SquashTutorialScene : TutorialScene
         currentTutorial = Profile.Tutorial.TUT_NONE;
         InputMgr.instance.SetIntroFinalCam(this.selectedStartCamData);
 
-        if( this.bakSlinshotRangeMult >= 0 ) {
-            SaveData.instance.CurrentProfile().SetLevel(10, this.bakSlinshotRangeMult);
-            this.bakSlinshotRangeMult = -1;
+        if( this.savedSlingRangeLevel >= 0 ) {
+            SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+            this.savedSlingRangeLevel = -1;
         }
     }
 

@@ -18,7 +18,7 @@ public class StatueTutorialScene : SpringScene
 
 	private CustomCamData[] selectedCamData;
 
-	private int bakSlinshotRangeMult = -1;
+	private int savedSlingRangeLevel = -1;
 
 	private WarriorWave wave;
 
@@ -267,7 +267,7 @@ public class StatueTutorialScene : SpringScene
 		// Saves profile level 10 and zeroes it for the scripted shot; the value -1 means nothing
 		// is saved, so the restore further down and the one in StatueTutSkip run at most once
 		// between them.
-		this.bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel(10);
+		this.savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
 		SaveData.instance.CurrentProfile().SetLevel(10, 0);
 		hand.Press(0f);
 		Vector3 slingshotPos = SlingShot.instance.vSlingshotCenter.transform.position;
@@ -337,10 +337,10 @@ public class StatueTutorialScene : SpringScene
 		{
 			yield break;
 		}
-		if (this.bakSlinshotRangeMult >= 0)
+		if (this.savedSlingRangeLevel >= 0)
 		{
-			SaveData.instance.CurrentProfile().SetLevel(10, this.bakSlinshotRangeMult);
-			this.bakSlinshotRangeMult = -1;
+			SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+			this.savedSlingRangeLevel = -1;
 		}
 		if (this.assaultState != AssaultState.INTRO || this.handGO == null)
 		{
@@ -437,10 +437,10 @@ public class StatueTutorialScene : SpringScene
 		// If the skip happens before OnStatueTut has picked the camera set, selectedCamData is
 		// still null here.
 		InputMgr.instance.SetIntroFinalCam(this.selectedCamData[4]);
-		if (this.bakSlinshotRangeMult >= 0)
+		if (this.savedSlingRangeLevel >= 0)
 		{
-			SaveData.instance.CurrentProfile().SetLevel(10, this.bakSlinshotRangeMult);
-			this.bakSlinshotRangeMult = -1;
+			SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+			this.savedSlingRangeLevel = -1;
 		}
 	}
 

@@ -22,7 +22,7 @@ public class VikingCatapultTutorialScene : SpringScene
     /// Holds the profile's level for upgrade 10 while the tutorial forces it to 1. A value of -1
     /// means nothing is backed up and nothing needs restoring.
     /// </summary>
-    private int bakSlinshotRangeMult;
+    private int savedSlingRangeLevel;
 
     /// <summary>
     /// Holds the profile's level for upgrade 7 while the tutorial forces it to the maximum. A value
@@ -44,7 +44,7 @@ public class VikingCatapultTutorialScene : SpringScene
         vikingCatapultTut = true;
         // Start at -1 so that neither the skip path nor the end of the tutorial writes a level
         // back before one has been saved.
-        bakSlinshotRangeMult = -1;
+        savedSlingRangeLevel = -1;
         bakGunnerSpeed = -1;
     }
 
@@ -196,7 +196,7 @@ public class VikingCatapultTutorialScene : SpringScene
                                             // The range level is saved and then set to 1 for the
                                             // demo shot. It is written back after the shot or on
                                             // skip.
-                                            bakSlinshotRangeMult = SaveData.instance.CurrentProfile().GetLevel(10);
+                                            savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
                                             SaveData.instance.CurrentProfile().SetLevel(10, 1);
                                             hand.Press(0f);
                                             Vector3 slingShotPos = ((Component)SlingShot.instance.vSlingshotCenter).transform.position;
@@ -300,10 +300,10 @@ public class VikingCatapultTutorialScene : SpringScene
                                                             // and the backup is then reset to -1. This way, a
                                                             // later skip or second restore cannot overwrite the
                                                             // level with a stale value.
-                                                            if (bakSlinshotRangeMult >= 0)
+                                                            if (savedSlingRangeLevel >= 0)
                                                             {
-                                                                SaveData.instance.CurrentProfile().SetLevel(10, bakSlinshotRangeMult);
-                                                                bakSlinshotRangeMult = -1;
+                                                                SaveData.instance.CurrentProfile().SetLevel(10, savedSlingRangeLevel);
+                                                                savedSlingRangeLevel = -1;
                                                             }
                                                             if (bakGunnerSpeed >= 0)
                                                             {
@@ -419,10 +419,10 @@ public class VikingCatapultTutorialScene : SpringScene
         InputMgr.instance.SetIntroFinalCam(camData[FindCam("Near_Front")]);
         // Uses the same sentinel-guarded restore as the normal end, so it does nothing if the
         // levels were never changed or were already restored.
-        if (bakSlinshotRangeMult >= 0)
+        if (savedSlingRangeLevel >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel(10, bakSlinshotRangeMult);
-            bakSlinshotRangeMult = -1;
+            SaveData.instance.CurrentProfile().SetLevel(10, savedSlingRangeLevel);
+            savedSlingRangeLevel = -1;
         }
         if (bakGunnerSpeed >= 0)
         {
