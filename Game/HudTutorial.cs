@@ -90,15 +90,15 @@ public class HudTutorial : MonoBehaviour
 			// other aspects stay at 0.
 			float offset = -1.4f * (!princessReversed ? 1 :-1);
 			Vector3 _localPosition = gameObject.transform.localPosition;
-			float _localPosition_x = _localPosition.x = offset;
-			Vector3 _localPosition0 = gameObject.transform.localPosition = _localPosition;
+			_localPosition.x = offset;
+			gameObject.transform.localPosition = _localPosition;
 		}
 		else if (aspectType == AspectType.ASPECT_3_2)
 		{
 			float offset = -1 * (!princessReversed ? 1 :-1);
 			Vector3 _localPosition = gameObject.transform.localPosition;
-			float _localPosition_x = _localPosition.x = offset;
-			Vector3 _localPosition0 = gameObject.transform.localPosition = _localPosition;
+			_localPosition.x = offset;
+			gameObject.transform.localPosition = _localPosition;
 		}
 		else
 		{
@@ -143,8 +143,8 @@ public class HudTutorial : MonoBehaviour
 					filterInitAlpha = filterRenderer.sharedMaterial.color.a;
 					float originalAlpha = 0;
 					Color _color = filterRenderer.material.color;
-					float _alpha = _color.a = originalAlpha;
-					Color _mcolor0 = filterRenderer.material.color = _color;
+					_color.a = originalAlpha;
+					filterRenderer.material.color = _color;
 					princess = transform.Find("Princess");
 					if (princess)
 					{
@@ -153,20 +153,20 @@ public class HudTutorial : MonoBehaviour
 						{
 							float offset = -princess.transform.localPosition.x;
 							Vector3 _localPosition = princess.transform.localPosition;
-							float _localPosition_x = _localPosition.x = offset;
-							Vector3 _pposition = princess.transform.localPosition = _localPosition;
+							_localPosition.x = offset;
+							princess.transform.localPosition = _localPosition;
 							float princessScaleX = princess.transform.localScale.x * -1;
 							Vector3 _localScale = princess.transform.localScale;
-							float _localScale_x = _localScale.x = princessScaleX;
-							Vector3 _pscale = princess.transform.localScale = _localScale;
+							_localScale.x = princessScaleX;
+							princess.transform.localScale = _localScale;
 							// Records the on-screen resting position after mirroring, then parks
 							// the princess 18 units off to the left; InitPrincess tweens back to
 							// this x.
 							princessInitPos = princess.transform.position;
 							float x0 = princess.transform.position.x - 18;
 							Vector3 _position = princess.transform.position;
-							float _position_x = _position.x = x0;
-							Vector3 _pposition0 = princess.transform.position = _position;
+							_position.x = x0;
+							princess.transform.position = _position;
 						}
 						else
 						{
@@ -175,8 +175,8 @@ public class HudTutorial : MonoBehaviour
 							princessInitPos = princess.transform.position;
 							float x = princess.transform.position.x + 18;
 							Vector3 _position = princess.transform.position;
-							float _position_x = _position.x = x;
-							Vector3 _pposition = princess.transform.position = _position;
+							_position.x = x;
+							princess.transform.position = _position;
 						}
 						// Texts and the tutorial hook only run when filter, its renderer and the
 						// princess all exist; otherwise the overlay stays uninitialized.
