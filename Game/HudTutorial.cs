@@ -134,8 +134,8 @@ public class HudTutorial : MonoBehaviour
 			filter = transform.Find("FilterBG");
 			if (filter)
 			{
-				filterCol = (Collider)(Collider)filter.gameObject.GetComponent(typeof(Collider));
-				MeshRenderer filterRenderer = (MeshRenderer)(MeshRenderer)filter.gameObject.GetComponent(typeof(MeshRenderer));
+				filterCol = (Collider)filter.gameObject.GetComponent(typeof(Collider));
+				MeshRenderer filterRenderer = (MeshRenderer)filter.gameObject.GetComponent(typeof(MeshRenderer));
 				if (filterRenderer)
 				{
 					// Reads the authored alpha from the shared material before the instance
@@ -208,7 +208,7 @@ public class HudTutorial : MonoBehaviour
 			princessState = PrincessState.SHOWN;
 			princess.gameObject.SetActive(true);
 			GameObject gameObject = princess.gameObject;
-			Hashtable args = (Hashtable)new Boo.Lang.Hash();
+			Hashtable args = new Boo.Lang.Hash();
 			args.Add("x", princessInitPos.x);
 			args.Add("time", showTime);
 			args.Add("ignoretimescale", true);
@@ -231,7 +231,7 @@ public class HudTutorial : MonoBehaviour
 			if (princess)
 			{
 				GameObject gameObject = princess.gameObject;
-				Hashtable args = (Hashtable)new Boo.Lang.Hash();
+				Hashtable args = new Boo.Lang.Hash();
 				// Always exits by 18 units toward smaller x, whatever the entry side, so a
 				// reversed princess leaves the way she came.
 				args.Add("x", princessInitPos.x - 18);
@@ -300,7 +300,7 @@ public class HudTutorial : MonoBehaviour
 	{
 		ShopTextData text = textData[0];
 		GameObject gameObject = text.main.gameObject;
-		Hashtable args = (Hashtable)new Boo.Lang.Hash();
+		Hashtable args = new Boo.Lang.Hash();
 		args.Add("x", text.initScale.x);
 		args.Add("y", text.initScale.y);
 		args.Add("z", text.initScale.z);
@@ -314,7 +314,7 @@ public class HudTutorial : MonoBehaviour
 	{
 		ShopTextData text = textData[0];
 		GameObject gameObject = text.main.gameObject;
-		Hashtable args = (Hashtable)new Boo.Lang.Hash();
+		Hashtable args = new Boo.Lang.Hash();
 		args.Add("x", 0);
 		args.Add("y", 0);
 		args.Add("z", 0);
@@ -338,7 +338,7 @@ public class HudTutorial : MonoBehaviour
 		v.z = 0;
 		gameObject.transform.localScale = _imp__localScale;
 		GameObject gameObject0 = gameObject;
-		Hashtable args = (Hashtable)new Boo.Lang.Hash();
+		Hashtable args = new Boo.Lang.Hash();
 		args.Add("x", v.x);
 		args.Add("y", v.x);
 		args.Add("name", "PunchScale");
@@ -349,7 +349,7 @@ public class HudTutorial : MonoBehaviour
 		v.z = UnityEngine.Random.Range(-20f, 20f);
 		gameObject.transform.localEulerAngles = Vector3.zero;
 		GameObject gameObject1 = gameObject;
-		Hashtable _args = (Hashtable)new Boo.Lang.Hash();
+		Hashtable _args = new Boo.Lang.Hash();
 		_args.Add("z", v.z);
 		_args.Add("name", "PunchRot");
 		_args.Add("time", 0.75f);
@@ -467,7 +467,7 @@ public class HudTutorial : MonoBehaviour
 			buttonData.button.SetEnabled(false);
 			float time = 0.25f;
 			GameObject gameObject = buttonData.button.gameObject;
-			Hashtable args = (Hashtable)new Boo.Lang.Hash();
+			Hashtable args = new Boo.Lang.Hash();
 			args.Add("x", buttonData.buttonInitScale.x);
 			args.Add("y", buttonData.buttonInitScale.y);
 			args.Add("z", buttonData.buttonInitScale.z);
@@ -501,7 +501,7 @@ public class HudTutorial : MonoBehaviour
 			buttonData.button.SetEnabled(false);
 			float time = 0.33f;
 			GameObject gameObject = buttonData.button.gameObject;
-			Hashtable args = (Hashtable)new Boo.Lang.Hash();
+			Hashtable args = new Boo.Lang.Hash();
 			args.Add("x", 0);
 			args.Add("y", 0);
 			args.Add("z", 0);
