@@ -337,23 +337,21 @@ public class HudTutorial : MonoBehaviour
 		v.y = UnityEngine.Random.Range(0.66f, 1.33f);
 		v.z = 0;
 		gameObject.transform.localScale = _imp__localScale;
-		GameObject gameObject0 = gameObject;
 		Hashtable args = new Boo.Lang.Hash();
 		args.Add("x", v.x);
 		args.Add("y", v.x);
 		args.Add("name", "PunchScale");
 		args.Add("time", 0.5f);
-		iTween.PunchScale(gameObject0, args);
+		iTween.PunchScale(gameObject, args);
 		v.x = 0;
 		v.y = 0;
 		v.z = UnityEngine.Random.Range(-20f, 20f);
 		gameObject.transform.localEulerAngles = Vector3.zero;
-		GameObject gameObject1 = gameObject;
 		Hashtable _args = new Boo.Lang.Hash();
 		_args.Add("z", v.z);
 		_args.Add("name", "PunchRot");
 		_args.Add("time", 0.75f);
-		iTween.PunchRotation(gameObject1, _args);
+		iTween.PunchRotation(gameObject, _args);
 		// Returns the length of the longer punch, the rotation, in seconds.
 		return 0.75f;
 	}
