@@ -332,11 +332,11 @@ public class HudTutorial : MonoBehaviour
 		iTween.StopByName(gameObject, "PunchScale");
 		iTween.StopByName(gameObject, "PunchRot");
 		Vector3 v = new Vector3();
-		Vector3 _imp__localScale = text.initScale;
+		Vector3 initScale = text.initScale;
 		v.x = UnityEngine.Random.Range(0.66f, 1.33f);
 		v.y = UnityEngine.Random.Range(0.66f, 1.33f);
 		v.z = 0;
-		gameObject.transform.localScale = _imp__localScale;
+		gameObject.transform.localScale = initScale;
 		Hashtable args = new Boo.Lang.Hash();
 		args.Add("x", v.x);
 		args.Add("y", v.x);
