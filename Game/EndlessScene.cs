@@ -25,7 +25,7 @@ public class EndlessScene : SceneDefs {
 	public Wave[] currentAvailableWaves = new Wave[maxWaveCount];
 	public int currentAvailableWavesCount = 0;
 	public VehicleSpawnData[] currentAvailableEnemies = new VehicleSpawnData[15];
-	public EnemySpawnData[] currentAvailableVehicles = new EnemySpawnData[22];
+	public EnemySpawnData[] currentAvailableVehicles = new EnemySpawnData[(int)VikingSpawnPoint.VehicleType.VEHICLE_COUNT];
 
 	public int enemyCount;
 	public int vehicleCount;

@@ -476,7 +476,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	/// Indexed by VehicleType; the 22 entries must stay in the enum's order.
 	/// </summary>
 	[NonSerialized]
-	public static int[] vehiclePoints = new int[22]
+	public static int[] vehiclePoints = new int[(int)VehicleType.VEHICLE_COUNT]
 	{
 		50, 50, 50, 20, 25, 50, 50, 30, 50, 50,
 		50, 0, 30, 35, 50, 30, 50, 30, 50, 50,
@@ -614,8 +614,8 @@ public class VikingSpawnPoint : SwarmItemManager
 		maxVehicleCount = 4;
 		// The second dimension is fixed here from maxVehicleCount; AddVehicle's bound must never
 		// exceed it. 22 is the number of VehicleType entries before VEHICLE_COUNT.
-		vehicle = (Vehicle[,])Array.CreateInstance(typeof(Vehicle), 22, maxVehicleCount);
-		vehicleCount = new int[22];
+		vehicle = (Vehicle[,])Array.CreateInstance(typeof(Vehicle), (int)VehicleType.VEHICLE_COUNT, maxVehicleCount);
+		vehicleCount = new int[(int)VehicleType.VEHICLE_COUNT];
 		pickObjMaxCounter = 5;
 		pickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_SILVER;
 		pusherPickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_NONE;
@@ -629,7 +629,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		};
 		// Indexed by VehicleType. PUSH_SMALL and PUSH_HARD pick a pusher from pusherType; NO_PUSH
 		// entries get no pusher.
-		vehiclePushType = new VikingPushType[22]
+		vehiclePushType = new VikingPushType[(int)VehicleType.VEHICLE_COUNT]
 		{
 			VikingPushType.PUSH_HARD,
 			VikingPushType.PUSH_HARD,
@@ -714,7 +714,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	{
 		Vehicle result = null;
 		float num = float.MaxValue;
-		for (int i = 0; i < 22; i++)
+		for (int i = 0; i < (int)VehicleType.VEHICLE_COUNT; i++)
 		{
 			for (int j = 0; j < vehicleCount[i]; j++)
 			{
@@ -764,7 +764,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	{
 		Vehicle result = null;
 		float num = float.MaxValue;
-		for (int i = 0; i < 22; i++)
+		for (int i = 0; i < (int)VehicleType.VEHICLE_COUNT; i++)
 		{
 			if (vehiclePushType[i] != vikingType)
 			{
@@ -867,8 +867,8 @@ public class VikingSpawnPoint : SwarmItemManager
 		}
 		Initialize();
 		instance = this;
-		vehicleCount = new int[22];
-		for (int i = 0; i < 22; i++)
+		vehicleCount = new int[(int)VehicleType.VEHICLE_COUNT];
+		for (int i = 0; i < (int)VehicleType.VEHICLE_COUNT; i++)
 		{
 			vehicleCount[i] = 0;
 		}
@@ -1672,7 +1672,7 @@ public class VikingSpawnPoint : SwarmItemManager
 
 	public virtual void ForAllVehicles(Action<Vehicle, object> delegateCB, object data)
 	{
-		for (int i = 0; i < 22; i++)
+		for (int i = 0; i < (int)VehicleType.VEHICLE_COUNT; i++)
 		{
 			for (int j = 0; j < vehicleCount[i]; j++)
 			{
@@ -1691,7 +1691,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	/// </summary>
 	public virtual void DestroyAllVehicles()
 	{
-		for (int i = 0; i < 22; i++)
+		for (int i = 0; i < (int)VehicleType.VEHICLE_COUNT; i++)
 		{
 			for (int num = vehicleCount[i] - 1; num >= 0; num--)
 			{
