@@ -713,23 +713,23 @@ public class VikingSpawnPoint : SwarmItemManager
 	public virtual Vehicle GetNearestVehicle(float posX, Func<Vehicle, bool> ValidVehicle)
 	{
 		Vehicle result = null;
-		float num = float.MaxValue;
+		float minDist = float.MaxValue;
 		for (int i = 0; i < (int)VehicleType.VEHICLE_COUNT; i++)
 		{
 			for (int j = 0; j < vehicleCount[i]; j++)
 			{
-				Vehicle value = vehicle[i, j];
-				if (!(value != null))
+				Vehicle candidate = vehicle[i, j];
+				if (!(candidate != null))
 				{
 					continue;
 				}
-				float num2 = Mathf.Abs(value.GetRootTrans().position.x - posX);
-				if (!(num2 >= num))
+				float dist = Mathf.Abs(candidate.GetRootTrans().position.x - posX);
+				if (!(dist >= minDist))
 				{
-					if (ValidVehicle == null || ValidVehicle(value))
+					if (ValidVehicle == null || ValidVehicle(candidate))
 					{
-						num = num2;
-						result = value;
+						minDist = dist;
+						result = candidate;
 					}
 				}
 			}
@@ -740,19 +740,19 @@ public class VikingSpawnPoint : SwarmItemManager
 	public virtual Vehicle GetNearestVehicle(VehicleType type, float posX)
 	{
 		Vehicle result = null;
-		float num = float.MaxValue;
-		Vehicle value = null;
-		int num2 = 0;
-		while (num2 < vehicleCount[(int)type])
+		float minDist = float.MaxValue;
+		Vehicle candidate = null;
+		int i = 0;
+		while (i < vehicleCount[(int)type])
 		{
-			value = vehicle[(int)type, num2];
-			float num3 = Mathf.Abs(value.GetRootTrans().position.x - posX);
-			if (!(num3 >= num))
+			candidate = vehicle[(int)type, i];
+			float dist = Mathf.Abs(candidate.GetRootTrans().position.x - posX);
+			if (!(dist >= minDist))
 			{
-				num = num3;
-				result = value;
+				minDist = dist;
+				result = candidate;
 			}
-			num2++;
+			i++;
 		}
 		return result;
 	}
@@ -763,7 +763,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	public virtual Vehicle GetNearestPushableVehicle(VikingPushType vikingType, float posX)
 	{
 		Vehicle result = null;
-		float num = float.MaxValue;
+		float minDist = float.MaxValue;
 		for (int i = 0; i < (int)VehicleType.VEHICLE_COUNT; i++)
 		{
 			if (vehiclePushType[i] != vikingType)
@@ -772,12 +772,12 @@ public class VikingSpawnPoint : SwarmItemManager
 			}
 			for (int j = 0; j < vehicleCount[i]; j++)
 			{
-				Vehicle value = vehicle[i, j];
-				float num2 = Mathf.Abs(value.GetRootTrans().position.x - posX);
-				if (!(num2 >= num))
+				Vehicle candidate = vehicle[i, j];
+				float dist = Mathf.Abs(candidate.GetRootTrans().position.x - posX);
+				if (!(dist >= minDist))
 				{
-					num = num2;
-					result = value;
+					minDist = dist;
+					result = candidate;
 				}
 			}
 		}
@@ -1880,21 +1880,21 @@ public class VikingSpawnPoint : SwarmItemManager
 	/// </summary>
 	public virtual void RollInitPos(TypeInitPosData typeData)
 	{
-		float num = UnityEngine.Random.Range(0f, 1f);
-		int num2 = 0;
-		int num3 = typeData.initPosData.Length - 1;
-		while (num2 < num3)
+		float roll = UnityEngine.Random.Range(0f, 1f);
+		int i = 0;
+		int last = typeData.initPosData.Length - 1;
+		while (i < last)
 		{
-			if (!(num < typeData.initPosData[num2].weight))
+			if (!(roll < typeData.initPosData[i].weight))
 			{
-				typeData.currentInitPosIndex = num2;
+				typeData.currentInitPosIndex = i;
 				typeData.initPosData[typeData.currentInitPosIndex].ComputeCount();
 				typeData.currentInitPosCount = 0;
 				return;
 			}
-			num2++;
+			i++;
 		}
-		typeData.currentInitPosIndex = num3;
+		typeData.currentInitPosIndex = last;
 		typeData.initPosData[typeData.currentInitPosIndex].ComputeCount();
 		typeData.currentInitPosCount = 0;
 	}
@@ -2312,21 +2312,21 @@ public class VikingSpawnPoint : SwarmItemManager
 	/// </summary>
 	public virtual void RollAirborneRock()
 	{
-		float num = UnityEngine.Random.Range(0f, 1f);
-		int num2 = 0;
-		int num3 = airborneRockData.Length - 1;
-		while (num2 < num3)
+		float roll = UnityEngine.Random.Range(0f, 1f);
+		int i = 0;
+		int last = airborneRockData.Length - 1;
+		while (i < last)
 		{
-			if (!(num < airborneRockData[num2].weight))
+			if (!(roll < airborneRockData[i].weight))
 			{
-				currentAirborneRockIndex = num2;
+				currentAirborneRockIndex = i;
 				airborneRockData[currentAirborneRockIndex].ComputeCount();
 				currentAirborneRockCount = 0;
 				return;
 			}
-			num2++;
+			i++;
 		}
-		currentAirborneRockIndex = num3;
+		currentAirborneRockIndex = last;
 		airborneRockData[currentAirborneRockIndex].ComputeCount();
 		currentAirborneRockCount = 0;
 	}
