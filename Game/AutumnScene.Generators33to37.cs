@@ -157,7 +157,7 @@ public partial class AutumnScene : TutorialScene
                                 new VikingSpawnPoint.PrefabSetupData(6, 4, waveTime, 1f, false)
                             });
 
-                        ((SceneDefs) scene). SetProgressBarTime (waveTime, 1f);
+                        scene. SetProgressBarTime (waveTime, 1f);
                         // Once this final threat wait is over, the assault moves on to its final
                         // wave.
                         return Yield(6, scene.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual (waveTime, 0f)));
@@ -175,9 +175,9 @@ public partial class AutumnScene : TutorialScene
                     // starts Assault33_Aux alongside this script.
                     case 0:
                     default:
-                        ((SceneDefs) scene). SetProgressBarTime (80f, 0.8f);
+                        scene. SetProgressBarTime (80f, 0.8f);
                         waveTime = 0f;
-                        ((SceneDefs) scene). DefRockSetup ();
+                        scene. DefRockSetup ();
                         scene. StartCoroutine_Auto (scene. Assault33_Aux ());
 
                         scene .SpawnNextWave (VikingSpawnPoint.VikingType.STRONG_AIRBORNE_WARRIOR,
@@ -194,7 +194,7 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.GOLD_COIN,
                                 Box.Reward.FIRECRACKER_ARROW
                             },
-                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
+                            scene. ComputeBoxCarrierSpeedMult ()));
 
                         // The second carrier waits 35 to 39 s. Both carriers run on their own
                         // coroutines and do not hold up this script.
@@ -206,7 +206,7 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.GOLD_COIN,
                                 Box.Reward.SILVER_COIN
                             },
-                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
+                            scene. ComputeBoxCarrierSpeedMult ()));
 
                         // A fixed 5 s passes before the spawn layout for state 2 is applied.
                         return Yield(2, new WaitForSeconds(5f));
@@ -353,14 +353,14 @@ public partial class AutumnScene : TutorialScene
 
                         // When AddProgressBarState returns null, the vehicle count is skipped and
                         // the rest of the setup still runs.
-                        progressState = ((SceneDefs) scene).AddProgressBarState ();
+                        progressState = scene.AddProgressBarState ();
                         // The vehicle count equals vehicleTypes.Length, which is 3. Adding or
                         // removing a vehicle type changes this count to match.
                         if (!(RuntimeServices.EqualityOperator(progressState, null)))
                             progressState
                                 .StartVehicleCount(vehicleTypes.Length, 1f);
 
-                        ((SceneDefs) scene). SetProgressBarTime (75f, 1f);
+                        scene. SetProgressBarTime (75f, 1f);
                         waveTime = 0f;
                         // The pusher pick object is set before any wave spawns.
                         VikingSpawnPoint.instance.pusherPickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_GOLD;
@@ -374,7 +374,7 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.SILVER_COIN,
                                 Box.Reward.GOLD_COIN
                             },
-                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
+                            scene. ComputeBoxCarrierSpeedMult ()));
 
                         scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(60, 65),
                             new Box.Reward[]
@@ -383,9 +383,9 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.SILVER_COIN,
                                 Box.Reward.GOLD_COIN
                             },
-                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
+                            scene. ComputeBoxCarrierSpeedMult ()));
 
-                        ((SceneDefs) scene). DefRockSetup ();
+                        scene. DefRockSetup ();
                         scene. SpawnNextWave ();
 
                         // Vehicles and the main waves start 5 s after the first wave.
@@ -457,7 +457,7 @@ public partial class AutumnScene : TutorialScene
                                 new VikingSpawnPoint.PrefabSetupData(4, 1, waveTime, 1f, false, 8)
                             });
 
-                        ((SceneDefs) scene). SetProgressBarTime (waveTime, 1f);
+                        scene. SetProgressBarTime (waveTime, 1f);
 
                         // For waveTime = 60 the arguments are 45, 15 and 10 s. The trailing 10 has
                         // no name and is passed through as it stands.
@@ -481,12 +481,12 @@ public partial class AutumnScene : TutorialScene
 
                     case 0:
                     default:
-                        ((SceneDefs) scene). SetProgressBarTime (77f, 1f);
+                        scene. SetProgressBarTime (77f, 1f);
                         // waveTime is reset before use. Every state that reads it assigns it
                         // first.
                         waveTime = 0f;
 
-                        ((SceneDefs) scene).SetWindDataList(
+                        scene.SetWindDataList(
                             new WindData[]
                             {
                                 new WindData(WindType.SOFT_BREEZE, 30f, 30f),
@@ -505,7 +505,7 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.SILVER_COIN,
                                 Box.Reward.GOLD_COIN
                             },
-                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
+                            scene. ComputeBoxCarrierSpeedMult ()));
 
                         scene.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(60, 65),
                             new Box.Reward[]
@@ -514,9 +514,9 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.SILVER_COIN,
                                 Box.Reward.GOLD_COIN
                             },
-                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
+                            scene. ComputeBoxCarrierSpeedMult ()));
 
-                        ((SceneDefs) scene). DefRockSetup ();
+                        scene. DefRockSetup ();
                         scene. SpawnNextWave ();
 
                         // The vehicle spawner receives three types, with the same timing pattern
@@ -614,7 +614,7 @@ public partial class AutumnScene : TutorialScene
                                 new VikingSpawnPoint.PrefabSetupData(4, 1, waveTime, 1f, false, 9)
                             });
 
-                        ((SceneDefs) scene). SetProgressBarTime (waveTime, 1f);
+                        scene. SetProgressBarTime (waveTime, 1f);
 
                         // The threat wait receives 60, the same value just given to the progress
                         // bar.
@@ -628,13 +628,13 @@ public partial class AutumnScene : TutorialScene
 
                     case 0:
                     default:
-                        ((SceneDefs) scene). SetProgressBarTime (70f, 1f);
+                        scene. SetProgressBarTime (70f, 1f);
                         waveTime = 0f;
-                        ((SceneDefs) scene). DefRockSetup ();
+                        scene. DefRockSetup ();
 
                         // The default waves run as a separate coroutine and are not awaited, so
                         // they overlap the spawns set up in state 2.
-                        scene.StartCoroutine_Auto(((SceneDefs) scene). DefSpawnAllWaves ());
+                        scene.StartCoroutine_Auto(scene. DefSpawnAllWaves ());
 
                         scene.StartCoroutine_Auto(
                             scene
@@ -697,7 +697,7 @@ public partial class AutumnScene : TutorialScene
                         return false;
 
                     case 2:
-                        ((SceneDefs) scene).ShieldSpawn(
+                        scene.ShieldSpawn(
                             VikingSpawnPoint.VehicleType.SHIELD_2X,
                             new VikingSpawnPoint.VikingType[]
                             {
@@ -710,7 +710,7 @@ public partial class AutumnScene : TutorialScene
                         return Yield(3, new WaitForSeconds(30f));
 
                     case 3:
-                        ((SceneDefs) scene).ShieldSpawn(
+                        scene.ShieldSpawn(
                             VikingSpawnPoint.VehicleType.SHIELD_3X,
                             new VikingSpawnPoint.VikingType[]
                             {
@@ -725,7 +725,7 @@ public partial class AutumnScene : TutorialScene
 
                     case 0:
                     default:
-                        ((SceneDefs) scene).ShieldSpawn(
+                        scene.ShieldSpawn(
                             VikingSpawnPoint.VehicleType.SHIELD_HARD,
                             new VikingSpawnPoint.VikingType[]
                             {
@@ -746,7 +746,7 @@ public partial class AutumnScene : TutorialScene
                 // the progress bar maximum is set to 1 after that. Running these earlier would
                 // leave vehicles on the field.
                 VikingSpawnPoint.instance.prefabData[6].maxSpawnCount = 0;
-                ((SceneDefs) scene). SetMaxProgressBar (1f);
+                scene. SetMaxProgressBar (1f);
                 YieldDefault(1);
                 return false;
             }
@@ -843,7 +843,7 @@ public partial class AutumnScene : TutorialScene
                                 new VikingSpawnPoint.PrefabSetupData(5, 17, waveTime, 1f, false)
                             });
 
-                        ((SceneDefs) scene). SetProgressBarTime (waveTime, 1f);
+                        scene. SetProgressBarTime (waveTime, 1f);
                         // loopIndex must be 0 here. Starting from any other value would change how
                         // many bursts run.
                         loopIndex = 0;
@@ -855,11 +855,11 @@ public partial class AutumnScene : TutorialScene
 
                     case 0:
                     default:
-                        ((SceneDefs) scene). SetProgressBarTime (70f, 1f);
+                        scene. SetProgressBarTime (70f, 1f);
                         waveTime = 0f;
-                        ((SceneDefs) scene). DefRockSetup ();
+                        scene. DefRockSetup ();
 
-                        ((SceneDefs) scene)
+                        scene
                         .SetWindDataList(
                             new WindData[]
                             {
@@ -877,7 +877,7 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.GOLD_COIN,
                                 Box.Reward.SILVER_COIN
                             },
-                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
+                            scene. ComputeBoxCarrierSpeedMult ()));
 
                         scene.StartCoroutine(
                             VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(60, 65),
@@ -888,14 +888,14 @@ public partial class AutumnScene : TutorialScene
                                 Box.Reward.GOLD_COIN,
                                 Box.Reward.FLAK_ARROW
                             },
-                            ((SceneDefs) scene). ComputeBoxCarrierSpeedMult ()));
+                            scene. ComputeBoxCarrierSpeedMult ()));
 
                         // The pusher pick object is set before prefab 6 and the auxiliary
                         // coroutine start.
                         VikingSpawnPoint.instance.pusherPickObj =
                             PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_GOLD;
 
-                        ((SceneDefs) scene). SetMaxProgressBar (0.99f);
+                        scene. SetMaxProgressBar (0.99f);
                         scene. StartCoroutine_Auto (scene. Assault37_Aux ());
 
                         // This uses SetupPrefabs rather than SetupPrefabsEx, with a count of -1
