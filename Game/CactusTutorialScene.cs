@@ -196,7 +196,7 @@ public class CactusTutorialScene : SpringScene
         // set again to 4 just before the release.
         Random.seed = 0;
 
-        ((TutorialScene)this).BackupStats();
+        BackupStats();
         int kills = SaveData.instance.CurrentProfile().GetStat((int)Profile.Stat.STAT_KILLS);
         
         currentTutorial = Profile.Tutorial.TUT_CACTUS;
@@ -209,7 +209,7 @@ public class CactusTutorialScene : SpringScene
 
 		Fortress.instance.PrincessIdle();
 
-		gunner = ((TutorialScene)this).InitGunner(Rock.RockType.CACTUS);
+		gunner = InitGunner(Rock.RockType.CACTUS);
         
 		// Wide screens use the 16:9 camera set, others the 4:3 set; the indexes match between the
 		// two.
@@ -243,22 +243,22 @@ public class CactusTutorialScene : SpringScene
         if (assaultState != AssaultState.INTRO)
             yield break;
 
-		yield return StartCoroutine(((TutorialScene)this).PrincessTalk(LocMgr.GetText("#CACTUS_TUT_01"), true, true));
+		yield return StartCoroutine(PrincessTalk(LocMgr.GetText("#CACTUS_TUT_01"), true, true));
         if (assaultState != AssaultState.INTRO)
             yield break;
         
 		gunner.FaceRocks();
-		yield return StartCoroutine(((TutorialScene)this).SoldierTalk(gunner, LocMgr.GetText("#CACTUS_TUT_02"), true, true));
+		yield return StartCoroutine(SoldierTalk(gunner, LocMgr.GetText("#CACTUS_TUT_02"), true, true));
         
         if (assaultState != AssaultState.INTRO)
             yield break;
         
-		yield return StartCoroutine(((TutorialScene)this).PrincessTalk(LocMgr.GetText("#CACTUS_TUT_03"), true, true));
+		yield return StartCoroutine(PrincessTalk(LocMgr.GetText("#CACTUS_TUT_03"), true, true));
         
         if (assaultState != AssaultState.INTRO)
             yield break;
         
-		yield return StartCoroutine(((TutorialScene)this).SoldierTalk(gunner, LocMgr.GetText("#CACTUS_TUT_04"), true, true));
+		yield return StartCoroutine(SoldierTalk(gunner, LocMgr.GetText("#CACTUS_TUT_04"), true, true));
         
         if (assaultState != AssaultState.INTRO)
             yield break;
@@ -281,15 +281,15 @@ public class CactusTutorialScene : SpringScene
         
         Fortress.instance.PrincessToPanic();
         
-		yield return StartCoroutine(((TutorialScene)this).PrincessTalk(LocMgr.GetText("#CACTUS_TUT_05"), true, true));
+		yield return StartCoroutine(PrincessTalk(LocMgr.GetText("#CACTUS_TUT_05"), true, true));
         if (assaultState != AssaultState.INTRO)
             yield break;
         
-		yield return StartCoroutine(((TutorialScene)this).SoldierTalk(gunner, LocMgr.GetText("#CACTUS_TUT_06"), true, true));
+		yield return StartCoroutine(SoldierTalk(gunner, LocMgr.GetText("#CACTUS_TUT_06"), true, true));
         if (assaultState != AssaultState.INTRO)
             yield break;
         
-		yield return StartCoroutine(((TutorialScene)this).PrincessTalk(LocMgr.GetText("#CACTUS_TUT_07"), true, true));
+		yield return StartCoroutine(PrincessTalk(LocMgr.GetText("#CACTUS_TUT_07"), true, true));
         if (assaultState != AssaultState.INTRO)
             yield break;
         
@@ -304,7 +304,7 @@ public class CactusTutorialScene : SpringScene
         if (assaultState != AssaultState.INTRO)
             yield break;
 
-		Hand hand = ((TutorialScene)this).SpawnHand(false);
+		Hand hand = SpawnHand(false);
 
         // With no hand object the tutorial stops before the range upgrade is changed.
         if (handGO == null)
@@ -413,24 +413,24 @@ public class CactusTutorialScene : SpringScene
 		InputMgr.instance.SetCurrentCam(selectedCamData[2], 1.5f);//Zoom in closer
 		Fortress.instance.PrincessIdle();
 
-		yield return StartCoroutine(((TutorialScene)this).PrincessTalk(LocMgr.GetText("#CACTUS_TUT_10"), true, true));
+		yield return StartCoroutine(PrincessTalk(LocMgr.GetText("#CACTUS_TUT_10"), true, true));
         if (assaultState != AssaultState.INTRO)
             yield break;
         
-		yield return StartCoroutine(((TutorialScene)this).PrincessTalk(LocMgr.GetText("#CACTUS_TUT_11"), true, true));
+		yield return StartCoroutine(PrincessTalk(LocMgr.GetText("#CACTUS_TUT_11"), true, true));
         if (assaultState != AssaultState.INTRO)
             yield break;
         
 		gunner.FaceRocks();
-		yield return StartCoroutine(((TutorialScene)this).SoldierTalk(gunner, LocMgr.GetText("#CACTUS_TUT_12"), true, true));
+		yield return StartCoroutine(SoldierTalk(gunner, LocMgr.GetText("#CACTUS_TUT_12"), true, true));
         if (assaultState != AssaultState.INTRO)
             yield break;
         
-		yield return StartCoroutine(((TutorialScene)this).PrincessTalk(LocMgr.GetText("#CACTUS_TUT_13"), true, true));
+		yield return StartCoroutine(PrincessTalk(LocMgr.GetText("#CACTUS_TUT_13"), true, true));
         if (assaultState != AssaultState.INTRO)
             yield break;
 
-        ((TutorialScene)this).DestroyHand();
+        DestroyHand();
         StopSpeech();
         GlobalObj.instance.HideInGameMsg();
 		InputMgr.instance.SetGameMode();
@@ -448,7 +448,7 @@ public class CactusTutorialScene : SpringScene
         SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.TUT_CACTUS, false);
 		Fortress.instance.PrincessPanic();
         assaultState = AssaultState.RUN;
-        ((TutorialScene)this).RestoreStats();
+        RestoreStats();
     }//OnCactusTut
 
 	public virtual void CactusTutSkip()
@@ -459,7 +459,7 @@ public class CactusTutorialScene : SpringScene
         // A stray OnCactusTut is still halted at its next INTRO check, because assaultState is set
         // to RUN below.
         StopCoroutine("OnCactusTut");
-		((TutorialScene)this).RestoreStats();
+		RestoreStats();
 
 		Fortress.instance.PrincessPanic();
 		if (gunner) 	gunner.EndTalk();
@@ -477,7 +477,7 @@ public class CactusTutorialScene : SpringScene
 		WaveRetreat();
 		StopSpeech();
 		GlobalObj.instance.HideInGameMsg();
-		((TutorialScene)this).DestroyHand();
+		DestroyHand();
 
 		assaultState = AssaultState.RUN;
 		currentTutorial = Profile.Tutorial.NONE;
