@@ -258,8 +258,8 @@ public class FragmentationTutorialScene : SpringScene
 		
 		// The current slingshot level (slot 10) is kept and replaced with 1 for the guided shot.
 		// -1 means nothing is stored, so either exit path restores it at most once.
-		savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
-		SaveData.instance.CurrentProfile().SetLevel(10, 1);
+		savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
+		SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 1);
 		
 		hand.Press(0);
 		
@@ -366,7 +366,7 @@ public class FragmentationTutorialScene : SpringScene
 		// and does not restore them twice.
 		if (savedSlingRangeLevel >= 0)
 		{
-			SaveData.instance.CurrentProfile().SetLevel(10,savedSlingRangeLevel);
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE,savedSlingRangeLevel);
 			savedSlingRangeLevel = -1;
 		}
 		
@@ -462,7 +462,7 @@ public class FragmentationTutorialScene : SpringScene
 		// are never written twice.
 		if (savedSlingRangeLevel >= 0)
 		{
-			SaveData.instance.CurrentProfile().SetLevel(10,savedSlingRangeLevel);
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE,savedSlingRangeLevel);
 			savedSlingRangeLevel = -1;
 		}
 		

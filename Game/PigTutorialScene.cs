@@ -215,8 +215,8 @@ public class PigTutorialScene : SpringScene
 		}
 		// Level slot 10 is backed up and forced to 1 for the demo; a value of -1 in the backup
 		// means there is nothing to restore. Both the normal path and the skip restore it.
-		this.savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
-		SaveData.instance.CurrentProfile().SetLevel(10, 1);
+		this.savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
+		SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 1);
 		hand.Press(0f);
 		Vector3 slingshotPos = SlingShot.instance.vSlingshotCenter.transform.position;
 		iTween.MoveTo(this.handGO, new Hash {
@@ -274,7 +274,7 @@ public class PigTutorialScene : SpringScene
 			yield break;
 		}
 		if (this.savedSlingRangeLevel >= 0) {
-			SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, this.savedSlingRangeLevel);
 			this.savedSlingRangeLevel = -1;
 		}
 		GlobalObj.instance.SetPauseMode(PauseButtonMode.PAUSE_SKIP);
@@ -371,7 +371,7 @@ public class PigTutorialScene : SpringScene
 		// The range level is restored only if the demo had changed it and it has not been restored
 		// already.
 		if (this.savedSlingRangeLevel >= 0) {
-			SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, this.savedSlingRangeLevel);
 			this.savedSlingRangeLevel = -1;
 		}
 		this.LookoutFlee();

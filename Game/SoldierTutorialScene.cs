@@ -946,8 +946,8 @@ public class SoldierTutorialScene : TutorialScene
         // The profile level at slot 10 is saved and forced to 0 only while the hand fires the demo
         // shot. It is put back after the launch, or in SlingshotTutSkip. A value of -1 means
         // nothing is pending restore.
-        savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
-        SaveData.instance.CurrentProfile().SetLevel(10, 0);
+        savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
+        SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 0);
         // start pressing
         hand.Press(1);        
         SlingShot.instance.StartKinematic(handGO.transform);
@@ -1005,7 +1005,7 @@ public class SoldierTutorialScene : TutorialScene
         // restore things
         if (savedSlingRangeLevel >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel(10, savedSlingRangeLevel);
+            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, savedSlingRangeLevel);
             savedSlingRangeLevel = -1;
         }
           
@@ -1135,7 +1135,7 @@ public class SoldierTutorialScene : TutorialScene
         // change and the launch.
         if (savedSlingRangeLevel >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel(10, savedSlingRangeLevel);
+            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, savedSlingRangeLevel);
             savedSlingRangeLevel = -1;
         }
 

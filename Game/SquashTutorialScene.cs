@@ -385,8 +385,8 @@ public class SquashTutorialScene : TutorialScene
         // scripted pull always gives the same range. Any value of 0 or more means a backup is
         // pending, and it is written back at the end or on skip, then reset to -1 so it is never
         // restored twice.
-        this.savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
-        SaveData.instance.CurrentProfile().SetLevel(10, 0);
+        this.savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
+        SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 0);
 		
         hand.Press(0f);
         Vector3 slingshotPos = SlingShot.instance.vSlingshotCenter.transform.position;
@@ -460,7 +460,7 @@ public class SquashTutorialScene : TutorialScene
         // Slot 10 is restored here, after the rock has flown, so the normal range does not change
         // the scripted throw. SquashTutSkip repeats the same restore for the skipped path.
         if( this.savedSlingRangeLevel >= 0 ) {
-            SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, this.savedSlingRangeLevel);
             this.savedSlingRangeLevel = -1;
         }
 		
@@ -545,7 +545,7 @@ public class SquashTutorialScene : TutorialScene
         InputMgr.instance.SetIntroFinalCam(this.selectedStartCamData);
 
         if( this.savedSlingRangeLevel >= 0 ) {
-            SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, this.savedSlingRangeLevel);
             this.savedSlingRangeLevel = -1;
         }
     }

@@ -267,8 +267,8 @@ public class StatueTutorialScene : SpringScene
 		// Saves profile level 10 and zeroes it for the scripted shot; the value -1 means nothing
 		// is saved, so the restore further down and the one in StatueTutSkip run at most once
 		// between them.
-		this.savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
-		SaveData.instance.CurrentProfile().SetLevel(10, 0);
+		this.savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
+		SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 0);
 		hand.Press(0f);
 		Vector3 slingshotPos = SlingShot.instance.vSlingshotCenter.transform.position;
 		iTween.MoveTo(this.handGO, new Hash
@@ -339,7 +339,7 @@ public class StatueTutorialScene : SpringScene
 		}
 		if (this.savedSlingRangeLevel >= 0)
 		{
-			SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, this.savedSlingRangeLevel);
 			this.savedSlingRangeLevel = -1;
 		}
 		if (this.assaultState != AssaultState.INTRO || this.handGO == null)
@@ -439,7 +439,7 @@ public class StatueTutorialScene : SpringScene
 		InputMgr.instance.SetIntroFinalCam(this.selectedCamData[4]);
 		if (this.savedSlingRangeLevel >= 0)
 		{
-			SaveData.instance.CurrentProfile().SetLevel(10, this.savedSlingRangeLevel);
+			SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, this.savedSlingRangeLevel);
 			this.savedSlingRangeLevel = -1;
 		}
 	}

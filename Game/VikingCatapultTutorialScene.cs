@@ -196,8 +196,8 @@ public class VikingCatapultTutorialScene : SpringScene
                                             // The range level is saved and then set to 1 for the
                                             // demo shot. It is written back after the shot or on
                                             // skip.
-                                            savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel(10);
-                                            SaveData.instance.CurrentProfile().SetLevel(10, 1);
+                                            savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
+                                            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 1);
                                             hand.Press(0f);
                                             Vector3 slingShotPos = ((Component)SlingShot.instance.vSlingshotCenter).transform.position;
                                             Hashtable moveArgs = new Boo.Lang.Hash();
@@ -302,7 +302,7 @@ public class VikingCatapultTutorialScene : SpringScene
                                                             // level with a stale value.
                                                             if (savedSlingRangeLevel >= 0)
                                                             {
-                                                                SaveData.instance.CurrentProfile().SetLevel(10, savedSlingRangeLevel);
+                                                                SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, savedSlingRangeLevel);
                                                                 savedSlingRangeLevel = -1;
                                                             }
                                                             if (bakGunnerSpeed >= 0)
@@ -421,7 +421,7 @@ public class VikingCatapultTutorialScene : SpringScene
         // levels were never changed or were already restored.
         if (savedSlingRangeLevel >= 0)
         {
-            SaveData.instance.CurrentProfile().SetLevel(10, savedSlingRangeLevel);
+            SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, savedSlingRangeLevel);
             savedSlingRangeLevel = -1;
         }
         if (bakGunnerSpeed >= 0)
