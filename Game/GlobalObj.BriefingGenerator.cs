@@ -31,23 +31,23 @@ public partial class GlobalObj : MonoBehaviour
 	/// the game.
 	/// </summary>
 	[Serializable]
-	internal sealed class ci : GenericGenerator<object>
+	internal sealed class BriefingShowGenerator : GenericGenerator<object>
 	{
 		internal GlobalObj self;
-		public ci(GlobalObj self_)
+		public BriefingShowGenerator(GlobalObj self_)
 		{
 			self = self_;
 		}
 
 		public override IEnumerator<object> GetEnumerator()
 		{
-			return new GlobalObj.ci.cj(self);
+			return new GlobalObj.BriefingShowGenerator.BriefingShowEnumerator(self);
 		}
 		[Serializable]
-		internal sealed class cj : GenericGeneratorEnumerator<object>, IEnumerator
+		internal sealed class BriefingShowEnumerator : GenericGeneratorEnumerator<object>, IEnumerator
 		{
 			internal GlobalObj self;
-			public cj(GlobalObj self_)
+			public BriefingShowEnumerator(GlobalObj self_)
 			{
 				self = self_;
 			}

@@ -621,7 +621,7 @@ public partial class GlobalObj : MonoBehaviour
 
     public IEnumerator BriefingShowAsync()
     {
-        return new GlobalObj.ci(this).GetEnumerator();
+        return new GlobalObj.BriefingShowGenerator(this).GetEnumerator();
     }
 
     public IEnumerator StartInGameDropDownShow()
