@@ -151,14 +151,14 @@ public partial class GlobalObj : MonoBehaviour
         this.superStarArrived = true;
         // Spawns a HUD effect at the points text; it is moved 1 unit lower in z, presumably so it
         // draws in front.
-        SwarmItem ai2 = GlobalObj.instance.mgr[1].ActivateItem(34);
-        if (ai2)
+        SwarmItem superStarFx = GlobalObj.instance.mgr[1].ActivateItem(34);
+        if (superStarFx)
         {
-            ai2.gameObject.layer = GlobalObj.instance.hudLayer;
-            ai2.transform.position = this.menuPlankData.menuPlankText[16].transform.position;
-            Vector3 position = ai2.transform.position;
-            position.z = ai2.transform.position.z - 1f;
-            ai2.transform.position = position;
+            superStarFx.gameObject.layer = GlobalObj.instance.hudLayer;
+            superStarFx.transform.position = this.menuPlankData.menuPlankText[16].transform.position;
+            Vector3 position = superStarFx.transform.position;
+            position.z = superStarFx.transform.position.z - 1f;
+            superStarFx.transform.position = position;
         }
         // Clears DoAnimateStars' wait on superStarArrived.
         this.menuPlankData.OnMenuPlanksButtonHit();
@@ -173,7 +173,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         int goalIndex = 0;
         int goalCount = 0;
-        SwarmItem localProjectile1 = (SwarmItem)null;
+        SwarmItem hudFx = (SwarmItem)null;
         // Resets game speed to normal so WaitForSeconds and Time.deltaTime below run at real pace.
         GlobalObj.instance.timeSpeed = 1f;
         this.bakTimeSpeed = 1f;
@@ -203,14 +203,14 @@ public partial class GlobalObj : MonoBehaviour
                     this.menuPlankData.menuPlankStar[goalIndex].enabled = true;
                     this.menuPlankData.menuPlankStarSemi[goalIndex].gameObject.SetActive(false);
                     this.menuPlankData.menuPlankStarSemi[goalIndex].enabled = false;
-                    localProjectile1 = GlobalObj.instance.mgr[1].ActivateItem(11);
-                    if ((UnityEngine.Object)localProjectile1)
+                    hudFx = GlobalObj.instance.mgr[1].ActivateItem(11);
+                    if ((UnityEngine.Object)hudFx)
                     {
-                        localProjectile1.gameObject.layer = GlobalObj.instance.hudLayer;
-                        localProjectile1.transform.position = this.menuPlankData.menuPlankStar[goalIndex].transform.position;
-                        Vector3 position = localProjectile1.transform.position;
-                        position.z = localProjectile1.transform.position.z - 1f;
-                        localProjectile1.transform.position = position;
+                        hudFx.gameObject.layer = GlobalObj.instance.hudLayer;
+                        hudFx.transform.position = this.menuPlankData.menuPlankStar[goalIndex].transform.position;
+                        Vector3 position = hudFx.transform.position;
+                        position.z = hudFx.transform.position.z - 1f;
+                        hudFx.transform.position = position;
                     }
                     // Each star raises the sound index by one, so the first, second and third star
                     // use consecutive clips.
@@ -345,14 +345,14 @@ public partial class GlobalObj : MonoBehaviour
                     if ((double)UnityBuiltins.parseInt(totalPoints) >= (double)nextPlayerLevelPoints)
                     {
                         this.menuPlankData.OnMenuPlanksButtonHit();
-                        localProjectile1 = GlobalObj.instance.mgr[1].ActivateItem(12);
-                        if ((bool)(UnityEngine.Object)localProjectile1)
+                        hudFx = GlobalObj.instance.mgr[1].ActivateItem(12);
+                        if ((bool)(UnityEngine.Object)hudFx)
                         {
-                            localProjectile1.gameObject.layer = GlobalObj.instance.hudLayer;
-                            localProjectile1.transform.position = this.menuPlankData.levelUpdateElements[28].transform.position;
-                            Vector3 position = localProjectile1.transform.position;
-                            position.z = localProjectile1.transform.position.z - 1f;
-                            localProjectile1.transform.position = position;
+                            hudFx.gameObject.layer = GlobalObj.instance.hudLayer;
+                            hudFx.transform.position = this.menuPlankData.levelUpdateElements[28].transform.position;
+                            Vector3 position = hudFx.transform.position;
+                            position.z = hudFx.transform.position.z - 1f;
+                            hudFx.transform.position = position;
                         }
                         if (nextPlayerLevel >= ConstData.instance.GetMaxPlayerLevel())
                             this.menuPlankData.SetTitleText(LocMgr.GetText("#MAX_LEVEL"));
@@ -462,15 +462,15 @@ public partial class GlobalObj : MonoBehaviour
         // ready.
         if (Shop.CheckBuyableItems() <= 0 || !(bool)(UnityEngine.Object)this.shopShortcut || !this.shopShortcut.IsReady())
             return false;
-        bool flag = this.consecutiveDefeats >= ConstData.instance.maxConsecutiveDefeatsBeforeReminder;
-        if (flag)
+        bool remind = this.consecutiveDefeats >= ConstData.instance.maxConsecutiveDefeatsBeforeReminder;
+        if (remind)
         {
             // Each reminder doubles the defeat threshold; since it is stored in
             // ConstData.instance, every later check uses the raised value.
             ConstData.instance.maxConsecutiveDefeatsBeforeReminder = ConstData.instance.maxConsecutiveDefeatsBeforeReminder * 2;
             this.ResetShopReminder();
         }
-        return flag;
+        return remind;
     }
 
     public void OnShowVictoryDropDown(bool showShortcut)

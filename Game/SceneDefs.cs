@@ -2249,8 +2249,8 @@ public class SceneDefs : MonoBehaviour{
 	public virtual void SetupEnvRenderQueue(){
 		float defRenderQueue = 100;
 		int i;
-		int rederQueue;
-		rederQueue=(int)defRenderQueue;
+		int renderQueue;
+		renderQueue=(int)defRenderQueue;
 		Component[] 		rcomponent;
 		Renderer			renderer=null;
 
@@ -2260,54 +2260,54 @@ public class SceneDefs : MonoBehaviour{
 			if (renderer && renderer.sharedMaterial) {
 				Shader shader=renderer.sharedMaterial.shader;
 				if(shader.name.Contains("opaque")){
-					renderer.material.renderQueue=(rederQueue);
+					renderer.material.renderQueue=(renderQueue);
 					TrackInstancedMaterial(renderer.material);
 				}
 			}
 		}
-		rederQueue+=100;
+		renderQueue+=100;
 		GameObject environment=GameObject.Find("Environment");
 		if (environment != null) {
 			Transform groundTrans=environment.transform.Find ("Ground/_fill");
 			if (groundTrans){
 				renderer=(Renderer)groundTrans.GetComponent(typeof(Renderer));
 				if (renderer){
-					renderer.material.renderQueue=(rederQueue);
+					renderer.material.renderQueue=(renderQueue);
 					TrackInstancedMaterial(renderer.material);
 				}
 			}
-			rederQueue+=100;
+			renderQueue+=100;
 			Transform bgTrans=environment.transform.Find ("CloudMgr/BG_Near_Cloud_Mgr_Day");
 			if (bgTrans) {
 				rcomponent=bgTrans.gameObject.GetComponentsInChildren (typeof(Renderer));
 				for (i = 0; i < rcomponent.Length; i++) {
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.gameObject.name.Contains ("Fill")) {
-						renderer.material.renderQueue = (rederQueue);
+						renderer.material.renderQueue = (renderQueue);
 						TrackInstancedMaterial(renderer.material);
 					}
 				}
 			}
-			rederQueue+=100;
+			renderQueue+=100;
 			bgTrans=environment.transform.Find ("BG");
 			if (bgTrans) {
 				rcomponent=bgTrans.gameObject.GetComponentsInChildren (typeof(Renderer));
 				for (i = 0; i < rcomponent.Length; i++) {
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.sharedMaterial && renderer.sharedMaterial.shader.name.Contains ("_fill")) {
-						renderer.material.renderQueue = (rederQueue);
+						renderer.material.renderQueue = (renderQueue);
 						TrackInstancedMaterial(renderer.material);
 					}
 				}
 			}
-			rederQueue+=100;
+			renderQueue+=100;
 			bgTrans=environment.transform.Find ("CloudMgr/BG_Mid_Cloud_Mgr_Day");
 			if (bgTrans) {
 				rcomponent=bgTrans.gameObject.GetComponentsInChildren (typeof(Renderer));
 				for (i = 0; i < rcomponent.Length; i++) {
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.gameObject.name.Contains ("Fill")) {
-						renderer.material.renderQueue = (rederQueue);
+						renderer.material.renderQueue = (renderQueue);
 						TrackInstancedMaterial(renderer.material);
 					}
 				}
@@ -2319,7 +2319,7 @@ public class SceneDefs : MonoBehaviour{
 				for (i = 0; i < rcomponent.Length; i++) {
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.gameObject.name.Contains ("Fill")) {
-						renderer.material.renderQueue = (rederQueue);
+						renderer.material.renderQueue = (renderQueue);
 						TrackInstancedMaterial(renderer.material);
 					}
 				}
@@ -2331,19 +2331,19 @@ public class SceneDefs : MonoBehaviour{
 				for (i = 0; i < rcomponent.Length; i++) {
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.gameObject.name.Contains ("Fill")) {
-						renderer.material.renderQueue = (rederQueue+200);
+						renderer.material.renderQueue = (renderQueue+200);
 						TrackInstancedMaterial(renderer.material);
 					}
 				}
 			}
-			rederQueue+=100;
+			renderQueue+=100;
 			bgTrans=environment.transform.Find ("BG_Far");
 			if (bgTrans) {
 				rcomponent=bgTrans.gameObject.GetComponentsInChildren (typeof(Renderer));
 				for (i = 0; i < rcomponent.Length; i++) {
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.sharedMaterial && renderer.sharedMaterial.shader.name.Contains ("_fill")) {
-						renderer.material.renderQueue = (rederQueue);
+						renderer.material.renderQueue = (renderQueue);
 						TrackInstancedMaterial(renderer.material);
 					}
 				}
@@ -2351,7 +2351,7 @@ public class SceneDefs : MonoBehaviour{
 				for (i = 0; i < rcomponent.Length; i++) {
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.sharedMaterial && renderer.sharedMaterial.shader.name.Contains ("Moon")) {
-						renderer.material.renderQueue = (rederQueue+100);
+						renderer.material.renderQueue = (renderQueue+100);
 						TrackInstancedMaterial(renderer.material);
 						break;
 					}
@@ -2361,7 +2361,7 @@ public class SceneDefs : MonoBehaviour{
 					renderer = rcomponent [i] as Renderer;
 					if (renderer && renderer.sharedMaterial && renderer.sharedMaterial.shader.name.Contains ("sky")) {
 						sky=renderer.gameObject;
-						renderer.material.renderQueue = (rederQueue+200);
+						renderer.material.renderQueue = (renderQueue+200);
 						TrackInstancedMaterial(renderer.material);
 						break;
 					}

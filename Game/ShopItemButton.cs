@@ -164,7 +164,7 @@ public class ShopItemButton : PunchOnSelectButton
 				ShowElement(ShopItemElement.PRICE_BUTTON_TEXT, true);
 				int num = 0;
 				int num2 = 0;
-				string functionName = null;
+				string descKey = null;
 				switch (Shop.instance.shopMode)
 				{
 				case ShopMode.UPGRADE_MODE:
@@ -190,13 +190,13 @@ public class ShopItemButton : PunchOnSelectButton
 					EnableText(TextType.DESC, true);
 					if (improvementData2.data[num2].descriptionOverride.Length > 0)
 					{
-						functionName = improvementData2.data[num2].descriptionOverride;
+						descKey = improvementData2.data[num2].descriptionOverride;
 					}
 					else
 					{
-						functionName = improvementData2.name + "_UPGRADE_DESC";
+						descKey = improvementData2.name + "_UPGRADE_DESC";
 					}
-					SetText(TextType.DESC, LocMgr.GetText("#" + functionName));
+					SetText(TextType.DESC, LocMgr.GetText("#" + descKey));
 					EnableText(TextType.STOCK, false);
 					EnableText(TextType.CATEGORY, false);
 					ShowElement(ShopItemElement.PRICE_BUTTON_COIN, true);
@@ -219,13 +219,13 @@ public class ShopItemButton : PunchOnSelectButton
 						num2 = Mathf.Min(num + 1, improvementData.data.Length - 1);
 						if (improvementData.data[num2].descriptionOverride.Length > 0)
 						{
-							functionName = improvementData.data[num2].descriptionOverride;
+							descKey = improvementData.data[num2].descriptionOverride;
 						}
 						else
 						{
-							functionName = improvementData.name + "_PROJECTILE_DESC";
+							descKey = improvementData.name + "_PROJECTILE_DESC";
 						}
-						SetText(TextType.DESC, LocMgr.GetText("#" + functionName));
+						SetText(TextType.DESC, LocMgr.GetText("#" + descKey));
 					}
 					else
 					{
@@ -687,7 +687,7 @@ public class ShopItemButton : PunchOnSelectButton
 		PunchPriceButton();
 		Profile currentProfile = SaveData.instance.CurrentProfile();
 		int num = 0;
-		string functionName = null;
+		string descKey = null;
 		int num2 = 0;
 		int num3 = 0;
 		switch (Shop.instance.shopMode)
@@ -720,13 +720,13 @@ public class ShopItemButton : PunchOnSelectButton
 			SetText(TextType.TITLE, LocMgr.GetText("#" + ConstData.instance.improvementShop[param].name + "_UPGRADE"));
 			if (improvementData.data[num].descriptionOverride.Length > 0)
 			{
-				functionName = improvementData.data[num].descriptionOverride;
+				descKey = improvementData.data[num].descriptionOverride;
 			}
 			else
 			{
-				functionName = improvementData.name + "_UPGRADE_DESC";
+				descKey = improvementData.name + "_UPGRADE_DESC";
 			}
-			SetText(TextType.DESC, LocMgr.GetText("#" + functionName));
+			SetText(TextType.DESC, LocMgr.GetText("#" + descKey));
 			break;
 		}
 		case ShopMode.PROJECTILE_MODE:
@@ -742,13 +742,13 @@ public class ShopItemButton : PunchOnSelectButton
 			// can exceed the table.
 			if (num < improvementData2.data.Length && improvementData2.data[num].descriptionOverride.Length > 0)
 			{
-				functionName = improvementData2.data[num].descriptionOverride;
+				descKey = improvementData2.data[num].descriptionOverride;
 			}
 			else
 			{
-				functionName = improvementData2.name + "_PROJECTILE_DESC";
+				descKey = improvementData2.name + "_PROJECTILE_DESC";
 			}
-			SetText(TextType.DESC, LocMgr.GetText("#" + functionName));
+			SetText(TextType.DESC, LocMgr.GetText("#" + descKey));
 			break;
 		case ShopMode.BOOSTER_MODE:
 			Shop.PunchRotScale(shopItemElementTrans[25].gameObject);
