@@ -313,7 +313,7 @@ public class Airborne : Character {
         if (rockTrans)
     {
         alternativeRockType = rockType;
-		    alternativeRock = SceneDefs.instance.GetMgr(0).ActivateItem(  (int)rockType  ) as Rock ;
+		    alternativeRock = SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ActivateItem(  (int)rockType  ) as Rock ;
 		    if( alternativeRock ){
 			    alternativeRock.StartIdle();
 			    alternativeRock.trans.localScale = Vector3.one;
@@ -756,7 +756,7 @@ public class Airborne : Character {
 				alternativeRock = null;
 			}
 			else {
-				Rock r = SceneDefs.instance.GetMgr(0).ActivateItem( 6 ) as Rock ; // Normal rock
+				Rock r = SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ActivateItem( (int)Rock.RockType.AIRBORNE_ROCK ) as Rock ; // Normal rock
 				if( r ) r.StartAirborneAttack( rockTrans.position, Fortress.instance.airborneAttackPos, ConstData.instance.airborneAttackTime );
 			}
 		}
@@ -770,7 +770,7 @@ public class Airborne : Character {
     
     public virtual bool   SpawnBox   (){
 		if( boxRoot ){
-            box = SceneDefs.instance.GetMgr(1).ActivateItem(0) as Box;
+            box = SceneDefs.instance.GetMgr((int)MgrType.BOX_MGR).ActivateItem(0) as Box;
 			if( box ){
 				box.ReInit();
 				box.StartCarried(boxRoot);
@@ -952,7 +952,7 @@ public class Airborne : Character {
 			alternativeRock.StartAirborneDrop( rockTrans.position  );
 			alternativeRock = null;
 		} else if (rock && rockTrans) {
-			Rock r = SceneDefs.instance.GetMgr(0).ActivateItem( 6 ) as Rock ; // Normal rock
+			Rock r = SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ActivateItem( (int)Rock.RockType.AIRBORNE_ROCK ) as Rock ; // Normal rock
 			if( r ) r.StartAirborneDrop( rockTrans.position );
 		}
 	}
@@ -1016,7 +1016,7 @@ public class Airborne : Character {
     public virtual void OnFallingVikingCrash()
     {
 
-        SwarmItem vik = GlobalObj.instance.mgr[1].ActivateItem(3);
+        SwarmItem vik = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.BIG_DUST);
         if (vik)
         {
             vik.transform.position = vikingRoot.position;
@@ -1494,7 +1494,7 @@ public class Airborne : Character {
         if ((IsBoxCarrier()))   // no effect on box carrier
             return false;
 
-        SwarmItem i = GlobalObj.instance.mgr[1].ActivateItem(19);
+        SwarmItem i = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.FIRE_VIKING);
         if (i != null)
         {
             if (rock)   // drop rock
@@ -1509,7 +1509,7 @@ public class Airborne : Character {
             FadeKill(); // this kills the airborne
 
             i.transform.position = trans.position;
-            i = GlobalObj.instance.mgr[1].ActivateItem(23);
+            i = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.BURNOUT);
             if (i != null)
             {
                 AudioMgr.instance.PlayClip(SoundType.BURNOUT, trans.position.x);  //only afterburn play sound

@@ -162,7 +162,7 @@ public class AudioMgr : MonoBehaviour
     public AudioMgr()
     {
         // store clip array of all sound types
-        this.soundData = new SoundData[132];
+        this.soundData = new SoundData[(int)SoundType.SOUND_COUNT];
         // url of all audio resources
         this.soundDataURL = new string[] {
                 // 0

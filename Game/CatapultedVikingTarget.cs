@@ -23,7 +23,7 @@ public class CatapultedVikingTarget : CheckArea
         this.projectedPos = InputMgr.instance.GetProjectedPos(this.trans.position, 0);
         if ((Util.FindColObjNearby(projectedPos.x, this.radius, ColSphereMgr.ColLayer.PROJECTILE_LAYER, this.ValidObj) != null)) {
             SceneDefs.instance.OnCheckArea(this);
-            SwarmItem item = GlobalObj.instance.mgr[1].ActivateItem(13);
+            SwarmItem item = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.POWER_UP);
             if ((bool)item) item.transform.position = projectedPos;
             if (this.disableOnCheck) this.enabled = false;
         }

@@ -214,7 +214,7 @@ public partial class GlobalObj : UnityEngine.MonoBehaviour
 		// moved.
 		yield return new UnityEngine.WaitForSeconds( 1.5f );
 		pe = null;
-		pe = SceneDefs.instance.GetMgr( 6 ).ActivateItem( 0 ) as PointsEvent;
+		pe = SceneDefs.instance.GetMgr( (int)MgrType.POINTS_EVENT_MGR ).ActivateItem( 0 ) as PointsEvent;
 		if ( (bool) pe )
 			pe.ReInit( pos, text, PointsEvent.AnimType.SUM, true );
 	}

@@ -73,7 +73,7 @@ public partial class GlobalObj : MonoBehaviour
 		inGameDropDown.SetActive(false);
 
 		dropDownShow = true;
-		if(dropDown == dropDownArray[2])
+		if(dropDown == dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE])
 			EnablePauseMenuPlay(true);
 	}
 
@@ -282,7 +282,7 @@ public partial class GlobalObj : MonoBehaviour
 
 		// Only the pause drop-down, slot 2 of dropDownArray, toggles pause menu play, and only
 		// when switch2Pause is true.
-		if(switch2Pause && dropDown == dropDownArray[2])
+		if(switch2Pause && dropDown == dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE])
 			EnablePauseMenuPlay(false);
 
 		AudioMgr.instance.PlayClip(SoundType.PLANKS_UP);
@@ -360,7 +360,7 @@ public partial class GlobalObj : MonoBehaviour
 			menuPlankData.menuPlanks.SetActive( false);
 		}
 
-		if(dropDown == dropDownArray[2])
+		if(dropDown == dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE])
 			EnablePauseMenuPlay(true);
 
 		pausedAnimTime = Time.realtimeSinceStartup;
@@ -412,7 +412,7 @@ public partial class GlobalObj : MonoBehaviour
 			menuPlankData.menuPlanks.animation["End"].speed = 1.0f;
 		}
 
-		if(dropDown == dropDownArray[2])
+		if(dropDown == dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE])
 			EnablePauseMenuPlay(false);
 
 		OnDropDownHide();
@@ -424,9 +424,9 @@ public partial class GlobalObj : MonoBehaviour
 	/// </summary>
 	public virtual void StartWaitForPause()
 	{
-		dropDownArray[1].SetActive(false);
-		dropDownArray[2].SetActive(false);
-		dropDown = dropDownArray[2];
+		dropDownArray[(int)DropDownType.DROP_DOWN_LOSE].SetActive(false);
+		dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE].SetActive(false);
+		dropDown = dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE];
 		buttonData = buttonDataPause;
 		
 		dropDownMenuState = DropDownMenuState.WAIT_FOR_PAUSE;

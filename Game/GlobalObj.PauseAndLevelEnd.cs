@@ -290,7 +290,7 @@ public partial class GlobalObj : MonoBehaviour {
 		// are cleared.
 		yield return (null);
 		if (SceneDefs.instance)
-			SceneDefs.instance.GetMgr(0).Clear();
+			SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).Clear();
 		VikingSpawnPoint.instance.DestroyAllVehicles();
 		instance.mgrUpdate = (false);
 		yield break;

@@ -16,19 +16,19 @@ public partial class GlobalObj : MonoBehaviour
         int j;
         // The arrays are reallocated only when missing or of the wrong length; otherwise they are
         // reused and overwritten.
-        if (RuntimeServices.op_Equality(initStats, null) || ((Array)initStats).Length != 73)
+        if (RuntimeServices.op_Equality(initStats, null) || ((Array)initStats).Length != (int)Profile.Stat.STAT_COUNT)
         {
-            initStats = new int[73];
+            initStats = new int[(int)Profile.Stat.STAT_COUNT];
         }
-        for (j = 0; j < 73; j++)
+        for (j = 0; j < (int)Profile.Stat.STAT_COUNT; j++)
         {
             initStats[j] = SaveData.instance.CurrentProfile().GetStat(j);
         }
-        if (RuntimeServices.op_Equality(sceneLocalStats, null) || ((Array)sceneLocalStats).Length != 73)
+        if (RuntimeServices.op_Equality(sceneLocalStats, null) || ((Array)sceneLocalStats).Length != (int)Profile.Stat.STAT_COUNT)
         {
-            sceneLocalStats = new int[73];
+            sceneLocalStats = new int[(int)Profile.Stat.STAT_COUNT];
         }
-        for (j = 0; j < 73; j++)
+        for (j = 0; j < (int)Profile.Stat.STAT_COUNT; j++)
         {
             // Per-scene combo bests start at 0 so that SetCombo keeps the highest count reached in
             // this scene.
@@ -45,11 +45,11 @@ public partial class GlobalObj : MonoBehaviour
     {
         if (SceneDefs.instance.GetTransientStatEnabled())
         {
-            if (RuntimeServices.op_Equality(initTransientStats, null) || ((Array)initTransientStats).Length != 11)
+            if (RuntimeServices.op_Equality(initTransientStats, null) || ((Array)initTransientStats).Length != (int)Profile.TransientStat.COUNT)
             {
-                initTransientStats = new int[11];
+                initTransientStats = new int[(int)Profile.TransientStat.COUNT];
             }
-            for (int j = 0; j < 11; j++)
+            for (int j = 0; j < (int)Profile.TransientStat.COUNT; j++)
             {
                 initTransientStats[j] = SceneDefs.instance.GetTransientStat((Profile.TransientStat) j);
             }
@@ -130,7 +130,7 @@ public partial class GlobalObj : MonoBehaviour
             {
                 // Stats at index 73 or above are outside the backed-up arrays, so the star fails
                 // instead of indexing past the end.
-                if ((int) data.stat < 73)
+                if ((int) data.stat < (int) Profile.Stat.STAT_COUNT)
                 {
                     // Combo stats hold the best count reached in this scene, set through SetCombo;
                     // other stats are measured as profile value minus the value saved at
@@ -152,7 +152,7 @@ public partial class GlobalObj : MonoBehaviour
             {
                 // Transient stats are compared only when the scene enables them, because
                 // initTransientStats is filled only in that case.
-                if ((int) data.transientStat < 11 && SceneDefs.instance.GetTransientStatEnabled())
+                if ((int) data.transientStat < (int) Profile.TransientStat.COUNT && SceneDefs.instance.GetTransientStatEnabled())
                 {
                     result = StarCompare(SceneDefs.instance.GetTransientStat(data.transientStat) - initTransientStats[(int) data.transientStat], data.equation, data.count);
                 }
@@ -437,7 +437,7 @@ public partial class GlobalObj : MonoBehaviour
         if (!cheatsEnabled)        {
             return;
         }
-        cheatData = new CheatData[15];
+        cheatData = new CheatData[(int)Cheat.CHEAT_COUNT];
         for (var i = 0; i<((Array) cheatData).Length; i++)
         {
             cheatData[i] = new CheatData();
@@ -646,7 +646,7 @@ public partial class GlobalObj : MonoBehaviour
         OnAddCoinsCheat();
         for (var i = ((Array) SaveData.achievementData).Length - 1; i >= 0; i--)
         {
-            if (SaveData.achievementData[i].achievementType == SaveData.AchievementType.SP && SaveData.achievementData[i].delta >= 0 && SaveData.achievementData[i].statType < 73)
+            if (SaveData.achievementData[i].achievementType == SaveData.AchievementType.SP && SaveData.achievementData[i].delta >= 0 && SaveData.achievementData[i].statType < (int)Profile.Stat.STAT_COUNT)
             {
                 profile.SetStat(SaveData.achievementData[i].statType, SaveData.achievementData[i].count - 1);
             }
@@ -1100,7 +1100,7 @@ public partial class GlobalObj : MonoBehaviour
         OnSoldiersHappy();
         TrophyType t = trophyData[(int) trophy.trophyType].type;
         // Trophy special event types begin at 11, one after another in trophy type order.
-        SpecialEventType eventType = (SpecialEventType) (11 + (int) t);
+        SpecialEventType eventType = (SpecialEventType) ((int) SpecialEventType.TROPHY_EVENT + (int) t);
         // When specialEventEnabled is null, every event is treated as enabled.
         if (RuntimeServices.op_Equality(specialEventEnabled, null) || specialEventEnabled[(int) eventType])
         {
@@ -1116,7 +1116,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         yield return new WaitForSeconds(1.5F);
         PointsEvent pointsEvent = null;
-        pointsEvent = SceneDefs.instance.GetMgr(6).ActivateItem(0) as PointsEvent;
+        pointsEvent = SceneDefs.instance.GetMgr((int)MgrType.POINTS_EVENT_MGR).ActivateItem(0) as PointsEvent;
         if ((bool)(UnityEngine.Object)pointsEvent)        {
             pointsEvent.ReInit(pos, text, PointsEvent.AnimType.SUM, true);
         }

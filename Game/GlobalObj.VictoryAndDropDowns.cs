@@ -151,11 +151,11 @@ public partial class GlobalObj : MonoBehaviour
         this.superStarArrived = true;
         // Spawns a HUD effect at the points text; it is moved 1 unit lower in z, presumably so it
         // draws in front.
-        SwarmItem superStarFx = GlobalObj.instance.mgr[1].ActivateItem(34);
+        SwarmItem superStarFx = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.SUPER_STAR);
         if (superStarFx)
         {
             superStarFx.gameObject.layer = GlobalObj.instance.hudLayer;
-            superStarFx.transform.position = this.menuPlankData.menuPlankText[16].transform.position;
+            superStarFx.transform.position = this.menuPlankData.menuPlankText[(int)MenuPlankData.MenuPlankText.LEVEL_UPDATE_CURRENT_POINTS_COUNT].transform.position;
             Vector3 position = superStarFx.transform.position;
             position.z = superStarFx.transform.position.z - 1f;
             superStarFx.transform.position = position;
@@ -203,7 +203,7 @@ public partial class GlobalObj : MonoBehaviour
                     this.menuPlankData.menuPlankStar[goalIndex].enabled = true;
                     this.menuPlankData.menuPlankStarSemi[goalIndex].gameObject.SetActive(false);
                     this.menuPlankData.menuPlankStarSemi[goalIndex].enabled = false;
-                    hudFx = GlobalObj.instance.mgr[1].ActivateItem(11);
+                    hudFx = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.STAR_SPARKS);
                     if ((UnityEngine.Object)hudFx)
                     {
                         hudFx.gameObject.layer = GlobalObj.instance.hudLayer;
@@ -294,7 +294,7 @@ public partial class GlobalObj : MonoBehaviour
                 this.shopShortcut.UpdateShopItemCounter(false);
             }
             this.menuPlankData.SetupMenuPlanks(MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE);
-            this.menuPlankData.SetTitleText(string.Format(LocMgr.GetText(MenuPlankData.menuPlankModeName[17]), (object)(playerLevel + 1)));
+            this.menuPlankData.SetTitleText(string.Format(LocMgr.GetText(MenuPlankData.menuPlankModeName[(int)MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE]), (object)(playerLevel + 1)));
             this.menuPlankData.OnMenuPlanksButtonHit();
             yield return (object)new WaitForSeconds(0.33f);
             if (goalCount >= 3)
@@ -345,11 +345,11 @@ public partial class GlobalObj : MonoBehaviour
                     if ((double)UnityBuiltins.parseInt(totalPoints) >= (double)nextPlayerLevelPoints)
                     {
                         this.menuPlankData.OnMenuPlanksButtonHit();
-                        hudFx = GlobalObj.instance.mgr[1].ActivateItem(12);
+                        hudFx = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.LEVEL_UP);
                         if ((bool)(UnityEngine.Object)hudFx)
                         {
                             hudFx.gameObject.layer = GlobalObj.instance.hudLayer;
-                            hudFx.transform.position = this.menuPlankData.levelUpdateElements[28].transform.position;
+                            hudFx.transform.position = this.menuPlankData.levelUpdateElements[(int)MenuPlankData.LevelUpdateElement.LEVEL_BAR_ROOT].transform.position;
                             Vector3 position = hudFx.transform.position;
                             position.z = hudFx.transform.position.z - 1f;
                             hudFx.transform.position = position;
@@ -357,7 +357,7 @@ public partial class GlobalObj : MonoBehaviour
                         if (nextPlayerLevel >= ConstData.instance.GetMaxPlayerLevel())
                             this.menuPlankData.SetTitleText(LocMgr.GetText("#MAX_LEVEL"));
                         else
-                            this.menuPlankData.SetTitleText(string.Format(LocMgr.GetText(MenuPlankData.menuPlankModeName[17]), (object)(nextPlayerLevel + 1)));
+                            this.menuPlankData.SetTitleText(string.Format(LocMgr.GetText(MenuPlankData.menuPlankModeName[(int)MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE]), (object)(nextPlayerLevel + 1)));
                         this.menuPlankData.PunchPlankText(MenuPlankData.MenuPlankText.TITLE_TEXT);
                         if (ConstData.instance.levelAutoUpdate)
                         {
@@ -529,8 +529,8 @@ public partial class GlobalObj : MonoBehaviour
             this.RecursiveInitializeCustomMenu(this.pauseMenuRoot, this.buttonDataPause.buttonData, GlobalObj.dropDownButtonTypeName);
             // dropDownArray slots: 0 return, 1 lose, 2 pause, 3 win, 4 challenge end;
             // GetDropDownType casts these indices to DropDownType.
-            this.dropDownArray[2] = this.pauseMenuRoot.gameObject;
-            this.dropDownArray[2].SetActive(false);
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE] = this.pauseMenuRoot.gameObject;
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE].SetActive(false);
             Transform meshTrans = this.pauseMenuRoot.Find("Pause_Mesh");
             if ((bool)(UnityEngine.Object)meshTrans)
                 this.pauseMeshRender = meshTrans.gameObject.GetComponent(typeof(Renderer)) as Renderer;
@@ -546,8 +546,8 @@ public partial class GlobalObj : MonoBehaviour
             for (int index = 0; index < 6; ++index)
                 this.buttonDataLose.buttonData[index] = new DropDownButtonData();
             this.RecursiveInitializeCustomMenu(this.pauseMenuLoseRoot, this.buttonDataLose.buttonData, GlobalObj.dropDownButtonTypeName);
-            this.dropDownArray[1] = this.pauseMenuLoseRoot.gameObject;
-            this.dropDownArray[1].SetActive(false);
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_LOSE] = this.pauseMenuLoseRoot.gameObject;
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_LOSE].SetActive(false);
         }
         this.pauseMenuReturnRoot = this.hudRoot.Find("PauseMenu_Return");
         if ((bool)(UnityEngine.Object)this.pauseMenuReturnRoot)
@@ -556,8 +556,8 @@ public partial class GlobalObj : MonoBehaviour
             for (int index = 0; index < 6; ++index)
                 this.buttonDataReturn.buttonData[index] = new DropDownButtonData();
             this.RecursiveInitializeCustomMenu(this.pauseMenuReturnRoot, this.buttonDataReturn.buttonData, GlobalObj.dropDownButtonTypeName);
-            this.dropDownArray[0] = this.pauseMenuReturnRoot.gameObject;
-            this.dropDownArray[0].SetActive(false);
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_RETURN] = this.pauseMenuReturnRoot.gameObject;
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_RETURN].SetActive(false);
         }
         // The win drop-down uses the same "PauseMenu" object as slot 2, and the lose and
         // challenge-end slots share "PauseMenu_ChallengeEnd"; the same transform is set up twice
@@ -569,8 +569,8 @@ public partial class GlobalObj : MonoBehaviour
             for (int index = 0; index < 6; ++index)
                 this.buttonDataWin.buttonData[index] = new DropDownButtonData();
             this.RecursiveInitializeCustomMenu(this.pauseMenuWinRoot, this.buttonDataWin.buttonData, GlobalObj.dropDownButtonTypeName);
-            this.dropDownArray[3] = this.pauseMenuWinRoot.gameObject;
-            this.dropDownArray[3].SetActive(false);
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_WIN] = this.pauseMenuWinRoot.gameObject;
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_WIN].SetActive(false);
         }
         this.pauseMenuChallengeEndRoot = this.hudRoot.Find("PauseMenu_ChallengeEnd");
         if ((bool)(UnityEngine.Object)this.pauseMenuChallengeEndRoot)
@@ -579,11 +579,11 @@ public partial class GlobalObj : MonoBehaviour
             for (int index = 0; index < 6; ++index)
                 this.buttonDataChallengeEnd.buttonData[index] = new DropDownButtonData();
             this.RecursiveInitializeCustomMenu(this.pauseMenuChallengeEndRoot, this.buttonDataChallengeEnd.buttonData, GlobalObj.dropDownButtonTypeName);
-            this.dropDownArray[4] = this.pauseMenuChallengeEndRoot.gameObject;
-            this.dropDownArray[4].SetActive(false);
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_CHALLENGE_END] = this.pauseMenuChallengeEndRoot.gameObject;
+            this.dropDownArray[(int)DropDownType.DROP_DOWN_CHALLENGE_END].SetActive(false);
         }
         // Pause stays the default drop-down after setup.
-        this.dropDown = this.dropDownArray[2];
+        this.dropDown = this.dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE];
         this.buttonData = this.buttonDataPause;
         this.menuPlankData = new MenuPlankData();
         this.menuPlankData.Initialize(this.hudRoot);
@@ -626,7 +626,7 @@ public partial class GlobalObj : MonoBehaviour
 
     public IEnumerator StartInGameDropDownShow()
     {
-        this.dropDown = this.dropDownArray[2];
+        this.dropDown = this.dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE];
         this.buttonData = this.buttonDataPause;
         this.dropDownMenuState = DropDownMenuState.SHOW_INGAME_DROPDOWN;
         // Only the first button is left active in the in-game menu.
@@ -648,7 +648,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         int num;
         // Returns 5 when the current drop-down matches no slot, including null.
-        for (num = 0; num < 5; ++num)
+        for (num = 0; num < (int)DropDownType.DROP_DOWN_COUNT; ++num)
         {
             if ((UnityEngine.Object)this.dropDown == (UnityEngine.Object)this.dropDownArray[num])
                 return (DropDownType)num;
@@ -660,7 +660,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         // Every slot is deactivated except the requested one, so a negative type hides them all
         // and leaves dropDown null.
-        for (int index = 0; index < 5; ++index)
+        for (int index = 0; index < (int)DropDownType.DROP_DOWN_COUNT; ++index)
         {
             if (index != (int)type)
                 this.dropDownArray[index].SetActive(false);

@@ -37,9 +37,9 @@ public partial class GlobalObj : MonoBehaviour
     /// <summary>
     /// The trophy material arrays have 40 slots, the same as the trophy callback table.
     /// </summary>
-    public static Material[] trophyMaterial = new Material[40];
-    public static Material[] trophyCharLayerMaterial = new Material[40];
-    public static Material[] trophyHudMaterial = new Material[40];
+    public static Material[] trophyMaterial = new Material[(int)Profile.Trophy.TROPHY_COUNT];
+    public static Material[] trophyCharLayerMaterial = new Material[(int)Profile.Trophy.TROPHY_COUNT];
+    public static Material[] trophyHudMaterial = new Material[(int)Profile.Trophy.TROPHY_COUNT];
     public static int maxHighlightMeshCount = 32;
     public static int dissapearCount;
 
@@ -96,7 +96,7 @@ public partial class GlobalObj : MonoBehaviour
     /// <summary>
     /// One slot per name in mgrName, in the same order.
     /// </summary>
-    [HideInInspector] public SwarmItemManager[] mgr = new SwarmItemManager[3];
+    [HideInInspector] public SwarmItemManager[] mgr = new SwarmItemManager[(int)GlobalMgrType.MGR_COUNT];
     private float accumulatedTime;
     private float lastResume;
     private AudioListener audioListener;
@@ -113,14 +113,14 @@ public partial class GlobalObj : MonoBehaviour
     /// </summary>
     private string[] hudMsgName = new string[] { "PointsPivot", "Counter", "RadialCounter", "RadialCounterFrame", "InGameMsg", "PowerUp/BerserkerPowerUp", "PowerUp/DoubleArrowPowerUp", "PowerUp/FirecrakerPowerUp", "PowerUp/FlakPowerUp", "PowerUp/PowerArrowPowerUp", "PowerUp/TripleArrowPowerUp", "CurrentRock/Rock", "CurrentRock/Crusher", "CurrentRock/Hive", "CurrentRock/Rolling", "CurrentRock/Explosive", "CurrentRock/Pig", "CurrentRock/Rubble", "CurrentRock/Burning", "CurrentRock/Anvil", "CurrentRock/Ball", "CurrentRock/Bell", "CurrentRock/Cactus", "CurrentRock/Cake", "CurrentRock/Egg", "CurrentRock/Statue", "CurrentRock/Tomatoe", "Warning" };
     private Color[] hudMsgColor = new Color[] { Color.white, Color.white, Color.white, Color.white, Color.black, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white };
-    private GameObject[] hudMsgGO = new GameObject[28];
-    private Renderer[] hudMsgRender = new Renderer[28];
-    private TextMesh[] hudMsgText = new TextMesh[28];
-    private float[] hudMsgTextMaxCharSize = new float[28];
-    private Vector3[] hudMsgShownPos = new Vector3[28];
-    private Vector3[] hudMsgHiddenPos = new Vector3[28];
-    private Vector3[] hudMsgDefScale = new Vector3[28];
-    private HUD_State[] hudMsgState = new HUD_State[28];
+    private GameObject[] hudMsgGO = new GameObject[(int)HUD_Message.HUD_MSG_COUNT];
+    private Renderer[] hudMsgRender = new Renderer[(int)HUD_Message.HUD_MSG_COUNT];
+    private TextMesh[] hudMsgText = new TextMesh[(int)HUD_Message.HUD_MSG_COUNT];
+    private float[] hudMsgTextMaxCharSize = new float[(int)HUD_Message.HUD_MSG_COUNT];
+    private Vector3[] hudMsgShownPos = new Vector3[(int)HUD_Message.HUD_MSG_COUNT];
+    private Vector3[] hudMsgHiddenPos = new Vector3[(int)HUD_Message.HUD_MSG_COUNT];
+    private Vector3[] hudMsgDefScale = new Vector3[(int)HUD_Message.HUD_MSG_COUNT];
+    private HUD_State[] hudMsgState = new HUD_State[(int)HUD_Message.HUD_MSG_COUNT];
     private bool hideCombo;
     public Aspect2Prefab[] aspect2Prefab;
     public int selectedAspect = -1;
@@ -195,7 +195,7 @@ public partial class GlobalObj : MonoBehaviour
     private bool progressBarEnabled;
     private DropDownMenuState dropDownMenuState;
     [HideInInspector] public GameObject dropDown;
-    private GameObject[] dropDownArray = new GameObject[5];
+    private GameObject[] dropDownArray = new GameObject[(int)DropDownType.DROP_DOWN_COUNT];
     private GameObject inGameDropDown;
     private Renderer pauseMeshRender;
     private Renderer playMeshRender;
@@ -273,7 +273,7 @@ public partial class GlobalObj : MonoBehaviour
     public int[] trophyType2Points = new int[4];
     public TrophyData[] trophyData;
     private int trophyCbDataCount;
-    private TrophyCB[] trophyCbData = new TrophyCB[40];
+    private TrophyCB[] trophyCbData = new TrophyCB[(int)Profile.Trophy.TROPHY_COUNT];
     /// <summary>
     /// Filled once per GlobalObj at field initialization, before Awake runs.
     /// </summary>
@@ -338,24 +338,24 @@ public partial class GlobalObj : MonoBehaviour
     /// </summary>
     private static TrophyCB[] CreateTrophyCallbacks()
     {
-        TrophyCB[] callbacks = new TrophyCB[40];
+        TrophyCB[] callbacks = new TrophyCB[(int)Profile.Trophy.TROPHY_COUNT];
         for (int index = 0; index < callbacks.Length; ++index)
         {
             Profile.Trophy trophy = (Profile.Trophy)index;
             switch (index)
             {
-                case 1: callbacks[index] = new TrophyFastHelmet(); break;
-                case 6: callbacks[index] = new TrophyAviatorHelmet(); break;
-                case 8: callbacks[index] = new TrophyDragonEgg(); break;
-                case 9: callbacks[index] = new TrophyBull(); break;
-                case 10: callbacks[index] = new TrophyGiant(); break;
-                case 12: callbacks[index] = new TrophyChicken(); break;
-                case 16: callbacks[index] = new TrophyThor(); break;
-                case 17: callbacks[index] = new TrophyFloat(); break;
-                case 19: callbacks[index] = new TrophyDisco(); break;
+                case (int)Profile.Trophy.TROPHY_FAST_HELMET: callbacks[index] = new TrophyFastHelmet(); break;
+                case (int)Profile.Trophy.TROPHY_AVIATOR_HELMET: callbacks[index] = new TrophyAviatorHelmet(); break;
+                case (int)Profile.Trophy.TROPHY_DRAGON: callbacks[index] = new TrophyDragonEgg(); break;
+                case (int)Profile.Trophy.TROPHY_BULL_HELMET: callbacks[index] = new TrophyBull(); break;
+                case (int)Profile.Trophy.TROPHY_GIANT_HELMET: callbacks[index] = new TrophyGiant(); break;
+                case (int)Profile.Trophy.TROPHY_CHICKEN_HELMET: callbacks[index] = new TrophyChicken(); break;
+                case (int)Profile.Trophy.TROPHY_THOR_HAMMER: callbacks[index] = new TrophyThor(); break;
+                case (int)Profile.Trophy.TROPHY_FLOAT: callbacks[index] = new TrophyFloat(); break;
+                case (int)Profile.Trophy.TROPHY_DISCO: callbacks[index] = new TrophyDisco(); break;
                 case 21: callbacks[index] = new TrophyStorm(trophy); break;
                 case 23: callbacks[index] = new TrophyRain(trophy); break;
-                case 27: callbacks[index] = new TrophySnail(); break;
+                case (int)Profile.Trophy.TROPHY_SNAIL_HELMET: callbacks[index] = new TrophySnail(); break;
                 case 30: callbacks[index] = new TrophyWind(trophy); break;
                 default: callbacks[index] = new TrophyCB(trophy); break;
             }

@@ -1400,7 +1400,7 @@ public partial class MainMenu : MonoBehaviour
 					
 					// Stat indices 0 to 72 are scanned. The first pass only decides whether the
 					// header appears at all.
-					for(i=0; i<73; i++)
+					for(i=0; i<(int)Profile.Stat.STAT_COUNT; i++)
 					   	if(profile.GetStat(i)!=0)
 						{
 							found = true;
@@ -1413,7 +1413,7 @@ public partial class MainMenu : MonoBehaviour
 						pos.x += 5;
 						pos.y -= 14;
 						
-						for(i=0; i<73; i++)
+						for(i=0; i<(int)Profile.Stat.STAT_COUNT; i++)
 						   	if(profile.GetStat(i)!=0)
 							{
 								Profile.Stat stat = (Profile.Stat)i;

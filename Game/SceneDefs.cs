@@ -760,10 +760,10 @@ public class SceneDefs : MonoBehaviour{
 	public virtual void LateUpdate(){
 		if (GlobalObj.instance.mgrUpdate) {
 			// Only these managers get a late update; the others, such as index 3, are skipped.
-			mgr[0].FrameLateUpdate();
-			mgr[1].FrameLateUpdate();
-			mgr[2].FrameLateUpdate();
-			mgr[4].FrameLateUpdate();
+			mgr[(int)MgrType.ROCK_MGR].FrameLateUpdate();
+			mgr[(int)MgrType.BOX_MGR].FrameLateUpdate();
+			mgr[(int)MgrType.BEE_MGR].FrameLateUpdate();
+			mgr[(int)MgrType.SOLDIER_MGR].FrameLateUpdate();
 		}
 	}
 
@@ -3340,13 +3340,13 @@ public class SceneDefs : MonoBehaviour{
 		// ArcheryRate is the chance that the shot is not a standard rock
 		float archeryRate		=1- ConstData.instance.stdRockDefChance;
 		// Base chance of each projectile
-		float delta				= archeryRate*(1f/11);
+		float delta				= archeryRate*(1f/(int)Profile.Projectile.COUNT);
 
 		Profile.Projectile[] availableProj=new Profile.Projectile[projectileCount];
 		int projInc=0;
 		// Index 11 must match both projectile2Rock and the Profile.Projectile order. The pig rock
 		// is skipped when pigs are disabled, matching the decrement of projectileCount above.
-		for (i=0;i<11;i++)
+		for (i=0;i<(int)Profile.Projectile.COUNT;i++)
 			if (profile.HasProjectile(i) && !(i == (int)Profile.Projectile.PIG_ROCK && !pigsEnabled))
 				availableProj[projInc++]=(Profile.Projectile)i;
 
@@ -3462,8 +3462,8 @@ public class SceneDefs : MonoBehaviour{
 	}
 
 	public virtual void InitTransientStats() {
-		transientStat = new int[11];
-		for (int i = 0; i < 11; i++)
+		transientStat = new int[(int)Profile.TransientStat.COUNT];
+		for (int i = 0; i < (int)Profile.TransientStat.COUNT; i++)
 			transientStat [i] = 0;
 		if (GlobalObj.instance != null)
 			GlobalObj.instance.BackupTransientStats();

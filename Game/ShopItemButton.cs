@@ -73,13 +73,13 @@ public class ShopItemButton : PunchOnSelectButton
 	/// <summary>
 	/// Sized to ShopItemElement.COUNT (31), one entry per path in shopItemElementName.
 	/// </summary>
-	private Renderer[] shopItemElementRenderer = new Renderer[31];
+	private Renderer[] shopItemElementRenderer = new Renderer[(int)ShopItemElement.COUNT];
 
-	private Transform[] shopItemElementTrans = new Transform[31];
+	private Transform[] shopItemElementTrans = new Transform[(int)ShopItemElement.COUNT];
 
-	private Vector3[] shopItemElementInitScale = new Vector3[31];
+	private Vector3[] shopItemElementInitScale = new Vector3[(int)ShopItemElement.COUNT];
 
-	private Vector3[] shopItemElementInitLocalEuler = new Vector3[31];
+	private Vector3[] shopItemElementInitLocalEuler = new Vector3[(int)ShopItemElement.COUNT];
 
 	private Transform trans;
 
@@ -824,7 +824,7 @@ public class ShopItemButton : PunchOnSelectButton
 		// The particle effect is borrowed from pool 1, item 22, moved one unit toward the camera
 		// on the HUD layer, and returned to the pool after 2 seconds. The null check covers the
 		// effect being removed during the wait.
-		SwarmItem ps = GlobalObj.instance.mgr[1].ActivateItem(22);
+		SwarmItem ps = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.UPGRADE_SPARKS);
 		if ((bool)ps)
 		{
 			ps.gameObject.layer = GlobalObj.instance.hudLayer;
