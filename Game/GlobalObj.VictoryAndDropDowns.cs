@@ -646,14 +646,14 @@ public partial class GlobalObj : MonoBehaviour
 
     public DropDownType GetDropDownType()
     {
-        int num;
+        int index;
         // Returns 5 when the current drop-down matches no slot, including null.
-        for (num = 0; num < (int)DropDownType.DROP_DOWN_COUNT; ++num)
+        for (index = 0; index < (int)DropDownType.DROP_DOWN_COUNT; ++index)
         {
-            if ((UnityEngine.Object)this.dropDown == (UnityEngine.Object)this.dropDownArray[num])
-                return (DropDownType)num;
+            if ((UnityEngine.Object)this.dropDown == (UnityEngine.Object)this.dropDownArray[index])
+                return (DropDownType)index;
         }
-        return (DropDownType)num;
+        return (DropDownType)index;
     }
 
     public void SetDropDown(DropDownType type)

@@ -162,22 +162,22 @@ public class ShopItemButton : PunchOnSelectButton
 				EnableText(TextType.TITLE, true);
 				ShowElement(ShopItemElement.PRICE_BUTTON, true);
 				ShowElement(ShopItemElement.PRICE_BUTTON_TEXT, true);
-				int num = 0;
-				int num2 = 0;
+				int ownedLevel = 0;
+				int dataIndex = 0;
 				string descKey = null;
 				switch (Shop.instance.shopMode)
 				{
 				case ShopMode.UPGRADE_MODE:
 				{
-					int num3 = ConstData.instance.improvementShop[param].FindNextPurchase();
-					ConstData.ImprovementPurchaseData.ImprovementPurchaseID purchase = ConstData.instance.improvementShop[param].GetPurchase(num3);
-					Profile.ImprovementData improvementData2 = ConstData.instance.improvement[(int)purchase.improvement];
-					num = currentProfile.improvement[(int)purchase.improvement];
+					int purchaseIndex = ConstData.instance.improvementShop[param].FindNextPurchase();
+					ConstData.ImprovementPurchaseData.ImprovementPurchaseID purchase = ConstData.instance.improvementShop[param].GetPurchase(purchaseIndex);
+					Profile.ImprovementData improvementData = ConstData.instance.improvement[(int)purchase.improvement];
+					ownedLevel = currentProfile.improvement[(int)purchase.improvement];
 					// The level is clamped so that a purchase level beyond the data table still
 					// reads the last entry.
-					num2 = Mathf.Min(purchase.level, improvementData2.data.Length - 1);
+					dataIndex = Mathf.Min(purchase.level, improvementData.data.Length - 1);
 					SetupLevelTransform();
-					GameObject iconOverride = improvementData2.GetIconOverride(num2);
+					GameObject iconOverride = improvementData.GetIconOverride(dataIndex);
 					if ((bool)iconOverride)
 					{
 						SetIconPrefab(iconOverride);
@@ -188,13 +188,13 @@ public class ShopItemButton : PunchOnSelectButton
 					}
 					SetText(TextType.TITLE, LocMgr.GetText("#" + ConstData.instance.improvementShop[param].name + "_UPGRADE"));
 					EnableText(TextType.DESC, true);
-					if (improvementData2.data[num2].descriptionOverride.Length > 0)
+					if (improvementData.data[dataIndex].descriptionOverride.Length > 0)
 					{
-						descKey = improvementData2.data[num2].descriptionOverride;
+						descKey = improvementData.data[dataIndex].descriptionOverride;
 					}
 					else
 					{
-						descKey = improvementData2.name + "_UPGRADE_DESC";
+						descKey = improvementData.name + "_UPGRADE_DESC";
 					}
 					SetText(TextType.DESC, LocMgr.GetText("#" + descKey));
 					EnableText(TextType.STOCK, false);
@@ -204,22 +204,22 @@ public class ShopItemButton : PunchOnSelectButton
 				}
 				case ShopMode.PROJECTILE_MODE:
 				{
-					num = currentProfile.projectile[param];
+					ownedLevel = currentProfile.projectile[param];
 					Profile.ImprovementData improvementData = ConstData.instance.projectile[param];
 					Rock.RockType rockType = SceneDefs.projectile2Rock[param];
-					bool flag = SceneDefs.IsRockAvailable(rockType);
+					bool rockAvailable = SceneDefs.IsRockAvailable(rockType);
 					SetupLevelTransform();
 					EnableText(TextType.DESC, true);
-					if (flag)
+					if (rockAvailable)
 					{
 						SetProjectileIcon(param);
 						SetText(TextType.TITLE, LocMgr.GetText("#" + improvementData.name + "_PROJECTILE"));
 						// The text describes the next level, clamped to the last one. For example,
 						// with 4 data entries and an owned level of 3, it shows entry 3 again.
-						num2 = Mathf.Min(num + 1, improvementData.data.Length - 1);
-						if (improvementData.data[num2].descriptionOverride.Length > 0)
+						dataIndex = Mathf.Min(ownedLevel + 1, improvementData.data.Length - 1);
+						if (improvementData.data[dataIndex].descriptionOverride.Length > 0)
 						{
-							descKey = improvementData.data[num2].descriptionOverride;
+							descKey = improvementData.data[dataIndex].descriptionOverride;
 						}
 						else
 						{
@@ -233,8 +233,8 @@ public class ShopItemButton : PunchOnSelectButton
 						SetText(TextType.TITLE, LocMgr.GetText("#LOCKED_PROJECTILE_TITLE"));
 						// The locked text shows a one-based index. A compute result of 0 is
 						// displayed as 1.
-						int num4 = SceneDefs.ComputeRockAssaultIndex(rockType) + 1;
-						SetText(TextType.DESC, string.Format(LocMgr.GetText("#LOCKED_PROJECTILE_DESC"), num4));
+						int assaultNumber = SceneDefs.ComputeRockAssaultIndex(rockType) + 1;
+						SetText(TextType.DESC, string.Format(LocMgr.GetText("#LOCKED_PROJECTILE_DESC"), assaultNumber));
 					}
 					EnableText(TextType.STOCK, false);
 					EnableText(TextType.CATEGORY, false);
@@ -686,29 +686,29 @@ public class ShopItemButton : PunchOnSelectButton
 	{
 		PunchPriceButton();
 		Profile currentProfile = SaveData.instance.CurrentProfile();
-		int num = 0;
+		int dataIndex = 0;
 		string descKey = null;
-		int num2 = 0;
-		int num3 = 0;
+		int ownedLevel = 0;
+		int slotElement = 0;
 		switch (Shop.instance.shopMode)
 		{
 		case ShopMode.UPGRADE_MODE:
 		{
 			Profile.ImprovementData improvementData = null;
-			int num5 = ConstData.instance.improvementShop[param].FindNextPurchase();
-			ConstData.ImprovementPurchaseData.ImprovementPurchaseID improvementPurchaseID = ConstData.instance.improvementShop[param].GetPurchase(num5);
+			int purchaseIndex = ConstData.instance.improvementShop[param].FindNextPurchase();
+			ConstData.ImprovementPurchaseData.ImprovementPurchaseID improvementPurchaseID = ConstData.instance.improvementShop[param].GetPurchase(purchaseIndex);
 			improvementData = ConstData.instance.improvement[(int)improvementPurchaseID.improvement];
 			// This targets the slot for the purchase just made, computed as (next purchase index -
 			// 1). It assumes at least one purchase has been completed.
-			num3 = 5 + 3 * (num5 - 1);
-			StartCoroutine_Auto(ShowStars(shopItemElementTrans[num3].position));
-			Shop.PunchRot(shopItemElementTrans[num3].gameObject, 180f + UnityEngine.Random.Range(-60f, 60f), shopItemElementInitLocalEuler[num3]);
+			slotElement = 5 + 3 * (purchaseIndex - 1);
+			StartCoroutine_Auto(ShowStars(shopItemElementTrans[slotElement].position));
+			Shop.PunchRot(shopItemElementTrans[slotElement].gameObject, 180f + UnityEngine.Random.Range(-60f, 60f), shopItemElementInitLocalEuler[slotElement]);
 			// The icon and text are refreshed to the newly reached level, clamped to the last data
 			// entry.
-			num = Mathf.Min(improvementPurchaseID.level, improvementData.data.Length - 1);
-			if ((bool)improvementData.data[num].iconOverride)
+			dataIndex = Mathf.Min(improvementPurchaseID.level, improvementData.data.Length - 1);
+			if ((bool)improvementData.data[dataIndex].iconOverride)
 			{
-				if (SetIconPrefab(improvementData.data[num].iconOverride))
+				if (SetIconPrefab(improvementData.data[dataIndex].iconOverride))
 				{
 					PunchIcon();
 				}
@@ -718,9 +718,9 @@ public class ShopItemButton : PunchOnSelectButton
 				PunchIcon();
 			}
 			SetText(TextType.TITLE, LocMgr.GetText("#" + ConstData.instance.improvementShop[param].name + "_UPGRADE"));
-			if (improvementData.data[num].descriptionOverride.Length > 0)
+			if (improvementData.data[dataIndex].descriptionOverride.Length > 0)
 			{
-				descKey = improvementData.data[num].descriptionOverride;
+				descKey = improvementData.data[dataIndex].descriptionOverride;
 			}
 			else
 			{
@@ -731,18 +731,18 @@ public class ShopItemButton : PunchOnSelectButton
 		}
 		case ShopMode.PROJECTILE_MODE:
 			// This reads the profile with buttonIndex, while the data lookup below uses param.
-			num2 = currentProfile.projectile[buttonIndex];
-			num3 = 5 + 3 * (num2 - 1);
-			StartCoroutine_Auto(ShowStars(shopItemElementTrans[num3].position));
-			Shop.PunchRot(shopItemElementTrans[num3].gameObject, 180f + UnityEngine.Random.Range(-60f, 60f), shopItemElementInitLocalEuler[num3]);
+			ownedLevel = currentProfile.projectile[buttonIndex];
+			slotElement = 5 + 3 * (ownedLevel - 1);
+			StartCoroutine_Auto(ShowStars(shopItemElementTrans[slotElement].position));
+			Shop.PunchRot(shopItemElementTrans[slotElement].gameObject, 180f + UnityEngine.Random.Range(-60f, 60f), shopItemElementInitLocalEuler[slotElement]);
 			Profile.ImprovementData improvementData2 = null;
 			improvementData2 = ConstData.instance.projectile[param];
-			num = num2 + 1;
-			// The description index is bounds-checked here, because after buying the top level num
+			dataIndex = ownedLevel + 1;
+			// The description index is bounds-checked here, because after buying the top level dataIndex
 			// can exceed the table.
-			if (num < improvementData2.data.Length && improvementData2.data[num].descriptionOverride.Length > 0)
+			if (dataIndex < improvementData2.data.Length && improvementData2.data[dataIndex].descriptionOverride.Length > 0)
 			{
-				descKey = improvementData2.data[num].descriptionOverride;
+				descKey = improvementData2.data[dataIndex].descriptionOverride;
 			}
 			else
 			{
