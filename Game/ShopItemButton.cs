@@ -157,7 +157,7 @@ public class ShopItemButton : PunchOnSelectButton
 			{
 				// The price button is looked up on every fill, so it stays null on rows that have
 				// never shown an item.
-				priceButton = shopItemElementTrans[1].gameObject.GetComponent(typeof(ButtonEx)) as ButtonEx;
+				priceButton = shopItemElementTrans[(int)ShopItemElement.PRICE_BUTTON].gameObject.GetComponent(typeof(ButtonEx)) as ButtonEx;
 				Profile currentProfile = SaveData.instance.CurrentProfile();
 				EnableText(TextType.TITLE, true);
 				ShowElement(ShopItemElement.PRICE_BUTTON, true);
@@ -473,7 +473,7 @@ public class ShopItemButton : PunchOnSelectButton
 		{
 			currentIcon = newIcon;
 			currentIcon.name = "Icon";
-			ConstData.InitializeBoosterIcon(currentIcon, shopItemElementTrans[0], BoosterIconAdjust.BoosterPlacement.SHOP_ICON);
+			ConstData.InitializeBoosterIcon(currentIcon, shopItemElementTrans[(int)ShopItemElement.ICON], BoosterIconAdjust.BoosterPlacement.SHOP_ICON);
 		}
 	}
 
@@ -521,27 +521,27 @@ public class ShopItemButton : PunchOnSelectButton
 		for (int i = 0; i < maxSlotCount; i++)
 		{
 			// 5+3*i is the index of the container element for slot i in ShopItemElement.
-			int num = 5 + 3 * i;
+			int num = (int)ShopItemElement.SLOT_0 + 3 * i;
 			shopItemElementTrans[num].localEulerAngles = new Vector3(0f, 0f, 180f);
 		}
 	}
 
 	public virtual void SetSlot(int index, bool lit)
 	{
-		shopItemElementTrans[5 + 3 * index].gameObject.SetActive(true);
-		ShowElement((ShopItemElement)(6 + 3 * index), lit);
-		ShowElement((ShopItemElement)(7 + 3 * index), !lit);
+		shopItemElementTrans[(int)ShopItemElement.SLOT_0 + 3 * index].gameObject.SetActive(true);
+		ShowElement((ShopItemElement)((int)ShopItemElement.FULL_SLOT_0 + 3 * index), lit);
+		ShowElement((ShopItemElement)((int)ShopItemElement.EMPTY_SLOT_0 + 3 * index), !lit);
 	}
 
 	public virtual void DisableSlot(int index)
 	{
-		shopItemElementTrans[5 + 3 * index].gameObject.SetActive(false);
+		shopItemElementTrans[(int)ShopItemElement.SLOT_0 + 3 * index].gameObject.SetActive(false);
 	}
 
 	public virtual void DisableLevel()
 	{
 		// Indices 5 to 22 cover all six slots with their full and empty marks.
-		for (int i = 5; i <= 22; i++)
+		for (int i = (int)ShopItemElement.SLOT_0; i <= (int)ShopItemElement.EMPTY_SLOT_5; i++)
 		{
 			ShowElement((ShopItemElement)i, false);
 		}
@@ -624,8 +624,8 @@ public class ShopItemButton : PunchOnSelectButton
 		// A grey-out is applied through the material saturation of the button and the price text
 		// (elements 1 and 3). This assumes both renderers exist.
 		float value = ((!b) ? 0f : 1f);
-		shopItemElementRenderer[1].material.SetFloat("_Saturation", value);
-		shopItemElementRenderer[3].material.SetFloat("_Saturation", value);
+		shopItemElementRenderer[(int)ShopItemElement.PRICE_BUTTON].material.SetFloat("_Saturation", value);
+		shopItemElementRenderer[(int)ShopItemElement.PRICE_BUTTON_TEXT].material.SetFloat("_Saturation", value);
 	}
 
 	public virtual void ShowElement(ShopItemElement elem, bool b)
@@ -700,7 +700,7 @@ public class ShopItemButton : PunchOnSelectButton
 			improvementData = ConstData.instance.improvement[(int)improvementPurchaseID.improvement];
 			// This targets the slot for the purchase just made, computed as (next purchase index -
 			// 1). It assumes at least one purchase has been completed.
-			slotElement = 5 + 3 * (purchaseIndex - 1);
+			slotElement = (int)ShopItemElement.SLOT_0 + 3 * (purchaseIndex - 1);
 			StartCoroutine_Auto(ShowStars(shopItemElementTrans[slotElement].position));
 			Shop.PunchRot(shopItemElementTrans[slotElement].gameObject, 180f + UnityEngine.Random.Range(-60f, 60f), shopItemElementInitLocalEuler[slotElement]);
 			// The icon and text are refreshed to the newly reached level, clamped to the last data
@@ -732,7 +732,7 @@ public class ShopItemButton : PunchOnSelectButton
 		case ShopMode.PROJECTILE_MODE:
 			// This reads the profile with buttonIndex, while the data lookup below uses param.
 			ownedLevel = currentProfile.projectile[buttonIndex];
-			slotElement = 5 + 3 * (ownedLevel - 1);
+			slotElement = (int)ShopItemElement.SLOT_0 + 3 * (ownedLevel - 1);
 			StartCoroutine_Auto(ShowStars(shopItemElementTrans[slotElement].position));
 			Shop.PunchRot(shopItemElementTrans[slotElement].gameObject, 180f + UnityEngine.Random.Range(-60f, 60f), shopItemElementInitLocalEuler[slotElement]);
 			Profile.ImprovementData improvementData2 = null;
@@ -751,8 +751,8 @@ public class ShopItemButton : PunchOnSelectButton
 			SetText(TextType.DESC, LocMgr.GetText("#" + descKey));
 			break;
 		case ShopMode.BOOSTER_MODE:
-			Shop.PunchRotScale(shopItemElementTrans[25].gameObject);
-			StartCoroutine_Auto(ShowStars(shopItemElementTrans[1].position));
+			Shop.PunchRotScale(shopItemElementTrans[(int)ShopItemElement.STOCK].gameObject);
+			StartCoroutine_Auto(ShowStars(shopItemElementTrans[(int)ShopItemElement.PRICE_BUTTON].position));
 			break;
 		case ShopMode.GOLD_MODE:
 			SetupGoldBuyButton(buttonIndex);
