@@ -46,7 +46,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 			vMinScene = minScenePoint - camera.transform.right * maxScenewidth;
 			// This start value is overwritten by every Raycast call; it only matters if the result
 			// were read without checking the return value.
-			float distanceFromPlane = (float) 10000;
+			float distanceFromPlane = 10000f;
 			// The plane passes through the origin with its normal pointing along -z, so the
 			// corners are projected onto the z = 0 scene plane.
 			UnityEngine.Plane plane = new UnityEngine.Plane(new UnityEngine.Vector3(0, 0, -1), new UnityEngine.Vector3(0, 0, 0));
@@ -265,7 +265,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 	}
 	public virtual System.Collections.IEnumerator  DoChangeWindForce () {
 		{
-			float time = (float) 0;
+			float time = 0f;
 			while (time < targetWindForceTime) {
 				// SmoothStep eases in and out over time / duration, which runs from 0 up to just
 				// below 1. The exact target is set after the loop, so the final value does not
@@ -304,7 +304,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 	}
 	public virtual System.Collections.IEnumerator  DoChangeWindDirX () {
 		{
-			float time = (float) 0;
+			float time = 0f;
 			while (time < targetWindDirTime.x) {
 				SetWindDirX(UnityEngine.Mathf.SmoothStep(fromWindDir.x, targetWindDir.x, time / targetWindDirTime.x));
 				time += UnityEngine.Time.deltaTime;
@@ -338,7 +338,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 	}
 	public virtual System.Collections.IEnumerator  DoChangeWindDirY () {
 		{
-			float time = (float) 0;
+			float time = 0f;
 			while (time < targetWindDirTime.y) {
 				SetWindDirY(UnityEngine.Mathf.SmoothStep(fromWindDir.y, targetWindDir.y, time / targetWindDirTime.y));
 				time += UnityEngine.Time.deltaTime;
@@ -371,7 +371,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 	}
 	public virtual System.Collections.IEnumerator  DoChangeWindDirZ () {
 		{
-			float time = (float) 0;
+			float time = 0f;
 			while (time < targetWindDirTime.z) {
 				SetWindDirZ(UnityEngine.Mathf.SmoothStep(fromWindDir.z, targetWindDir.z, time / targetWindDirTime.z));
 				time += UnityEngine.Time.deltaTime;
@@ -404,7 +404,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 	}
 	public virtual System.Collections.IEnumerator  DoChangeWindDirW () {
 		{
-			float time = (float) 0;
+			float time = 0f;
 			while (time < targetWindDirTime.w) {
 				SetWindDirW(UnityEngine.Mathf.SmoothStep(fromWindDir.w, targetWindDir.w, time / targetWindDirTime.w));
 				time += UnityEngine.Time.deltaTime;
@@ -437,7 +437,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 	}
 	public virtual System.Collections.IEnumerator  DoChangeWindFrequencyScale () {
 		{
-			float time = (float) 0;
+			float time = 0f;
 			while (time < targetWindFrequencyScaleTime) {
 				SetWindFrequencyScale(UnityEngine.Mathf.SmoothStep(fromWindFrequencyScale, targetWindFrequencyScale, time / targetWindFrequencyScaleTime));
 				time += UnityEngine.Time.deltaTime;
@@ -552,7 +552,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				case WindType.TO_FORTRESS_STRONG  :
 				case WindType.TO_FORTRESS_HURICANE  :
 					windPos.x = vMinScene.x - 5;
-					float tempy = (float) 90;
+					float tempy = 90f;
 					UnityEngine.Vector3 tempyRot  = windEmmiter.transform.eulerAngles;
 					tempyRot.y = tempy;
 					windEmmiter.transform.eulerAngles = tempyRot;
@@ -561,7 +561,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				case WindType.FROM_FORTRESS_STRONG  :
 				case WindType.FROM_FORTRESS_HURICANE  :
 					windPos.x = vMaxScene.x + 5;
-					float temp = (float) 90;
+					float temp = 90f;
 					UnityEngine.Vector3 tempRot  = windEmmiter.transform.eulerAngles;
 					tempRot.y = temp;
 					windEmmiter.transform.eulerAngles = tempRot;
@@ -618,7 +618,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 					windEmmiter.startLifetime = 9;
 					PlaceWindEmmiter();
 				}
-				SetWind(new UnityEngine.Vector4((float) 3 * dir, 0, 0.25f, 0), windFrequencyScale, changeTime);
+				SetWind(new UnityEngine.Vector4(3f * dir, 0, 0.25f, 0), windFrequencyScale, changeTime);
 				ChangeWindForce(0, changeTime);
 				if (rainAnim) {
 					rainAnim.CrossFade(currentWindType == WindType.TO_FORTRESS_SOFT ? "Rain_ToFortressSoft" : "Rain_FromFortressSoft", changeTime);
@@ -636,7 +636,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 					windEmmiter.startLifetime = 5;
 					PlaceWindEmmiter();
 				}
-				SetWind(new UnityEngine.Vector4((float) 3.5 * dir, 0, 0.5f, 0), windFrequencyScale, changeTime);
+				SetWind(new UnityEngine.Vector4(3.5f * dir, 0, 0.5f, 0), windFrequencyScale, changeTime);
 				ChangeWindForce(5 * dir, changeTime);
 				if (rainAnim) {
 					rainAnim.CrossFade(currentWindType == WindType.TO_FORTRESS_STRONG ? "Rain_ToFortressStrong" : "Rain_FromFortressStrong", changeTime);
@@ -658,7 +658,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 					rainAnim.CrossFade(currentWindType == WindType.TO_FORTRESS_HURICANE ? "Rain_ToFortressHuricane" : "Rain_FromFortressHuricane", changeTime);
 					rainEmmiter.startLifetime = 0.7f;
 				}
-				SetWind(new UnityEngine.Vector4((float) 15 * dir, 0, 0.15f, 0), windFrequencyScale, changeTime);
+				SetWind(new UnityEngine.Vector4(15f * dir, 0, 0.15f, 0), windFrequencyScale, changeTime);
 				ChangeWindForce(15 * dir, changeTime);
 				break;
 		}
@@ -707,7 +707,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				}
 				break;
 		}
-		ForceWindType(currentWindType, (float) 0);
+		ForceWindType(currentWindType, 0f);
 	}
 	public virtual void  UpdateWind () {
 		// currentWindType starts at COUNT, and values of 8 and up stop updates until
@@ -716,7 +716,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 		if ((int) currentWindType >= 8 || !GlobalObj.instance.mgrUpdate) {
 			return;
 		}
-		float tmpVal = (float) 0;
+		float tmpVal = 0f;
 		switch (windMode) {
 			case ListChangeMode.NO_CHANGE  :
 				return;
@@ -1009,7 +1009,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 	}
 	public virtual System.Collections.IEnumerator  DoChangeRainStrength () {
 		{
-			float time = (float) 0;
+			float time = 0f;
 			while (time < targetRainStrengthTime) {
 				SetRainStrength(UnityEngine.Mathf.SmoothStep(fromRainStrength, targetRainStrength, time / targetRainStrengthTime));
 				time += UnityEngine.Time.deltaTime;
@@ -1044,7 +1044,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 		if (!rainEmmiter || (int) currentRainStrength >= 4 || !GlobalObj.instance.mgrUpdate) {
 			return;
 		}
-		float tmpVal= (float) 0;
+		float tmpVal= 0f;
 		switch (rainMode) {
 			case ListChangeMode.NO_CHANGE  :
 				return;
@@ -1138,7 +1138,7 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				}
 				break;
 		}
-		ForceRainStrength(currentRainStrength, (float) 0);
+		ForceRainStrength(currentRainStrength, 0f);
 	}
 	/// <summary>
 	/// The list is copied, so later changes to the caller's array do not affect it. The sequence

@@ -16,7 +16,7 @@ public partial class GlobalObj : MonoBehaviour
         int j;
         // The arrays are reallocated only when missing or of the wrong length; otherwise they are
         // reused and overwritten.
-        if (RuntimeServices.op_Equality(initStats, null) || ((Array)initStats).Length != (int)Profile.Stat.STAT_COUNT)
+        if (RuntimeServices.op_Equality(initStats, null) || initStats.Length != (int)Profile.Stat.STAT_COUNT)
         {
             initStats = new int[(int)Profile.Stat.STAT_COUNT];
         }
@@ -24,7 +24,7 @@ public partial class GlobalObj : MonoBehaviour
         {
             initStats[j] = SaveData.instance.CurrentProfile().GetStat(j);
         }
-        if (RuntimeServices.op_Equality(sceneLocalStats, null) || ((Array)sceneLocalStats).Length != (int)Profile.Stat.STAT_COUNT)
+        if (RuntimeServices.op_Equality(sceneLocalStats, null) || sceneLocalStats.Length != (int)Profile.Stat.STAT_COUNT)
         {
             sceneLocalStats = new int[(int)Profile.Stat.STAT_COUNT];
         }
@@ -45,7 +45,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         if (SceneDefs.instance.GetTransientStatEnabled())
         {
-            if (RuntimeServices.op_Equality(initTransientStats, null) || ((Array)initTransientStats).Length != (int)Profile.TransientStat.COUNT)
+            if (RuntimeServices.op_Equality(initTransientStats, null) || initTransientStats.Length != (int)Profile.TransientStat.COUNT)
             {
                 initTransientStats = new int[(int)Profile.TransientStat.COUNT];
             }
@@ -106,7 +106,7 @@ public partial class GlobalObj : MonoBehaviour
         {
             ConstData.StageStaticData stage = ConstData.instance.stageData[currentStageIndex];
             // A negative star index i is not checked here.
-            if (currentLevelIndex >= 0 && currentLevelIndex < ((Array) stage.levelData).Length && i < ((Array) stage.levelData[currentLevelIndex].starData).Length)
+            if (currentLevelIndex >= 0 && currentLevelIndex < stage.levelData.Length && i < stage.levelData[currentLevelIndex].starData.Length)
             {
                 result = stage.levelData[currentLevelIndex].starData[i];
             }
@@ -364,7 +364,7 @@ public partial class GlobalObj : MonoBehaviour
     
     public virtual void DisableButtons(DropDownButtonData[] customButtonData)
     {
-        for (var i = 0; i<((Array) customButtonData).Length; i++)
+        for (var i = 0; i<customButtonData.Length; i++)
         {
             if (!RuntimeServices.EqualityOperator(customButtonData[i], null))
             {
@@ -375,7 +375,7 @@ public partial class GlobalObj : MonoBehaviour
     
     public virtual void ActivateButtons(DropDownButtonData[] customButtonData)
     {
-        for (var i = 0; i<((Array) customButtonData).Length; i++)
+        for (var i = 0; i<customButtonData.Length; i++)
         {
             if (!RuntimeServices.EqualityOperator(customButtonData[i], null))
             {
@@ -398,8 +398,8 @@ public partial class GlobalObj : MonoBehaviour
     /// </summary>
     public virtual void BakDisableButtons(DropDownButtonData[] customButtonData)
     {
-        bakButtonEnabled = new bool[((Array) customButtonData).Length];
-        for (var i = 0; i<((Array) customButtonData).Length; i++)
+        bakButtonEnabled = new bool[customButtonData.Length];
+        for (var i = 0; i<customButtonData.Length; i++)
         {
             bakButtonEnabled[i] = customButtonData[i] != null && customButtonData[i].active;
             // Like DisableButtons, this skips null entries.
@@ -416,7 +416,7 @@ public partial class GlobalObj : MonoBehaviour
     /// </summary>
     public virtual void RestoreButtons(DropDownButtonData[] customButtonData)
     {
-        for (var i = 0; i<((Array) customButtonData).Length; i++)
+        for (var i = 0; i<customButtonData.Length; i++)
         {
             if (customButtonData[i] != null)            {
                 customButtonData[i].active = bakButtonEnabled[i];
@@ -438,7 +438,7 @@ public partial class GlobalObj : MonoBehaviour
             return;
         }
         cheatData = new CheatData[(int)Cheat.CHEAT_COUNT];
-        for (var i = 0; i<((Array) cheatData).Length; i++)
+        for (var i = 0; i<cheatData.Length; i++)
         {
             cheatData[i] = new CheatData();
             cheatData[i].enabled = false;
@@ -525,7 +525,7 @@ public partial class GlobalObj : MonoBehaviour
     public virtual void OnUnlockAllTrophiesCheat()
     {
         Profile profile = SaveData.instance.CurrentProfile();
-        for (var i = 0; i<((Array) profile.trophy).Length; i++)
+        for (var i = 0; i<profile.trophy.Length; i++)
         {
             profile.AddTrohphy((Profile.Trophy) i);
         }
@@ -539,9 +539,9 @@ public partial class GlobalObj : MonoBehaviour
     {
         Profile profile = SaveData.instance.CurrentProfile();
         if (RuntimeServices.op_Equality(profile.stageData, null))        {
-            profile.stageData = new Profile.StageData[((Array) ConstData.instance.stageData).Length];
+            profile.stageData = new Profile.StageData[ConstData.instance.stageData.Length];
         }
-        for (var i = 0; i<((Array) ConstData.instance.stageData).Length; i++)
+        for (var i = 0; i<ConstData.instance.stageData.Length; i++)
         {
             ConstData.StageStaticData stage = ConstData.instance.stageData[i];
             if (stage.lockState != ConstData.LockState.LOCK)
@@ -549,12 +549,12 @@ public partial class GlobalObj : MonoBehaviour
                 if (RuntimeServices.EqualityOperator(profile.stageData[i], null))                {
                     profile.stageData[i] = new Profile.StageData();
                 }
-                profile.stageData[i].currentLevel = ((Array) stage.levelData).Length;
+                profile.stageData[i].currentLevel = stage.levelData.Length;
                 profile.stageData[i].state = Profile.PlayState.INIT;
                 if (RuntimeServices.op_Equality(profile.stageData[i].levelData, null))                {
-                    profile.stageData[i].levelData = new Profile.LevelData[((Array) stage.levelData).Length];
+                    profile.stageData[i].levelData = new Profile.LevelData[stage.levelData.Length];
                 }
-                for (var j = 0; j<((Array) stage.levelData).Length; j++)
+                for (var j = 0; j<stage.levelData.Length; j++)
                 {
                     profile.stageData[i].levelData[j].state = Profile.PlayState.COMPLETE;
                     for (var k = 0; k<3; k++)
@@ -586,11 +586,11 @@ public partial class GlobalObj : MonoBehaviour
     public virtual void OnMaxLevelCheat()
     {
         SaveData.instance.CurrentProfile().SetPoints(Mathf.Max(ConstData.instance.maxLevelPoints, SaveData.instance.CurrentProfile().GetPoints()));
-        for (var i = 0; i<((Array) ConstData.instance.improvement).Length; i++)
+        for (var i = 0; i<ConstData.instance.improvement.Length; i++)
         {
-            SaveData.instance.CurrentProfile().improvement[i] = ((Array) ConstData.instance.improvement[i].data).Length - 1;
+            SaveData.instance.CurrentProfile().improvement[i] = ConstData.instance.improvement[i].data.Length - 1;
         }
-        for (var j = 0; j<((Array) ConstData.instance.projectile).Length; j++)
+        for (var j = 0; j<ConstData.instance.projectile.Length; j++)
         {
             SaveData.instance.CurrentProfile().projectile[j] = 2;
         }
@@ -609,14 +609,14 @@ public partial class GlobalObj : MonoBehaviour
         else
         {
             bool cheatDetected = false;
-            for (var i = 0; i<((Array) cheatData).Length; i++)
+            for (var i = 0; i<cheatData.Length; i++)
             {
                 // A mismatch resets to 0 without checking whether this input would begin the
                 // sequence again.
                 if (cheatData[i].code[cheatData[i].index] == input)
                 {
                     cheatData[i].index++;
-                    if (cheatData[i].index >= ((Array) cheatData[i].code).Length)
+                    if (cheatData[i].index >= cheatData[i].code.Length)
                     {
                         cheatDetected = true;
                         EnableCheat((Cheat) i, !cheatData[i].enabled);
@@ -644,7 +644,7 @@ public partial class GlobalObj : MonoBehaviour
         profile.ResetProfile();
         OnMaxLevelCheat();
         OnAddCoinsCheat();
-        for (var i = ((Array) SaveData.achievementData).Length - 1; i >= 0; i--)
+        for (var i = SaveData.achievementData.Length - 1; i >= 0; i--)
         {
             if (SaveData.achievementData[i].achievementType == SaveData.AchievementType.SP && SaveData.achievementData[i].delta >= 0 && SaveData.achievementData[i].statType < (int)Profile.Stat.STAT_COUNT)
             {
@@ -652,9 +652,9 @@ public partial class GlobalObj : MonoBehaviour
             }
         }
         if (RuntimeServices.op_Equality(profile.stageData, null))        {
-            profile.stageData = new Profile.StageData[((Array) ConstData.instance.stageData).Length];
+            profile.stageData = new Profile.StageData[ConstData.instance.stageData.Length];
         }
-        for (var j = 0; j<((Array) ConstData.instance.stageData).Length; j++)
+        for (var j = 0; j<ConstData.instance.stageData.Length; j++)
         {
             ConstData.StageStaticData stage = ConstData.instance.stageData[j];
             if (stage.lockState != ConstData.LockState.LOCK)
@@ -662,12 +662,12 @@ public partial class GlobalObj : MonoBehaviour
                 if (RuntimeServices.EqualityOperator(profile.stageData[j], null))                {
                     profile.stageData[j] = new Profile.StageData();
                 }
-                profile.stageData[j].currentLevel = ((Array) stage.levelData).Length;
+                profile.stageData[j].currentLevel = stage.levelData.Length;
                 profile.stageData[j].state = Profile.PlayState.INIT;
                 if (RuntimeServices.op_Equality(profile.stageData[j].levelData, null))                {
-                    profile.stageData[j].levelData = new Profile.LevelData[((Array) stage.levelData).Length];
+                    profile.stageData[j].levelData = new Profile.LevelData[stage.levelData.Length];
                 }
-                for (var k = 0; k<((Array) stage.levelData).Length - 1; k++)
+                for (var k = 0; k<stage.levelData.Length - 1; k++)
                 {
                     profile.stageData[j].levelData[k].state = Profile.PlayState.COMPLETE;
                     for (var x = 0; x<(3); x++)
@@ -675,17 +675,17 @@ public partial class GlobalObj : MonoBehaviour
                         profile.stageData[j].levelData[k].stars[x] = true;
                     }
                 }
-                profile.stageData[j].levelData[((Array) stage.levelData).Length - 1].state = Profile.PlayState.INIT;
+                profile.stageData[j].levelData[stage.levelData.Length - 1].state = Profile.PlayState.INIT;
             }
         }
-        for (var l = 1; l<((Array) profile.trophy).Length; l++)
+        for (var l = 1; l<profile.trophy.Length; l++)
         {
             profile.AddTrohphy((Profile.Trophy) l);
         }
         profile.trophy[0] = 0;
         // Trophy 0's chance is set to 1 so that it can be obtained right away during the test.
         trophyData[0].chance = 1;
-        for (var m = 1; m<((Array) profile.challenge).Length; m++)
+        for (var m = 1; m<profile.challenge.Length; m++)
         {
             profile.challenge[m] = Profile.PlayState.COMPLETE;
         }
@@ -705,7 +705,7 @@ public partial class GlobalObj : MonoBehaviour
     public virtual void OnNextChallenge()
     {
         Profile profile = SaveData.instance.CurrentProfile();
-        for (var i = 0; i<((Array) profile.challenge).Length; i++)
+        for (var i = 0; i<profile.challenge.Length; i++)
         {
             if (profile.challenge[i] != Profile.PlayState.COMPLETE)
             {
@@ -740,13 +740,13 @@ public partial class GlobalObj : MonoBehaviour
     public virtual void OnWinAssaultCheat()
     {
         Profile profile = SaveData.instance.CurrentProfile();
-        for (var i = 0; i<((Array) profile.stageData).Length; i++)
+        for (var i = 0; i<profile.stageData.Length; i++)
         {
             if ((object)profile.stageData[i] != null)            {
                 if (profile.stageData[i].StageComplete())                {
                     continue;
                 }
-                if (((int) profile.stageData[i].currentLevel) < ((Array) profile.stageData[i].levelData).Length)
+                if (((int) profile.stageData[i].currentLevel) < profile.stageData[i].levelData.Length)
                 {
                     Profile.LevelData levelData = profile.stageData[i].levelData[(int) profile.stageData[i].currentLevel];
                     for (int j = 0; j<3; j++)
@@ -756,7 +756,7 @@ public partial class GlobalObj : MonoBehaviour
                     if (levelData.state < Profile.PlayState.COMPLETE)
                     {
                         levelData.state = Profile.PlayState.COMPLETE;
-                        if (((int) profile.stageData[i].currentLevel) < ((Array) profile.stageData[i].levelData).Length - 1)                        {
+                        if (((int) profile.stageData[i].currentLevel) < profile.stageData[i].levelData.Length - 1)                        {
                             profile.stageData[i].OnNextLevel();
                         }
                         // The loop stops after one level has been finished, so each use advances a
@@ -1041,9 +1041,9 @@ public partial class GlobalObj : MonoBehaviour
         endlessAssaultDay++;
         SaveData.instance.OnEndlessAssaultSurvive(endlessAssaultDay);
         string sceneName = null;
-        if (((Array) ConstData.instance.endlessAssaultData).Length > 0)
+        if (ConstData.instance.endlessAssaultData.Length > 0)
         {
-            sceneName = ConstData.instance.endlessAssaultData[endlessAssaultDay % ((Array) ConstData.instance.endlessAssaultData).Length].sceneName;
+            sceneName = ConstData.instance.endlessAssaultData[endlessAssaultDay % ConstData.instance.endlessAssaultData.Length].sceneName;
         }
         else
         {

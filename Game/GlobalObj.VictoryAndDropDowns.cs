@@ -173,7 +173,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         int goalIndex = 0;
         int goalCount = 0;
-        SwarmItem hudFx = (SwarmItem)null;
+        SwarmItem hudFx = null;
         // Resets game speed to normal so WaitForSeconds and Time.deltaTime below run at real pace.
         GlobalObj.instance.timeSpeed = 1f;
         this.bakTimeSpeed = 1f;
@@ -191,14 +191,14 @@ public partial class GlobalObj : MonoBehaviour
         if (goalCount > 0)
         {
             // Starts the first star half a second before the plank "Start" animation ends.
-            yield return (object)new WaitForSeconds(this.menuPlankData.menuPlanks.animation["Start"].clip.length - 0.5f);
+            yield return new WaitForSeconds(this.menuPlankData.menuPlanks.animation["Start"].clip.length - 0.5f);
             this.menuPlankData.PunchPlankText(MenuPlankData.MenuPlankText.TITLE_TEXT);
             for (int i = 1; i <= 3; ++i)
             {
                 goalIndex = i - UnityBuiltins.parseInt(1);
                 if (GlobalObj.instance.CheckGoal(goalIndex))
                 {
-                    yield return (object)new WaitForSeconds(0.33f);
+                    yield return new WaitForSeconds(0.33f);
                     this.menuPlankData.menuPlankStar[goalIndex].gameObject.SetActive(true);
                     this.menuPlankData.menuPlankStar[goalIndex].enabled = true;
                     this.menuPlankData.menuPlankStarSemi[goalIndex].gameObject.SetActive(false);
@@ -217,7 +217,7 @@ public partial class GlobalObj : MonoBehaviour
                     AudioMgr.instance.PlayClip(SoundType.PROGRESS_BAR_LEVELUP0 + localStarCount);
                     ++localStarCount;
                     Util.Punch(this.menuPlankData.menuPlankStar[goalIndex].gameObject, this.menuPlankData.menuPlankStar[goalIndex].gameObject.transform.localScale, this.menuPlankData.menuPlankStar[goalIndex].gameObject.transform.localEulerAngles, new Vector2(0.75f, 0.75f), new Vector2(1f, 1f), 0.75f, new Vector2(-10f, 10f), 1f);
-                    yield return (object)new WaitForSeconds(0.15f);
+                    yield return new WaitForSeconds(0.15f);
                     this.menuPlankData.PunchPlankText((MenuPlankData.MenuPlankText)i);
                 }
             }
@@ -231,10 +231,10 @@ public partial class GlobalObj : MonoBehaviour
             // 3 s. A touch skips the wait.
             float minWaitTime = Mathf.Max((float)wordCount * 0.3f, 2f);
             Debug.Log((object)(wordCount.ToString() + " words = " + (object)minWaitTime + " seconds"));
-            yield return (object)this.StartCoroutine(Util.WaitForSecondsOrTouch(minWaitTime));
+            yield return this.StartCoroutine(Util.WaitForSecondsOrTouch(minWaitTime));
         }
         else
-            yield return (object)this.StartCoroutine(Util.WaitForSecondsOrTouch(2f));
+            yield return this.StartCoroutine(Util.WaitForSecondsOrTouch(2f));
         Profile profile = SaveData.instance.CurrentProfile();
         this.rewardCount = 0;
         int initTotalPoints = this.onWinInitPoints;
@@ -272,7 +272,7 @@ public partial class GlobalObj : MonoBehaviour
                     // From here the loop on superStarArrived waits until OnSuperStarArrived is
                     // called.
                     this.superStarArrived = false;
-                    yield return (object)new WaitForSeconds(0.25f);
+                    yield return new WaitForSeconds(0.25f);
                 }
             }
             float targetCoins = 0.0f;
@@ -296,12 +296,12 @@ public partial class GlobalObj : MonoBehaviour
             this.menuPlankData.SetupMenuPlanks(MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE);
             this.menuPlankData.SetTitleText(string.Format(LocMgr.GetText(MenuPlankData.menuPlankModeName[(int)MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE]), (object)(playerLevel + 1)));
             this.menuPlankData.OnMenuPlanksButtonHit();
-            yield return (object)new WaitForSeconds(0.33f);
+            yield return new WaitForSeconds(0.33f);
             if (goalCount >= 3)
             {
                 while (!this.superStarArrived)
-                    yield return (object)null;
-                yield return (object)new WaitForSeconds(0.5f);
+                    yield return null;
+                yield return new WaitForSeconds(0.5f);
             }
             int nextPlayerLevel = playerLevel + 1;
             float playerLevelPoints = (float)ConstData.instance.Level2Points(playerLevel);
@@ -377,7 +377,7 @@ public partial class GlobalObj : MonoBehaviour
                                 {
                                     // The bar animation stops until the tutorial coroutine has
                                     // finished.
-                                    yield return (object)this.StartCoroutine(tutorial.OnBoosterReward(shopItem));
+                                    yield return this.StartCoroutine(tutorial.OnBoosterReward(shopItem));
                                 }
                             }
                         }
@@ -423,7 +423,7 @@ public partial class GlobalObj : MonoBehaviour
                                 playLoopTime = 0.06f;
                             this.menuPlankData.SetLevelBar(barFactor);
                         }
-                        yield return (object)null;
+                        yield return null;
                     }
                     else
                         break;
@@ -434,7 +434,7 @@ public partial class GlobalObj : MonoBehaviour
                     // s, 2.4 s elapsed, loopCount 2, waits 0.4 s.
                     int loopCount = UnityBuiltins.parseInt(elapsedTime / clipLength);
                     float remainder = elapsedTime - (float)loopCount * clipLength;
-                    yield return (object)new WaitForSeconds(remainder);
+                    yield return new WaitForSeconds(remainder);
                 }
                 if (profile.AudioEnabled())
                     this.menuPlankData.planksDownPrefab.audio.Stop();
@@ -450,7 +450,7 @@ public partial class GlobalObj : MonoBehaviour
                 this.shopShortcut.UpdateShopItemCounter(false);
                 this.shopShortcut.ForceHighlight();
             }
-            yield return (object)new WaitForSeconds(1.5f);
+            yield return new WaitForSeconds(1.5f);
         }
         // Runs on both branches, after the max-level branch and after the animation.
         this.RestoreLockCoins();
@@ -637,7 +637,7 @@ public partial class GlobalObj : MonoBehaviour
         this.inGameDropDown.SetActive(false);
         this.EnablePauseMenuPlay(false);
         this.dropDown.animation.Play("Start");
-        yield return (object)new WaitForSeconds(this.dropDown.animation["Start"].clip.length);
+        yield return new WaitForSeconds(this.dropDown.animation["Start"].clip.length);
         // The state may have changed during the animation; pausing only follows if it is still the
         // in-game drop-down.
         if (this.dropDownMenuState == DropDownMenuState.SHOW_INGAME_DROPDOWN)
@@ -665,7 +665,7 @@ public partial class GlobalObj : MonoBehaviour
             if (index != (int)type)
                 this.dropDownArray[index].SetActive(false);
         }
-        this.dropDown = (int)type < 0 ? (GameObject)null : this.dropDownArray[(int)type];
+        this.dropDown = (int)type < 0 ? null : this.dropDownArray[(int)type];
         if ((bool)(UnityEngine.Object)this.dropDown)
             this.dropDown.SetActive(true);
         switch (type)

@@ -374,7 +374,7 @@ public class Shop : UnityEngine.MonoBehaviour
 			if(newShopMode == ShopMode.GOLD_MODE && GetGoldButtonState() != GoldButtonState.READY) yield break;
 
 			// Highlight button
-			((ButtonExMgr)shopButtonMgr).SetHighlighted(buttonIndex);
+			shopButtonMgr.SetHighlighted(buttonIndex);
 
 			ShopMode prevShopMode = shopMode;
 
@@ -1382,7 +1382,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	public virtual System.Collections.IEnumerator UpdatePlanksIn() {
 		UnityEngine.Transform planksRoot = root[0];
 
-		if(((ButtonExMgr)shopButtonMgr).GetInput() && CheckInputInDragArea() || 
+		if(shopButtonMgr.GetInput() && CheckInputInDragArea() || 
 		   UnityEngine.Input.GetAxis("Mouse ScrollWheel") != 0) 
 		{
 			float animLength = planksRoot.animation["Appears"].clip.length;
@@ -1412,7 +1412,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		// Special case: Do not update planks PURCHASING state
 		if(purchaseInProgress) return;
 		
-		if(!disableButtonMgrUpdate && shopButtonMgr) ((ButtonExMgr)shopButtonMgr).UpdateButtons(UnityEngine.Time.deltaTime);
+		if(!disableButtonMgrUpdate && shopButtonMgr) shopButtonMgr.UpdateButtons(UnityEngine.Time.deltaTime);
 		
 		switch(planksState)
 		{
@@ -1437,7 +1437,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		UpdateWheel();
 		
 		prevHanlerPos = handlerTrans.localPosition.y; // Save current handle pos since we are updated the row data
-		lastMouse = ((ButtonExMgr)shopButtonMgr).GetInputPos();
+		lastMouse = shopButtonMgr.GetInputPos();
 	}
 	
 	public virtual void UpdateWheel() {
@@ -1454,7 +1454,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			if(((ButtonExMgr)shopButtonMgr).GetInput() && CheckInputInDragArea()) OnStartDrag();
+			if(shopButtonMgr.GetInput() && CheckInputInDragArea()) OnStartDrag();
 		}
 	}
 
@@ -1465,7 +1465,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		{
 			// Drag and scroll input only counts inside this world-space x band. With no HUD
 			// camera, input is accepted anywhere.
-			UnityEngine.Vector3 pos = GlobalObj.instance.currentHudCam.ScreenToWorldPoint(((ButtonExMgr)shopButtonMgr).GetInputPos());
+			UnityEngine.Vector3 pos = GlobalObj.instance.currentHudCam.ScreenToWorldPoint(shopButtonMgr.GetInputPos());
 
 			return pos.x >= 84.0f && pos.x <= 109.0f;
 		}
@@ -1492,7 +1492,7 @@ public class Shop : UnityEngine.MonoBehaviour
 		if(GetMouseDragInput())
 		{
 			// Input drag
-			UnityEngine.Vector2 dif = (((ButtonExMgr)shopButtonMgr).GetInputPos() - lastMouse);
+			UnityEngine.Vector2 dif = (shopButtonMgr.GetInputPos() - lastMouse);
 			if(dif.y != 0)
 			{
 				UpdateDragPos(dif.y);
@@ -1821,7 +1821,7 @@ public class Shop : UnityEngine.MonoBehaviour
 	
 	// Unselect button due to loss of sensibility
 	public virtual void UnselectButton() {
-		((ButtonExMgr)shopButtonMgr).UnselectButton();
+		shopButtonMgr.UnselectButton();
 		disableButtonMgrUpdate = true; // Stop buttonMgr update since it will soft lock drag mechanic
 	}
 	
