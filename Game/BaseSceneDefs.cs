@@ -552,18 +552,16 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 				case WindType.TO_FORTRESS_STRONG  :
 				case WindType.TO_FORTRESS_HURICANE  :
 					windPos.x = vMinScene.x - 5;
-					float tempy = 90f;
 					UnityEngine.Vector3 tempyRot  = windEmmiter.transform.eulerAngles;
-					tempyRot.y = tempy;
+					tempyRot.y = 90f;
 					windEmmiter.transform.eulerAngles = tempyRot;
 					break;
 				case WindType.FROM_FORTRESS_SOFT  :
 				case WindType.FROM_FORTRESS_STRONG  :
 				case WindType.FROM_FORTRESS_HURICANE  :
 					windPos.x = vMaxScene.x + 5;
-					float temp = 90f;
 					UnityEngine.Vector3 tempRot  = windEmmiter.transform.eulerAngles;
-					tempRot.y = temp;
+					tempRot.y = 90f;
 					windEmmiter.transform.eulerAngles = tempRot;
 					break;
 			}

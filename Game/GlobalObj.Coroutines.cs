@@ -222,15 +222,12 @@ public partial class GlobalObj : UnityEngine.MonoBehaviour
 	public System.Collections.IEnumerator OnCloseShop()
 	{
 		ShopType shopType;
-		ShopType shopType2;
-		ShopType shopType3;
 		// The shop type is read before DestroyShop, since the shop is gone by the second type
 		// check.
 		if ( (bool) this.shop )
 		{
 			shopType = this.shop.GetShopType();
-			shopType2 = shopType;
-			if ( shopType2 == ShopType.STAGE_SELECT_SHOP || shopType2 == ShopType.LEVEL_SELECT_SHOP )
+			if ( shopType == ShopType.STAGE_SELECT_SHOP || shopType == ShopType.LEVEL_SELECT_SHOP )
 			{
 				if ( this.grabCam != null )
 				{
@@ -238,7 +235,7 @@ public partial class GlobalObj : UnityEngine.MonoBehaviour
 				}
 				this.hudCamera.StartFadeOut( this.OnShopFadeComplete, null );
 			}
-			else if ( shopType2 == ShopType.LOBBY_SHOP )
+			else if ( shopType == ShopType.LOBBY_SHOP )
 			{
 				if ( (bool) this.lobby )
 				{
@@ -251,8 +248,7 @@ public partial class GlobalObj : UnityEngine.MonoBehaviour
 			}
 			yield return this.StartCoroutine(this.shop.OnClose());
 			this.DestroyShop();
-			shopType3 = shopType;
-			if ( shopType3 == ShopType.STAGE_SELECT_SHOP || shopType3 == ShopType.LEVEL_SELECT_SHOP )
+			if ( shopType == ShopType.STAGE_SELECT_SHOP || shopType == ShopType.LEVEL_SELECT_SHOP )
 			{
 				this.shopActive = false;
 				this.ShowShopShortcut( true );

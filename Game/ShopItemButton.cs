@@ -673,13 +673,12 @@ public class ShopItemButton : PunchOnSelectButton
 		vector.z = 0f;
 		// The punch starts from a fixed scale rather than whatever scale the previous tween left.
 		gameObject.transform.localScale = new Vector3(-1f, 1f, 1f);
-		GameObject gameObject2 = gameObject;
 		Hashtable hashtable = new Boo.Lang.Hash();
 		hashtable.Add("x", vector.x);
 		hashtable.Add("y", vector.x);
 		hashtable.Add("name", "PunchScale");
 		hashtable.Add("time", 0.5f);
-		iTween.PunchScale(gameObject2, hashtable);
+		iTween.PunchScale(gameObject, hashtable);
 	}
 
 	public virtual void OnBuy(int buttonIndex)
