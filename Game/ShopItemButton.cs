@@ -521,8 +521,8 @@ public class ShopItemButton : PunchOnSelectButton
 		for (int i = 0; i < maxSlotCount; i++)
 		{
 			// 5+3*i is the index of the container element for slot i in ShopItemElement.
-			int num = (int)ShopItemElement.SLOT_0 + 3 * i;
-			shopItemElementTrans[num].localEulerAngles = new Vector3(0f, 0f, 180f);
+			int slotElement = (int)ShopItemElement.SLOT_0 + 3 * i;
+			shopItemElementTrans[slotElement].localEulerAngles = new Vector3(0f, 0f, 180f);
 		}
 	}
 
