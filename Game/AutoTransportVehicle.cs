@@ -408,17 +408,13 @@ public class Catapult : Vehicle
 	{
 		float num = pos.x;
 		Vector3 position = trans.position;
-		float num2;
-		Vector3 vector;
-		float y;
 		// Only x comes from pos; y is snapped to the floor height at that x and z is kept, so
 		// pos.y is ignored.
-		position.x = y = (num2 = num);
-		trans.position = vector = position;
+		position.x = num;
+		trans.position = position;
 		float floorHeight = SceneDefs.instance.GetFloorHeight(pos.x);
 		Vector3 position2 = trans.position;
-		float z;
-		position2.y = z = floorHeight;
+		position2.y = floorHeight;
 		trans.position = position2;
 		if ((bool) vikingCatapult)
 		{
@@ -918,10 +914,7 @@ public class TankVehicle : RamVehicle
 			transform = wheel[num2].transform.Find("Front");
 			if ((bool) transform)
 			{
-				Transform[] array = wheelFront;
-				int num3;
-				num = (num3 = num) + 1;
-				array[num3] = transform;
+				wheelFront[num++] = transform;
 			}
 			num2++;
 		}
@@ -952,8 +945,7 @@ public class TankVehicle : RamVehicle
 		num2 /= vikingCount;
 		float z = bobbingAmplitude + num2;
 		Vector3 localPosition = ram.localPosition;
-		float z2;
-		localPosition.z = z2 = z;
+		localPosition.z = z;
 		ram.localPosition = localPosition;
 	}
 
@@ -1131,16 +1123,14 @@ public class TowerVehicle : PushVehicle
 	{
 		base.OnTargetArrived();
 		LockPos(true);
-		int num2;
 		if ((bool) doorHinge)
 		{
 			doorHinge.useSpring = false;
 			doorHinge.GetComponent<Rigidbody>().AddForceAtPosition(Vector3.right * 30f, doorHinge.transform.position);
 			JointLimits limits = doorHinge.limits;
-			float num;
 			// The door spring is switched off and the door is pushed open up to maxDoorLimit (60°
 			// by default) so the crew can leave.
-			limits.max = num = maxDoorLimit;
+			limits.max = maxDoorLimit;
 			doorHinge.limits = limits;
 		}
 		if ((bool) path)
@@ -1162,7 +1152,7 @@ public class TowerVehicle : PushVehicle
 						vikings[num3].StartFollowPath(path, OnVikingPathEnd);
 					}
 				}
-				num3 = (num2 = num3) + 1;
+				num3++;
 			}
 		}
 		else if (vehicleType != VikingSpawnPoint.VehicleType.WAR_MACHINE)

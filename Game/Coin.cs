@@ -116,29 +116,29 @@ public class Coin : PickObject
 		offset = PickObjMgr.GetCoinOffset();
 		coinMesh = new Mesh();
 		coinMesh.name = base.gameObject.name;
-		Vector3[] array3 = (coinMesh.vertices = new Vector3[4]
+		coinMesh.vertices = new Vector3[4]
 		{
 			new Vector3(0f - coinSize, 0f - coinSize, 0f),
 			new Vector3(coinSize, 0f - coinSize, 0f),
 			new Vector3(coinSize, coinSize, 0f),
 			new Vector3(0f - coinSize, coinSize, 0f)
-		});
+		};
 		// Texture V runs along the mesh's X axis, so the sheet appears turned a quarter against
 		// the quad.
-		Vector2[] array3_ = (coinMesh.uv = new Vector2[4]
+		coinMesh.uv = new Vector2[4]
 		{
 			new Vector2(0f, 0f),
 			new Vector2(0f, 1f),
 			new Vector2(1f, 1f),
 			new Vector2(1f, 0f)
-		});
-		Vector2[] array3_2 = (coinMesh.uv1 = new Vector2[4]
+		};
+		coinMesh.uv1 = new Vector2[4]
 		{
 			new Vector2(offset, offset),
 			new Vector2(offset, offset),
 			new Vector2(offset, offset),
 			new Vector2(offset, offset)
-		});
+		};
 		// Two triangles (0,1,2) and (0,2,3) cover the quad spanning plus and minus coinSize, which
 		// is 1.5 units per side at 0.75.
 		coinMesh.SetTriangles(new int[6] { 0, 1, 2, 0, 2, 3 }, 0);

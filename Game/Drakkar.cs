@@ -48,14 +48,11 @@ public class Drakkar : MonoBehaviour {
 		float num;
 		
 		Vector3 vector2;
-		float num2;
 		
 		Vector3 vector3;
-		float num3;
 		
 		Vector3 vector4;
-		float num4;
-		vector.y = num = y;
+		vector.y = y;
 		this.trans.localPosition = vector;
 		RotAxis axis = this.axis;
 		if (axis == RotAxis.ROT_X) {
@@ -65,39 +62,36 @@ public class Drakkar : MonoBehaviour {
 				num = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
 				// Only this component is written; the other two angles keep their values.
 				vector2 = this.trans.eulerAngles;
-				vector2.x = num2 = num;
+				vector2.x = num;
 				this.trans.eulerAngles = vector2;
 			} else {
 				float num14 = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
 				Vector3 vector14 = this.trans.localEulerAngles;
-				float x;
-				vector14.x = x = num14;
+				vector14.x = num14;
 				this.trans.localEulerAngles = vector14;
 			}
 		} else if (axis == RotAxis.ROT_Y) {
 			if (this.localRot) {
 				num = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
 				vector3 = this.trans.eulerAngles;
-				vector3.y = num3 = num;
+				vector3.y = num;
 				this.trans.eulerAngles = vector3;
 			} else {
 				float num15 = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
 				Vector3 vector15 = this.trans.localEulerAngles;
-				float y2;
-				vector15.y = y2 = num15;
+				vector15.y = num15;
 				this.trans.localEulerAngles = vector15;
 			}
 		} else if (axis == RotAxis.ROT_Z) {
 			if (this.localRot) {
 				num = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
 				vector4 = this.trans.eulerAngles;
-				vector4.z = num4 = num;
+				vector4.z = num;
 				this.trans.eulerAngles = vector4;
 			} else {
 				float num16 = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
 				Vector3 vector16 = this.trans.localEulerAngles;
-				float z;
-				vector16.z = z = num16;
+				vector16.z = num16;
 				this.trans.localEulerAngles = vector16;
 			}
 		} else {

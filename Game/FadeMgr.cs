@@ -78,8 +78,7 @@ public class FadeMgr : MonoBehaviour {
 		}
 		if (this.alpha > (float)num) {
 			Color color = GUI.color;
-			float a;
-			color.a = a = this.alpha;
+			color.a = this.alpha;
 			GUI.color = color;
 			// Lower depth draws over other OnGUI content.
 			GUI.depth = (int)this.drawDepth;

@@ -430,8 +430,8 @@ public class PickObject : SimplePhysicObj
 		int num = 0;
 		Vector3 localEulerAngles = trans.localEulerAngles;
 		// Resets local yaw so a carried item faces the same way as its carrier.
-		float num2 = (localEulerAngles.y = num);
-		Vector3 vector2 = (trans.localEulerAngles = localEulerAngles);
+		localEulerAngles.y = num;
+		trans.localEulerAngles = localEulerAngles;
 	}
 
 	public virtual void UpdateCarried()

@@ -141,10 +141,8 @@ public class Sheep : PickObject
             }
             float floorHeight = SceneDefs.instance.GetFloorHeight(this.targetX);
             UnityEngine.Vector3 position = trans.position;
-            float num;
-            position.y = num = floorHeight;
-            UnityEngine.Vector3 vector;
-            trans.position = vector = position;
+            position.y = floorHeight;
+            trans.position = position;
             SetSlot(VikingSpawnPoint.instance.GetSlot());
         }
     }
@@ -172,10 +170,8 @@ public class Sheep : PickObject
         // Lowers the sheep by 1 unit before base.StartFly, which uses the changed position.
         float num = this.trans.position.y - 1f;
         UnityEngine.Vector3 position = this.trans.position;
-        float num2;
-        position.y = num2 = num;
-        UnityEngine.Vector3 vector;
-        this.trans.position = vector = position;
+        position.y = num;
+        this.trans.position = position;
         base.StartFly();
         // Keeps 35% of the launch's vertical speed, so a throw with y = 20 rises at 7.
         this.velocity.y = this.velocity.y * 0.35f;
@@ -202,21 +198,15 @@ public class Sheep : PickObject
             float height = floorHit.height;
             float num = height + Sheep.sheepRadius;
             UnityEngine.Vector3 position = this.trans.position;
-            float num2;
-            position.y = num2 = num;
-            UnityEngine.Vector3 vector;
-            this.trans.position = vector = position;
+            position.y = num;
+            this.trans.position = position;
             // Keeps the facing yaw across the tilt to the ground normal, otherwise FromToRotation
             // would reset the sheep to face right.
             float y = this.trans.localEulerAngles.y;
             this.trans.rotation = UnityEngine.Quaternion.FromToRotation(UnityEngine.Vector3.up, floorHit.normal);
-            float num3;
-            num3 = y;
             UnityEngine.Vector3 localEulerAngles = this.trans.localEulerAngles;
-            float num4;
-            localEulerAngles.y = num4 = num3;
-            UnityEngine.Vector3 vector2;
-            this.trans.localEulerAngles = vector2 = localEulerAngles;
+            localEulerAngles.y = y;
+            this.trans.localEulerAngles = localEulerAngles;
         }
     }
     /// <summary>
@@ -316,10 +306,8 @@ public class Sheep : PickObject
             float height = floorHit.height;
             float num = height + Sheep.sheepRadius;
             UnityEngine.Vector3 position = this.trans.position;
-            float num2;
-            position.y = num2 = num;
-            UnityEngine.Vector3 vector;
-            this.trans.position = vector = position;
+            position.y = num;
+            this.trans.position = position;
             this.trans.rotation = UnityEngine.Quaternion.FromToRotation(UnityEngine.Vector3.up, floorHit.normal);
         }
     }
@@ -473,20 +461,16 @@ public class Sheep : PickObject
     {
         float y = 0;
         UnityEngine.Vector3 eulerAngles = this.trans.eulerAngles;
-        float num;
-        eulerAngles.y = num = y;
-        UnityEngine.Vector3 vector;
-        this.trans.eulerAngles = vector = eulerAngles;
+        eulerAngles.y = y;
+        this.trans.eulerAngles = eulerAngles;
         this.MovSpeed = -UnityEngine.Mathf.Abs(this.MovSpeed);
     }
     public virtual void FaceLeft()
     {
         float y = 180f;
         UnityEngine.Vector3 eulerAngles = this.trans.eulerAngles;
-        float num;
-        eulerAngles.y = num = y;
-        UnityEngine.Vector3 vector;
-        this.trans.eulerAngles = vector = eulerAngles;
+        eulerAngles.y = y;
+        this.trans.eulerAngles = eulerAngles;
         this.MovSpeed = UnityEngine.Mathf.Abs(this.MovSpeed);
     }
     public virtual void FaceTarget(float _targetX)
@@ -511,11 +495,9 @@ public class Sheep : PickObject
         GroundHit floorHit = SceneDefs.instance.GetFloorHit(position.x, floorIndex);
         float height = floorHit.height;
         UnityEngine.Vector3 position2 = this.trans.position;
-        float num;
         // Snaps to the ground height, which unlike MapToGround adds no sheepRadius.
-        position2.y = num = height;
-        UnityEngine.Vector3 vector;
-        this.trans.position = vector = position2;
+        position2.y = height;
+        this.trans.position = position2;
         this.UpdateUpFromGroundNormal(floorHit.normal);
     }
     public virtual void UpdateUpFromGroundNormal(UnityEngine.Vector3 groundNormal)
@@ -567,20 +549,16 @@ public class Sheep : PickObject
         UnityEngine.Vector3 localEulerAngles = this.trans.localEulerAngles;
         float num;
         UnityEngine.Vector3 vector;
-        float y2;
-        localEulerAngles.y = y2 = y;
-        UnityEngine.Vector3 vector2;
-        this.trans.localEulerAngles = vector2 = localEulerAngles;
+        localEulerAngles.y = y;
+        this.trans.localEulerAngles = localEulerAngles;
         if (anim)
         {
             this.anim.CrossFade("becarried", 0.1f);
         }
         num = 0.5f;
         vector = this.trans.localPosition;
-        float z;
-        vector.z = z = num;
-        UnityEngine.Vector3 vector3;
-        this.trans.localPosition = vector3 = vector;
+        vector.z = num;
+        this.trans.localPosition = vector;
     }
     public override void OnPickObjPicked()
     {
