@@ -18,12 +18,11 @@ public class AutoTransportVehicle : TowerVehicle
 		{
 			UpdatePusher();
 			UpdateVehicleState();
-			PushVehicle.PushState pushState1 = pushState;
-			if (pushState1 == PushState.MOVE_TO_TARGET)
+			if (pushState == PushState.MOVE_TO_TARGET)
 			{
 				UpdateMoveToTarget();
 			}
-			else if (pushState1 == PushState.ARRIVED)
+			else if (pushState == PushState.ARRIVED)
 			{
 				return;
 			}
@@ -580,12 +579,11 @@ public class PushVehicle : Vehicle
 		else
 		{
 			UpdateVehicleState();
-			PushState pushState1 = pushState;
-			if (pushState1 == PushState.MOVE_TO_TARGET)
+			if (pushState == PushState.MOVE_TO_TARGET)
 			{
 				UpdateMoveToTarget();
 			}
-			else if (pushState1 == PushState.ARRIVED)
+			else if (pushState == PushState.ARRIVED)
 			{
 				return;
 			}

@@ -581,8 +581,7 @@ public class Box : PickObject
 		// than 20 units are downgraded to regular ones. Melee warriors closer than 1.5 units still
 		// spawn, but also drop a silver coin.
 		float num = Fortress.instance.GetPos().x - trans.position.x;
-		VikingSpawnPoint.VikingType vikingType2 = vikingType;
-		if (vikingType2 == VikingSpawnPoint.VikingType.RANGE_WARRIOR || vikingType2 == VikingSpawnPoint.VikingType.BOMB_STRONG_WARRIOR || vikingType2 == VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR)
+		if (vikingType == VikingSpawnPoint.VikingType.RANGE_WARRIOR || vikingType == VikingSpawnPoint.VikingType.BOMB_STRONG_WARRIOR || vikingType == VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR)
 		{
 			if (!(num >= 20f))
 			{

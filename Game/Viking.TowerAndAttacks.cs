@@ -81,11 +81,8 @@ public partial class Viking : Character
                 if (trans.position.y <= floorHeight)
                 {
                     Vector3 position = trans.position;
-                    float y = floorHeight;
-                    Vector3 vector = position;
-                    vector.y = y;
-                    Vector3 vector2 = vector;
-                    trans.position = vector2;
+                    position.y = floorHeight;
+                    trans.position = position;
                     bClimbTerminalVelocity = false;
                     ((Component)anim).animation["Shield_Tower_Jump_Viking_4"].speed = 1f;
                     bClimbing = false;
@@ -102,17 +99,13 @@ public partial class Viking : Character
 
                 float x = trans.position.x + meanVelocity.x * Time.smoothDeltaTime;
                 Vector3 position2 = trans.position;
-                float x2 = x;
-                Vector3 vector3 = position2;
-                vector3.x = x2;
-                trans.position = vector3;
+                position2.x = x;
+                trans.position = position2;
 
                 float y2 = trans.position.y + meanVelocity.y * Time.smoothDeltaTime;
 				Vector3 position3 = trans.position;
-				float y3 = y2;
-                Vector3 vector4 = position3;
-                vector4.y = y3;
-                trans.position = vector4;
+                position3.y = y2;
+                trans.position = position3;
             }
             else if (bTowerClimbed)
             {
@@ -121,11 +114,8 @@ public partial class Viking : Character
                 if (Mathf.Abs(trans.position.y - floorHeight) < 0.2f)
                 {
                     Vector3 position4 = trans.position;
-                    float y4 = floorHeight;
-                    Vector3 vector5 = position4;
-                    vector5.y = y4;
-                    Vector3 vector6 = vector5;
-                    trans.position = vector6;
+                    position4.y = floorHeight;
+                    trans.position = position4;
                     OnEventShieldTowerJump4_End();
                 }
             }
@@ -616,11 +606,8 @@ public partial class Viking : Character
             UpdateUpFromGroundNormal(floorHit.normal);
             float height = floorHit.height;
 			Vector3 position = trans.position;
-			float y = height;
-			Vector3 vector = position;
-			vector.y = y;
-			Vector3 vector2 = vector;
-			trans.position = vector2;
+			position.y = height;
+			trans.position = position;
 		}
     }
 
