@@ -309,10 +309,10 @@ public class Catapult : Vehicle
 		{
 			// The catapult is placed vikingCatapultBindDistance in front of the viking on x and
 			// turned 180° on y to face it.
-			float num = vc.trans.position.x + ConstData.instance.vikingCatapultBindDistance;
+			float bindX = vc.trans.position.x + ConstData.instance.vikingCatapultBindDistance;
 			float y = vc.trans.position.y;
 			Vector3 position = vc.trans.position;
-			Initialize(new Vector3(num, y, position.z));
+			Initialize(new Vector3(bindX, y, position.z));
 			trans.rotation = Quaternion.identity;
 			trans.Rotate(new Vector3(0, 180, 0));
 		}
@@ -405,11 +405,11 @@ public class Catapult : Vehicle
 
 	public virtual void SetPos(Vector2 pos)
 	{
-		float num = pos.x;
+		float x = pos.x;
 		Vector3 position = trans.position;
 		// Only x comes from pos; y is snapped to the floor height at that x and z is kept, so
 		// pos.y is ignored.
-		position.x = num;
+		position.x = x;
 		trans.position = position;
 		float floorHeight = SceneDefs.instance.GetFloorHeight(pos.x);
 		Vector3 position2 = trans.position;
@@ -476,16 +476,16 @@ public class Catapult : Vehicle
 		// installs a new event list resets the counter and is not skipped over or rerun.
 		while (mainEventTime[currentMainEvent] <= currentMainEventTime)
 		{
-			int num = currentMainEvent;
+			int eventIndex = currentMainEvent;
 			currentMainEvent++;
 			// The last event breaks out right after its callback, because the loop condition would
 			// otherwise read mainEventTime past the filled entries.
 			if (currentMainEvent >= mainEventDataCount)
 			{
-				mainEventCB[num]();
+				mainEventCB[eventIndex]();
 				break;
 			}
-			mainEventCB[num]();
+			mainEventCB[eventIndex]();
 		}
 	}
 
@@ -500,14 +500,14 @@ public class Catapult : Vehicle
 
 	public virtual void SetMainEventData(Action[] newEventCB, float[] eventTime)
 	{
-		int num;
+		int i;
 		// Only the first mainEventMax (2) entries fit in the arrays; a longer input would overflow
 		// them. Mismatched lengths use the shorter one.
 		mainEventDataCount = Mathf.Min(newEventCB.Length, eventTime.Length);
-		for (num = 0; num < mainEventDataCount; num++)
+		for (i = 0; i < mainEventDataCount; i++)
 		{
-			mainEventCB[num] = newEventCB[num];
-			mainEventTime[num] = eventTime[num];
+			mainEventCB[i] = newEventCB[i];
+			mainEventTime[i] = eventTime[i];
 		}
 		currentMainEvent = 0;
 		currentMainEventTime = 0f;
@@ -703,8 +703,8 @@ public class RamVehicle : Vehicle
 	{
 		// Impact is checked against a point ramOffset (5.5 by default) before the fortress x. For
 		// example, a fortress at x = 100 triggers at a root x of 94.5 or more.
-		float num = Fortress.instance.GetPos().x - ramOffset;
-		if (!(num - GetRootTrans().position.x > 0))
+		float ramTargetX = Fortress.instance.GetPos().x - ramOffset;
+		if (!(ramTargetX - GetRootTrans().position.x > 0))
 		{
 			OnRam();
 		}
@@ -735,16 +735,16 @@ public class RamVehicle : Vehicle
 
 	public override bool InitializeCrew()
 	{
-		bool num = base.InitializeCrew();
-		if (num && !RuntimeServices.EqualityOperator(vikings, null))
+		bool crewReady = base.InitializeCrew();
+		if (crewReady && !RuntimeServices.EqualityOperator(vikings, null))
 		{
-			int num2;
-			for (num2 = 0; num2 < vikings.Length; num2++)
+			int i;
+			for (i = 0; i < vikings.Length; i++)
 			{
-				vikings[num2].charTrophyData.SetProp(CharTrophyData.CharTrophyProp.KAMIKAZEE, 1);
+				vikings[i].charTrophyData.SetProp(CharTrophyData.CharTrophyProp.KAMIKAZEE, 1);
 			}
 		}
-		return num;
+		return crewReady;
 	}
 }
 
@@ -886,35 +886,35 @@ public class TankVehicle : RamVehicle
 		{
 			ram = _root.Find("Ram");
 		}
-		int num = 0;
-		int num2;
+		int frontCount = 0;
+		int i;
 		Transform transform;
 		// The first pass counts the "Front" children so the array can be sized exactly; the second
 		// pass fills it. The array stays unset when there are none, and UpdateWheelFront then
 		// relies on the inspector value.
-		for (num2 = 0; num2 < wheel.Length; num2++)
+		for (i = 0; i < wheel.Length; i++)
 		{
-			transform = wheel[num2].transform.Find("Front");
+			transform = wheel[i].transform.Find("Front");
 			if ((bool) transform)
 			{
-				num++;
+				frontCount++;
 			}
 		}
-		if (num <= 0)
+		if (frontCount <= 0)
 		{
 			return;
 		}
-		wheelFront = new Transform[num];
-		num = 0;
-		num2 = 0;
-		while (num2 < wheel.Length)
+		wheelFront = new Transform[frontCount];
+		frontCount = 0;
+		i = 0;
+		while (i < wheel.Length)
 		{
-			transform = wheel[num2].transform.Find("Front");
+			transform = wheel[i].transform.Find("Front");
 			if ((bool) transform)
 			{
-				wheelFront[num++] = transform;
+				wheelFront[frontCount++] = transform;
 			}
-			num2++;
+			i++;
 		}
 	}
 
@@ -924,11 +924,11 @@ public class TankVehicle : RamVehicle
 		{
 			return;
 		}
-		int num = 0;
-		float num2 = 0f;
-		for (num = 0; num < vikingCount; num++)
+		int i = 0;
+		float armHeightSum = 0f;
+		for (i = 0; i < vikingCount; i++)
 		{
-			num2 += vikings[num].transform.InverseTransformPoint(vikings[num].foreArm_R.position).y;
+			armHeightSum += vikings[i].transform.InverseTransformPoint(vikings[i].foreArm_R.position).y;
 		}
 		// Once half or fewer of the crew remain, the tank is destroyed downward. For example, with
 		// 4 seats and 2 vikings it breaks, and with 3 vikings it keeps going.
@@ -940,8 +940,8 @@ public class TankVehicle : RamVehicle
 		// The ram's local z follows the mean local height of the crew's right forearms plus
 		// bobbingAmplitude, so it bobs with their animation. vikingCount is above zero here
 		// because of the check above.
-		num2 /= vikingCount;
-		float z = bobbingAmplitude + num2;
+		armHeightSum /= vikingCount;
+		float z = bobbingAmplitude + armHeightSum;
 		Vector3 localPosition = ram.localPosition;
 		localPosition.z = z;
 		ram.localPosition = localPosition;
@@ -1015,18 +1015,18 @@ public class TankVehicle : RamVehicle
 		// CheckUnbalanceAngle returns a value where higher means more upright. The tank tips below
 		// 0.94, rights itself above 0.96 and starts dropping below 0.75; the gap between 0.94 and
 		// 0.96 stops it switching back and forth.
-		float num = CheckUnbalanceAngle();
-		return num < tankVehicleUnbalanceAngle;
+		float angle = CheckUnbalanceAngle();
+		return angle < tankVehicleUnbalanceAngle;
 	}
 
 	public override void UpdateUnbalanced()
 	{
-		float num = CheckUnbalanceAngle();
-		if (!(num <= tankVehicleBalancedAngle))
+		float angle = CheckUnbalanceAngle();
+		if (!(angle <= tankVehicleBalancedAngle))
 		{
 			OnBalanced();
 		}
-		else if (!(num >= tankVehicleUnbalanceDropAngle))
+		else if (!(angle >= tankVehicleUnbalanceDropAngle))
 		{
 			OnUnbalanceDropStart();
 		}
@@ -1040,12 +1040,12 @@ public class TankVehicle : RamVehicle
 
 	public virtual void UpdateWheelFront()
 	{
-		int num;
-		for (num = 0; num < wheelFront.Length; num++)
+		int i;
+		for (i = 0; i < wheelFront.Length; i++)
 		{
 			// Front wheel parts are forced to a fixed world rotation every frame after the
 			// animation runs, so they never spin with the wheel.
-			wheelFront[num].eulerAngles = new Vector3(0, 180, 0);
+			wheelFront[i].eulerAngles = new Vector3(0, 180, 0);
 		}
 	}
 }
@@ -1133,24 +1133,24 @@ public class TowerVehicle : PushVehicle
 		}
 		if ((bool) path)
 		{
-			int num3 = 0;
-			while (num3 < vikingCount)
+			int i = 0;
+			while (i < vikingCount)
 			{
 				// Only idle crew are unparented and sent along the path. The path end callback
 				// checks vehicleIndex so vikings that have already left the vehicle are ignored.
-				if (vikings[num3].state == Viking.VikingState.VEHICLE_IDLE)
+				if (vikings[i].state == Viking.VikingState.VEHICLE_IDLE)
 				{
-					vikings[num3].trans.parent = null;
+					vikings[i].trans.parent = null;
 					if (invadeOnArrive)
 					{
-						vikings[num3].StartFollowPath(path, OnVikingPathEndInvade);
+						vikings[i].StartFollowPath(path, OnVikingPathEndInvade);
 					}
 					else
 					{
-						vikings[num3].StartFollowPath(path, OnVikingPathEnd);
+						vikings[i].StartFollowPath(path, OnVikingPathEnd);
 					}
 				}
-				num3++;
+				i++;
 			}
 		}
 		else if (vehicleType != VikingSpawnPoint.VehicleType.WAR_MACHINE)

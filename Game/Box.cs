@@ -110,37 +110,37 @@ public class Box : PickObject
 	{
 		if ((bool)(UnityEngine.Object)SceneDefs.instance)
 		{
-			int num = ComputeSpawnedPoints();
-			SceneDefs.instance.AddSpawnedPoints(num);
+			int points = ComputeSpawnedPoints();
+			SceneDefs.instance.AddSpawnedPoints(points);
 		}
 	}
 
 	public virtual int ComputeSpawnedPoints()
 	{
-		int num = 0;
+		int points = 0;
 		int i = 0;
 		while (i < reward.Length)
 		{
 			Reward reward = this.reward[i];
 			if (reward == Reward.SILVER_COIN)
 			{
-				num += (int)PickObjMgr.GetPoints(PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_SILVER);
+				points += (int)PickObjMgr.GetPoints(PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_SILVER);
 			}
 			else if (reward == Reward.GOLD_COIN)
 			{
-				num += (int)PickObjMgr.GetPoints(PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_GOLD);
+				points += (int)PickObjMgr.GetPoints(PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_GOLD);
 			}
 			else if (reward == Reward.RUBY_COIN)
 			{
-				num += (int)PickObjMgr.GetPoints(PickObjMgr.PickObjectPropType.PICK_OBJ_RUBY);
+				points += (int)PickObjMgr.GetPoints(PickObjMgr.PickObjectPropType.PICK_OBJ_RUBY);
 			}
 			else if (reward == Reward.SHEEP)
 			{
-				num += (int)PickObjMgr.GetPoints(PickObjMgr.PickObjectPropType.PICK_OBJ_SHEEP);
+				points += (int)PickObjMgr.GetPoints(PickObjMgr.PickObjectPropType.PICK_OBJ_SHEEP);
 			}
 			i++;
 		}
-		return num;
+		return points;
 	}
 
 	public override void OnCollisionEnter(Collision collision)
@@ -168,20 +168,20 @@ public class Box : PickObject
 	{
 		if ((bool)boxRigidBody)
 		{
-			float num;
+			float comY;
 			Vector3 centerOfMass;
 			if (bottom)
 			{
-				num = -0.1f;
+				comY = -0.1f;
 				centerOfMass = boxRigidBody.centerOfMass;
-				centerOfMass.y = num;
+				centerOfMass.y = comY;
 				boxRigidBody.centerOfMass = centerOfMass;
 			}
 			else
 			{
-				num = 0.9f;
+				comY = 0.9f;
 				centerOfMass = boxRigidBody.centerOfMass;
-				centerOfMass.y = num;
+				centerOfMass.y = comY;
 				boxRigidBody.centerOfMass = centerOfMass;
 			}
 		}
@@ -266,18 +266,18 @@ public class Box : PickObject
 		float magnitude = (trans.position - lastPos).magnitude;
 		if ((bool)boxRigidBody && magnitude <= 0.01f)
 		{
-			float num = default(float);
+			float idleDelay = default(float);
 			if (boxOnGround)
 			{
 				boxOnGround = false;
-				num = 0.05f;
+				idleDelay = 0.05f;
 			}
 			else
 			{
-				num = 0.15f;
+				idleDelay = 0.15f;
 			}
 			idleTime += Time.deltaTime;
-			if (idleTime > num)
+			if (idleTime > idleDelay)
 			{
 				StartIdle();
 			}
@@ -580,15 +580,15 @@ public class Box : PickObject
 		// This is the distance still left to the fortress. Ranged and bomb warriors spawned closer
 		// than 20 units are downgraded to regular ones. Melee warriors closer than 1.5 units still
 		// spawn, but also drop a silver coin.
-		float num = Fortress.instance.GetPos().x - trans.position.x;
+		float distToFortress = Fortress.instance.GetPos().x - trans.position.x;
 		if (vikingType == VikingSpawnPoint.VikingType.RANGE_WARRIOR || vikingType == VikingSpawnPoint.VikingType.BOMB_STRONG_WARRIOR || vikingType == VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR)
 		{
-			if (!(num >= 20f))
+			if (!(distToFortress >= 20f))
 			{
 				vikingType = VikingSpawnPoint.VikingType.REGULAR_WARRIOR;
 			}
 		}
-		else if (!(num >= 1.5f))
+		else if (!(distToFortress >= 1.5f))
 		{
 			SpawnPickItem(PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_SILVER);
 		}
@@ -617,10 +617,10 @@ public class Box : PickObject
 		if ((bool)runner)
 		{
 			runner.ReInit(trans.position);
-			float num = 0f;
+			float z = 0f;
 			Vector3 position = runner.trans.position;
 			// The soldier is put back on the z = 0 lane after spawning at the box.
-			position.z = num;
+			position.z = z;
 			runner.trans.position = position;
 			// About a third of soldiers (roll above 0.66) get true as the first argument.
 			runner.StartGotoFortress(UnityEngine.Random.Range(0f, 1f) > 0.66f, type);
@@ -765,14 +765,14 @@ public class Box : PickObject
 
 	public override float ToFortressOffset()
 	{
-		float num = base.ToFortressOffset();
+		float offset = base.ToFortressOffset();
 		if (ContainsThreat())
 		{
 			// A war box is never placed closer than minBoxThreatOffset, even when the base offset
 			// is smaller.
-			num = Mathf.Max(num, ConstData.instance.minBoxThreatOffset);
+			offset = Mathf.Max(offset, ConstData.instance.minBoxThreatOffset);
 		}
-		return num;
+		return offset;
 	}
 
 	public override PickObjLevelEndPolicy LevelEndPolicy()

@@ -44,55 +44,55 @@ public class Drakkar : MonoBehaviour {
 		// Only y is driven. Amplitude 0.75 and frequency 1.5 give ±0.75 around the start height,
 		// one cycle about every 4.2 seconds.
 		float y = this.initPos.y + this.amplitude * Mathf.Sin(this.frequency * Time.time + this.phase);
-		Vector3 vector = this.trans.localPosition;
-		float num;
+		Vector3 localPosition = this.trans.localPosition;
+		float angle;
 		
-		Vector3 vector2;
+		Vector3 eulerAnglesX;
 		
-		Vector3 vector3;
+		Vector3 eulerAnglesY;
 		
-		Vector3 vector4;
-		vector.y = y;
-		this.trans.localPosition = vector;
+		Vector3 eulerAnglesZ;
+		localPosition.y = y;
+		this.trans.localPosition = localPosition;
 		RotAxis axis = this.axis;
 		if (axis == RotAxis.ROT_X) {
 			if (this.localRot) {
 				// (sin+1)*0.5 runs from 0 to 1. Scaled by rotAmplitude 0.75, the angle moves from
 				// rotMax three quarters of the way to rotMin.
-				num = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
+				angle = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
 				// Only this component is written; the other two angles keep their values.
-				vector2 = this.trans.eulerAngles;
-				vector2.x = num;
-				this.trans.eulerAngles = vector2;
+				eulerAnglesX = this.trans.eulerAngles;
+				eulerAnglesX.x = angle;
+				this.trans.eulerAngles = eulerAnglesX;
 			} else {
-				float num14 = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
-				Vector3 vector14 = this.trans.localEulerAngles;
-				vector14.x = num14;
-				this.trans.localEulerAngles = vector14;
+				float localAngle = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
+				Vector3 localEulerAngles = this.trans.localEulerAngles;
+				localEulerAngles.x = localAngle;
+				this.trans.localEulerAngles = localEulerAngles;
 			}
 		} else if (axis == RotAxis.ROT_Y) {
 			if (this.localRot) {
-				num = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
-				vector3 = this.trans.eulerAngles;
-				vector3.y = num;
-				this.trans.eulerAngles = vector3;
+				angle = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
+				eulerAnglesY = this.trans.eulerAngles;
+				eulerAnglesY.y = angle;
+				this.trans.eulerAngles = eulerAnglesY;
 			} else {
-				float num15 = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
-				Vector3 vector15 = this.trans.localEulerAngles;
-				vector15.y = num15;
-				this.trans.localEulerAngles = vector15;
+				float localAngle = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
+				Vector3 localEulerAngles = this.trans.localEulerAngles;
+				localEulerAngles.y = localAngle;
+				this.trans.localEulerAngles = localEulerAngles;
 			}
 		} else if (axis == RotAxis.ROT_Z) {
 			if (this.localRot) {
-				num = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
-				vector4 = this.trans.eulerAngles;
-				vector4.z = num;
-				this.trans.eulerAngles = vector4;
+				angle = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
+				eulerAnglesZ = this.trans.eulerAngles;
+				eulerAnglesZ.z = angle;
+				this.trans.eulerAngles = eulerAnglesZ;
 			} else {
-				float num16 = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
-				Vector3 vector16 = this.trans.localEulerAngles;
-				vector16.z = num16;
-				this.trans.localEulerAngles = vector16;
+				float localAngle = Mathf.Lerp(this.rotMax, this.rotMin, this.rotAmplitude * (Mathf.Sin(this.rotFrequency * Time.time + this.rotPhase) + 1f) * 0.5f);
+				Vector3 localEulerAngles = this.trans.localEulerAngles;
+				localEulerAngles.z = localAngle;
+				this.trans.localEulerAngles = localEulerAngles;
 			}
 		} else {
 		}

@@ -237,8 +237,8 @@ public class StormData {
   public virtual Bolt Strike ( Vector3 start  ,   Vector3 target  ,   bool  bg  ){
 		Vector3[] targets = new Vector3[1];
 		targets[0]= target;
-		Bolt bg2 = MultiStrike (start, targets, targets.Length, bg);
-		return bg2;
+		Bolt bolt = MultiStrike (start, targets, targets.Length, bg);
+		return bolt;
 		}
 
 	
@@ -250,62 +250,62 @@ public class StormData {
 		int id;
 		SwarmItemManager mgr = SceneDefs.instance.GetMgr((int)MgrType.BOLT_MGR);
 		
-		Bolt bg2 = mgr.ActivateItem((int)Bolt.BoltMode.STANDARD_BOLT) as Bolt;
-		if (!bg2) {
+		Bolt bolt = mgr.ActivateItem((int)Bolt.BoltMode.STANDARD_BOLT) as Bolt;
+		if (!bolt) {
 			Debug.Log("Out of bolts!!!!!!");
 			return null;
 		}
 
 	
-		Bolt bg1 = bg2;
+		Bolt mainBolt = bolt;
 		
 		// Every bolt of one strike shares this branch count, from 1 to 3.
 		int numBranches = UnityEngine.Random.Range(1,4);
 		float loopTime = boltLoopTime;
 	
-    	bg2.InitBolt (bg ? BG_BoltMaterial : FG_BoltMaterial);
+    	bolt.InitBolt (bg ? BG_BoltMaterial : FG_BoltMaterial);
     	
 		if(bg){
-		bg2.lineStartWidth =bgBoltWidth;
-		bg2.lineEndWidth = bgBoltWidth;
+		bolt.lineStartWidth =bgBoltWidth;
+		bolt.lineEndWidth = bgBoltWidth;
 		}else{
-		bg2.lineStartWidth = fgBoltWidth;
-		bg2.lineEndWidth = fgBoltWidth;
+		bolt.lineStartWidth = fgBoltWidth;
+		bolt.lineEndWidth = fgBoltWidth;
 		}
 	
-		bg2.SetLoopCount(loopTime,numBranches);
-		bg2.Strike(start,target[0]);
+		bolt.SetLoopCount(loopTime,numBranches);
+		bolt.Strike(start,target[0]);
 	
 		// target[0] belongs to the main bolt, so sub-bolts start at index 1. targetCount must not
 		// exceed target.Length.
 		for( id=1; id<targetCount; id++ ){
 			
-		bg2 = mgr.ActivateItem((int)Bolt.BoltMode.SUB_BOLT) as Bolt;
-		if (!bg2) {
+		bolt = mgr.ActivateItem((int)Bolt.BoltMode.SUB_BOLT) as Bolt;
+		if (!bolt) {
 			Debug.Log("Out of Sub-bolts!!!!!!");
 			return null;
 		}
 		// For example, 30 segments with factors 0.33 and 0.66 give iMin 9 and iMax 19. The branch
 		// column is then 9 to 18.
-		int iMin = (int)(((float)bg1.currentSegmentCount) * minSubBoltStartFactor);
-		int iMax = (int)(((float)bg1.currentSegmentCount) * maxSubBoltStartFactor);
+		int iMin = (int)(((float)mainBolt.currentSegmentCount) * minSubBoltStartFactor);
+		int iMax = (int)(((float)mainBolt.currentSegmentCount) * maxSubBoltStartFactor);
 		
 		int colStrike = UnityEngine.Random.Range(iMin,iMax);
 	
-    	bg2.InitBolt (bg ? BG_BoltMaterial : FG_BoltMaterial);
+    	bolt.InitBolt (bg ? BG_BoltMaterial : FG_BoltMaterial);
 	
 		if(bg){
-		bg2.lineStartWidth =bgSubBoltWidth;
-		bg2.lineEndWidth = bgSubBoltWidth;
+		bolt.lineStartWidth =bgSubBoltWidth;
+		bolt.lineEndWidth = bgSubBoltWidth;
 		}else{
-		bg2.lineStartWidth = fgSubBoltWidth;
-		bg2.lineEndWidth = fgSubBoltWidth;
+		bolt.lineStartWidth = fgSubBoltWidth;
+		bolt.lineEndWidth = fgSubBoltWidth;
 		}
-    	bg2.SetLoopCount(loopTime,numBranches);
+    	bolt.SetLoopCount(loopTime,numBranches);
     	// The sub-bolt is given a zero start and then attached to the main bolt at column
     	// colStrike.
-    	bg2.Strike(Vector3.zero,target[id]);
-    	bg1.AddSubBolt(bg2,colStrike);
+    	bolt.Strike(Vector3.zero,target[id]);
+    	mainBolt.AddSubBolt(bolt,colStrike);
 		}
 		
     	
@@ -315,8 +315,8 @@ public class StormData {
 			if (si) si.transform.position = target[0];
 			}
     	// Returns the main bolt, which holds the attached sub-bolts.
-    	bg1.UpdateBolt();
-    	return bg1;
+    	mainBolt.UpdateBolt();
+    	return mainBolt;
     	} else
 		  return null;
 	

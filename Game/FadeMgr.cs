@@ -36,16 +36,16 @@ public class FadeMgr : MonoBehaviour {
 		if (this.fadeOutTexture == null) 		{
 			this.fadeOutTexture = new Texture2D(this.texSize, this.texSize, TextureFormat.ARGB32, false);
 			
-			int num;
-			int num2;
-			num = 0;
-			while (num < this.texSize ) {
-				num2 = 0;
-				while (num2 < this.texSize ) {
-					this.fadeOutTexture.SetPixel(num, num2, Color.white);
-						num2++;
+			int x;
+			int y;
+			x = 0;
+			while (x < this.texSize ) {
+				y = 0;
+				while (y < this.texSize ) {
+					this.fadeOutTexture.SetPixel(x, y, Color.white);
+						y++;
 				}
-					num++;
+					x++;
 			}
 			
 			this.fadeOutTexture.Apply();

@@ -155,13 +155,13 @@ public class PickObject : SimplePhysicObj
 			RequestKill();
 			return;
 		}
-		float num = SceneDefs.instance.GetFloorHeight(initPos.x);
-		num += 0.5f;
+		float groundY = SceneDefs.instance.GetFloorHeight(initPos.x);
+		groundY += 0.5f;
 		// Spawns within 2 units of floor height plus 0.5 snap to that height, so they start above
 		// the floor.
-		if (initPos.y - num <= 2f)
+		if (initPos.y - groundY <= 2f)
 		{
-			trans.position = new Vector3(initPos.x, num, 0f);
+			trans.position = new Vector3(initPos.x, groundY, 0f);
 		}
 		else
 		{
@@ -184,20 +184,20 @@ public class PickObject : SimplePhysicObj
 	{
 		state = PickObjState.FLY;
 		Vector3 position = trans.position;
-		float num = Fortress.instance.GetPos().x;
-		float num2 = 0f;
-		float num3 = 0f;
-		float num4 = 0f;
-		if (position.x >= num)
+		float fortressX = Fortress.instance.GetPos().x;
+		float floorHeight = 0f;
+		float fallTime = 0f;
+		float targetX = 0f;
+		if (position.x >= fortressX)
 		{
-			num2 = SceneDefs.instance.GetFloorHeight(position.x);
+			floorHeight = SceneDefs.instance.GetFloorHeight(position.x);
 			// Horizontal speed is chosen so the item reaches the floor level at the fortress edge,
 			// 1.5 units short of it.
-			num3 = Arrow.PredictTime2Height(num2, position.y, 0, true, 0f - SimplePhysicObj.g_SimplePhysicObjGravity);
-			if (num3 > 0f)
+			fallTime = Arrow.PredictTime2Height(floorHeight, position.y, 0, true, 0f - SimplePhysicObj.g_SimplePhysicObjGravity);
+			if (fallTime > 0f)
 			{
-				num4 = Fortress.instance.GetPos().x - ToFortressOffset();
-				velocity.x = (num4 - position.x) / num3;
+				targetX = Fortress.instance.GetPos().x - ToFortressOffset();
+				velocity.x = (targetX - position.x) / fallTime;
 			}
 			else
 			{
@@ -212,12 +212,12 @@ public class PickObject : SimplePhysicObj
 		}
 		else
 		{
-			num2 = SceneDefs.instance.GetFloorHeight(SceneDefs.instance.GetMinRunnerX());
-			num3 = Arrow.PredictTime2Height(num2, position.y, 0, true, 0f - SimplePhysicObj.g_SimplePhysicObjGravity);
-			if (num3 > 0f)
+			floorHeight = SceneDefs.instance.GetFloorHeight(SceneDefs.instance.GetMinRunnerX());
+			fallTime = Arrow.PredictTime2Height(floorHeight, position.y, 0, true, 0f - SimplePhysicObj.g_SimplePhysicObjGravity);
+			if (fallTime > 0f)
 			{
-				num4 = SceneDefs.instance.GetMinRunnerX() + 0.5f;
-				velocity.x = Mathf.Min((num4 - position.x) / num3, 5f);
+				targetX = SceneDefs.instance.GetMinRunnerX() + 0.5f;
+				velocity.x = Mathf.Min((targetX - position.x) / fallTime, 5f);
 			}
 			else
 			{
@@ -371,18 +371,18 @@ public class PickObject : SimplePhysicObj
 			return;
 		}
 		float deltaTime = Time.deltaTime;
-		float num = 0f;
+		float blend = 0f;
 		pickTime += deltaTime;
-		// num rises from 0 to 1 across pickMaxTime, blending the item's own motion into the
+		// blend rises from 0 to 1 across pickMaxTime, blending the item's own motion into the
 		// target's position; at 1 it becomes carried.
-		num = ((!(pickTime < pickMaxTime)) ? 1f : (pickTime / pickMaxTime));
-		Vector3 vector = trans.position + velocity * deltaTime;
+		blend = ((!(pickTime < pickMaxTime)) ? 1f : (pickTime / pickMaxTime));
+		Vector3 freePos = trans.position + velocity * deltaTime;
 		Vector3 position = default(Vector3);
-		position.x = Mathf.Lerp(vector.x, target.position.x, num);
-		position.y = Mathf.Lerp(vector.y, target.position.y, num);
-		position.z = Mathf.Lerp(vector.z, target.position.z, num);
+		position.x = Mathf.Lerp(freePos.x, target.position.x, blend);
+		position.y = Mathf.Lerp(freePos.y, target.position.y, blend);
+		position.z = Mathf.Lerp(freePos.z, target.position.z, blend);
 		trans.position = position;
-		if (!(num < 1f))
+		if (!(blend < 1f))
 		{
 			StartCarried();
 		}
@@ -427,10 +427,10 @@ public class PickObject : SimplePhysicObj
 			trans.localScale = Vector3.one;
 		}
 		state = PickObjState.CARRIED;
-		int num = 0;
+		int yaw = 0;
 		Vector3 localEulerAngles = trans.localEulerAngles;
 		// Resets local yaw so a carried item faces the same way as its carrier.
-		localEulerAngles.y = num;
+		localEulerAngles.y = yaw;
 		trans.localEulerAngles = localEulerAngles;
 	}
 
@@ -566,8 +566,8 @@ public class PickObject : SimplePhysicObj
 		SwarmItem swarmItem = null;
 		// A living, non-airborne character within 8 units blocks pickup, and also suppresses the
 		// error feedback.
-		bool flag = Util.FindCharNearby(trans.position.x, 8f, CheckHostilesNearby);
-		if (CanBePicked() && CanBePickedState() && !flag && Fortress.instance.OnBalloonTouch())
+		bool hostilesNearby = Util.FindCharNearby(trans.position.x, 8f, CheckHostilesNearby);
+		if (CanBePicked() && CanBePickedState() && !hostilesNearby && Fortress.instance.OnBalloonTouch())
 		{
 			AudioMgr.instance.PlayClip(SoundType.ITEM_SELECT);
 			swarmItem = GlobalObj.instance.mgr[1].ActivateItem(16);
@@ -586,7 +586,7 @@ public class PickObject : SimplePhysicObj
 				swarmItem.transform.position = trans.position;
 			}
 		}
-		else if (!flag)
+		else if (!hostilesNearby)
 		{
 			AudioMgr.instance.PlayClip(SoundType.ITEM_ERROR);
 			swarmItem = GlobalObj.instance.mgr[1].ActivateItem(17);
@@ -595,7 +595,7 @@ public class PickObject : SimplePhysicObj
 				swarmItem.transform.position = trans.position;
 			}
 		}
-		return !flag;
+		return !hostilesNearby;
 	}
 
 	public virtual void StartReleased(Runner runner, float offset)
@@ -611,12 +611,12 @@ public class PickObject : SimplePhysicObj
 			state = PickObjState.RELEASED;
 			trans.parent = null;
 			releaseGravity = _gravity;
-			Vector2 vector = trans.position;
-			Vector2 vector2 = _target;
+			Vector2 from = trans.position;
+			Vector2 to = _target;
 			// Solves target = start + v·t + ½·g·t² for v, so the item arrives exactly at
 			// releaseTime; z keeps its earlier value.
-			releaseVelocity.x = (vector2.x - vector.x - 0.5f * releaseGravity.x * _releaseTime * _releaseTime) / _releaseTime;
-			releaseVelocity.y = (vector2.y - vector.y - 0.5f * releaseGravity.y * _releaseTime * _releaseTime) / _releaseTime;
+			releaseVelocity.x = (to.x - from.x - 0.5f * releaseGravity.x * _releaseTime * _releaseTime) / _releaseTime;
+			releaseVelocity.y = (to.y - from.y - 0.5f * releaseGravity.y * _releaseTime * _releaseTime) / _releaseTime;
 			releaseTime = 0f;
 			releaseTargetTime = _releaseTime;
 		}

@@ -168,9 +168,9 @@ public class Sheep : PickObject
         ComputeFloorRotation();
         this.trans.parent = null;
         // Lowers the sheep by 1 unit before base.StartFly, which uses the changed position.
-        float num = this.trans.position.y - 1f;
+        float loweredY = this.trans.position.y - 1f;
         UnityEngine.Vector3 position = this.trans.position;
-        position.y = num;
+        position.y = loweredY;
         this.trans.position = position;
         base.StartFly();
         // Keeps 35% of the launch's vertical speed, so a throw with y = 20 rises at 7.
@@ -196,9 +196,9 @@ public class Sheep : PickObject
         {
             GroundHit floorHit = SceneDefs.instance.GetFloorHit(x, floorIndex);
             float height = floorHit.height;
-            float num = height + Sheep.sheepRadius;
+            float centerY = height + Sheep.sheepRadius;
             UnityEngine.Vector3 position = this.trans.position;
-            position.y = num;
+            position.y = centerY;
             this.trans.position = position;
             // Keeps the facing yaw across the tilt to the ground normal, otherwise FromToRotation
             // would reset the sheep to face right.
@@ -251,18 +251,18 @@ public class Sheep : PickObject
         }
         this.CheckHerdRobber();
         // STEAL, RESCUE and RESCUED fall through with no per-frame update here.
-        Sheep.SheepState num = this.sheepState;
-        if (num == Sheep.SheepState.IDLE)
+        Sheep.SheepState currentState = this.sheepState;
+        if (currentState == Sheep.SheepState.IDLE)
         {
             this.UpdateIdle();
             return;
         }
-        if (num == Sheep.SheepState.STUN)
+        if (currentState == Sheep.SheepState.STUN)
         {
             this.UpdateStun();
             return;
         }
-        if (num != Sheep.SheepState.RETURN)
+        if (currentState != Sheep.SheepState.RETURN)
         {
             return;
         }
@@ -271,12 +271,12 @@ public class Sheep : PickObject
     public virtual bool ValidHerdRobber(ColObject obj)
     {
         Viking viking = obj as Viking;
-        bool flag = viking != null;
-        if (flag)
+        bool canPick = viking != null;
+        if (canPick)
         {
-            flag = viking.CanPickUpObjs();
+            canPick = viking.CanPickUpObjs();
         }
-        return flag;
+        return canPick;
     }
     public virtual void CheckHerdRobber()
     {
@@ -304,9 +304,9 @@ public class Sheep : PickObject
         {
             GroundHit floorHit = SceneDefs.instance.GetFloorHit(x, floorIndex);
             float height = floorHit.height;
-            float num = height + Sheep.sheepRadius;
+            float centerY = height + Sheep.sheepRadius;
             UnityEngine.Vector3 position = this.trans.position;
-            position.y = num;
+            position.y = centerY;
             this.trans.position = position;
             this.trans.rotation = UnityEngine.Quaternion.FromToRotation(UnityEngine.Vector3.up, floorHit.normal);
         }
@@ -330,8 +330,8 @@ public class Sheep : PickObject
     {
         // Example: dropped at x 12 with home at 10 gives a 2-unit gap, so it is stunned for
         // maxStunTime and then runs back.
-        float num = UnityEngine.Mathf.Abs(this.trans.position.x - this.targetX);
-        if (num <= 0.5f)
+        float distToTarget = UnityEngine.Mathf.Abs(this.trans.position.x - this.targetX);
+        if (distToTarget <= 0.5f)
         {
             this.StartIdle();
             return;
@@ -359,39 +359,39 @@ public class Sheep : PickObject
         base.StartPicked(_target, dir);
         this.StartCarried();
         this.trans.localPosition = UnityEngine.Vector3.zero;
-        UnityEngine.Vector3 vector;
-        vector = default(UnityEngine.Vector3);
-        UnityEngine.Vector3 vector2;
-        vector2 = default(UnityEngine.Vector3);
+        UnityEngine.Vector3 carryPos;
+        carryPos = default(UnityEngine.Vector3);
+        UnityEngine.Vector3 carryRot;
+        carryRot = default(UnityEngine.Vector3);
         // Fixed carry offsets depend on which arm holds it: a bone named "Arm_R" gets one pose,
         // any other target gets the other.
         if (_target.name == "Arm_R")
         {
-            vector = new UnityEngine.Vector3(-1.069929f, 0.8281423f, 0.6f);
-            vector2 = new UnityEngine.Vector3(0, 0, 188.4101f);
+            carryPos = new UnityEngine.Vector3(-1.069929f, 0.8281423f, 0.6f);
+            carryRot = new UnityEngine.Vector3(0, 0, 188.4101f);
         }
         else
         {
-            vector = new UnityEngine.Vector3(0.678039f, 1.163367f, 0.8053696f);
-            vector2 = new UnityEngine.Vector3(0, 0, 155.6195f);
+            carryPos = new UnityEngine.Vector3(0.678039f, 1.163367f, 0.8053696f);
+            carryRot = new UnityEngine.Vector3(0, 0, 155.6195f);
         }
         // Stops earlier tweens first so the spring moves do not fight a running return.
         iTween.Stop(this.gameObject);
         this.sheepState = Sheep.SheepState.NONE;
         GameObject moveTarget = this.gameObject;
         Hash hash = new Hash();
-        hash.Add("x", vector.x);
-        hash.Add("y", vector.y);
-        hash.Add("z", vector.z);
+        hash.Add("x", carryPos.x);
+        hash.Add("y", carryPos.y);
+        hash.Add("z", carryPos.z);
         hash.Add("time", 1f);
         hash.Add("easeType", "spring");
         hash.Add("islocal", true);
         iTween.MoveTo(moveTarget, hash);
         GameObject rotateTarget = this.gameObject;
         Hash hash2 = new Hash();
-        hash2.Add("x", vector2.x);
-        hash2.Add("y", vector2.y);
-        hash2.Add("z", vector2.z);
+        hash2.Add("x", carryRot.x);
+        hash2.Add("y", carryRot.y);
+        hash2.Add("z", carryRot.z);
         hash2.Add("time", 1f);
         hash2.Add("easeType", "spring");
         hash2.Add("islocal", true);
@@ -431,18 +431,18 @@ public class Sheep : PickObject
             this.CancelMoveToTarget();
             // Duration is distance over speed. A 20-unit gap at 10 gives 2 s. A zero gap gives 0
             // s.
-            float num = UnityEngine.Mathf.Abs((_targetX - this.trans.position.x) / this.MovSpeed);
+            float moveTime = UnityEngine.Mathf.Abs((_targetX - this.trans.position.x) / this.MovSpeed);
             GameObject moveTarget = this.gameObject;
             Hash hash = new Hash();
             hash.Add("x", _targetX);
             hash.Add("easeType", "easeInOutSine");
             hash.Add("oncomplete", onEndCB);
             hash.Add("name", "MoveToTarget");
-            hash.Add("time", num);
+            hash.Add("time", moveTime);
             iTween.MoveTo(moveTarget, hash);
             // Switches back to idle at 80% of the run, while easeInOutSine is slowing down, if
             // still in RETURN.
-            this.StartCoroutine_Auto(this.WaitAndStop(num * 0.8f));
+            this.StartCoroutine_Auto(this.WaitAndStop(moveTime * 0.8f));
             if (anim)
             {
                 this.anim.CrossFade("run", 0.25f);
@@ -547,18 +547,18 @@ public class Sheep : PickObject
         this.state = PickObject.PickObjState.CARRIED;
         int y = 0;
         UnityEngine.Vector3 localEulerAngles = this.trans.localEulerAngles;
-        float num;
-        UnityEngine.Vector3 vector;
+        float z;
+        UnityEngine.Vector3 localPosition;
         localEulerAngles.y = y;
         this.trans.localEulerAngles = localEulerAngles;
         if (anim)
         {
             this.anim.CrossFade("becarried", 0.1f);
         }
-        num = 0.5f;
-        vector = this.trans.localPosition;
-        vector.z = num;
-        this.trans.localPosition = vector;
+        z = 0.5f;
+        localPosition = this.trans.localPosition;
+        localPosition.z = z;
+        this.trans.localPosition = localPosition;
     }
     public override void OnPickObjPicked()
     {

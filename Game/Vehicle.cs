@@ -2743,12 +2743,12 @@ public class Vehicle : MonoBehaviour
 
 	public virtual bool BulwarkEnabled()
 	{
-		bool var = bulwarkVikings != null;
-		if( var )
+		bool enabled = bulwarkVikings != null;
+		if( enabled )
 		{
-			var = bulwarkVikings.Length > 0;
+			enabled = bulwarkVikings.Length > 0;
 		}
-		return var;
+		return enabled;
 	}
 
 	public virtual int AddBulwarkViking( Viking viking )
@@ -2948,12 +2948,12 @@ public class Vehicle : MonoBehaviour
 
 	public virtual bool IsRunnerThreat()
 	{
-		bool var = vikingCount > 0;
-		if( !var )
+		bool threat = vikingCount > 0;
+		if( !threat )
 		{
-			var = pusherChar != null;
+			threat = pusherChar != null;
 		}
-		return var;
+		return threat;
 	}
 
 	/// <summary>
