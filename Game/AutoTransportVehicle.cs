@@ -66,7 +66,7 @@ public class AutoTransportVehicle : TowerVehicle
 			StopCrew();
 			SetWheelSpeed(0);
 			vehicleState = VehicleState.UNBALANCED;
-			if ((bool) _root)
+			if (_root)
 			{
 				AudioMgr.instance.PlayClip(SoundType.VEHICLE_UNBALANCED, _root.position.x);
 			}
@@ -144,7 +144,7 @@ public class Catapult : Vehicle
 	public virtual void SetRock(Rock _rock)
 	{
 		rock = _rock;
-		if ((bool) rock)
+		if (rock)
 		{
 			rock.trans.parent = rockTrans;
 			rock.trans.localPosition = Vector3.zero;
@@ -163,7 +163,7 @@ public class Catapult : Vehicle
 		InitializeSM();
 		// The throw clips are mixed only on the spoon, so the rest of the catapult keeps its
 		// physics pose.
-		if ((bool) animation && (bool) spoonTrans)
+		if (animation && spoonTrans)
 		{
 			animation["ThrowViking_Start"].AddMixingTransform(spoonTrans);
 			animation["ThrowViking_End"].AddMixingTransform(spoonTrans);
@@ -200,7 +200,7 @@ public class Catapult : Vehicle
 	public override void OnInitVehicle()
 	{
 		InitializeTrans();
-		if ((bool) spoonTrans)
+		if (spoonTrans)
 		{
 			spoonJoint = spoonTrans.gameObject.GetComponent(typeof(HingeJoint)) as HingeJoint;
 		}
@@ -220,7 +220,7 @@ public class Catapult : Vehicle
 		if (onAttack)
 		{
 			onAttack = false;
-			if ((bool) rock)
+			if (rock)
 			{
 				rock.StartCatapultAttack(rockTrans.position, Fortress.instance.airborneAttackPos);
 				rock = null;
@@ -265,7 +265,7 @@ public class Catapult : Vehicle
 
 	public virtual void OnReloadEnd()
 	{
-		if ((bool) vikingCatapult)
+		if (vikingCatapult)
 		{
 			vikingCatapult.OnCatapultRelease_();
 		}
@@ -274,15 +274,15 @@ public class Catapult : Vehicle
 	public override void OnDestroyed()
 	{
 		base.OnDestroyed();
-		if ((bool) catapultObstacle)
+		if (catapultObstacle)
 		{
 			catapultObstacle.OnCatapultDestroyed();
 		}
-		if ((bool) vikingCatapult)
+		if (vikingCatapult)
 		{
 			vikingCatapult.OnCatapultDestroyed();
 		}
-		if ((bool) rock)
+		if (rock)
 		{
 			rock.StartDropped();
 			rock = null;
@@ -291,7 +291,7 @@ public class Catapult : Vehicle
 
 	public virtual void OnVikingFetch(Viking viking)
 	{
-		if ((bool) catapultObstacle)
+		if (catapultObstacle)
 		{
 			catapultObstacle.OnVikingFetch(viking);
 		}
@@ -300,12 +300,12 @@ public class Catapult : Vehicle
 	public virtual void SetVikingCatapult(VikingCatapult vc)
 	{
 		// The old viking catapult is dropped without any callback to it.
-		if ((bool) vikingCatapult)
+		if (vikingCatapult)
 		{
 			vikingCatapult = null;
 		}
 		vikingCatapult = vc;
-		if ((bool) vc)
+		if (vc)
 		{
 			// The catapult is placed vikingCatapultBindDistance in front of the viking on x and
 			// turned 180° on y to face it.
@@ -372,7 +372,7 @@ public class Catapult : Vehicle
 	{
 		SetMoving(false);
 		LockPos(true);
-		if ((bool) catapultObstacle)
+		if (catapultObstacle)
 		{
 			catapultObstacle.OnCatapultArrived();
 		}
@@ -383,7 +383,7 @@ public class Catapult : Vehicle
 	{
 		SetMoving(false);
 		state = CatapultState.READY;
-		if ((bool) vikingCatapult)
+		if (vikingCatapult)
 		{
 			vikingCatapult.StartCatapultReady();
 		}
@@ -415,7 +415,7 @@ public class Catapult : Vehicle
 		Vector3 position2 = trans.position;
 		position2.y = floorHeight;
 		trans.position = position2;
-		if ((bool) vikingCatapult)
+		if (vikingCatapult)
 		{
 			vikingCatapult.UpdateMoveToAttackPointAux();
 		}
@@ -423,7 +423,7 @@ public class Catapult : Vehicle
 
 	public virtual void SetCatapultObstacle(CatapultObstacle obstacle)
 	{
-		if ((bool) catapultObstacle)
+		if (catapultObstacle)
 		{
 			catapultObstacle.catapult = null;
 		}
@@ -432,7 +432,7 @@ public class Catapult : Vehicle
 
 	public virtual void OnVikingDead()
 	{
-		if ((bool) catapultObstacle)
+		if (catapultObstacle)
 		{
 			catapultObstacle.OnVikingDead();
 		}
@@ -533,13 +533,13 @@ public class DemolitionRock : MonoBehaviour
 	public virtual void OnCollisionEnter(Collision collision)
 	{
 		Viking vikingComponentInAncestors = Viking.GetVikingComponentInAncestors(collision.gameObject);
-		if ((bool) vikingComponentInAncestors)
+		if (vikingComponentInAncestors)
 		{
 			vikingComponentInAncestors.Crush(null, GetComponent<Rigidbody>().velocity);
 			GetComponent<Rigidbody>().velocity = Vector3.Reflect(GetComponent<Rigidbody>().velocity, Vector3.up);
 		}
 		Rock rock = (Rock) collision.gameObject.GetComponent(typeof(Rock));
-		if ((bool) rock)
+		if (rock)
 		{
 			Crush(collision);
 		}
@@ -593,7 +593,7 @@ public class PushVehicle : Vehicle
 	public override void OnTargetArrived()
 	{
 		pushState = PushState.ARRIVED;
-		if ((bool) pusherChar)
+		if (pusherChar)
 		{
 			pusherChar.OnVehiclePushStop();
 			pusherChar = null;
@@ -643,7 +643,7 @@ public class RamVehicle : Vehicle
 
 	public virtual void OnReleaseRam()
 	{
-		if ((bool) pusherChar)
+		if (pusherChar)
 		{
 			pusherChar.OnVehiclePushStop();
 			pusherChar = null;
@@ -725,7 +725,7 @@ public class RamVehicle : Vehicle
 	public override void OnCharPush(Character character)
 	{
 		base.OnCharPush(character);
-		if ((bool) character)
+		if (character)
 		{
 			// The distance count restarts from the vehicle's current x for each new pusher.
 			ramPrevPos = GetRootTrans().position.x;
@@ -787,7 +787,7 @@ public class ShieldVehicle : PushVehicle
 	{
 		base.Initialize(initPos);
 		Transform transform = this.transform.Find("Shield_01");
-		if ((bool) transform)
+		if (transform)
 		{
 			shieldHinge = transform.gameObject.GetComponent(typeof(HingeJoint)) as HingeJoint;
 		}
@@ -895,7 +895,7 @@ public class TankVehicle : RamVehicle
 		for (i = 0; i < wheel.Length; i++)
 		{
 			transform = wheel[i].transform.Find("Front");
-			if ((bool) transform)
+			if (transform)
 			{
 				frontCount++;
 			}
@@ -910,7 +910,7 @@ public class TankVehicle : RamVehicle
 		while (i < wheel.Length)
 		{
 			transform = wheel[i].transform.Find("Front");
-			if ((bool) transform)
+			if (transform)
 			{
 				wheelFront[frontCount++] = transform;
 			}
@@ -978,7 +978,7 @@ public class TankVehicle : RamVehicle
 			StopCrew();
 			SetWheelSpeed(0);
 			vehicleState = VehicleState.UNBALANCED;
-			if ((bool) _root)
+			if (_root)
 			{
 				AudioMgr.instance.PlayClip(SoundType.VEHICLE_UNBALANCED, _root.position.x);
 			}
@@ -1080,7 +1080,7 @@ public class TowerVehicle : PushVehicle
 		base.Start();
 		moveTargetPoint = Fortress.instance.GetPos().x - toTargetOffset;
 		Transform transform = this.transform.FindChild("Base/Path");
-		if ((bool) transform)
+		if (transform)
 		{
 			path = transform.gameObject.GetComponent(typeof(SimplePath)) as SimplePath;
 		}
@@ -1089,7 +1089,7 @@ public class TowerVehicle : PushVehicle
 	public virtual void InitializeDoor()
 	{
 		Transform transform = this.transform.Find("Door");
-		if ((bool) transform)
+		if (transform)
 		{
 			doorHinge = transform.gameObject.GetComponent(typeof(HingeJoint)) as HingeJoint;
 		}
@@ -1103,7 +1103,7 @@ public class TowerVehicle : PushVehicle
 
 	public virtual void OnVikingPathEndInvade(Viking viking)
 	{
-		if ((bool) viking && viking.vehicleIndex >= 0)
+		if (viking && viking.vehicleIndex >= 0)
 		{
 			viking.StartVehicleJumpInvade();
 		}
@@ -1111,7 +1111,7 @@ public class TowerVehicle : PushVehicle
 
 	public virtual void OnVikingPathEnd(Viking viking)
 	{
-		if ((bool) viking && viking.vehicleIndex >= 0)
+		if (viking && viking.vehicleIndex >= 0)
 		{
 			viking.Decide();
 		}
@@ -1121,7 +1121,7 @@ public class TowerVehicle : PushVehicle
 	{
 		base.OnTargetArrived();
 		LockPos(true);
-		if ((bool) doorHinge)
+		if (doorHinge)
 		{
 			doorHinge.useSpring = false;
 			doorHinge.GetComponent<Rigidbody>().AddForceAtPosition(Vector3.right * 30f, doorHinge.transform.position);
@@ -1131,7 +1131,7 @@ public class TowerVehicle : PushVehicle
 			limits.max = maxDoorLimit;
 			doorHinge.limits = limits;
 		}
-		if ((bool) path)
+		if (path)
 		{
 			int i = 0;
 			while (i < vikingCount)

@@ -166,7 +166,7 @@ public class Box : PickObject
 	/// </summary>
 	public virtual void SetupCoM(bool bottom)
 	{
-		if ((bool)boxRigidBody)
+		if (boxRigidBody)
 		{
 			float comY;
 			Vector3 centerOfMass;
@@ -202,20 +202,20 @@ public class Box : PickObject
 			InitMatMgr();
 			closedBoxRenderer = GetComponent<Renderer>();
 			Transform transform = trans.Find("Box_Surprise");
-			if ((bool)transform)
+			if (transform)
 			{
 				closedBox = transform.gameObject;
 			}
 			Transform transform2 = trans.Find("Box_Surprise_Open");
-			if ((bool)transform2)
+			if (transform2)
 			{
 				Transform transform3 = transform2.Find("Box_Open_Base_Mesh");
-				if ((bool)transform3)
+				if (transform3)
 				{
 					openBox = transform3.gameObject;
 				}
 				Transform transform4 = transform2.Find("Box_Open_Tape_Mesh");
-				if ((bool)transform4)
+				if (transform4)
 				{
 					openBoxCap = transform4.gameObject;
 					openBoxCapSP = (SimplePhysicObj)openBoxCap.GetComponent(typeof(SimplePhysicObj));
@@ -250,7 +250,7 @@ public class Box : PickObject
 		trans.parent = null;
 		// A slot of -1 means none has been assigned yet. An existing slot is kept when the box is
 		// dropped again.
-		if ((bool)VikingSpawnPoint.instance && slot < 0)
+		if (VikingSpawnPoint.instance && slot < 0)
 		{
 			SetSlot(VikingSpawnPoint.instance.GetSlot());
 		}
@@ -264,7 +264,7 @@ public class Box : PickObject
 		// That is 0.05 s while touching the ground, otherwise 0.15 s. boxOnGround is cleared on
 		// each still frame, so OnCollisionStay must keep setting it for the shorter wait to apply.
 		float magnitude = (trans.position - lastPos).magnitude;
-		if ((bool)boxRigidBody && magnitude <= 0.01f)
+		if (boxRigidBody && magnitude <= 0.01f)
 		{
 			float idleDelay = default(float);
 			if (boxOnGround)
@@ -359,7 +359,7 @@ public class Box : PickObject
 		boxState = BoxState.OPEN;
 		Pick();
 		SwarmItem effect = GlobalObj.instance.mgr[1].ActivateItem(10);
-		if ((bool)effect)
+		if (effect)
 		{
 			effect.transform.position = trans.TransformPoint(new Vector3(0f, 1.25f, 0f));
 		}
@@ -375,7 +375,7 @@ public class Box : PickObject
 		{
 			this.StartCoroutine_Auto(DoSpawnReward(autoPickUp));
 		}
-		if ((bool)picker)
+		if (picker)
 		{
 			picker.StartWaitForBox();
 		}
@@ -419,7 +419,7 @@ public class Box : PickObject
 		for (int i = 0; i < reward.Length; i++)
 		{
 			PickObject pickObject = SpawnReward(i, autoPickUp: false);
-			if ((bool)pickObject)
+			if (pickObject)
 			{
 				pickObject.OnSuperPicked(picker, _target, dir);
 			}
@@ -451,7 +451,7 @@ public class Box : PickObject
 	public virtual void LaunchCap()
 	{
 		SimplePhysicObj simplePhysicObj = (SimplePhysicObj)openBoxCap.GetComponent(typeof(SimplePhysicObj));
-		if ((bool)simplePhysicObj)
+		if (simplePhysicObj)
 		{
 			simplePhysicObj.physicsEnabled = true;
 			// With floor collision off, the cap falls through the ground instead of resting on it.
@@ -597,7 +597,7 @@ public class Box : PickObject
 			Vector3 position = trans.position;
 			position.z += UnityEngine.Random.Range(-1f, 1f);
 			Viking viking = VikingSpawnPoint.instance.WarriorSpawn((int)vikingType, false, null, true, position) as Viking;
-			if ((bool)viking)
+			if (viking)
 			{
 				viking.trans.position = position;
 				viking.InitMovSpeed(-1f, 1f);
@@ -614,7 +614,7 @@ public class Box : PickObject
 	{
 		SwarmItemManager mgr = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR);
 		Runner runner = mgr.ActivateItem(2) as Runner;
-		if ((bool)runner)
+		if (runner)
 		{
 			runner.ReInit(trans.position);
 			float z = 0f;
@@ -631,16 +631,16 @@ public class Box : PickObject
 	{
 		// The manager's item index is one less than the prop type value.
 		PickObject pickObject = PickObjMgr.GetMgr().ActivateItem(UnityBuiltins.parseInt((int)pickObj) - 1) as PickObject;
-		if ((bool)pickObject)
+		if (pickObject)
 		{
 			pickObject.Initialize(trans.position);
 			pickObject.velocity.x *= 5f;
 			pickObject.velocity.z -= 2.5f;
 			Coin coin = pickObject as Coin;
-			if ((bool)coin)
+			if (coin)
 			{
 				Renderer renderer = coin.gameObject.renderer;
-				if ((bool)renderer)
+				if (renderer)
 				{
 					// Coins from a box get the material for their coin type from the shared table.
 					renderer.sharedMaterial = PickObjMgr.coinCharLayerMaterial[(int)coin.coinType];
@@ -667,7 +667,7 @@ public class Box : PickObject
 		}
 		// The cap's physics is stepped here, not by the engine, so it moves only while this box
 		// updates.
-		if ((bool)openBoxCapSP && openBoxCapSP.physicsEnabled)
+		if (openBoxCapSP && openBoxCapSP.physicsEnabled)
 		{
 			openBoxCapSP.UpdatePhysics();
 		}
@@ -711,7 +711,7 @@ public class Box : PickObject
 
 	public virtual void OnWastedBox()
 	{
-		if ((bool)SceneDefs.instance)
+		if (SceneDefs.instance)
 		{
 			SceneDefs.instance.AddTransientStat(Profile.TransientStat.WASTED_BOXES, 1);
 		}
@@ -730,7 +730,7 @@ public class Box : PickObject
 			case Reward.DOUBLE_ARROW:
 			case Reward.TRIPLE_ARROW:
 			case Reward.POWER_ARROW:
-				if ((bool)SceneDefs.instance)
+				if (SceneDefs.instance)
 				{
 					SceneDefs.instance.AddTransientStat(Profile.TransientStat.POWERUPS_INSIDE, 1);
 				}

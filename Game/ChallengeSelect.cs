@@ -512,7 +512,7 @@ public class ChallengeSelect : MonoBehaviour
 
 		// Selection stays off until OnTweenComplete so buttons cannot be picked mid-snap.
 		challengeSelectButtonMgr.onSelectEnabled = false;
-		iTween.MoveTo(handlerGo, iTween.Hash("y", posX, "easeType", "spring", "name", "MoveToSlot", "time", 0.66f,"oncomplete", "OnTweenComplete", "onCompleteTarget",  ((Component)(this)).gameObject, "islocal", true));
+		iTween.MoveTo(handlerGo, iTween.Hash("y", posX, "easeType", "spring", "name", "MoveToSlot", "time", 0.66f,"oncomplete", "OnTweenComplete", "onCompleteTarget",  gameObject, "islocal", true));
 		return;
 	}
 
@@ -524,7 +524,7 @@ public class ChallengeSelect : MonoBehaviour
 		challengeSelectButtonMgr.onSelectEnabled = false;
 		float posY = GetSlotPos(newSlot);
 
-		iTween.MoveTo(handlerGo, iTween.Hash("y", posY, "easeType", "spring", "name", "ScrollToSlot", "time", 0.66f,"oncomplete", "OnScrollComplete", "onCompleteTarget",  ((Component)(this)).gameObject, "islocal", true));
+		iTween.MoveTo(handlerGo, iTween.Hash("y", posY, "easeType", "spring", "name", "ScrollToSlot", "time", 0.66f,"oncomplete", "OnScrollComplete", "onCompleteTarget",  gameObject, "islocal", true));
 		return;
 	}
 

@@ -51,7 +51,7 @@ public class Coin : PickObject
 		AudioMgr.instance.ForcePlayClip(SoundType.COIN);
 		// The effect is optional: if the pool returns nothing, the pickup still counts.
 		SwarmItem swarmItem = GlobalObj.instance.mgr[1].ActivateItem(13);
-		if ((bool)swarmItem)
+		if (swarmItem)
 		{
 			swarmItem.transform.position = trans.position;
 		}
@@ -143,12 +143,12 @@ public class Coin : PickObject
 		// is 1.5 units per side at 0.75.
 		coinMesh.SetTriangles(new int[6] { 0, 1, 2, 0, 2, 3 }, 0);
 		Component component = base.gameObject.AddComponent(typeof(MeshFilter));
-		if ((bool)component)
+		if (component)
 		{
 			((MeshFilter)component).sharedMesh = coinMesh;
 		}
 		Component component2 = base.gameObject.AddComponent(typeof(MeshRenderer));
-		if ((bool)component2)
+		if (component2)
 		{
 			// Materials are static and shared by every coin of a type; the first coin of that type
 			// builds them and later coins reuse them.

@@ -16,7 +16,7 @@ public class HudTutorialButtonMgr : ButtonExMgr
 	{
 		// Presses on disabled buttons, such as those still scaling in, are ignored before the
 		// shared press handling runs.
-		if ((bool)button && button.buttonEnabled)
+		if (button && button.buttonEnabled)
 		{
 			// The shared handler can veto the press, in which case the tutorial is not told.
 			if (!ButtonExMgr.OnPressedCommon(button))

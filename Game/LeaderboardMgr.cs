@@ -343,7 +343,7 @@ public class LeaderboardMgr : MonoBehaviour {
             bool bEnd = true;
             i = 0;
             while(i < LeaderboardMgr.visibleRowCount) {
-                if((bool)this.rowData[i].row && (bool)this.rowData[i].leaderboardEntry) {
+                if((bool)this.rowData[i].row && this.rowData[i].leaderboardEntry) {
                     if(this.rowData[i].leaderboardEntry.IsOut()) {
                         UnityEngine.Object.Destroy(this.rowData[i].leaderboardEntry.gameObject);
                         this.rowData[i].leaderboardEntry = null;
@@ -433,7 +433,7 @@ public class LeaderboardMgr : MonoBehaviour {
     }
 
     public virtual void UpdateListLimits() {
-        if((bool)this.listLowerLimit && (bool)this.listUpperLimit) {
+        if((bool)this.listLowerLimit && this.listUpperLimit) {
             // The shader receives the top edge, top fade start, bottom fade start and bottom edge
             // of the list, with listBlendOffset as the fade width. This runs every frame, so
             // moving the limits takes effect immediately.
@@ -544,7 +544,7 @@ public class LeaderboardMgr : MonoBehaviour {
     public virtual void RestoreRowHeight() {
         int i = 0;
         while(i < LeaderboardMgr.visibleRowCount) {
-            if(this.rowData[i] != null && (bool)this.rowData[i].row) {
+            if(this.rowData[i] != null && this.rowData[i].row) {
                 float h = (float)this.rowData[i].height;
                 Vector3 v = this.rowData[i].row.transform.position;
                 v.y = h;

@@ -113,7 +113,7 @@ public class PickObject : SimplePhysicObj
 	{
 		if (carried)
 		{
-			if ((bool)SceneDefs.instance)
+			if (SceneDefs.instance)
 			{
 				SceneDefs.instance.carriedPickItemCount--;
 			}
@@ -135,7 +135,7 @@ public class PickObject : SimplePhysicObj
 
 	public virtual void Pick()
 	{
-		if (!picked && CanBePicked() && (bool)SceneDefs.instance)
+		if (!picked && CanBePicked() && SceneDefs.instance)
 		{
 			SceneDefs.instance.pickItemCount--;
 			picked = true;
@@ -421,7 +421,7 @@ public class PickObject : SimplePhysicObj
 	public virtual void StartCarried()
 	{
 		physicsEnabled = false;
-		if ((bool)target)
+		if (target)
 		{
 			trans.parent = target;
 			trans.localScale = Vector3.one;
@@ -448,7 +448,7 @@ public class PickObject : SimplePhysicObj
 		_lifeSpanLeft = 1.5f;
 		trans.parent = null;
 		rotSpeed = UnityEngine.Random.Range(-1250f, 1250f);
-		if ((bool)SceneDefs.instance)
+		if (SceneDefs.instance)
 		{
 			SceneDefs.instance.AddTransientStat(Profile.TransientStat.ITEMS_LOST, 1);
 		}
@@ -521,7 +521,7 @@ public class PickObject : SimplePhysicObj
 		RequestKill();
 		// Runners still heading for this item are told it is gone.
 		SceneDefs.instance.GetMgr(4).ForAllActiveItems(OnPickObjNoLongerAvailable, this, 2);
-		if ((bool)SceneDefs.instance)
+		if (SceneDefs.instance)
 		{
 			SceneDefs.instance.AddTransientStat(Profile.TransientStat.ITEMS_LOST, 1);
 		}
@@ -571,7 +571,7 @@ public class PickObject : SimplePhysicObj
 		{
 			AudioMgr.instance.PlayClip(SoundType.ITEM_SELECT);
 			swarmItem = GlobalObj.instance.mgr[1].ActivateItem(16);
-			if ((bool)swarmItem)
+			if (swarmItem)
 			{
 				swarmItem.transform.position = trans.position;
 			}
@@ -581,7 +581,7 @@ public class PickObject : SimplePhysicObj
 		{
 			AudioMgr.instance.PlayClip(SoundType.ITEM_SELECT);
 			swarmItem = GlobalObj.instance.mgr[1].ActivateItem(16);
-			if ((bool)swarmItem)
+			if (swarmItem)
 			{
 				swarmItem.transform.position = trans.position;
 			}
@@ -590,7 +590,7 @@ public class PickObject : SimplePhysicObj
 		{
 			AudioMgr.instance.PlayClip(SoundType.ITEM_ERROR);
 			swarmItem = GlobalObj.instance.mgr[1].ActivateItem(17);
-			if ((bool)swarmItem)
+			if (swarmItem)
 			{
 				swarmItem.transform.position = trans.position;
 			}

@@ -29,7 +29,7 @@ public class PreProcessTexData : ProcessTexData {
 				
 				int num;
 				num = 0;
-				while (num < ((Array)this.materials).Length) {
+				while (num < this.materials.Length) {
 					if (this.materials[num]) {
 						this.materials[num].mainTexture = texture;
 					}
@@ -48,7 +48,7 @@ public class PreProcessTexData : ProcessTexData {
 			
 			int num;
 			num = 0;
-			while (num < ((Array)this.materials).Length) {
+			while (num < this.materials.Length) {
 				if (this.materials[num]) {
 					this.materials[num].mainTexture = this.srcTexture;
 				}

@@ -39,7 +39,7 @@ public class ReflectCamera : UnityEngine.MonoBehaviour
     public virtual void Start()
     {
         this.cam = this.gameObject.camera;
-        if ((bool)this.mat && (bool)this.reflectMat && (bool)this.reflectBlendMat)
+        if (this.mat && this.reflectMat && this.reflectBlendMat)
         {
             // rt matches the screen size, because the quads drawn later map texture coordinates
             // 0..1 directly onto the screen.
@@ -65,7 +65,7 @@ public class ReflectCamera : UnityEngine.MonoBehaviour
             // This must run after the textures are bound, because it reads the wave vectors from
             // reflectBlendMat and reflectMat.
             this.InitializeMaterial();
-            if ((bool)SceneDefs.instance)
+            if (SceneDefs.instance)
             {
                 SceneDefs.instance.waterLevel = true;
             }
@@ -164,7 +164,7 @@ public class ReflectCamera : UnityEngine.MonoBehaviour
             this.pendingPosRender = false;
             int i = default(int);
             UnityEngine.RenderTexture.active = this.camera.targetTexture;
-            if ((bool)this.blurMaterial)
+            if (this.blurMaterial)
             {
                 UnityEngine.RenderTexture buffer = UnityEngine.RenderTexture.GetTemporary(UnityEngine.Screen.width >> (this.blurDownScale & 0x1f), UnityEngine.Screen.height >> (this.blurDownScale & 0x1f), 0);
                 UnityEngine.RenderTexture buffer2 = UnityEngine.RenderTexture.GetTemporary(UnityEngine.Screen.width >> (this.blurDownScale & 0x1f), UnityEngine.Screen.height >> (this.blurDownScale & 0x1f), 0);
@@ -402,7 +402,7 @@ public class ReflectCamera : UnityEngine.MonoBehaviour
     
     public virtual void OnDestroy()
     {
-        if ((bool)this.blurMaterial)
+        if (this.blurMaterial)
         {
             UnityEngine.Object.DestroyImmediate(this.blurMaterial);
             this.blurMaterial = null;

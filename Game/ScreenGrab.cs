@@ -35,7 +35,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     
     public virtual bool InitHudCamera()
     {
-        if ((UnityEngine.Object)this.hudCamera == (UnityEngine.Object)null && (bool)GlobalObj.instance.currentHudCam)
+        if ((UnityEngine.Object)this.hudCamera == (UnityEngine.Object)null && GlobalObj.instance.currentHudCam)
         {
             this.hudCamera = (GlobalObj.instance.currentHudCam.GetComponent("HUD_Camera") as HUD_Camera);
         }
@@ -81,7 +81,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     public virtual void HideGrab()
     {
         this.state = ScreenGrabState.NONE;
-        if ((bool)this.hudCamera)
+        if (this.hudCamera)
         {
             this.hudCamera.StartFadeOut();
         }
@@ -89,7 +89,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     
     public virtual void RT2Tex()
     {
-        if ((bool)this.hudCamera.screenRT)
+        if (this.hudCamera.screenRT)
         {
             UnityEngine.RenderTexture.active = this.hudCamera.screenRT;
             if ((UnityEngine.Object)this.hudCamera.screenTex2D == (UnityEngine.Object)null)
@@ -199,11 +199,11 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
         {
             camObj = currentCam;
         }
-        else if ((bool)InputMgr.instance && (bool)InputMgr.instance.currentCam)
+        else if (InputMgr.instance && InputMgr.instance.currentCam)
         {
             camObj = ((UnityEngine.Component)InputMgr.instance.currentCam).gameObject;
         }
-        else if ((bool)UnityEngine.Camera.main)
+        else if (UnityEngine.Camera.main)
         {
             camObj = ((UnityEngine.Component)UnityEngine.Camera.main).gameObject;
         }
@@ -211,7 +211,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
         {
             return null;
         }
-        if ((bool)camObj)
+        if (camObj)
         {
             ScreenGrab grab;
             if ((grab = (camObj.GetComponent(typeof(ScreenGrab)) as ScreenGrab)) == null)
@@ -225,7 +225,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
                     grab = (camObj.AddComponent(typeof(ScreenGrab_NoRTT)) as ScreenGrab);
                 }
             }
-            if ((bool)grab && grab.InitHudCamera())
+            if (grab && grab.InitHudCamera())
             {
                 grab.RequestGrab(fadeMode, fadeInCB, fadeInCBData, bgDelay);
             }

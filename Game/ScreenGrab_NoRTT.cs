@@ -10,7 +10,7 @@ public class ScreenGrab_NoRTT : ScreenGrab
     public override void Awake()
     {
         base.Awake();
-        if ((bool)this.hudCamera)
+        if (this.hudCamera)
         {
             this.hudCamera.InitScreenTex2D();
         }
@@ -20,7 +20,7 @@ public class ScreenGrab_NoRTT : ScreenGrab
     {
         // ReadPixels copies from the active render target, so this must run in OnPostRender, after
         // the frame is drawn.
-        if (this.state == ScreenGrabState.REQUESTED && (bool)this.hudCamera.screenTex2D)
+        if (this.state == ScreenGrabState.REQUESTED && this.hudCamera.screenTex2D)
         {
             this.hudCamera.screenTex2D.ReadPixels(new UnityEngine.Rect(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height), 0, 0);
             this.hudCamera.screenTex2D.Apply();

@@ -40,12 +40,12 @@ public class ScreenGrab_RTT : ScreenGrab
         if (this.state == ScreenGrabState.REQUESTED)
         {
             ReflectCamera rc = (this.gameObject.GetComponent(typeof(ReflectCamera)) as ReflectCamera);
-            if ((bool)rc)
+            if (rc)
             {
                 // The water reflection is composited first, so the grabbed frame includes it.
                 rc.DoOnPostRender();
             }
-            if ((bool)this.blurMaterial)
+            if (this.blurMaterial)
             {
                 int i = default(int);
                 UnityEngine.RenderTexture buffer = UnityEngine.RenderTexture.GetTemporary(UnityEngine.Screen.width >> (this.blurDownScale & 0x1f), UnityEngine.Screen.height >> (this.blurDownScale & 0x1f), 0);

@@ -184,7 +184,7 @@ public class StageSelect : MonoBehaviour {
                             stageData[i].textMesh.text = text;
 
                             float cs = stageData[i].textMesh.characterSize;
-                            float l = ((Component)stageData[i].textMesh).renderer.bounds.extents.x;
+                            float l = stageData[i].textMesh.renderer.bounds.extents.x;
 
                             // Shrinks the label by 10% per pass until its half-width is at most
                             // 200. It stops once the size would drop below 5, and that smaller
@@ -194,7 +194,7 @@ public class StageSelect : MonoBehaviour {
                                 cs *= 0.9f;
                                 if(cs < 5.0f) break;
                                 stageData[i].textMesh.characterSize = cs;
-                                l = ((Component)stageData[i].textMesh).renderer.bounds.extents.x;
+                                l = stageData[i].textMesh.renderer.bounds.extents.x;
                             }
                         }
 
@@ -212,12 +212,12 @@ public class StageSelect : MonoBehaviour {
 							}
                         }
 
-                        ((Component)stageData[i].textMesh).transform.localScale = new Vector3(0,0,1);
+                        stageData[i].textMesh.transform.localScale = new Vector3(0,0,1);
                         stageData[i].textMeshVisible = false;
                     }
 
 
-                    stageData[i].stageButton = ((Component)stageData[i].stageTrans).gameObject.GetComponentInChildren( typeof(ButtonEx) ) as StageSelectButton;
+                    stageData[i].stageButton = stageData[i].stageTrans.gameObject.GetComponentInChildren( typeof(ButtonEx) ) as StageSelectButton;
                     if(stageData[i].stageButton)
                     {
                         stageData[i].stageButton.enabledDesatFactor = 0.0f;
@@ -302,7 +302,7 @@ public class StageSelect : MonoBehaviour {
                                             {
                                                 bool needsRootAssignment = true;
 
-                                                t2 = ConstData.instance.OverrideFont((TextMesh)((Component)child2).gameObject.GetComponent(typeof(TextMesh)));
+                                                t2 = ConstData.instance.OverrideFont((TextMesh)child2.gameObject.GetComponent(typeof(TextMesh)));
                                                 if(t2)
                                                 {
                                                     string text = null;

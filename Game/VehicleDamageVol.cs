@@ -20,7 +20,7 @@ public class VehicleDamageVol : MonoBehaviour {
 
 		// With no vehicle assigned, the parent's children are searched and the volume registers
 		// itself there.
-		if(vehicle == null && (bool)transform.parent){
+		if(vehicle == null && transform.parent){
 			vehicle = (Vehicle)transform.parent.gameObject.GetComponentInChildren(typeof(Vehicle));
 			if((bool)vehicle) vehicle.AddDamageVol(this);
 		}

@@ -25,16 +25,16 @@ public partial class Viking : Character
                 bTowerClimbed = false;
                 bClimbTerminalVelocity = false;
 
-                float animLength = ((Component)anim).animation["Shield_Tower_Jump_Viking_4"].length;
+                float animLength = anim.animation["Shield_Tower_Jump_Viking_4"].length;
                 // The scale tween ends 0.05 s before the animation, with a 0.1 s floor so very
                 // short clips still get a positive tween time.
-                iTween.ScaleTo(((Component)this).gameObject, iTween.Hash("x", SiegeMgr.towerVikingScale, "y", SiegeMgr.towerVikingScale, "time", Mathf.Max(0.1f, animLength - 0.05f)));
+                iTween.ScaleTo(gameObject, iTween.Hash("x", SiegeMgr.towerVikingScale, "y", SiegeMgr.towerVikingScale, "time", Mathf.Max(0.1f, animLength - 0.05f)));
 
                 yield return new WaitForSeconds(animLength);
                 // If the state changed during the jump, the running scale tween is stopped so it
                 // does not keep resizing the raider.
                 if (state != VikingState.CLIMB_TOWER)
-                    iTween.Stop(((Component)this).gameObject);
+                    iTween.Stop(gameObject);
                 yield break;
             }
 
@@ -84,7 +84,7 @@ public partial class Viking : Character
                     position.y = floorHeight;
                     trans.position = position;
                     bClimbTerminalVelocity = false;
-                    ((Component)anim).animation["Shield_Tower_Jump_Viking_4"].speed = 1f;
+                    anim.animation["Shield_Tower_Jump_Viking_4"].speed = 1f;
                     bClimbing = false;
                     OnEventShieldTowerJump4_End();
                     return;
@@ -95,7 +95,7 @@ public partial class Viking : Character
             // per frame instead.
             if (bClimbTerminalVelocity)
             {
-                ((Component)anim).animation["Shield_Tower_Jump_Viking_4"].speed = 0f;
+                anim.animation["Shield_Tower_Jump_Viking_4"].speed = 0f;
 
                 float x = trans.position.x + meanVelocity.x * Time.smoothDeltaTime;
                 Vector3 position2 = trans.position;
@@ -170,30 +170,30 @@ public partial class Viking : Character
         // s rotation.
         if (Mathf.Abs(trans.eulerAngles.z) > 3.5f)
         {
-            iTween.RotateTo(((Component)this).gameObject, iTween.Hash("z", 0, "easeType", "linear", "time", 0.1f));
+            iTween.RotateTo(gameObject, iTween.Hash("z", 0, "easeType", "linear", "time", 0.1f));
             yield return new WaitForSeconds(0.11f);
         }
 
         // The base raider stands at melee distance 1; the upper raiders use distance 0.
         float targetDist = siegeMgr.MeleeAttackDistance(1);
-        float dist2Wall = ((Component)siegeMgr).transform.position.x - trans.position.x;
+        float dist2Wall = siegeMgr.transform.position.x - trans.position.x;
         float correctionDist = targetDist - dist2Wall;
         // Only corrections over 0.1 trigger a step back; the upper steps allow 0.25.
         if (Mathf.Abs(correctionDist) > 0.1f)
         {
             CrossFade("StepBack_Attack_01", 0.1f);
-            Vector2 vTargetPos = ((Component)siegeMgr).transform.position;
+            Vector2 vTargetPos = siegeMgr.transform.position;
 			vTargetPos.x = vTargetPos.x - targetDist;
 			vTargetPos.y = SceneDefs.instance.GetFloorHeight(vTargetPos.x);
 
-			float backTime = ((Component)anim).animation["StepBack_Attack_01"].length;
-			iTween.MoveTo(((Component)this).gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
+			float backTime = anim.animation["StepBack_Attack_01"].length;
+			iTween.MoveTo(gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
 
             // The extra 0.1 s lets the move tween finish before the position is snapped exactly.
             yield return new WaitForSeconds(backTime + 0.1f);
             if (state != VikingState.BUILD_TOWER)
             {
-                iTween.Stop(((Component)this).gameObject);
+                iTween.Stop(gameObject);
                 yield break;
             }
             // The final position is set directly so tween rounding leaves no offset.
@@ -208,8 +208,8 @@ public partial class Viking : Character
         // The next raider's step is started right away so both animations overlap rather than run
         // in sequence.
         siegeMgr.towerViking[1].StartBuildTowerStep1();
-        float animLength = ((Component)anim).animation["Shield_Tower_Init"].length;
-        iTween.ScaleTo(((Component)this).gameObject, iTween.Hash("x", SiegeMgr.towerVikingScale, "y", SiegeMgr.towerVikingScale, "time", Mathf.Max(0.1f, animLength - 0.05f)));
+        float animLength = anim.animation["Shield_Tower_Init"].length;
+        iTween.ScaleTo(gameObject, iTween.Hash("x", SiegeMgr.towerVikingScale, "y", SiegeMgr.towerVikingScale, "time", Mathf.Max(0.1f, animLength - 0.05f)));
 
         yield return new WaitForSeconds(animLength);
         // Steps report ready to the manager only if the raider is still building after the
@@ -230,8 +230,8 @@ public partial class Viking : Character
     IEnumerator DoStartBuildTowerWait()
     {
         // Looping clips never end, so the wait happens only for clips that play once.
-        if (((Component)anim).animation[currentAnim].wrapMode != WrapMode.Loop)
-            yield return new WaitForSeconds(((Component)anim).animation[currentAnim].length);
+        if (anim.animation[currentAnim].wrapMode != WrapMode.Loop)
+            yield return new WaitForSeconds(anim.animation[currentAnim].length);
     }
 
     public virtual void StartBuildTowerStep1()
@@ -248,23 +248,23 @@ public partial class Viking : Character
 
         if (Mathf.Abs(trans.eulerAngles.z) > 3.5f)
         {
-            iTween.RotateTo(((Component)this).gameObject, iTween.Hash("z", 0, "easeType", "linear", "time", 0.1f));
+            iTween.RotateTo(gameObject, iTween.Hash("z", 0, "easeType", "linear", "time", 0.1f));
             yield return new WaitForSeconds(0.11f);
         }
 
         float targetDist = siegeMgr.MeleeAttackDistance(0);
-        float dist2Wall = ((Component)siegeMgr).transform.position.x - trans.position.x;
+        float dist2Wall = siegeMgr.transform.position.x - trans.position.x;
         float correctionDist = targetDist - dist2Wall;
         if (Mathf.Abs(correctionDist) > 0.25f)
         {
             CrossFade("StepBack_Attack_01", 0.1f);
             
-            Vector2 vTargetPos = ((Component)siegeMgr).transform.position;
+            Vector2 vTargetPos = siegeMgr.transform.position;
             vTargetPos.x = vTargetPos.x - targetDist;
             vTargetPos.y = SceneDefs.instance.GetFloorHeight(vTargetPos.x);
 
-			float backTime = ((Component)anim).animation["StepBack_Attack_01"].length;
-			iTween.MoveTo(((Component)this).gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
+			float backTime = anim.animation["StepBack_Attack_01"].length;
+			iTween.MoveTo(gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
 
             yield return new WaitForSeconds(backTime + 0.1f);
             // Unlike the other steps, the move tween is not stopped here when the state changes.
@@ -275,8 +275,8 @@ public partial class Viking : Character
 		AudioMgr.instance.PlayClip(SoundType.VIKING_JUMP, trans.position.x);
 		Shield_Tower_Jump_Viking_2(0.15f);
 
-        float animLength = ((Component)anim).animation["Shield_Tower_Jump_Viking_2"].length;
-		iTween.ScaleTo(((Component)this).gameObject, iTween.Hash("x", SiegeMgr.towerVikingScale, "y", SiegeMgr.towerVikingScale, "time", Mathf.Max(0.1f, animLength - 0.05f)));
+        float animLength = anim.animation["Shield_Tower_Jump_Viking_2"].length;
+		iTween.ScaleTo(gameObject, iTween.Hash("x", SiegeMgr.towerVikingScale, "y", SiegeMgr.towerVikingScale, "time", Mathf.Max(0.1f, animLength - 0.05f)));
 
 		yield return new WaitForSeconds(animLength);
         if (state != VikingState.BUILD_TOWER)
@@ -298,27 +298,27 @@ public partial class Viking : Character
 
         if (Mathf.Abs(trans.eulerAngles.z) > 3.5f)
         {
-            iTween.RotateTo(((Component)this).gameObject, iTween.Hash("z", 0, "easeType", "linear", "time", 0.1f));
+            iTween.RotateTo(gameObject, iTween.Hash("z", 0, "easeType", "linear", "time", 0.1f));
             yield return new WaitForSeconds(0.11f);
         }
 
         float targetDist = siegeMgr.MeleeAttackDistance(0);
-        float dist2Wall = ((Component)siegeMgr).transform.position.x - trans.position.x;
+        float dist2Wall = siegeMgr.transform.position.x - trans.position.x;
         float correctionDist = targetDist - dist2Wall;
         if (Mathf.Abs(correctionDist) > 0.25f)
         {
             CrossFade("StepBack_Attack_01", 0.1f);
-            Vector2 vTargetPos = ((Component)siegeMgr).transform.position;
+            Vector2 vTargetPos = siegeMgr.transform.position;
 			vTargetPos.x = vTargetPos.x - targetDist;
 			vTargetPos.y = SceneDefs.instance.GetFloorHeight(vTargetPos.x);
 
-			float backTime = ((Component)anim).animation["StepBack_Attack_01"].length;
-			iTween.MoveTo(((Component)this).gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
+			float backTime = anim.animation["StepBack_Attack_01"].length;
+			iTween.MoveTo(gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
 
 			yield return new WaitForSeconds(backTime + 0.1f);
             if (state != VikingState.BUILD_TOWER)
             {
-                iTween.Stop(((Component)this).gameObject);
+                iTween.Stop(gameObject);
                 yield break;
             }
         }
@@ -326,8 +326,8 @@ public partial class Viking : Character
         AudioMgr.instance.PlayClip(SoundType.VIKING_JUMP, trans.position.x);
 		Shield_Tower_Jump_Viking_3(0.15f);
 
-        float animLength = ((Component)anim).animation["Shield_Tower_Jump_Viking_3"].length;
-		iTween.ScaleTo(((Component)this).gameObject, iTween.Hash("x", SiegeMgr.towerVikingScale, "y", SiegeMgr.towerVikingScale, "time", Mathf.Max(0.1f, animLength - 0.05f)));
+        float animLength = anim.animation["Shield_Tower_Jump_Viking_3"].length;
+		iTween.ScaleTo(gameObject, iTween.Hash("x", SiegeMgr.towerVikingScale, "y", SiegeMgr.towerVikingScale, "time", Mathf.Max(0.1f, animLength - 0.05f)));
 
         yield return new WaitForSeconds(animLength);
         if (state != VikingState.BUILD_TOWER)
@@ -444,7 +444,7 @@ public partial class Viking : Character
         if (towerIndex > 0)
         {
             Viking viking = siegeMgr.towerViking[towerIndex - 1];
-            if ((bool)viking)
+            if (viking)
             {
                 viking.OnStepOnViking();
                 Vector3 posOffset = new Vector3(0f, -0.25f, 0f);
@@ -469,18 +469,18 @@ public partial class Viking : Character
 
     public virtual IEnumerator CheckStepBack(float targetDist)
     {
-        float dist2Wall = ((Component)siegeMgr).transform.position.x - trans.position.x;
+        float dist2Wall = siegeMgr.transform.position.x - trans.position.x;
         float correctionDist = targetDist - dist2Wall;
         // Step back only when off target by more than 0.25.
         if (Mathf.Abs(correctionDist) > 0.25f)
         {
             CrossFade("StepBack_Attack_01", 0.1f);
-            Vector2 vTargetPos = ((Component)siegeMgr).transform.position;
+            Vector2 vTargetPos = siegeMgr.transform.position;
             vTargetPos.x = vTargetPos.x - targetDist;
             vTargetPos.y = SceneDefs.instance.GetFloorHeight(vTargetPos.x);
 
-			float backTime = ((Component)anim).animation["StepBack_Attack_01"].length;
-			iTween.MoveTo(((Component)this).gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
+			float backTime = anim.animation["StepBack_Attack_01"].length;
+			iTween.MoveTo(gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
 
             yield return new WaitForSeconds(backTime + 0.1f);
         }
@@ -568,7 +568,7 @@ public partial class Viking : Character
         // The target y only seeds the vector; x is overwritten by targetPos and y by the floor
         // height.
         if (rangedSiegeMgr)
-            vTargetPos = ((Component)rangedSiegeMgr).transform.position;
+            vTargetPos = rangedSiegeMgr.transform.position;
         else
         {
             RangeAttackObstacle rangeAttackObstacle = obstacle as RangeAttackObstacle;
@@ -583,8 +583,8 @@ public partial class Viking : Character
         vTargetPos.x = targetPos;
         vTargetPos.y = SceneDefs.instance.GetFloorHeight(vTargetPos.x);
 
-		float backTime = ((Component)anim).animation["StepBack_Attack_01"].length;
-		iTween.MoveTo(((Component)this).gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
+		float backTime = anim.animation["StepBack_Attack_01"].length;
+		iTween.MoveTo(gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
 
         yield return new WaitForSeconds(backTime + 0.1f);
     }
@@ -642,12 +642,12 @@ public partial class Viking : Character
     public virtual IEnumerator CheckBombStepBack(float targetPos)
     {
         CrossFade("StepBack_Attack_01", 0.1f);
-        Vector2 vTargetPos = ((Component)bombSiegeMgr).transform.position;
+        Vector2 vTargetPos = bombSiegeMgr.transform.position;
         vTargetPos.x = targetPos;
         vTargetPos.y = SceneDefs.instance.GetFloorHeight(vTargetPos.x);
 
-        float backTime = ((Component)anim).animation["StepBack_Attack_01"].length;
-		iTween.MoveTo(((Component)this).gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
+        float backTime = anim.animation["StepBack_Attack_01"].length;
+		iTween.MoveTo(gameObject, iTween.Hash("x", vTargetPos.x, "y", vTargetPos.y, "easeType", "linear", "time", backTime));
 
 		yield return new WaitForSeconds(backTime + 0.1f);
     }
@@ -656,7 +656,7 @@ public partial class Viking : Character
     {
         // Each index is reset to -1 after removal so a second call does not remove from the
         // manager twice.
-        if ((bool)siegeMgr)
+        if (siegeMgr)
         {
             if (towerIndex >= 0)
             {
@@ -679,7 +679,7 @@ public partial class Viking : Character
 
     public virtual void RemoveFromRangedSiegeMgr()
     {
-        if ((bool)rangedSiegeMgr)
+        if (rangedSiegeMgr)
         {
             if (rangedSiegeIndex >= 0)
             {
@@ -692,7 +692,7 @@ public partial class Viking : Character
 
     public virtual void RemoveFromBombSiegeMgr()
     {
-        if ((bool)bombSiegeMgr)
+        if (bombSiegeMgr)
         {
             if (bombSiegeIndex >= 0)
             {
@@ -786,7 +786,7 @@ public partial class Viking : Character
             SaveData.instance.CurrentProfile().AddKillCount(7);
             if (camouflage)
             {
-                if ((bool)camouflage)
+                if (camouflage)
                     GlobalObj.instance.CheckTrophy(Profile.Trophy.CAMOUFLAGE_KILL, this);
                 UnhideFromCamouflage();
             }
@@ -802,7 +802,7 @@ public partial class Viking : Character
         // The manager is held in a local because RemoveFromSiegeMgr clears siegeMgr, yet the tower
         // count still has to be read from it afterwards.
         SiegeMgr sMgr = siegeMgr;
-        if ((bool)sMgr)
+        if (sMgr)
         {
             // The count stays -1 unless this raider was in the tower, so the stat below only fires
             // when this death empties a tower that had members.
