@@ -108,7 +108,7 @@ public class Box : PickObject
 
 	public override void ReInit()
 	{
-		if ((bool)(UnityEngine.Object)SceneDefs.instance)
+		if (SceneDefs.instance)
 		{
 			int points = ComputeSpawnedPoints();
 			SceneDefs.instance.AddSpawnedPoints(points);

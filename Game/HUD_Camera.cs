@@ -93,7 +93,7 @@ public class HUD_Camera : MonoBehaviour
 	public virtual void Init()
 	{
 		// Init may be called more than once; the mesh and materials are built only once.
-		if (((bool)(Object)bgMesh))
+		if (bgMesh)
 		{
 			return;
 		}
@@ -111,7 +111,7 @@ public class HUD_Camera : MonoBehaviour
 			// screenTex points at whichever capture target exists; the destroy methods below move
 			// it to the other target before freeing one.
 			screenTex = screenRT;
-			if ((bool)(Object)screenTex)
+			if (screenTex)
 			{
 				screenRT.Create();
 				screenTex.filterMode = FilterMode.Point;
@@ -127,7 +127,7 @@ public class HUD_Camera : MonoBehaviour
 			int height = Screen.height;
 			screenTex2D = new Texture2D(width, height, TextureFormat.RGB24, false);
 			screenTex = screenTex2D;
-			if ((bool)(Object)screenTex)
+			if (screenTex)
 			{
 				screenTex.filterMode = FilterMode.Point;
 			}
@@ -160,7 +160,7 @@ public class HUD_Camera : MonoBehaviour
 
 	public virtual void CreateBGMesh()
 	{
-		if (((bool)(Object)bgMesh))
+		if (bgMesh)
 		{
 			return;
 		}
@@ -177,13 +177,13 @@ public class HUD_Camera : MonoBehaviour
 		bgMesh.uv = new Vector2[] {new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1)};
 		bgMesh.SetTriangles(new int[] {0, 1, 2, 0, 2, 3}, 0);
 		MeshFilter mf = (MeshFilter)gameObject.AddComponent(typeof(MeshFilter));
-		if ((bool)(Object)mf)
+		if (mf)
 		{
 			mf.sharedMesh = bgMesh;
 		}
 
 		bgRenderer = (MeshRenderer)gameObject.AddComponent(typeof(MeshRenderer));
-		if ((bool)(Object)bgRenderer)
+		if (bgRenderer)
 		{
 			bgMatBlur = new Material(Shader.Find("viking/Menu/HUD_BG_Blur"));
 			bgMatBlur.name = "HUD_BG";
@@ -222,7 +222,7 @@ public class HUD_Camera : MonoBehaviour
 		{
 			case FadeMode.FADE_FROM_SS:
 			{
-				if ((bool)(Object)gameObject.camera)
+				if (gameObject.camera)
 				{
 					gameObject.camera.clearFlags = CameraClearFlags.SolidColor;
 					gameObject.camera.backgroundColor = Color.white;
@@ -291,7 +291,7 @@ public class HUD_Camera : MonoBehaviour
 		Color colo = fadeMat.color;
 		colo.a = fade;
 		fadeMat.color = colo;
-		if ((bool)(Object)gameObject.camera)
+		if (gameObject.camera)
 		{
 			gameObject.camera.clearFlags = CameraClearFlags.Depth;
 			gameObject.camera.enabled = true;
@@ -325,14 +325,14 @@ public class HUD_Camera : MonoBehaviour
 		GameObject goCam = null;
 		if (currentCam != null)
 			goCam = currentCam;
-		else if (((bool)(Object)InputMgr.instance) && ((bool)(Object)InputMgr.instance.currentCam))
+		else if (InputMgr.instance && InputMgr.instance.currentCam)
 			goCam = InputMgr.instance.currentCam.gameObject;
-		else if ((bool)(Object)Camera.main)
+		else if (Camera.main)
 			goCam = Camera.main.gameObject;
 		else
 			return null;
 
-		if ((bool)(Object)goCam)
+		if (goCam)
 		{
 			InitScreenTexRT();
 			// The grab is requested before the fade starts, so the quad shows screenRT while the
@@ -487,7 +487,7 @@ public class HUD_Camera : MonoBehaviour
 			fadeInCB.Call(new object[] {fadeInCBData});
 
 		fadeMode = FadeMode.FADE_TO_WHITE;
-		if ((bool)(Object)gameObject.camera)
+		if (gameObject.camera)
 			gameObject.camera.clearFlags = CameraClearFlags.Depth;
 
 		GlobalObj.instance.SetHudLayer(HudLayer.FADE, true);
@@ -628,7 +628,7 @@ public class HUD_Camera : MonoBehaviour
 			// The restore runs in Update after the resume, so the pixels saved on pause are copied
 			// back into screenRT, whose contents can be lost across a pause.
 			screenRTRestoreRequested = false;
-			if ((bool)(Object)screenRT && (bool)(Object)screenRTBak)
+			if (screenRT && screenRTBak)
 			{
 				Graphics.Blit(screenRTBak, screenRT);
 			}
@@ -644,7 +644,7 @@ public class HUD_Camera : MonoBehaviour
 	{
 		// While the overlay shows, the captured camera is switched off because the quad replaces
 		// its image. It is switched back on and forgotten when the overlay hides.
-		if ((bool)(Object)capturedCamera)
+		if (capturedCamera)
 		{
 			if (b)
 				capturedCamera.enabled = false;
@@ -655,7 +655,7 @@ public class HUD_Camera : MonoBehaviour
 			}
 		}
 
-		if ((bool)(Object)bgRenderer)
+		if (bgRenderer)
 		{
 			bgRenderer.enabled = b;
 		}
@@ -694,7 +694,7 @@ public class HUD_Camera : MonoBehaviour
 	public virtual void InitAnchorDesiredOffsetEx(Transform root)
 	{
 		HUD_Anchor anchor = (HUD_Anchor)root.gameObject.GetComponent(typeof(HUD_Anchor));
-		if ((bool)(Object)anchor)
+		if (anchor)
 		{
 			// Init destroys each anchor after positioning it, so this runs once per anchor.
 			anchor.Init(camera);
@@ -711,7 +711,7 @@ public class HUD_Camera : MonoBehaviour
 	{
 		if (paused)
 		{
-			if ((bool)(Object)screenRT)
+			if (screenRT)
 			{
 				// The backup is recreated only when the size changed, so repeated pauses reuse it.
 				if (screenRTBak == null || screenRTBak.width != screenRT.width || screenRTBak.height != screenRT.height)
@@ -731,7 +731,7 @@ public class HUD_Camera : MonoBehaviour
 				}
 			}
 		}
-		else if ((bool)(Object)screenRT && (bool)(Object)screenRTBak)
+		else if (screenRT && screenRTBak)
 		{
 			screenRTRestoreRequested = true;
 		}

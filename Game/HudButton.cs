@@ -10,7 +10,7 @@ public class HudButton : ColObject
 		if ( this.material == null )
 		{
 			UnityEngine.Renderer renderer1 = (UnityEngine.Renderer) this.gameObject.GetComponent( typeof( UnityEngine.Renderer ) );
-			if ( (bool) renderer1 )
+			if ( renderer1 )
 			{
 				this.material = renderer1.sharedMaterial;
 			}

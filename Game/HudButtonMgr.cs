@@ -6,7 +6,7 @@ public class HudButtonMgr : ButtonExMgr
 	public override void OnButtonPressed( ButtonEx button )
 	{
 		ShopType type;
-		if ( (bool) button && button.buttonEnabled )
+		if ( button && button.buttonEnabled )
 		{
 			// Ignores the press when the shared pre-check rejects it.
 			if ( !ButtonExMgr.OnPressedCommon( button ) )

@@ -213,7 +213,7 @@ public class LeaderboardMgr : MonoBehaviour {
 
     public virtual void Init(LeaderboardMgrState state) {
         // Without a prefab there is nothing to build, so nothing else is initialized.
-        if(!(bool)this.leaderboardEntryPrefab) {
+        if(!this.leaderboardEntryPrefab) {
             return;
         }
         this.InitRoot();
@@ -325,9 +325,9 @@ public class LeaderboardMgr : MonoBehaviour {
         int i = 0;
         i = 0;
         while(i < LeaderboardMgr.visibleRowCount) {
-            if((bool)this.rowData[i].row) {
+            if(this.rowData[i].row) {
                 LeaderboardEntry leaderboardEntry = this.rowData[i].leaderboardEntry;
-                if((bool)leaderboardEntry) {
+                if(leaderboardEntry) {
                     leaderboardEntry.gameObject.SetActive(true);
                     this.StartCoroutine_Auto(leaderboardEntry.Out());
                     // Rows start their exit 0.02 s apart, in real time, for a staggered animation.
@@ -343,7 +343,7 @@ public class LeaderboardMgr : MonoBehaviour {
             bool bEnd = true;
             i = 0;
             while(i < LeaderboardMgr.visibleRowCount) {
-                if((bool)this.rowData[i].row && this.rowData[i].leaderboardEntry) {
+                if(this.rowData[i].row && this.rowData[i].leaderboardEntry) {
                     if(this.rowData[i].leaderboardEntry.IsOut()) {
                         UnityEngine.Object.Destroy(this.rowData[i].leaderboardEntry.gameObject);
                         this.rowData[i].leaderboardEntry = null;
@@ -433,7 +433,7 @@ public class LeaderboardMgr : MonoBehaviour {
     }
 
     public virtual void UpdateListLimits() {
-        if((bool)this.listLowerLimit && this.listUpperLimit) {
+        if(this.listLowerLimit && this.listUpperLimit) {
             // The shader receives the top edge, top fade start, bottom fade start and bottom edge
             // of the list, with listBlendOffset as the fade width. This runs every frame, so
             // moving the limits takes effect immediately.
@@ -609,7 +609,7 @@ public class LeaderboardMgr : MonoBehaviour {
             this.rowData[i].rowIndex = initIndex + i;
             string rowName = "LeaderboardEntry_0" + (i + 1);
             this.rowData[i].row = rowRoot.Find(rowName);
-            if((bool)this.rowData[i].row) {
+            if(this.rowData[i].row) {
                 // The world y of each row is stored so that RestoreRowHeight can put the rows back
                 // after scrolling moved them.
                 this.rowData[i].height = this.rowData[i].row.transform.position.y;
@@ -683,7 +683,7 @@ public class LeaderboardMgr : MonoBehaviour {
 
     public virtual bool CheckInputInDragArea() {
         bool inArea = false;
-        if((bool)GlobalObj.instance.currentHudCam) {
+        if(GlobalObj.instance.currentHudCam) {
             Vector3 mousePos = GlobalObj.instance.currentHudCam.ScreenToWorldPoint(this.leaderboardButtonMgr.GetInputPos());
             // Input counts only inside a fixed world x band from 84 to 109 and between the list
             // limits. With no HUD camera, all input counts.
@@ -926,7 +926,7 @@ public class LeaderboardMgr : MonoBehaviour {
     public virtual void RecomputeRow(LeaderboardItemData rowData, int newRow) {
         rowData.rowIndex = newRow;
         LeaderboardEntry leaderboardEntry = rowData.leaderboardEntry;
-        if((bool)leaderboardEntry) {
+        if(leaderboardEntry) {
             int entryIndex = newRow;
             leaderboardEntry.SetIndex(entryIndex);
         }

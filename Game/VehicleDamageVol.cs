@@ -22,7 +22,7 @@ public class VehicleDamageVol : MonoBehaviour {
 		// itself there.
 		if(vehicle == null && transform.parent){
 			vehicle = (Vehicle)transform.parent.gameObject.GetComponentInChildren(typeof(Vehicle));
-			if((bool)vehicle) vehicle.AddDamageVol(this);
+			if(vehicle) vehicle.AddDamageVol(this);
 		}
 		// Without a vehicle this component removes itself at the end of the frame.
 		if(vehicle == null) Destroy(this);	
@@ -48,7 +48,7 @@ public class VehicleDamageVol : MonoBehaviour {
 
 	public bool CrushCharacter (ColObject colObj, object obj){
 		Character c = (object)colObj as Character;
-		if((bool)c && c.IsAlive()){
+		if(c && c.IsAlive()){
 			VehicleDamageData vdd = obj as VehicleDamageData;
 			// Kills are counted only when the state object is present.
 			if(!RuntimeServices.EqualityOperator(vdd, null)){
