@@ -358,7 +358,7 @@ public class Box : PickObject
 		}
 		boxState = BoxState.OPEN;
 		Pick();
-		SwarmItem effect = GlobalObj.instance.mgr[1].ActivateItem(10);
+		SwarmItem effect = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.BOX_OPEN);
 		if (effect)
 		{
 			effect.transform.position = trans.TransformPoint(new Vector3(0f, 1.25f, 0f));
@@ -613,7 +613,7 @@ public class Box : PickObject
 	public virtual void SpawnSoldier(int i, Runner.ReinforcementType type)
 	{
 		SwarmItemManager mgr = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR);
-		Runner runner = mgr.ActivateItem(2) as Runner;
+		Runner runner = mgr.ActivateItem((int)SoldierType.SOLDIER_RUNNER) as Runner;
 		if (runner)
 		{
 			runner.ReInit(trans.position);

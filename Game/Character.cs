@@ -403,7 +403,7 @@ public class Character : MovingObject
 	{
 		if (!GlobalObj.instance || !part)
 			return null;
-		DynamicProp prop = GlobalObj.instance.mgr[0].ActivateItem(propType) as DynamicProp;
+		DynamicProp prop = GlobalObj.instance.mgr[(int)GlobalMgrType.DYNPROP_MGR].ActivateItem(propType) as DynamicProp;
 		if (!prop)
 			return null;
 		Transform propTrans = prop.transform;
@@ -459,7 +459,7 @@ public class Character : MovingObject
 	{
 		if (angryFx || !GlobalObj.instance)
 			return;
-		angryFx = GlobalObj.instance.mgr[1].ActivateItem((int)FX_Type.ANGRY_VIKING_DARK);
+		angryFx = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.ANGRY_VIKING_DARK);
 	}
 
 	////////////////////////////////////////

@@ -50,7 +50,7 @@ public class Coin : PickObject
 		}
 		AudioMgr.instance.ForcePlayClip(SoundType.COIN);
 		// The effect is optional: if the pool returns nothing, the pickup still counts.
-		SwarmItem swarmItem = GlobalObj.instance.mgr[1].ActivateItem(13);
+		SwarmItem swarmItem = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.POWER_UP);
 		if (swarmItem)
 		{
 			swarmItem.transform.position = trans.position;

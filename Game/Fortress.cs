@@ -402,7 +402,7 @@ public class Fortress : MonoBehaviour
 		// Returns null without spawning if the slot is already occupied.
 		if (archers[archerIndex] != null) return null;
 		
-		Archer archer = SceneDefs.instance.GetMgr(4).ActivateItem(0) as Archer;
+		Archer archer = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ActivateItem((int)SoldierType.SOLDIER_ARCHER) as Archer;
 		if (archer)	archer.ReInit(archerInitPos[archerIndex], archerSlot[archerIndex]);
 		return archer;
 	}
@@ -416,7 +416,7 @@ public class Fortress : MonoBehaviour
 	{	
 		if (runners[runnerIndex] != null) return null;
 		
-		Runner runner = SceneDefs.instance.GetMgr(4).ActivateItem(2) as Runner;
+		Runner runner = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ActivateItem((int)SoldierType.SOLDIER_RUNNER) as Runner;
 		if (runner)	runner.ReInit(runnerSpawnPos);
 		return runner;
 	}
@@ -430,7 +430,7 @@ public class Fortress : MonoBehaviour
 	{
 		if (gunners[gunnerIndex] != null) return null;
 		
-		Gunner gunner = SceneDefs.instance.GetMgr(4).ActivateItem(1) as Gunner;
+		Gunner gunner = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ActivateItem((int)SoldierType.SOLDIER_GUNNER) as Gunner;
 		// Gunners are spaced 0.75 units apart along x. For example, index 2 spawns 1.5 units right
 		// of gunnerSpawnPos.
 		if (gunner) gunner.ReInit(new Vector3(gunnerSpawnPos.x + gunnerIndex * 0.75f, gunnerSpawnPos.y, gunnerSpawnPos.z), initWithRock);
@@ -448,7 +448,7 @@ public class Fortress : MonoBehaviour
 		{
 			for (int i=archerCount; i<newArcherCount; i++)
 			{
-				Archer archer = SceneDefs.instance.GetMgr(4).ActivateItem(0) as Archer;
+				Archer archer = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ActivateItem((int)SoldierType.SOLDIER_ARCHER) as Archer;
 				if (archer)	archer.ReInit(archerInitPos[i], archerSlot[i]);
 			}
 		}
@@ -467,7 +467,7 @@ public class Fortress : MonoBehaviour
 		{
 			for (int i=gunnerCount; i<newGunnerCount; i++)
 			{
-				Gunner gunner = SceneDefs.instance.GetMgr(4).ActivateItem(1) as Gunner;
+				Gunner gunner = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ActivateItem((int)SoldierType.SOLDIER_GUNNER) as Gunner;
 				if (gunner)	gunner.ReInit(new Vector3(gunnerSpawnPos.x + i * 0.75f, gunnerSpawnPos.y, gunnerSpawnPos.z), false);
 			}
 		}
@@ -491,7 +491,7 @@ public class Fortress : MonoBehaviour
 		{
 			for (int i=runnerCount; i<newRunnerCount; i++)
 			{
-				Runner runner = SceneDefs.instance.GetMgr(4).ActivateItem(2) as Runner;
+				Runner runner = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ActivateItem((int)SoldierType.SOLDIER_RUNNER) as Runner;
 				if (runner)	runner.ReInit(runnerSpawnPos);
 			}
 		}
@@ -1298,7 +1298,7 @@ public class Fortress : MonoBehaviour
 		if (archerCount < 6)
 		{
 			int i= archerCount;
-			Archer archer = SceneDefs.instance.GetMgr(4).ActivateItem(0) as Archer;
+			Archer archer = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ActivateItem((int)SoldierType.SOLDIER_ARCHER) as Archer;
 			if (archer)	archer.ReInit(archerInitPos[i], archerSlot[i]);
 			return true;
 		}
@@ -1310,7 +1310,7 @@ public class Fortress : MonoBehaviour
 		if (gunnerCount < 6)
 		{
 			int i= gunnerCount;
-			Gunner gunner = SceneDefs.instance.GetMgr(4).ActivateItem(1) as Gunner;
+			Gunner gunner = SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ActivateItem((int)SoldierType.SOLDIER_GUNNER) as Gunner;
 			if (gunner)	gunner.ReInit(new Vector3(gunnerSpawnPos.x + i * 0.75f, gunnerSpawnPos.y, gunnerSpawnPos.z), false);
 			return true;
 		}
@@ -1400,7 +1400,7 @@ public class Fortress : MonoBehaviour
 
 	public virtual Arrow SpawnArrow()
 	{
-		Arrow arrow = SceneDefs.instance.GetMgr(3).ActivateItem((int)Arrow.arrowPrefab[(int)selectedArrow]) as Arrow;
+		Arrow arrow = SceneDefs.instance.GetMgr((int)MgrType.ARROW_MGR).ActivateItem((int)Arrow.arrowPrefab[(int)selectedArrow]) as Arrow;
 		if (arrowCount > 0)
 		{
 			arrowCount--;
@@ -1465,19 +1465,19 @@ public class Fortress : MonoBehaviour
 		// At most one effect per tower pair, placed at the pair's first slot position.
 		if (archers[0] && archers[0].ValidArcher() || archers[1] && archers[1].ValidArcher())
 		{
-			powerUpEffect = GlobalObj.instance.mgr[1].ActivateItem(13);
+			powerUpEffect = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.POWER_UP);
 			if (powerUpEffect) powerUpEffect.transform.position = archerInitPos[0];
 		}
 
 		if (archers[2] && archers[2].ValidArcher() || archers[3] && archers[3].ValidArcher())
 		{
-			powerUpEffect = GlobalObj.instance.mgr[1].ActivateItem(13);
+			powerUpEffect = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.POWER_UP);
 			if (powerUpEffect) powerUpEffect.transform.position = archerInitPos[2];
 		}
 
 		if (archers[4] && archers[4].ValidArcher() || archers[5] && archers[5].ValidArcher())
 		{
-			powerUpEffect = GlobalObj.instance.mgr[1].ActivateItem(13);
+			powerUpEffect = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.POWER_UP);
 			if (powerUpEffect) powerUpEffect.transform.position = archerInitPos[4];
 		}
 	}

@@ -190,7 +190,7 @@ public class OneShotChallenge : ChallengeScene
             }
 
              // Fail if nothing is left active before the kill target is reached.
-             activeVikingCount = SceneDefs.instance.GetMgr(0).GetActiveItemCount();
+             activeVikingCount = SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).GetActiveItemCount();
              if (activeVikingCount <= 0)
             {
                 challengeState = ChallengeState.FAIL;
@@ -199,7 +199,7 @@ public class OneShotChallenge : ChallengeScene
 
             // Reset each frame, since the visitor only adds to it.
             checkAirborneRockStateData.rockCount = 0;
-            SceneDefs.instance.GetMgr(0).ForAllActiveItems(CheckAirborneRockStateCB, checkAirborneRockStateData, 6);
+            SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ForAllActiveItems(CheckAirborneRockStateCB, checkAirborneRockStateData, (int)Rock.RockType.AIRBORNE_ROCK);
             // Fail when every active item is an airborne rock in attack state.
             if (checkAirborneRockStateData.rockCount == activeVikingCount)
             {

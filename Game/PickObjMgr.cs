@@ -90,7 +90,7 @@ public class PickObjMgr: SwarmItemManager
 	new public static PickObjMgr GetMgr()
 	{
 		// Relies on this manager occupying slot 2 of the global manager list.
-		return GlobalObj.instance.mgr[2] as PickObjMgr;
+		return GlobalObj.instance.mgr[(int)GlobalMgrType.PICK_OBJ_MGR] as PickObjMgr;
 	}
 
 	public static PickObjectPropType GetPoints(PickObjectPropType pickObjType)

@@ -358,7 +358,7 @@ public class PickObject : SimplePhysicObj
 
 	public virtual void OnItemNoLongerAvailable()
 	{
-		SceneDefs.instance.GetMgr(4).ForAllActiveItems(OnPickObjNoLongerAvailable, this, 2);
+		SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ForAllActiveItems(OnPickObjNoLongerAvailable, this, (int)SoldierType.SOLDIER_RUNNER);
 	}
 
 	public virtual void UpdatePicked()
@@ -520,7 +520,7 @@ public class PickObject : SimplePhysicObj
 		DestroyCol();
 		RequestKill();
 		// Runners still heading for this item are told it is gone.
-		SceneDefs.instance.GetMgr(4).ForAllActiveItems(OnPickObjNoLongerAvailable, this, 2);
+		SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ForAllActiveItems(OnPickObjNoLongerAvailable, this, (int)SoldierType.SOLDIER_RUNNER);
 		if (SceneDefs.instance)
 		{
 			SceneDefs.instance.AddTransientStat(Profile.TransientStat.ITEMS_LOST, 1);
@@ -570,17 +570,17 @@ public class PickObject : SimplePhysicObj
 		if (CanBePicked() && CanBePickedState() && !hostilesNearby && Fortress.instance.OnBalloonTouch())
 		{
 			AudioMgr.instance.PlayClip(SoundType.ITEM_SELECT);
-			swarmItem = GlobalObj.instance.mgr[1].ActivateItem(16);
+			swarmItem = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.ITEM_SELECT);
 			if (swarmItem)
 			{
 				swarmItem.transform.position = trans.position;
 			}
 			return true;
 		}
-		if (SceneDefs.instance.GetMgr(4).ForAllActiveItems(CheckSoldierRunning, null, 2))
+		if (SceneDefs.instance.GetMgr((int)MgrType.SOLDIER_MGR).ForAllActiveItems(CheckSoldierRunning, null, (int)SoldierType.SOLDIER_RUNNER))
 		{
 			AudioMgr.instance.PlayClip(SoundType.ITEM_SELECT);
-			swarmItem = GlobalObj.instance.mgr[1].ActivateItem(16);
+			swarmItem = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.ITEM_SELECT);
 			if (swarmItem)
 			{
 				swarmItem.transform.position = trans.position;
@@ -589,7 +589,7 @@ public class PickObject : SimplePhysicObj
 		else if (!hostilesNearby)
 		{
 			AudioMgr.instance.PlayClip(SoundType.ITEM_ERROR);
-			swarmItem = GlobalObj.instance.mgr[1].ActivateItem(17);
+			swarmItem = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.ITEM_ERROR);
 			if (swarmItem)
 			{
 				swarmItem.transform.position = trans.position;

@@ -1112,7 +1112,7 @@ public class Rock : ColObject
 
 			for (int i = 0; i < subRockCount; i++)
 			{
-				Rock subRock = SceneDefs.instance.GetMgr(0).ActivateItem((int)subRockType[typeIndex]) as Rock;
+				Rock subRock = SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ActivateItem((int)subRockType[typeIndex]) as Rock;
 				if (!subRock)
 				{
 					// If the pool runs out midway, the fragments already spawned keep flying and
@@ -1684,7 +1684,7 @@ public class Rock : ColObject
 			GlobalObj.SpawnDissapearFX(new Vector3(trans.position.x, trans.position.y + 0.5f, trans.position.z), trans.up, rockFxScale[(int)rockType], rockFxTint[(int)rockType]);
 		else
 		{
-			SwarmItem fx = GlobalObj.instance.mgr[1].ActivateItem((int)fxType);
+			SwarmItem fx = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)fxType);
 			if (fx)
 				fx.transform.position = trans.position;
 		}

@@ -341,7 +341,7 @@ public override bool OnBurn( float damage) {
 
 public virtual bool StartBurningDeath( bool dieAnim) {
 	StartDeadCommon();
-    SwarmItem item = GlobalObj.instance.mgr[1].ActivateItem(19);
+    SwarmItem item = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.FIRE_VIKING);
 	if(item) {
 		this.CancelInvoke("FadeKill");
 		this.burnt = true;
@@ -349,7 +349,7 @@ public virtual bool StartBurningDeath( bool dieAnim) {
 		if(dieAnim)
 			this.CrossFade("Die", 0.1f, PlayMode.StopAll);
 		item.transform.position = trans.position;
-        item = GlobalObj.instance.mgr[1].ActivateItem(23);
+        item = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.BURNOUT);
 		if(item) {
 			AudioMgr.instance.PlayClip(SoundType.BURNOUT, trans.position.x);
 			item.transform.parent = trans;
@@ -367,7 +367,7 @@ public virtual void NukeFreeze() {
 	// reached when the event fired.
 	anim["Die"].speed = 0.1f;
     SwarmItem item = null;
-    item = GlobalObj.instance.mgr[1].ActivateItem(19);
+    item = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.FIRE_VIKING);
     if (item)
         item.transform.position = trans.position;
 }
@@ -482,7 +482,7 @@ public virtual void ClearCarriedRock() {
 public virtual void SetCarriedRock( Rock.RockType rockType) {
 	this.ClearCarriedRock();
 	// Any rock already held is removed first, so the viking only ever carries one rock.
-	carriedRock = (Rock) SceneDefs.instance.GetMgr(0).ActivateItem((int)rockType);
+	carriedRock = (Rock) SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ActivateItem((int)rockType);
 	carriedRock.transform.parent = null;
 	carriedRock.transform.localScale = Vector3.one;
 	carriedRock.StartFetched(shield);

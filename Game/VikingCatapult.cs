@@ -1265,7 +1265,7 @@ public class VikingCatapult : Character {
 				ReleaseVikingCandidate();
 			}
 			else if (rockFetchEnabled) {
-				rock = SceneDefs.instance.GetMgr(0).ActivateItem(6) as Rock;
+				rock = SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ActivateItem((int)Rock.RockType.AIRBORNE_ROCK) as Rock;
 				if (rock) {
 					rock.StartFetched(handR);
 					rock.SetProjectileLayer(false);
