@@ -63,20 +63,19 @@ public class FadeMgr : MonoBehaviour {
 	}
 	
 	public virtual void  OnGUI()  {
-		int num = 0;
 		if (this.fadeDir != 0) {
 			this.alpha = this.alpha + this.fadeDir * this.fadeSpeed * Time.deltaTime;
 			// Reaching either end clamps alpha and stops the fade.
 			if (this.alpha >= 1f) {
 				this.alpha = 1f;
-				this.fadeDir = (int)((float)num);
+				this.fadeDir = 0;
 			}
 			if (this.alpha <= 0) {
-				this.alpha = (int)((float)num);
-				this.fadeDir = (int)((float)num);
+				this.alpha = 0;
+				this.fadeDir = 0;
 			}
 		}
-		if (this.alpha > (float)num) {
+		if (this.alpha > 0) {
 			Color color = GUI.color;
 			color.a = this.alpha;
 			GUI.color = color;

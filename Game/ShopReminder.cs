@@ -138,7 +138,7 @@ public class ShopReminder : HudTutorial
         if (filterCol)
             filterCol.enabled = (false);
         iTween.ColorTo(filter.gameObject, new Hashtable(){
-            {"a",    (float)0},
+            {"a",    0f},
             {"time", 0.33f}
         });
         yield return StartCoroutine( Util.WaitForRealTime(0.33f) );
