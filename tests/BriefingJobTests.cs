@@ -3,7 +3,7 @@ using Xunit;
 
 // The briefing and the lobby's booster pick, then the level starting with the booster chosen: from
 // the main menu the start example's Boot reaches, GlobalObj.LoadLevel asks for a registered level,
-// stage 1, level 2, with the briefing on (BriefingShowAsync, the coroutine GlobalObj.ci). The
+// stage 1, level 2, with the briefing on (BriefingShowAsync, the coroutine GlobalObj.BriefingShowGenerator). The
 // briefing planks and the lobby come down over the current screen; a finger taps the booster slot,
 // the booster in its fan and the start button, each where the HUD camera shows it. Only then does
 // the level load, so its SceneDefs.Start takes the booster from the profile's slot, and the in-game
