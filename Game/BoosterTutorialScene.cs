@@ -51,7 +51,7 @@ public class BoosterTutorialScene : SpringScene
 		// The tutorial runs only when boosters are shown, profile property 7 is zero or less, and
 		// tutorial 23 was not the last one started; lastTutotial is set first so a re-entry does
 		// not start it twice.
-		if (boosterTut && ((bool)GlobalObj.instance.boosterMgr) && GlobalObj.instance.boosterMgr.ShowEnabled() && SaveData.instance.CurrentProfile().GetProperty(7) <= 0 && GlobalObj.instance.lastTutotial != 23)
+		if (boosterTut && GlobalObj.instance.boosterMgr && GlobalObj.instance.boosterMgr.ShowEnabled() && SaveData.instance.CurrentProfile().GetProperty(7) <= 0 && GlobalObj.instance.lastTutotial != 23)
 		{
 			if (ConstData.instance.forceTutorial || SaveData.instance.CurrentProfile().tutorial[23] <= 0)
 			{

@@ -108,7 +108,7 @@ public class StatueTutorialScene : SpringScene
 				for (i = 0; i < ((System.Array)this.wave.objects).Length; i++)
 				{
 					Viking viking = this.wave.objects[i] as Viking;
-					if ((bool)viking)
+					if (viking)
 					{
 						viking.avoidProjectiles = false;
 					}
@@ -125,7 +125,7 @@ public class StatueTutorialScene : SpringScene
 			for (i = 0; i < ((System.Array)this.wave.objects).Length; i++)
 			{
 				Viking viking = this.wave.objects[i] as Viking;
-				if ((bool)viking)
+				if (viking)
 				{
 					// Sets each warrior's speed so it reaches hitPos just as tutTime runs out; for
 					// example, from x = 4 to 14 in 5 s gives 2 units per second.
@@ -143,7 +143,7 @@ public class StatueTutorialScene : SpringScene
 			for (i = 0; i < ((System.Array)this.wave.objects).Length; i++)
 			{
 				Viking viking = this.wave.objects[i] as Viking;
-				if ((bool)viking && viking.IsAlive())
+				if (viking && viking.IsAlive())
 				{
 					viking.Crush(rock, new Vector3(0f, -100f, 0f));
 				}
@@ -406,7 +406,7 @@ public class StatueTutorialScene : SpringScene
 		SaveData.instance.CurrentProfile().OnTutorial(Profile.Tutorial.KILL_BEHIND_STATUE, true);
 		// A recorder in RECORD mode is left in place, presumably so an unfinished recording is not
 		// thrown away.
-		if ((bool)this.recorder && this.recorder.recordMode != RecordAnimation.RecordMode.RECORD)
+		if (this.recorder && this.recorder.recordMode != RecordAnimation.RecordMode.RECORD)
 		{
 			UnityEngine.Object.Destroy(this.recorder);
 			this.recorder = null;
@@ -455,7 +455,7 @@ public class StatueTutorialScene : SpringScene
 
 	public virtual void OnCrush()
 	{
-		if ((bool)this.rock)
+		if (this.rock)
 		{
 			this.KillWave(this.rock);
 			this.rock = null;

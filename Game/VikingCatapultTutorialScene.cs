@@ -375,7 +375,7 @@ public class VikingCatapultTutorialScene : SpringScene
             for (int i = 0; i < vikingBunch.Length; i++)
             {
                 // The bool test drops raiders whose Unity objects have already been destroyed.
-                if ((bool)vikingBunch[i] && vikingBunch[i].IsAlive())
+                if (vikingBunch[i] && vikingBunch[i].IsAlive())
                 {
                     vikingBunch[i].MovSpeed = 7f;
                     vikingBunch[i].OrderRetreat();

@@ -855,9 +855,9 @@ public class VikingSpawnPoint : SwarmItemManager
 	/// </summary>
 	public override void Awake()
 	{
-		if ((bool)instance)
+		if (instance)
 		{
-			if ((bool)base.transform)
+			if (base.transform)
 			{
 				instance.transform.position = base.transform.position;
 			}
@@ -906,7 +906,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		for (int i = 0; i < vehiclePrefabData.Length; i++)
 		{
 			Vehicle vehicle = SpawnVehicle(i);
-			if ((bool)vehicle)
+			if (vehicle)
 			{
 				vehicle.DoKill();
 			}
@@ -1071,7 +1071,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	{
 		SwarmItem obj = ((!item) ? ActivateItem(prefabIndex) : item);
 		Character pComponent = obj as Character;
-		if ((bool)pComponent)
+		if (pComponent)
 		{
 			pComponent.spawnPoint = this;
 			ComposeName(pComponent.gameObject);
@@ -1106,7 +1106,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	public virtual SwarmItem VikingCatapultSpawn(int prefabIndex, SwarmItem item)
 	{
 		VikingCatapult vikingCatapult = DefVikingSpawn(prefabIndex, item) as VikingCatapult;
-		if ((bool)vikingCatapult)
+		if (vikingCatapult)
 		{
 			vikingCatapult.InitMovSpeed(0f - movSpeedOffset, movSpeedOffset);
 			float num = float.MaxValue;
@@ -1118,18 +1118,18 @@ public class VikingSpawnPoint : SwarmItemManager
 			{
 				Vehicle vehicle = this.vehicle[0, i];
 				float x = vehicle.GetRootTrans().position.x;
-				if ((bool)vehicle && vehicle.IsAlive() && !(x >= num))
+				if (vehicle && vehicle.IsAlive() && !(x >= num))
 				{
 					num = x;
 					catapult = vehicle as Catapult;
-					if ((bool)catapult && catapult.vikingCatapult == null)
+					if (catapult && catapult.vikingCatapult == null)
 					{
 						break;
 					}
 					catapult = null;
 				}
 			}
-			if ((bool)catapult)
+			if (catapult)
 			{
 				vikingCatapult.SetCatapult(catapult);
 				vikingCatapult.StartMoveToCatapult();
@@ -1137,7 +1137,7 @@ public class VikingSpawnPoint : SwarmItemManager
 			else
 			{
 				GameObject gameObject = UnityEngine.Object.Instantiate(vehiclePrefab[0]) as GameObject;
-				if ((bool)gameObject)
+				if (gameObject)
 				{
 					spawnedVehicles++;
 					catapult = (Catapult)gameObject.GetComponent(typeof(Catapult));
@@ -1162,7 +1162,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		}
 		VikingType vikingType = pusherType[UnityScript.Lang.UnityBuiltins.parseInt((int)vikingPushType)];
 		Character character = SpawnPrefab((int)vikingType) as Character;
-		if ((bool)character)
+		if (character)
 		{
 			if (character.pickObj == PickObjMgr.PickObjectPropType.PICK_OBJ_NONE)
 			{
@@ -1170,7 +1170,7 @@ public class VikingSpawnPoint : SwarmItemManager
 			}
 			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(vehiclePrefab[prefabIndex]);
 			Vehicle component = (Vehicle)gameObject.GetComponent(typeof(Vehicle));
-			if ((bool)component)
+			if (component)
 			{
 				spawnedVehicles++;
 				component.trans.position = base.transform.position;
@@ -1189,7 +1189,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	{
 		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(vehiclePrefab[prefabIndex]);
 		Vehicle vehicle = (Vehicle)gameObject.GetComponent(typeof(Vehicle));
-		if ((bool)vehicle)
+		if (vehicle)
 		{
 			spawnedVehicles++;
 			vehicle.trans.position = base.transform.position;
@@ -1217,7 +1217,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	public virtual SwarmItem SpawnAirborneWarrior(int prefabIndex, SwarmItem item)
 	{
 		Airborne airborne = ((!item) ? ActivateItem(prefabIndex) : item) as Airborne;
-		if ((bool)airborne)
+		if (airborne)
 		{
 			airborne.spawnPoint = this;
 			airborne.Initialize(SceneDefs.instance.transform.TransformPoint(SceneDefs.instance.airborneSpawnPos));
@@ -1262,12 +1262,12 @@ public class VikingSpawnPoint : SwarmItemManager
 			boxRewardData = boxReward;
 		}
 		Airborne airborne = ((!item) ? ActivateItem(prefabIndex) : item) as Airborne;
-		if ((bool)airborne)
+		if (airborne)
 		{
 			airborne.spawnPoint = this;
 			airborne.Initialize(SceneDefs.instance.transform.TransformPoint(SceneDefs.instance.airborneSpawnPos));
 			Box box = airborne.box;
-			if ((bool)box)
+			if (box)
 			{
 				if (boxRewardData.Length > 0)
 				{
@@ -1381,7 +1381,7 @@ public class VikingSpawnPoint : SwarmItemManager
 			return null;
 		}
 		Ram ram = ActivateItem(prefabIndex) as Ram;
-		if ((bool)ram)
+		if (ram)
 		{
 			ram.pickObj = ramPickObj;
 			if (ram.pickObj == PickObjMgr.PickObjectPropType.PICK_OBJ_NONE && !RuntimeServices.EqualityOperator(type2Reward, null) && prefabIndex < type2Reward.Length)
@@ -1659,7 +1659,7 @@ public class VikingSpawnPoint : SwarmItemManager
 			// Catapults are spawned through their crewman, prefab 6 (LARGE_VIKING); the returned
 			// vehicle is the catapult he was assigned.
 			VikingCatapult vikingCatapult = VikingCatapultSpawn(6) as VikingCatapult;
-			vehicle = (((bool)vikingCatapult) ? vikingCatapult.catapult : null);
+			vehicle = (vikingCatapult ? vikingCatapult.catapult : null);
 		}
 		else
 		{
@@ -2143,7 +2143,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		if (!IsFull(7))
 		{
 			Airborne airborne = SpawnAirborneBox(7, null, box) as Airborne;
-			if ((bool)airborne)
+			if (airborne)
 			{
 				// Applied after PostInitializeAirborne has rolled curveSpeed, so it scales the
 				// rolled value.
