@@ -622,7 +622,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		ramPickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_NONE;
 		// Indexed by VikingType (15 entries up to WEAK_WARRIOR) and used by
 		// ComputePotentialThreat.
-		potentialThreat = new int[15]
+		potentialThreat = new int[(int)VikingType.VIKING_COUNT]
 		{
 			2, 2, 4, 6, 8, 3, 10, 0, 1, 3,
 			2, 3, 2, 2, 1
@@ -663,7 +663,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		airborneTypeData = new AirborneTypeData[2];
 		currentAirborneRock = AirborneProjectile.AIRBORNE_ROCK;
 		airborneRockMode = ListChangeMode.NO_CHANGE;
-		spawnCount = new int[15];
+		spawnCount = new int[(int)VikingType.VIKING_COUNT];
 	}
 
 	public virtual void AddVehicle(Vehicle _vehicle, VehicleType type)
@@ -1753,7 +1753,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		// Allocated lazily with one entry per VikingType; unset entries resolve to defTypeData.
 		if (RuntimeServices.op_Equality(type2InitPosData, null) || type2InitPosData.Length <= 0)
 		{
-			type2InitPosData = new TypeInitPosData[15];
+			type2InitPosData = new TypeInitPosData[(int)VikingType.VIKING_COUNT];
 		}
 		type2InitPosData[(int)type] = data;
 		// RANDOM_FROM_LIST starts on a rolled entry; the other modes start at the first entry with
@@ -2235,10 +2235,10 @@ public class VikingSpawnPoint : SwarmItemManager
 	{
 		// A missing or shorter table is replaced by a fresh one filled with PICK_OBJ_NONE, which
 		// drops any earlier entries.
-		if (RuntimeServices.op_Equality(type2Reward, null) || type2Reward.Length < 15)
+		if (RuntimeServices.op_Equality(type2Reward, null) || type2Reward.Length < (int)VikingType.VIKING_COUNT)
 		{
-			type2Reward = new PickObjMgr.PickObjectPropType[15];
-			for (int i = 0; i < 15; i++)
+			type2Reward = new PickObjMgr.PickObjectPropType[(int)VikingType.VIKING_COUNT];
+			for (int i = 0; i < (int)VikingType.VIKING_COUNT; i++)
 			{
 				type2Reward[i] = PickObjMgr.PickObjectPropType.PICK_OBJ_NONE;
 			}
@@ -2463,7 +2463,7 @@ public class VikingSpawnPoint : SwarmItemManager
 			return;
 		}
 		int num = Util.ComputeVikingCountFromWaves(waves);
-		bool[] array = new bool[15];
+		bool[] array = new bool[(int)VikingType.VIKING_COUNT];
 		for (int i = 0; i < array.Length; i++)
 		{
 			array[i] = false;
