@@ -940,14 +940,14 @@ public class VikingSpawnPoint : SwarmItemManager
 		// A ram reserves two slots per crew member plus two for itself because GetSlot steps by 2;
 		// with 3 crew that is 8. The counter is wrapped to 0 before and after the reservation
 		// whenever fewer than that many slots remain.
-		int num = (pComponent.vikingCount + 1) * 2;
-		if (GlobalObj.maxLayerSlots - enemySlot < num)
+		int slotsNeeded = (pComponent.vikingCount + 1) * 2;
+		if (GlobalObj.maxLayerSlots - enemySlot < slotsNeeded)
 		{
 			enemySlot = 0;
 		}
 		pComponent.SetSlot(GetSlot());
-		enemySlot += num;
-		if (GlobalObj.maxLayerSlots - enemySlot < num)
+		enemySlot += slotsNeeded;
+		if (GlobalObj.maxLayerSlots - enemySlot < slotsNeeded)
 		{
 			enemySlot = 0;
 		}
@@ -962,14 +962,14 @@ public class VikingSpawnPoint : SwarmItemManager
 			ComposeName(pComponent.GetViking(i).gameObject);
 		}
 		// Airborne carriers reserve one slot per rider plus one, not doubled as rams are.
-		int num = pComponent.vikingCount + 1;
-		if (GlobalObj.maxLayerSlots - enemySlot < num)
+		int slotsNeeded = pComponent.vikingCount + 1;
+		if (GlobalObj.maxLayerSlots - enemySlot < slotsNeeded)
 		{
 			enemySlot = 0;
 		}
 		pComponent.SetSlot(GetSlot());
-		enemySlot += num;
-		if (GlobalObj.maxLayerSlots - enemySlot < num)
+		enemySlot += slotsNeeded;
+		if (GlobalObj.maxLayerSlots - enemySlot < slotsNeeded)
 		{
 			enemySlot = 0;
 		}
@@ -1109,7 +1109,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		if (vikingCatapult)
 		{
 			vikingCatapult.InitMovSpeed(0f - movSpeedOffset, movSpeedOffset);
-			float num = float.MaxValue;
+			float leftmostX = float.MaxValue;
 			Catapult catapult = null;
 			// A catapult only counts if it is alive and lies left of every alive catapult seen so
 			// far. The first such catapult without a crewman is taken. If none qualifies, a new
@@ -1118,9 +1118,9 @@ public class VikingSpawnPoint : SwarmItemManager
 			{
 				Vehicle vehicle = this.vehicle[0, i];
 				float x = vehicle.GetRootTrans().position.x;
-				if (vehicle && vehicle.IsAlive() && !(x >= num))
+				if (vehicle && vehicle.IsAlive() && !(x >= leftmostX))
 				{
-					num = x;
+					leftmostX = x;
 					catapult = vehicle as Catapult;
 					if (catapult && catapult.vikingCatapult == null)
 					{
@@ -1373,10 +1373,10 @@ public class VikingSpawnPoint : SwarmItemManager
 	{
 		// The crew size equals the prefab index: RAM_01 (1) carries 1 warrior, RAM_04 (4) carries
 		// 4.
-		int num = prefabIndex - UnityScript.Lang.UnityBuiltins.parseInt(1) + 1;
+		int crewSize = prefabIndex - UnityScript.Lang.UnityBuiltins.parseInt(1) + 1;
 		// All crew members must be available in the pool before the ram is activated, so no ram is
 		// started without its full crew.
-		if (AvailableItems((int)vikingType) < num)
+		if (AvailableItems((int)vikingType) < crewSize)
 		{
 			return null;
 		}
@@ -1410,14 +1410,14 @@ public class VikingSpawnPoint : SwarmItemManager
 			// the per-type spawn-position list counters. The previous flag is restored afterwards.
 			bool forceDefInitPos = typeInitPosData.forceDefInitPos;
 			typeInitPosData.forceDefInitPos = true;
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < crewSize; i++)
 			{
 				ram.AddViking(WarriorSpawn((int)vikingType, false) as Viking);
 			}
 			typeInitPosData.forceDefInitPos = forceDefInitPos;
 			// Threat is crew size times ramArmorFactor times GetMeanArmor(), which always returns
 			// 1 here; 4 crew with a factor of 2 gives 8.
-			ram.threatLevel = (float)num * ConstData.instance.ramArmorFactor * GetMeanArmor();
+			ram.threatLevel = (float)crewSize * ConstData.instance.ramArmorFactor * GetMeanArmor();
 			SceneDefs.instance.AddThreat(ram.threatLevel);
 			InitializeRam(ram);
 			return ram;
@@ -1463,7 +1463,7 @@ public class VikingSpawnPoint : SwarmItemManager
 				viking.spawnPoint = this;
 				RecycleViking(viking);
 				InitializeViking(viking);
-				bool flag = false;
+				bool camouflageDue = false;
 				SwarmItemManager swarmItemManager = SceneDefs.instance.camouflageMgr;
 				// The counter counts down only on spawns that allow camouflage. Every
 				// maxCamouflageCounter-th such warrior is camouflaged; with 3, every third. A
@@ -1474,22 +1474,22 @@ public class VikingSpawnPoint : SwarmItemManager
 					camouflageEnabled--;
 					if (camouflageEnabled <= 0)
 					{
-						flag = true;
+						camouflageDue = true;
 						camouflageEnabled = maxCamouflageCounter;
 					}
 				}
-				if (flag)
+				if (camouflageDue)
 				{
-					int num2;
+					int candidateCount;
 					// An empty or null camouflageList means every prefab of the camouflage manager
 					// is a candidate, addressed by its own index.
-					num2 = ((RuntimeServices.EqualityOperator(camouflageList, null) || camouflageList.Length <= 0) ? swarmItemManager.GetPrefabCount() : camouflageList.Length);
+					candidateCount = ((RuntimeServices.EqualityOperator(camouflageList, null) || camouflageList.Length <= 0) ? swarmItemManager.GetPrefabCount() : camouflageList.Length);
 					// Clamped because the index was rolled in [0, 16) in Awake and the candidate
 					// count may be smaller.
-					nextCamouflagePrefabIndex = Mathf.Clamp(nextCamouflagePrefabIndex, 0, num2 - 1);
+					nextCamouflagePrefabIndex = Mathf.Clamp(nextCamouflagePrefabIndex, 0, candidateCount - 1);
 					// Tries each candidate at most once, starting at nextCamouflagePrefabIndex and
 					// wrapping, and stops at the first one that has a free item.
-					for (int i = 0; i < num2; i++)
+					for (int i = 0; i < candidateCount; i++)
 					{
 						int prefabIndex2 = ((RuntimeServices.EqualityOperator(camouflageList, null) || camouflageList.Length <= 0) ? nextCamouflagePrefabIndex : ((int)camouflageList[nextCamouflagePrefabIndex]));
 						if (swarmItemManager.AvailableItems(prefabIndex2) != 0)
@@ -1499,15 +1499,15 @@ public class VikingSpawnPoint : SwarmItemManager
 							break;
 						}
 						nextCamouflagePrefabIndex++;
-						if (nextCamouflagePrefabIndex >= num2)
+						if (nextCamouflagePrefabIndex >= candidateCount)
 						{
 							nextCamouflagePrefabIndex = 0;
 						}
 					}
 					// Jumps ahead by a random amount so the next camouflage is not always the one
 					// after this one.
-					nextCamouflagePrefabIndex += UnityEngine.Random.Range(0, num2);
-					nextCamouflagePrefabIndex %= num2;
+					nextCamouflagePrefabIndex += UnityEngine.Random.Range(0, candidateCount);
+					nextCamouflagePrefabIndex %= candidateCount;
 				}
 				viking.ComputeThreatLevel();
 				SceneDefs.instance.AddThreat(viking.threatLevel);
@@ -1527,29 +1527,29 @@ public class VikingSpawnPoint : SwarmItemManager
 		// 1.
 		if (!viking.ram)
 		{
-			float num = default(float);
+			float scale = default(float);
 			switch (viking.vikingType)
 			{
 			case VikingType.REGULAR_WARRIOR:
 			case VikingType.BOMB_REGULAR_WARRIOR:
-				num = 1.2f;
+				scale = 1.2f;
 				break;
 			case VikingType.WEAK_WARRIOR:
-				num = 1.15f;
+				scale = 1.15f;
 				break;
 			case VikingType.FAST_WARRIOR:
-				num = 1f;
+				scale = 1f;
 				break;
 			case VikingType.RANGE_WARRIOR:
 			case VikingType.STRONG_WARRIOR:
 			case VikingType.BOMB_STRONG_WARRIOR:
-				num = 1.35f;
+				scale = 1.35f;
 				break;
 			default:
-				num = 1f;
+				scale = 1f;
 				break;
 			}
-			viking.scale = new Vector3(num, num, 1f);
+			viking.scale = new Vector3(scale, scale, 1f);
 			viking.trans.localScale = viking.scale;
 		}
 		pickObjCounter++;
@@ -1693,9 +1693,9 @@ public class VikingSpawnPoint : SwarmItemManager
 	{
 		for (int i = 0; i < (int)VehicleType.VEHICLE_COUNT; i++)
 		{
-			for (int num = vehicleCount[i] - 1; num >= 0; num--)
+			for (int j = vehicleCount[i] - 1; j >= 0; j--)
 			{
-				Vehicle vehicle = this.vehicle[i, num];
+				Vehicle vehicle = this.vehicle[i, j];
 				if (vehicle != null)
 				{
 					UnityEngine.Object.Destroy(vehicle.gameObject);
@@ -1810,17 +1810,17 @@ public class VikingSpawnPoint : SwarmItemManager
 			result = defSpawnPos;
 			if (!RuntimeServices.EqualityOperator(typeInitPosData.initPosData, null) && typeInitPosData.initPosData.Length > 0)
 			{
-				int num = 0;
-				Vector3 vector2 = default(Vector3);
-				bool flag = true;
+				int initPosIndex = 0;
+				Vector3 spawnPos = default(Vector3);
+				bool modeKnown = true;
 				switch (typeInitPosData.initPosMode)
 				{
 				case ListChangeMode.NO_CHANGE:
 					// NO_CHANGE always uses the first entry and never touches the counters.
-					vector2 = ComputeSpawnPos(typeInitPosData.initPosData[0].initPosIndex);
+					spawnPos = ComputeSpawnPos(typeInitPosData.initPosData[0].initPosIndex);
 					break;
 				case ListChangeMode.RANDOM_FROM_LIST:
-					num = typeInitPosData.initPosData[typeInitPosData.currentInitPosIndex].initPosIndex;
+					initPosIndex = typeInitPosData.initPosData[typeInitPosData.currentInitPosIndex].initPosIndex;
 					// The counter is bumped before the check, so an entry with count 0 or 1 is
 					// used once before switching.
 					typeInitPosData.currentInitPosCount++;
@@ -1828,10 +1828,10 @@ public class VikingSpawnPoint : SwarmItemManager
 					{
 						RollInitPos(typeInitPosData);
 					}
-					vector2 = ComputeSpawnPos(num);
+					spawnPos = ComputeSpawnPos(initPosIndex);
 					break;
 				case ListChangeMode.SEQUENCE:
-					num = typeInitPosData.initPosData[typeInitPosData.currentInitPosIndex].initPosIndex;
+					initPosIndex = typeInitPosData.initPosData[typeInitPosData.currentInitPosIndex].initPosIndex;
 					typeInitPosData.currentInitPosCount++;
 					// SEQUENCE stops advancing at the last entry and keeps using it after that
 					// entry's count is reached.
@@ -1841,10 +1841,10 @@ public class VikingSpawnPoint : SwarmItemManager
 						typeInitPosData.initPosData[typeInitPosData.currentInitPosIndex].ComputeCount();
 						typeInitPosData.currentInitPosCount = 0;
 					}
-					vector2 = ComputeSpawnPos(num);
+					spawnPos = ComputeSpawnPos(initPosIndex);
 					break;
 				case ListChangeMode.SEQUENCE_LOOP:
-					num = typeInitPosData.initPosData[typeInitPosData.currentInitPosIndex].initPosIndex;
+					initPosIndex = typeInitPosData.initPosData[typeInitPosData.currentInitPosIndex].initPosIndex;
 					typeInitPosData.currentInitPosCount++;
 					// SEQUENCE_LOOP wraps to the first entry. It does not roll a new count, so
 					// each entry keeps the count from its last ComputeCount.
@@ -1857,15 +1857,15 @@ public class VikingSpawnPoint : SwarmItemManager
 							typeInitPosData.currentInitPosIndex = 0;
 						}
 					}
-					vector2 = ComputeSpawnPos(num);
+					spawnPos = ComputeSpawnPos(initPosIndex);
 					break;
 				default:
-					flag = false;
+					modeKnown = false;
 					break;
 				}
-				if (flag)
+				if (modeKnown)
 				{
-					result = vector2;
+					result = spawnPos;
 				}
 			}
 		}
@@ -2053,9 +2053,9 @@ public class VikingSpawnPoint : SwarmItemManager
 				// In the Ex setup, fSpawnMinTime is the total duration for all spawns and
 				// fSpawnMaxTime is the jitter width around the mean interval. A total of 60 with
 				// 10 spawns and jitter 2 gives a mean of 6 and an interval range of [5, 7].
-				float num = prefabSetupData[i].fSpawnMinTime / (float)prefabData.maxSpawnCount;
-				prefabData.fSpawnMinTime = num - prefabSetupData[i].fSpawnMaxTime * 0.5f;
-				prefabData.fSpawnMaxTime = num + prefabSetupData[i].fSpawnMaxTime * 0.5f;
+				float meanInterval = prefabSetupData[i].fSpawnMinTime / (float)prefabData.maxSpawnCount;
+				prefabData.fSpawnMinTime = meanInterval - prefabSetupData[i].fSpawnMaxTime * 0.5f;
+				prefabData.fSpawnMaxTime = meanInterval + prefabSetupData[i].fSpawnMaxTime * 0.5f;
 				prefabData.fLastTime = 0f;
 				prefabData.fNextSpawn = UnityEngine.Random.Range(prefabData.fSpawnMinTime, prefabData.fSpawnMaxTime);
 			}
@@ -2168,28 +2168,28 @@ public class VikingSpawnPoint : SwarmItemManager
 
 	public virtual int GetPooledCharsLeft()
 	{
-		int num = 0;
+		int charsLeft = 0;
 		for (int i = 0; i < prefabData.Length; i++)
 		{
 			if (!prefabData[i].spawnDisabled && prefabData[i].maxSpawnCount > 0)
 			{
-				num += prefabData[i].maxSpawnCount;
+				charsLeft += prefabData[i].maxSpawnCount;
 			}
 		}
-		return num;
+		return charsLeft;
 	}
 
 	public virtual int GetPooledVehiclesLeft()
 	{
-		int num = 0;
+		int vehiclesLeft = 0;
 		for (int i = 0; i < vehiclePrefabData.Length; i++)
 		{
 			if (!vehiclePrefabData[i].spawnDisabled && vehiclePrefabData[i].maxSpawnCount > 0)
 			{
-				num += vehiclePrefabData[i].maxSpawnCount;
+				vehiclesLeft += vehiclePrefabData[i].maxSpawnCount;
 			}
 		}
-		return num;
+		return vehiclesLeft;
 	}
 
 	/// <summary>
@@ -2254,7 +2254,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		{
 			AirborneProjectile airborneProjectile = AirborneProjectile.AIRBORNE_ROCK;
 			AirborneProjectile result = default(AirborneProjectile);
-			bool flag = true;
+			bool modeKnown = true;
 			switch (airborneRockMode)
 			{
 			case ListChangeMode.NO_CHANGE:
@@ -2295,10 +2295,10 @@ public class VikingSpawnPoint : SwarmItemManager
 				result = airborneProjectile;
 				break;
 			default:
-				flag = false;
+				modeKnown = false;
 				break;
 			}
-			if (flag)
+			if (modeKnown)
 			{
 				return result;
 			}
@@ -2377,16 +2377,16 @@ public class VikingSpawnPoint : SwarmItemManager
 	/// </summary>
 	public virtual float ComputePotentialThreat()
 	{
-		float num = 0f;
+		float threat = 0f;
 		for (int i = 0; i < prefabData.Length; i++)
 		{
 			int maxSpawnCount = prefabData[i].maxSpawnCount;
 			if (maxSpawnCount > 0)
 			{
-				num += (float)(potentialThreat[i] * maxSpawnCount);
+				threat += (float)(potentialThreat[i] * maxSpawnCount);
 			}
 		}
-		return num;
+		return threat;
 	}
 
 	public virtual void EnableSpawnAtLeftBorder()
@@ -2448,12 +2448,12 @@ public class VikingSpawnPoint : SwarmItemManager
 		{
 			return GetSpawnCount();
 		}
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < types.Length; i++)
 		{
-			num += spawnCount[(int)types[i]];
+			count += spawnCount[(int)types[i]];
 		}
-		return num;
+		return count;
 	}
 
 	public virtual void SetProgressBarWaves(WaveSpawner.WaveData[] waves, float targetProgress = 1f)
@@ -2462,106 +2462,106 @@ public class VikingSpawnPoint : SwarmItemManager
 		{
 			return;
 		}
-		int num = Util.ComputeVikingCountFromWaves(waves);
-		bool[] array = new bool[(int)VikingType.VIKING_COUNT];
-		for (int i = 0; i < array.Length; i++)
+		int vikingCount = Util.ComputeVikingCountFromWaves(waves);
+		bool[] present = new bool[(int)VikingType.VIKING_COUNT];
+		for (int i = 0; i < present.Length; i++)
 		{
-			array[i] = false;
+			present[i] = false;
 		}
 		for (int i = 0; i < waves.Length; i++)
 		{
 			WaveSpawner.WaveData waveData = waves[i];
 			if (waveData.regularWarriorCount > 0)
 			{
-				array[0] = true;
+				present[0] = true;
 			}
 			if (waveData.fastWarriorCount > 0)
 			{
-				array[8] = true;
+				present[8] = true;
 			}
 			if (waveData.fastWarriorCount > 0)
 			{
-				array[9] = true;
+				present[9] = true;
 			}
 			if (waveData.rangeWarriorCount > 0)
 			{
-				array[10] = true;
+				present[10] = true;
 			}
 			if (waveData.bombStrongWarriorCount > 0)
 			{
-				array[11] = true;
+				present[11] = true;
 			}
 			if (waveData.bombRegularWarriorCount > 0)
 			{
-				array[12] = true;
+				present[12] = true;
 			}
 			if (waveData.largeVikingCount > 0)
 			{
-				array[6] = true;
+				present[6] = true;
 			}
 			if (waveData.weakWarriorCount > 0)
 			{
-				array[14] = true;
+				present[14] = true;
 			}
 		}
-		int num2 = 0;
-		for (int i = 0; i < array.Length; i++)
+		int typeCount = 0;
+		for (int i = 0; i < present.Length; i++)
 		{
-			if (array[i])
+			if (present[i])
 			{
-				num2++;
+				typeCount++;
 			}
 		}
 		// Present types are listed in a fixed order, not in wave order.
-		VikingType[] array2 = new VikingType[num2];
-		num2 = 0;
-		if (array[0])
+		VikingType[] presentTypes = new VikingType[typeCount];
+		typeCount = 0;
+		if (present[0])
 		{
-			array2[num2++] = VikingType.REGULAR_WARRIOR;
+			presentTypes[typeCount++] = VikingType.REGULAR_WARRIOR;
 		}
-		if (array[8])
+		if (present[8])
 		{
-			array2[num2++] = VikingType.FAST_WARRIOR;
+			presentTypes[typeCount++] = VikingType.FAST_WARRIOR;
 		}
-		if (array[9])
+		if (present[9])
 		{
-			array2[num2++] = VikingType.STRONG_WARRIOR;
+			presentTypes[typeCount++] = VikingType.STRONG_WARRIOR;
 		}
-		if (array[10])
+		if (present[10])
 		{
-			array2[num2++] = VikingType.RANGE_WARRIOR;
+			presentTypes[typeCount++] = VikingType.RANGE_WARRIOR;
 		}
-		if (array[11])
+		if (present[11])
 		{
-			array2[num2++] = VikingType.BOMB_STRONG_WARRIOR;
+			presentTypes[typeCount++] = VikingType.BOMB_STRONG_WARRIOR;
 		}
-		if (array[12])
+		if (present[12])
 		{
-			array2[num2++] = VikingType.BOMB_REGULAR_WARRIOR;
+			presentTypes[typeCount++] = VikingType.BOMB_REGULAR_WARRIOR;
 		}
-		if (array[6])
+		if (present[6])
 		{
-			array2[num2++] = VikingType.LARGE_VIKING;
+			presentTypes[typeCount++] = VikingType.LARGE_VIKING;
 		}
-		if (array[14])
+		if (present[14])
 		{
-			array2[num2++] = VikingType.WEAK_WARRIOR;
+			presentTypes[typeCount++] = VikingType.WEAK_WARRIOR;
 		}
-		GlobalObj.instance.progressBar.GetState(0).StartVikingCount(num, array2, targetProgress);
+		GlobalObj.instance.progressBar.GetState(0).StartVikingCount(vikingCount, presentTypes, targetProgress);
 	}
 
 	public virtual void SetProgressBarWavesTime(WaveSpawner.WaveData[] waves, float targetProgress)
 	{
 		if (GlobalObj.instance != null && GlobalObj.instance.progressBar != null && GlobalObj.instance.progressBar.GetStateCount() > 0)
 		{
-			int num = Util.ComputeVikingCountFromWaves(waves);
-			float num2 = 0f;
+			int vikingCount = Util.ComputeVikingCountFromWaves(waves);
+			float totalTime = 0f;
 			for (int i = 0; i < waves.Length; i++)
 			{
 				// Waves are assumed to run one after another, so their time estimates are summed.
-				num2 += waves[i].TimeEstimation();
+				totalTime += waves[i].TimeEstimation();
 			}
-			GlobalObj.instance.progressBar.GetState(0).StartTime(num2, targetProgress);
+			GlobalObj.instance.progressBar.GetState(0).StartTime(totalTime, targetProgress);
 		}
 	}
 
@@ -2571,20 +2571,20 @@ public class VikingSpawnPoint : SwarmItemManager
 		{
 			return;
 		}
-		float num = -1f;
+		float longest = -1f;
 		for (int i = 0; i < prefabSetupData.Length; i++)
 		{
 			// Estimated duration per type is spawn count times the mean interval: min 2, max 4 and
 			// 10 spawns give 30. The bar uses the longest estimate, and it stays -1 when the array
 			// is empty.
-			float num2 = (prefabSetupData[i].fSpawnMinTime + prefabSetupData[i].fSpawnMaxTime) * 0.5f;
-			float num3 = (float)prefabSetupData[i].maxSpawnCount * num2;
-			if (!(num3 <= num))
+			float meanInterval = (prefabSetupData[i].fSpawnMinTime + prefabSetupData[i].fSpawnMaxTime) * 0.5f;
+			float duration = (float)prefabSetupData[i].maxSpawnCount * meanInterval;
+			if (!(duration <= longest))
 			{
-				num = num3;
+				longest = duration;
 			}
 		}
-		GlobalObj.instance.progressBar.GetState(0).StartTime(num, targetProgress);
+		GlobalObj.instance.progressBar.GetState(0).StartTime(longest, targetProgress);
 	}
 
 	public virtual void SetProgressBarTimeEx(PrefabSetupData[] prefabSetupData, float targetProgress = 1f)
@@ -2593,17 +2593,17 @@ public class VikingSpawnPoint : SwarmItemManager
 		{
 			return;
 		}
-		float num = -1f;
+		float longest = -1f;
 		for (int i = 0; i < prefabSetupData.Length; i++)
 		{
 			// Matches the Ex setup, where fSpawnMinTime holds the total duration; the bar runs for
 			// the longest such duration.
 			float fSpawnMinTime = prefabSetupData[i].fSpawnMinTime;
-			if (!(fSpawnMinTime <= num))
+			if (!(fSpawnMinTime <= longest))
 			{
-				num = fSpawnMinTime;
+				longest = fSpawnMinTime;
 			}
 		}
-		GlobalObj.instance.progressBar.GetState(0).StartTime(num, targetProgress);
+		GlobalObj.instance.progressBar.GetState(0).StartTime(longest, targetProgress);
 	}
 }
