@@ -2473,35 +2473,35 @@ public class VikingSpawnPoint : SwarmItemManager
 			WaveSpawner.WaveData waveData = waves[i];
 			if (waveData.regularWarriorCount > 0)
 			{
-				present[0] = true;
+				present[(int)VikingType.REGULAR_WARRIOR] = true;
 			}
 			if (waveData.fastWarriorCount > 0)
 			{
-				present[8] = true;
+				present[(int)VikingType.FAST_WARRIOR] = true;
 			}
 			if (waveData.fastWarriorCount > 0)
 			{
-				present[9] = true;
+				present[(int)VikingType.STRONG_WARRIOR] = true;
 			}
 			if (waveData.rangeWarriorCount > 0)
 			{
-				present[10] = true;
+				present[(int)VikingType.RANGE_WARRIOR] = true;
 			}
 			if (waveData.bombStrongWarriorCount > 0)
 			{
-				present[11] = true;
+				present[(int)VikingType.BOMB_STRONG_WARRIOR] = true;
 			}
 			if (waveData.bombRegularWarriorCount > 0)
 			{
-				present[12] = true;
+				present[(int)VikingType.BOMB_REGULAR_WARRIOR] = true;
 			}
 			if (waveData.largeVikingCount > 0)
 			{
-				present[6] = true;
+				present[(int)VikingType.LARGE_VIKING] = true;
 			}
 			if (waveData.weakWarriorCount > 0)
 			{
-				present[14] = true;
+				present[(int)VikingType.WEAK_WARRIOR] = true;
 			}
 		}
 		int typeCount = 0;
@@ -2515,35 +2515,35 @@ public class VikingSpawnPoint : SwarmItemManager
 		// Present types are listed in a fixed order, not in wave order.
 		VikingType[] presentTypes = new VikingType[typeCount];
 		typeCount = 0;
-		if (present[0])
+		if (present[(int)VikingType.REGULAR_WARRIOR])
 		{
 			presentTypes[typeCount++] = VikingType.REGULAR_WARRIOR;
 		}
-		if (present[8])
+		if (present[(int)VikingType.FAST_WARRIOR])
 		{
 			presentTypes[typeCount++] = VikingType.FAST_WARRIOR;
 		}
-		if (present[9])
+		if (present[(int)VikingType.STRONG_WARRIOR])
 		{
 			presentTypes[typeCount++] = VikingType.STRONG_WARRIOR;
 		}
-		if (present[10])
+		if (present[(int)VikingType.RANGE_WARRIOR])
 		{
 			presentTypes[typeCount++] = VikingType.RANGE_WARRIOR;
 		}
-		if (present[11])
+		if (present[(int)VikingType.BOMB_STRONG_WARRIOR])
 		{
 			presentTypes[typeCount++] = VikingType.BOMB_STRONG_WARRIOR;
 		}
-		if (present[12])
+		if (present[(int)VikingType.BOMB_REGULAR_WARRIOR])
 		{
 			presentTypes[typeCount++] = VikingType.BOMB_REGULAR_WARRIOR;
 		}
-		if (present[6])
+		if (present[(int)VikingType.LARGE_VIKING])
 		{
 			presentTypes[typeCount++] = VikingType.LARGE_VIKING;
 		}
-		if (present[14])
+		if (present[(int)VikingType.WEAK_WARRIOR])
 		{
 			presentTypes[typeCount++] = VikingType.WEAK_WARRIOR;
 		}
