@@ -17,7 +17,7 @@ public partial class AutumnScene : TutorialScene {
             // starts again.
             this.self.SetRockDataList(new RockData[] { new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.STANDARD_ROCK, 0), new RockData(Rock.RockType.BELL, 0) }, ListChangeMode.SEQUENCE_LOOP);
             VikingSpawnPoint.instance.pusherPickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_GOLD;
-            VikingSpawnPoint.instance.SetupVehiclePrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(4, 2, 10f, (float) 0, false) });
+            VikingSpawnPoint.instance.SetupVehiclePrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(4, 2, 10f, 0f, false) });
             // Started as a separate coroutine and not waited on, so the timed next-wave trigger,
             // 35 to 39 seconds from now, runs alongside the waves set up below.
             this.self.StartCoroutine_Auto(this.self.WaitSpawnNextWave((float) UnityEngine.Random.Range(35, 40), -1f, VikingSpawnPoint.VikingType.VIKING_COUNT, new UnityEngine.Vector3(-10f, 0f, 0f)));
@@ -30,7 +30,7 @@ public partial class AutumnScene : TutorialScene {
             this.self.SetProgressBarTime(this.remainingTime, 0.33f);
             // Resumes only when the threat condition is met with the 20-second wave timer as the
             // first argument; later waves pass different arguments to the same wait.
-            return Yield(2, this.self.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(this.remainingTime, (float) 0)));
+            return Yield(2, this.self.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(this.remainingTime, 0f)));
           case 2:
             // NO_CHANGE keeps this single start position for every enemy of this short wave.
             VikingSpawnPoint.instance.SetInitPosDataList(new VikingSpawnPoint.InitPosData[] { new VikingSpawnPoint.InitPosData(0, 1, 1, 0.666666f) }, ListChangeMode.NO_CHANGE);
@@ -47,7 +47,7 @@ public partial class AutumnScene : TutorialScene {
             this.self.SetProgressBarTime(this.remainingTime, 0.66f);
             // Here the arguments are 0 and 4, unlike the first wave, so the box carrier goes out
             // only once this wave's wait condition is met.
-            return Yield(4, this.self.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual((float) 0, 4f)));
+            return Yield(4, this.self.StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(0f, 4f)));
           case 4:
             this.self.StartCoroutine(VikingSpawnPoint.instance.WaitAndSpawnBoxCarrier(UnityEngine.Random.Range(0f, 1f), new Box.Reward[] { Box.Reward.GOLD_COIN }, this.self.ComputeBoxCarrierSpeedMult()));
             // Gives the player the pick-up time plus 3 seconds to collect the coin box before the
@@ -104,7 +104,7 @@ public partial class AutumnScene : TutorialScene {
             this.scene.SetProgressBarTime(1.5f, 0.35f);
             // Waits until every enemy has spawned and the threat is down to 0, so the ruby reward
             // is not changed while enemies that carry it are still on the field.
-            return Yield(3, this.scene.StartCoroutine(SceneDefs.instance.WaitForCharSpawnEndAndThreatLEqual((float) 0)));
+            return Yield(3, this.scene.StartCoroutine(SceneDefs.instance.WaitForCharSpawnEndAndThreatLEqual(0f)));
           case 3:
             // Rubies go only to regular warriors during the first wave; from here they are moved
             // to strong warriors.
@@ -117,7 +117,7 @@ public partial class AutumnScene : TutorialScene {
           case 4:
             VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[] { new VikingSpawnPoint.PrefabSetupData(9, 1, 1f, 1.5f, false) });
             this.scene.SetProgressBarTime(1.5f, 0.7f);
-            return Yield(5, this.scene.StartCoroutine(SceneDefs.instance.WaitForCharSpawnEndAndThreatLEqual((float) 0)));
+            return Yield(5, this.scene.StartCoroutine(SceneDefs.instance.WaitForCharSpawnEndAndThreatLEqual(0f)));
           case 5:
             // Rubies stop in the final wave, so only the box carrier gives them here.
             VikingSpawnPoint.instance.SetType2Reward(VikingSpawnPoint.VikingType.STRONG_WARRIOR, PickObjMgr.PickObjectPropType.PICK_OBJ_NONE);
