@@ -89,16 +89,16 @@ public class HudTutorial : MonoBehaviour
 			// On 4:3 the whole overlay shifts by -1.4 along x, or +1.4 when reversed; 3:2 uses 1;
 			// other aspects stay at 0.
 			float offset = -1.4f * (!princessReversed ? 1 :-1);
-			Vector3 _localPosition = gameObject.transform.localPosition;
-			_localPosition.x = offset;
-			gameObject.transform.localPosition = _localPosition;
+			Vector3 localPosition = gameObject.transform.localPosition;
+			localPosition.x = offset;
+			gameObject.transform.localPosition = localPosition;
 		}
 		else if (aspectType == AspectType.ASPECT_3_2)
 		{
 			float offset = -1 * (!princessReversed ? 1 :-1);
-			Vector3 _localPosition = gameObject.transform.localPosition;
-			_localPosition.x = offset;
-			gameObject.transform.localPosition = _localPosition;
+			Vector3 localPosition = gameObject.transform.localPosition;
+			localPosition.x = offset;
+			gameObject.transform.localPosition = localPosition;
 		}
 		else
 		{
@@ -142,9 +142,9 @@ public class HudTutorial : MonoBehaviour
 					// material is zeroed, so the fade target keeps the prefab value.
 					filterInitAlpha = filterRenderer.sharedMaterial.color.a;
 					float originalAlpha = 0;
-					Color _color = filterRenderer.material.color;
-					_color.a = originalAlpha;
-					filterRenderer.material.color = _color;
+					Color color = filterRenderer.material.color;
+					color.a = originalAlpha;
+					filterRenderer.material.color = color;
 					princess = transform.Find("Princess");
 					if (princess)
 					{
@@ -152,21 +152,21 @@ public class HudTutorial : MonoBehaviour
 						if (princessReversed)
 						{
 							float offset = -princess.transform.localPosition.x;
-							Vector3 _localPosition = princess.transform.localPosition;
-							_localPosition.x = offset;
-							princess.transform.localPosition = _localPosition;
+							Vector3 localPosition = princess.transform.localPosition;
+							localPosition.x = offset;
+							princess.transform.localPosition = localPosition;
 							float princessScaleX = princess.transform.localScale.x * -1;
-							Vector3 _localScale = princess.transform.localScale;
-							_localScale.x = princessScaleX;
-							princess.transform.localScale = _localScale;
+							Vector3 localScale = princess.transform.localScale;
+							localScale.x = princessScaleX;
+							princess.transform.localScale = localScale;
 							// Records the on-screen resting position after mirroring, then parks
 							// the princess 18 units off to the left; InitPrincess tweens back to
 							// this x.
 							princessInitPos = princess.transform.position;
 							float x0 = princess.transform.position.x - 18;
-							Vector3 _position = princess.transform.position;
-							_position.x = x0;
-							princess.transform.position = _position;
+							Vector3 position = princess.transform.position;
+							position.x = x0;
+							princess.transform.position = position;
 						}
 						else
 						{
@@ -174,9 +174,9 @@ public class HudTutorial : MonoBehaviour
 							// example, a resting x of 3 parks her at 21.
 							princessInitPos = princess.transform.position;
 							float x = princess.transform.position.x + 18;
-							Vector3 _position = princess.transform.position;
-							_position.x = x;
-							princess.transform.position = _position;
+							Vector3 position = princess.transform.position;
+							position.x = x;
+							princess.transform.position = position;
 						}
 						// Texts and the tutorial hook only run when filter, its renderer and the
 						// princess all exist; otherwise the overlay stays uninitialized.
@@ -337,21 +337,21 @@ public class HudTutorial : MonoBehaviour
 		v.y = UnityEngine.Random.Range(0.66f, 1.33f);
 		v.z = 0;
 		gameObject.transform.localScale = initScale;
-		Hashtable args = new Boo.Lang.Hash();
-		args.Add("x", v.x);
-		args.Add("y", v.x);
-		args.Add("name", "PunchScale");
-		args.Add("time", 0.5f);
-		iTween.PunchScale(gameObject, args);
+		Hashtable scaleArgs = new Boo.Lang.Hash();
+		scaleArgs.Add("x", v.x);
+		scaleArgs.Add("y", v.x);
+		scaleArgs.Add("name", "PunchScale");
+		scaleArgs.Add("time", 0.5f);
+		iTween.PunchScale(gameObject, scaleArgs);
 		v.x = 0;
 		v.y = 0;
 		v.z = UnityEngine.Random.Range(-20f, 20f);
 		gameObject.transform.localEulerAngles = Vector3.zero;
-		Hashtable _args = new Boo.Lang.Hash();
-		_args.Add("z", v.z);
-		_args.Add("name", "PunchRot");
-		_args.Add("time", 0.75f);
-		iTween.PunchRotation(gameObject, _args);
+		Hashtable rotArgs = new Boo.Lang.Hash();
+		rotArgs.Add("z", v.z);
+		rotArgs.Add("name", "PunchRot");
+		rotArgs.Add("time", 0.75f);
+		iTween.PunchRotation(gameObject, rotArgs);
 		// Returns the length of the longer punch, the rotation, in seconds.
 		return 0.75f;
 	}
