@@ -9,13 +9,12 @@ namespace CompilerGenerated
 
 		public void Invoke(object arg0)
 		{
-			ColObjectCallable callable = target;
-			object obj = arg0;
+			object value = arg0;
 			// Values that are already ColObject skip coercion; anything else goes through Boo's
 			// coercion first.
 			if (!(arg0 is ColObject))
-				obj = Boo.Lang.Runtime.RuntimeServices.Coerce(obj, typeof(ColObject));
-			callable.Invoke((ColObject)obj);
+				value = Boo.Lang.Runtime.RuntimeServices.Coerce(value, typeof(ColObject));
+			target.Invoke((ColObject)value);
 		}
 
 		public static ObjectCallable Adapt(ColObjectCallable from) => new ObjectCallable(new ColObjectCallableAdapter(from).Invoke);
