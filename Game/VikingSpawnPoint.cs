@@ -1019,18 +1019,17 @@ public class VikingSpawnPoint : SwarmItemManager
 			return null;
 		}
 		SwarmItem swarmItem = null;
-		int num = prefabIndex;
-		if (num == 5 || num == 13)
+		if (prefabIndex == 5 || prefabIndex == 13)
 		{
 			swarmItem = SpawnAirborneWarrior(prefabIndex);
 		}
-		else if (num == 7)
+		else if (prefabIndex == 7)
 		{
 			swarmItem = SpawnAirborneBox(prefabIndex);
 		}
 		else
 		{
-			switch (num)
+			switch (prefabIndex)
 			{
 			case 1:
 			case 2:
@@ -1048,7 +1047,7 @@ public class VikingSpawnPoint : SwarmItemManager
 				swarmItem = WarriorSpawn(prefabIndex, true);
 				break;
 			default:
-				if (num == 6)
+				if (prefabIndex == 6)
 				{
 					swarmItem = DefVikingSpawn(prefabIndex);
 				}
@@ -1301,10 +1300,9 @@ public class VikingSpawnPoint : SwarmItemManager
 	{
 		VikingType result = default(VikingType);
 		int param = prefabData[prefabIndex].param;
-		int num = param;
 		// Only REGULAR_WARRIOR, FAST_WARRIOR, STRONG_WARRIOR and WEAK_WARRIOR may crew a ram. Any
 		// other param, including the -1 default, selects REGULAR_WARRIOR.
-		if (num == 0 || num == 8 || num == 9 || num == 14)
+		if (param == 0 || param == 8 || param == 9 || param == 14)
 		{
 			result = (VikingType)prefabData[prefabIndex].param;
 		}
@@ -1350,8 +1348,7 @@ public class VikingSpawnPoint : SwarmItemManager
 			return null;
 		}
 		Ram ram = null;
-		int num = prefabIndex;
-		switch (num)
+		switch (prefabIndex)
 		{
 		case 1:
 		case 2:
@@ -1444,8 +1441,7 @@ public class VikingSpawnPoint : SwarmItemManager
 	public virtual SwarmItem WarriorSpawn(int prefabIndex, bool enableCamouflage, SwarmItem item, bool positionOverride, Vector3 initPos)
 	{
 		SwarmItem swarmItem = ((!item) ? ActivateItem(prefabIndex) : item);
-		int num = prefabIndex;
-		switch (num)
+		switch (prefabIndex)
 		{
 		case 14:
 		case 0:
@@ -1653,8 +1649,7 @@ public class VikingSpawnPoint : SwarmItemManager
 			return null;
 		}
 		Vehicle vehicle = null;
-		int num = prefabId;
-		if (num == 0)
+		if (prefabId == 0)
 		{
 			// Catapults are spawned through their crewman, prefab 6 (LARGE_VIKING); the returned
 			// vehicle is the catapult he was assigned.
@@ -1665,7 +1660,7 @@ public class VikingSpawnPoint : SwarmItemManager
 		{
 			// RHINO (18) and TRANSPORT_06_SHIP (21) move on their own. Every other non-catapult
 			// type needs a pusher warrior.
-			vehicle = ((num != 18 && num != 21) ? PushVehicleSpawn(prefabId) : NoPusherVehicleSpawn(prefabId));
+			vehicle = ((prefabId != 18 && prefabId != 21) ? PushVehicleSpawn(prefabId) : NoPusherVehicleSpawn(prefabId));
 		}
 		return vehicle;
 	}
