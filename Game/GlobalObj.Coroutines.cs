@@ -96,7 +96,7 @@ public partial class GlobalObj : UnityEngine.MonoBehaviour
 			SaveData.instance.CurrentProfile().SelectBoosters( GlobalObj.instance.GetDisableBoosters() );
 			this.ShowShopShortcut( false );
 			this.autoPauseEnabled = false;
-			if ( (bool) SceneDefs.instance )
+			if ( SceneDefs.instance )
 			{
 				SceneDefs.instance.OnAbortScene();
 			}
@@ -215,7 +215,7 @@ public partial class GlobalObj : UnityEngine.MonoBehaviour
 		yield return new UnityEngine.WaitForSeconds( 1.5f );
 		pe = null;
 		pe = SceneDefs.instance.GetMgr( (int)MgrType.POINTS_EVENT_MGR ).ActivateItem( 0 ) as PointsEvent;
-		if ( (bool) pe )
+		if ( pe )
 			pe.ReInit( pos, text, PointsEvent.AnimType.SUM, true );
 	}
 	
@@ -224,7 +224,7 @@ public partial class GlobalObj : UnityEngine.MonoBehaviour
 		ShopType shopType;
 		// The shop type is read before DestroyShop, since the shop is gone by the second type
 		// check.
-		if ( (bool) this.shop )
+		if ( this.shop )
 		{
 			shopType = this.shop.GetShopType();
 			if ( shopType == ShopType.STAGE_SELECT_SHOP || shopType == ShopType.LEVEL_SELECT_SHOP )
@@ -237,11 +237,11 @@ public partial class GlobalObj : UnityEngine.MonoBehaviour
 			}
 			else if ( shopType == ShopType.LOBBY_SHOP )
 			{
-				if ( (bool) this.lobby )
+				if ( this.lobby )
 				{
 					this.lobby.OnBackFromShop();
 				}
-				if ( (bool) this.menuPlankData.planksDownPrefab )
+				if ( this.menuPlankData.planksDownPrefab )
 				{
 					this.menuPlankData.planksDownPrefab.SendMessage( "OnCloseShopCB", null, UnityEngine.SendMessageOptions.DontRequireReceiver );
 				}
@@ -266,7 +266,7 @@ public partial class GlobalObj : UnityEngine.MonoBehaviour
 	
 	public System.Collections.IEnumerator HandHide( float time )
 	{
-		if ( (bool) this.handGO )
+		if ( this.handGO )
 		{
 			UnityEngine.Vector2 handPosS;
 			UnityEngine.Ray ray;

@@ -824,7 +824,7 @@ public partial class GlobalObj : MonoBehaviour
     public virtual void InitMusic()
     {
         musicAudioSource = ((Component) this).gameObject.audio;
-        if ((bool)(UnityEngine.Object)musicAudioSource)        {
+        if (musicAudioSource)        {
             musicAudioSource.volume = 0;
         }
         musicFading = false;
@@ -1117,7 +1117,7 @@ public partial class GlobalObj : MonoBehaviour
         yield return new WaitForSeconds(1.5F);
         PointsEvent pointsEvent = null;
         pointsEvent = SceneDefs.instance.GetMgr((int)MgrType.POINTS_EVENT_MGR).ActivateItem(0) as PointsEvent;
-        if ((bool)(UnityEngine.Object)pointsEvent)        {
+        if (pointsEvent)        {
             pointsEvent.ReInit(pos, text, PointsEvent.AnimType.SUM, true);
         }
     }

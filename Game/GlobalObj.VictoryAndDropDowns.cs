@@ -288,7 +288,7 @@ public partial class GlobalObj : MonoBehaviour
                 profile.SetCoins((int)prevCoins);
                 this.shopShortcut.UpdateMoneyCounter(false);
             }
-            if ((bool)(UnityEngine.Object)this.shopShortcut)
+            if (this.shopShortcut)
             {
                 ((ButtonEx)this.shopShortcut).SetEnabled(false);
                 this.shopShortcut.UpdateShopItemCounter(false);
@@ -346,7 +346,7 @@ public partial class GlobalObj : MonoBehaviour
                     {
                         this.menuPlankData.OnMenuPlanksButtonHit();
                         hudFx = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.LEVEL_UP);
-                        if ((bool)(UnityEngine.Object)hudFx)
+                        if (hudFx)
                         {
                             hudFx.gameObject.layer = GlobalObj.instance.hudLayer;
                             hudFx.transform.position = this.menuPlankData.levelUpdateElements[(int)MenuPlankData.LevelUpdateElement.LEVEL_BAR_ROOT].transform.position;
@@ -373,7 +373,7 @@ public partial class GlobalObj : MonoBehaviour
                             {
                                 this.playBoosterTutorial = false;
                                 BoosterTutorial tutorial = this.OnBoosterTutorial();
-                                if ((bool)(UnityEngine.Object)tutorial)
+                                if (tutorial)
                                 {
                                     // The bar animation stops until the tutorial coroutine has
                                     // finished.
@@ -442,7 +442,7 @@ public partial class GlobalObj : MonoBehaviour
             AudioMgr.instance.audio.pitch = 1f;
             if (!this.victoryDropDownShown)
                 this.OnShowVictoryDropDown(false);
-            if ((bool)(UnityEngine.Object)this.shopShortcut)
+            if (this.shopShortcut)
             {
                 // Puts the real coin total back, which undoes any rounding from the interpolation.
                 profile.SetCoins(UnityBuiltins.parseInt(targetCoins));
@@ -460,7 +460,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         // A reminder is only possible when something can be bought and the shortcut exists and is
         // ready.
-        if (Shop.CheckBuyableItems() <= 0 || !(bool)(UnityEngine.Object)this.shopShortcut || !this.shopShortcut.IsReady())
+        if (Shop.CheckBuyableItems() <= 0 || !this.shopShortcut || !this.shopShortcut.IsReady())
             return false;
         bool remind = this.consecutiveDefeats >= ConstData.instance.maxConsecutiveDefeatsBeforeReminder;
         if (remind)
@@ -508,9 +508,9 @@ public partial class GlobalObj : MonoBehaviour
 
     public void EnablePauseMenuPlay(bool b)
     {
-        if ((bool)(UnityEngine.Object)this.playMeshRender)
+        if (this.playMeshRender)
             this.playMeshRender.enabled = b;
-        if (!(bool)(UnityEngine.Object)this.pauseMeshRender)
+        if (!this.pauseMeshRender)
             return;
         this.pauseMeshRender.enabled = !b;
     }
@@ -523,7 +523,7 @@ public partial class GlobalObj : MonoBehaviour
             this.buttonDataPause.buttonData[index] = new DropDownButtonData();
         this.buttonData = this.buttonDataPause;
         this.pauseMenuRoot = this.hudRoot.Find("PauseMenu");
-        if ((bool)(UnityEngine.Object)this.pauseMenuRoot)
+        if (this.pauseMenuRoot)
         {
             this.ScreenModePauseMenuSetup(this.pauseMenuRoot);
             this.RecursiveInitializeCustomMenu(this.pauseMenuRoot, this.buttonDataPause.buttonData, GlobalObj.dropDownButtonTypeName);
@@ -532,15 +532,15 @@ public partial class GlobalObj : MonoBehaviour
             this.dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE] = this.pauseMenuRoot.gameObject;
             this.dropDownArray[(int)DropDownType.DROP_DOWN_PAUSE].SetActive(false);
             Transform meshTrans = this.pauseMenuRoot.Find("Pause_Mesh");
-            if ((bool)(UnityEngine.Object)meshTrans)
+            if (meshTrans)
                 this.pauseMeshRender = meshTrans.gameObject.GetComponent(typeof(Renderer)) as Renderer;
             meshTrans = this.pauseMenuRoot.Find("Play_Mesh");
-            if ((bool)(UnityEngine.Object)meshTrans)
+            if (meshTrans)
                 this.playMeshRender = meshTrans.gameObject.GetComponent(typeof(Renderer)) as Renderer;
             this.EnablePauseMenuPlay(false);
         }
         this.pauseMenuLoseRoot = this.hudRoot.Find("PauseMenu_ChallengeEnd");
-        if ((bool)(UnityEngine.Object)this.pauseMenuLoseRoot)
+        if (this.pauseMenuLoseRoot)
         {
             this.ScreenModePauseMenuSetup(this.pauseMenuLoseRoot);
             for (int index = 0; index < 6; ++index)
@@ -550,7 +550,7 @@ public partial class GlobalObj : MonoBehaviour
             this.dropDownArray[(int)DropDownType.DROP_DOWN_LOSE].SetActive(false);
         }
         this.pauseMenuReturnRoot = this.hudRoot.Find("PauseMenu_Return");
-        if ((bool)(UnityEngine.Object)this.pauseMenuReturnRoot)
+        if (this.pauseMenuReturnRoot)
         {
             this.ScreenModePauseMenuSetup(this.pauseMenuReturnRoot);
             for (int index = 0; index < 6; ++index)
@@ -563,7 +563,7 @@ public partial class GlobalObj : MonoBehaviour
         // challenge-end slots share "PauseMenu_ChallengeEnd"; the same transform is set up twice
         // with different button data.
         this.pauseMenuWinRoot = this.hudRoot.Find("PauseMenu");
-        if ((bool)(UnityEngine.Object)this.pauseMenuWinRoot)
+        if (this.pauseMenuWinRoot)
         {
             this.ScreenModePauseMenuSetup(this.pauseMenuWinRoot);
             for (int index = 0; index < 6; ++index)
@@ -573,7 +573,7 @@ public partial class GlobalObj : MonoBehaviour
             this.dropDownArray[(int)DropDownType.DROP_DOWN_WIN].SetActive(false);
         }
         this.pauseMenuChallengeEndRoot = this.hudRoot.Find("PauseMenu_ChallengeEnd");
-        if ((bool)(UnityEngine.Object)this.pauseMenuChallengeEndRoot)
+        if (this.pauseMenuChallengeEndRoot)
         {
             this.ScreenModePauseMenuSetup(this.pauseMenuChallengeEndRoot);
             for (int index = 0; index < 6; ++index)
@@ -591,7 +591,7 @@ public partial class GlobalObj : MonoBehaviour
 
     public void ScreenModePauseMenuSetup(Transform tmpTrans)
     {
-        if (!ConstData.instance.smallScreenMode || !(bool)(UnityEngine.Object)tmpTrans)
+        if (!ConstData.instance.smallScreenMode || !tmpTrans)
             return;
         // Keeps each axis's sign, so mirrored menus stay mirrored while the size is set to 8.
         tmpTrans.localScale = new Vector3(8f * Mathf.Sign(tmpTrans.localScale.x), 8f * Mathf.Sign(tmpTrans.localScale.y), 1f);
@@ -666,7 +666,7 @@ public partial class GlobalObj : MonoBehaviour
                 this.dropDownArray[index].SetActive(false);
         }
         this.dropDown = (int)type < 0 ? null : this.dropDownArray[(int)type];
-        if ((bool)(UnityEngine.Object)this.dropDown)
+        if (this.dropDown)
             this.dropDown.SetActive(true);
         switch (type)
         {
@@ -684,7 +684,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         this.SetDropDown(DropDownType.DROP_DOWN_RETURN);
         this.buttonData = this.buttonDataReturn;
-        if (!(bool)(UnityEngine.Object)this.dropDown)
+        if (!this.dropDown)
             return;
         this.dropDown.SetActive(true);
     }

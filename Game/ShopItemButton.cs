@@ -110,7 +110,7 @@ public class ShopItemButton : PunchOnSelectButton
 			shopItemElementTrans[i] = trans.Find(shopItemElementName[i]);
 			// A path that is missing leaves a null transform and renderer. ShowElement and HideAll
 			// skip null renderers, but the slot helpers do not.
-			if ((bool)shopItemElementTrans[i])
+			if (shopItemElementTrans[i])
 			{
 				shopItemElementInitScale[i] = shopItemElementTrans[i].localScale;
 				shopItemElementInitLocalEuler[i] = shopItemElementTrans[i].localEulerAngles;
@@ -178,7 +178,7 @@ public class ShopItemButton : PunchOnSelectButton
 					dataIndex = Mathf.Min(purchase.level, improvementData.data.Length - 1);
 					SetupLevelTransform();
 					GameObject iconOverride = improvementData.GetIconOverride(dataIndex);
-					if ((bool)iconOverride)
+					if (iconOverride)
 					{
 						SetIconPrefab(iconOverride);
 					}
@@ -464,7 +464,7 @@ public class ShopItemButton : PunchOnSelectButton
 	/// </summary>
 	public virtual void SetIcon(GameObject newIcon)
 	{
-		if ((bool)currentIcon)
+		if (currentIcon)
 		{
 			UnityEngine.Object.Destroy(currentIcon);
 			currentIcon = null;
@@ -607,7 +607,7 @@ public class ShopItemButton : PunchOnSelectButton
 				buyButtonHighlight = GlobalObj.instance.HighlightGO(priceButton.gameObject);
 			}
 		}
-		else if (!b && (bool)buyButtonHighlight)
+		else if (!b && buyButtonHighlight)
 		{
 			UnityEngine.Object.Destroy(buyButtonHighlight.gameObject);
 			buyButtonHighlight = null;
@@ -630,7 +630,7 @@ public class ShopItemButton : PunchOnSelectButton
 
 	public virtual void ShowElement(ShopItemElement elem, bool b)
 	{
-		if ((bool)shopItemElementRenderer[(int)elem])
+		if (shopItemElementRenderer[(int)elem])
 		{
 			shopItemElementRenderer[(int)elem].gameObject.SetActive(b);
 		}
@@ -705,7 +705,7 @@ public class ShopItemButton : PunchOnSelectButton
 			// The icon and text are refreshed to the newly reached level, clamped to the last data
 			// entry.
 			dataIndex = Mathf.Min(improvementPurchaseID.level, improvementData.data.Length - 1);
-			if ((bool)improvementData.data[dataIndex].iconOverride)
+			if (improvementData.data[dataIndex].iconOverride)
 			{
 				if (SetIconPrefab(improvementData.data[dataIndex].iconOverride))
 				{
@@ -824,7 +824,7 @@ public class ShopItemButton : PunchOnSelectButton
 		// on the HUD layer, and returned to the pool after 2 seconds. The null check covers the
 		// effect being removed during the wait.
 		SwarmItem ps = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.UPGRADE_SPARKS);
-		if ((bool)ps)
+		if (ps)
 		{
 			ps.gameObject.layer = GlobalObj.instance.hudLayer;
 			ps.transform.position = pos;
