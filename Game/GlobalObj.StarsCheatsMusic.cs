@@ -117,7 +117,7 @@ public partial class GlobalObj : MonoBehaviour
     public virtual bool CheckGoal(int starIndex)
     {
         ConstData.StarData starData = GetStarData(starIndex);
-        return (object) starData != null && CheckStarGoal(starData, starIndex);
+        return starData != null && CheckStarGoal(starData, starIndex);
     }
     
     public virtual bool CheckStarGoal(ConstData.StarData data, int starIndex)
@@ -790,16 +790,16 @@ public partial class GlobalObj : MonoBehaviour
         }
         currentMusicName = clipName;
         AudioClip clip = Resources.Load(RuntimeServices.op_Addition("Audio/Music/", clipName), typeof(AudioClip)) as AudioClip;
-        if ((UnityEngine.Object)clip == (UnityEngine.Object)null)        {
+        if (clip == null)        {
             return;
         }
         musicAudioSource.clip = clip;
         musicAudioSource.loop = loop;
-        if ((UnityEngine.Object)clip != (UnityEngine.Object)null)
+        if (clip != null)
         {
             musicAudioSource.Play();
             MusicFadeIn(fadeTime);
-            if ((System.MulticastDelegate)onLoaded != (System.MulticastDelegate)null)            {
+            if (onLoaded != null)            {
                 onLoaded();
             }
         }
@@ -814,7 +814,7 @@ public partial class GlobalObj : MonoBehaviour
     
     public virtual void UnloadBundle()
     {
-        if ((UnityEngine.Object)assetBundle != (UnityEngine.Object)null)
+        if (assetBundle != null)
         {
             assetBundle.Unload(true);
             assetBundle = null;
@@ -823,7 +823,7 @@ public partial class GlobalObj : MonoBehaviour
     
     public virtual void InitMusic()
     {
-        musicAudioSource = ((Component) this).gameObject.audio;
+        musicAudioSource = gameObject.audio;
         if (musicAudioSource)        {
             musicAudioSource.volume = 0;
         }
@@ -876,7 +876,7 @@ public partial class GlobalObj : MonoBehaviour
     {
         // lastMusic is cleared even when nothing is playing, so a stopped track is not remembered.
         lastMusic = string.Empty;
-        if ((UnityEngine.Object)musicAudioSource != (UnityEngine.Object)null && musicAudioSource.isPlaying)
+        if (musicAudioSource != null && musicAudioSource.isPlaying)
         {
             // currentMusicName is cleared only when music is actually playing, so SetNewMusic with
             // the same name can restart it after a stop.
@@ -957,12 +957,12 @@ public partial class GlobalObj : MonoBehaviour
         if (!SaveData.instance.CurrentProfile().AudioEnabled())        {
             return;
         }
-        currentMusicName = ((UnityEngine.Object) clip).name;
+        currentMusicName = clip.name;
         musicAudioSource.clip = clip;
         musicAudioSource.loop = loop;
         musicAudioSource.Play();
         MusicFadeIn(fadeTime);
-        if ((System.MulticastDelegate)onLoaded != (System.MulticastDelegate)null)        {
+        if (onLoaded != null)        {
             onLoaded();
         }
     }
@@ -973,7 +973,7 @@ public partial class GlobalObj : MonoBehaviour
     /// </summary>
     public virtual void AutoLevel(bool changeSoldiers)
     {
-        if ((UnityEngine.Object)SceneDefs.instance != (UnityEngine.Object)null && (UnityEngine.Object)Fortress.instance != (UnityEngine.Object)null && (UnityEngine.Object)ConstData.instance != (UnityEngine.Object)null)
+        if (SceneDefs.instance != null && Fortress.instance != null && ConstData.instance != null)
         {
             SceneDefs.instance.ComputeStageAssault();
             if (SceneDefs.instance.stageIndex >= 0 && SceneDefs.instance.assaultIndex >= 0)
@@ -1035,7 +1035,7 @@ public partial class GlobalObj : MonoBehaviour
     /// </summary>
     public virtual void OnEndlessAssaultDayEnd()
     {
-        if ((UnityEngine.Object)Fortress.instance != (UnityEngine.Object)null)        {
+        if (Fortress.instance != null)        {
             endlessAssaultDoorHP = Fortress.instance.GetDoorHP();
         }
         endlessAssaultDay++;

@@ -17,12 +17,12 @@ public partial class GlobalObj : MonoBehaviour
         Profile profile = SaveData.instance.CurrentProfile();
         // A negative index means it was never set; the scene's stage index is used as the
         // fallback, then 0.
-        if (GlobalObj.instance.currentStageIndex < 0 && (UnityEngine.Object)SceneDefs.instance)
+        if (GlobalObj.instance.currentStageIndex < 0 && SceneDefs.instance)
             GlobalObj.instance.currentStageIndex = SceneDefs.instance.stageIndex;
         if (GlobalObj.instance.currentStageIndex < 0)
             GlobalObj.instance.currentStageIndex = 0;
         // The level index also falls back to the scene's stage index, not a separate level value.
-        if (GlobalObj.instance.currentLevelIndex < 0 && (UnityEngine.Object)SceneDefs.instance)
+        if (GlobalObj.instance.currentLevelIndex < 0 && SceneDefs.instance)
             GlobalObj.instance.currentLevelIndex = SceneDefs.instance.stageIndex;
         if (GlobalObj.instance.currentLevelIndex < 0)
             GlobalObj.instance.currentLevelIndex = 0;
@@ -204,7 +204,7 @@ public partial class GlobalObj : MonoBehaviour
                     this.menuPlankData.menuPlankStarSemi[goalIndex].gameObject.SetActive(false);
                     this.menuPlankData.menuPlankStarSemi[goalIndex].enabled = false;
                     hudFx = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.STAR_SPARKS);
-                    if ((UnityEngine.Object)hudFx)
+                    if (hudFx)
                     {
                         hudFx.gameObject.layer = GlobalObj.instance.hudLayer;
                         hudFx.transform.position = this.menuPlankData.menuPlankStar[goalIndex].transform.position;
@@ -257,7 +257,7 @@ public partial class GlobalObj : MonoBehaviour
             if (goalCount >= 3)
             {
                 GameObject superStar = UnityEngine.Object.Instantiate((UnityEngine.Object)this.superStarPrefab) as GameObject;
-                if ((UnityEngine.Object)superStar != (UnityEngine.Object)null)
+                if (superStar != null)
                 {
                     for (int i = 1; i <= 3; ++i)
                     {
@@ -277,9 +277,9 @@ public partial class GlobalObj : MonoBehaviour
             }
             float targetCoins = 0.0f;
             float prevCoins = 0.0f;
-            if ((UnityEngine.Object)this.shopShortcut == (UnityEngine.Object)null)
+            if (this.shopShortcut == null)
                 this.CreateLevelEndShopShortcut();
-            if ((UnityEngine.Object)this.shopShortcut != (UnityEngine.Object)null)
+            if (this.shopShortcut != null)
             {
                 targetCoins = (float)profile.GetCoins();
                 // The coin counter is rolled back by the points just earned and then counted back
@@ -330,7 +330,7 @@ public partial class GlobalObj : MonoBehaviour
                     totalPoints = (double)animPoints <= 0.0 ? maxTotalPoints : Mathf.Min(totalPoints + stepDelta, maxTotalPoints);
                     bool levelBarProcessed = false;
                     this.ForceShopShortcut("LevelEndShopShortcut");
-                    if ((UnityEngine.Object)this.shopShortcut != (UnityEngine.Object)null)
+                    if (this.shopShortcut != null)
                     {
                         // Coins follow the fraction of points already drained: with 40 of 100
                         // points left the factor is 0.6. animPoints is above zero inside this
@@ -650,7 +650,7 @@ public partial class GlobalObj : MonoBehaviour
         // Returns 5 when the current drop-down matches no slot, including null.
         for (index = 0; index < (int)DropDownType.DROP_DOWN_COUNT; ++index)
         {
-            if ((UnityEngine.Object)this.dropDown == (UnityEngine.Object)this.dropDownArray[index])
+            if (this.dropDown == this.dropDownArray[index])
                 return (DropDownType)index;
         }
         return (DropDownType)index;
