@@ -748,9 +748,9 @@ public partial class GlobalObj : MonoBehaviour
 		InitMusic();
 		Umeng.Analytics.StartWithAppKeyAndChannelId("UMENG_APP_KEY", "Example Channel");
 		
-		bgMusicPlaying = (bool)(UtilPlugin.IsMusicPlaying());
+		bgMusicPlaying = UtilPlugin.IsMusicPlaying();
 		Debug.Log("\nMusic playing: " + bgMusicPlaying + "\n");
-		audioListener = (AudioListener)gameObject.GetComponent(typeof(AudioListener)) as AudioListener;
+		audioListener = (AudioListener)gameObject.GetComponent(typeof(AudioListener));
 
 		FlurryAgent.Instance.StartSession(FLURRY_API);
 		UpsightMgr.Init(true);

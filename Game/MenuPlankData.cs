@@ -1323,7 +1323,7 @@ public class MenuPlankData
 
 		// This assumes Profile.profileCount is no more than 3, the size of profileData and of the
 		// per-profile text slots.
-		for (i = 0; i < (int)Profile.profileCount; i++)
+		for (i = 0; i < Profile.profileCount; i++)
 		{
 			tr = profileData[i].profileRoot;
 			if (tr)
@@ -1488,7 +1488,7 @@ public class MenuPlankData
 				int levelTo = ConstData.instance.Level2Points(levelAfter + 1);
 				// This gives the fraction of the way from the current level's points to the next
 				// level's. For example, with from=100, to=200 and points=150, the factor is 0.5.
-				factor = Mathf.InverseLerp((float)levelFrom, (float)levelTo, (float)pointsAfter);
+				factor = Mathf.InverseLerp(levelFrom, levelTo, pointsAfter);
 			}
 			SetLevelBar(factor);	
 

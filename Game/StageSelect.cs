@@ -716,7 +716,7 @@ public class StageSelect : MonoBehaviour {
             {
                 if(!buttonMgr.buttonData[i].buttonActive)
                 {
-                    StageSelectButton ssb = ((Object)buttonMgr.buttonData[i]) as StageSelectButton;
+                    StageSelectButton ssb = buttonMgr.buttonData[i] as StageSelectButton;
                     if( ssb )
                         AudioMgr.instance.Play( ssb.onSelectClip );
 
