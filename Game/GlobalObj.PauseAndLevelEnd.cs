@@ -29,9 +29,9 @@ public partial class GlobalObj : MonoBehaviour {
 					j = (0);
 					// No break: if buttonNames has duplicates, the last matching index wins
 					// buttonType, but every matching slot still gets the object.
-					for (; j < buttonNames.Length; j++) if (button.buttonTag == buttonNames[(int) j]) {
-						if (customButtonData[(int) j] == null) customButtonData[(int) j] = (new DropDownButtonData());
-						customButtonData[(int) j].obj = (obj);
+					for (; j < buttonNames.Length; j++) if (button.buttonTag == buttonNames[j]) {
+						if (customButtonData[j] == null) customButtonData[j] = (new DropDownButtonData());
+						customButtonData[j].obj = (obj);
 						button.buttonType = (j);
 					}
 				}
@@ -49,13 +49,13 @@ public partial class GlobalObj : MonoBehaviour {
 			if (selectedButton >= 0 && customButtonData.pressedButton == selectedButton) {
 				customButtonData.pressedButton = (-1);
 				if (selectedButton >= 0) AudioMgr.instance.PlayClip(SoundType.MENU_RELEASE);
-				return (int)(selectedButton);
+				return selectedButton;
 			}
 			// Any other release clears the pending press, so a later release cannot fire a stale
 			// button.
 			customButtonData.pressedButton = (-1);
 		}
-		return (int)(-1);
+		return -1;
 	}
     public virtual int ComputeSelectedButton(GlobalButtonData customButtonData, int layer) {
 	    bool selected;
@@ -65,7 +65,7 @@ public partial class GlobalObj : MonoBehaviour {
 		if (InputMgr.instance && touchInput) {
 			// On the release frame the last selection is returned unchanged, so UpdateButtons can
 			// compare it with pressedButton even though the touch has already ended.
-			if (InputMgr.instance.hudTouchReleased) return (int)(selectedButton);
+			if (InputMgr.instance.hudTouchReleased) return selectedButton;
 			selected = (InputMgr.instance.HudInput());
 			pos = (InputMgr.instance.GetHudInputPosition());
 		} else if (!touchInput || GetInput()) {
@@ -87,22 +87,22 @@ public partial class GlobalObj : MonoBehaviour {
 					selectedButtonIndex = (UnityScript.Lang.UnityBuiltins.parseInt(button.buttonType));
 					// Negative button types mean the child was not matched to a name; the index
 					// must also be within buttonData, or the lookup throws.
-					if ((selectedButtonIndex >= 0) && customButtonData.buttonData[(int) selectedButtonIndex].active) {
+					if ((selectedButtonIndex >= 0) && customButtonData.buttonData[selectedButtonIndex].active) {
 						// A press is recorded only on the down frame; the release in UpdateButtons
 						// fires the button only if it lands on the same one.
 						if (GetInputDown()) {
 							AudioMgr.instance.PlayClip(SoundType.MENU_PUSH);
 							customButtonData.pressedButton = (selectedButtonIndex);
 						}
-						return (int)(selectedButtonIndex);
+						return selectedButtonIndex;
 					}
 				}
 			}
 		}
-		return (int)(-1);
+		return -1;
 	}
     public virtual int UpdateButtonState(float deltaTime, GlobalButtonData customButtonData, int layer) {
-	    if (customButtonData.buttonData == null) return (int)(-1);
+	    if (customButtonData.buttonData == null) return -1;
 		int i;
 		i = (0);
 		float f;
@@ -112,46 +112,46 @@ public partial class GlobalObj : MonoBehaviour {
 		bool shouldbeInAction;
 		shouldbeInAction = (false);
 		for (; i < customButtonData.buttonData.Length; i++) {
-			if (customButtonData.buttonData[(int) i] == null) {
+			if (customButtonData.buttonData[i] == null) {
 				continue;
 			}
-			if (customButtonData.buttonData[(int) i].active) {
+			if (customButtonData.buttonData[i].active) {
 				// buttonBlinkTime advances once per lit button, so two lit buttons make the pulse
 				// run twice as fast.
-				if (selectedButtonIndex == i || customButtonData.buttonData[(int) i].blinking) {
+				if (selectedButtonIndex == i || customButtonData.buttonData[i].blinking) {
 					// Blink factor ranges from (-1+2.5)*0.25 = 0.375 to (1+2.5)*0.25 = 0.875, so a
 					// selected or blinking button never drops to zero and stays visible.
 					UpdateButtonMat(i, (Mathf.Sin(buttonBlinkTime * buttonSelectBlinkFrequency) + 2.5f)  * 0.25f, customButtonData.buttonData);
 					buttonBlinkTime += deltaTime;
 					shouldbeInAction = (true);
-				} else if (customButtonData.buttonData[(int) i].onFactor > 0) {
+				} else if (customButtonData.buttonData[i].onFactor > 0) {
 					// Unselected buttons fade out linearly; with buttonCoolDownSpeed 2 a fully lit
 					// button (factor 1) goes dark in half a second.
-					f = (customButtonData.buttonData[(int) i].onFactor) - deltaTime * buttonCoolDownSpeed;
+					f = (customButtonData.buttonData[i].onFactor) - deltaTime * buttonCoolDownSpeed;
 					if (f < 0) f = (0);
-					UpdateButtonMat(i, (float)(f), customButtonData.buttonData);
+					UpdateButtonMat(i, f, customButtonData.buttonData);
 				}
-			} else if (customButtonData.buttonData[(int) i].onFactor > 0) {
-				f = (customButtonData.buttonData[(int) i].onFactor) - deltaTime * buttonCoolDownSpeed;
+			} else if (customButtonData.buttonData[i].onFactor > 0) {
+				f = (customButtonData.buttonData[i].onFactor) - deltaTime * buttonCoolDownSpeed;
 				if (f < 0) f = (0);
-				UpdateButtonMat(i, (float)(f), customButtonData.buttonData);
+				UpdateButtonMat(i, f, customButtonData.buttonData);
 			}
 		}
 		// The shared blink phase restarts only when no button is lit, so every lit button pulses
 		// in step.
 		if (!shouldbeInAction) buttonBlinkTime = (0);
-		return (int)(selectedButtonIndex);
+		return selectedButtonIndex;
 	}
     public virtual void UpdateButtonMat(int i, float factor, DropDownButtonData[] customButtonData) {
-		if (customButtonData[(int) i] != null) {
-			customButtonData[(int) i].onFactor = (factor);
+		if (customButtonData[i] != null) {
+			customButtonData[i].onFactor = (factor);
 			// A factor of zero or less hides the renderer instead of drawing a fully transparent
 			// blend.
-			if (customButtonData[(int) i].obj && customButtonData[(int) i].obj.renderer) if (!(factor > 0)) customButtonData[(int) i].obj.renderer.enabled = (false); else {
-				customButtonData[(int) i].obj.renderer.enabled = (true);
+			if (customButtonData[i].obj && customButtonData[i].obj.renderer) if (!(factor > 0)) customButtonData[i].obj.renderer.enabled = (false); else {
+				customButtonData[i].obj.renderer.enabled = (true);
 				// renderer.material gives this button its own material instance, so the blend
 				// value does not leak to other buttons sharing the asset.
-				customButtonData[(int) i].obj.renderer.material.SetColor("_Blend", Color.white * customButtonData[(int) i].onFactor);
+				customButtonData[i].obj.renderer.material.SetColor("_Blend", Color.white * customButtonData[i].onFactor);
 			}
 		}
 	}
@@ -183,9 +183,9 @@ public partial class GlobalObj : MonoBehaviour {
 				// allowed; otherwise only the skip icon (index 1) is shown.
 				if (activeSkipButton && skipRequested) OnPauseSkipHit(); else {
 					i = (0);
-					for (; i < inGamePauseTrans.Length; i++) if (inGamePauseTrans[(int) i] != (null)) {
+					for (; i < inGamePauseTrans.Length; i++) if (inGamePauseTrans[i] != (null)) {
 						activeFlag = ((i == 1));
-						inGamePauseTrans[(int) i].renderer.enabled = (activeFlag);
+						inGamePauseTrans[i].renderer.enabled = (activeFlag);
 					}
 				}
 			}
@@ -200,9 +200,9 @@ public partial class GlobalObj : MonoBehaviour {
 				// (index 0) is shown.
 				if (activePauseButton && pauseRequested) OnPauseHit(); else {
 					i = (0);
-					for (; i < inGamePauseTrans.Length; i++) if (inGamePauseTrans[(int) i] != (null)) {
+					for (; i < inGamePauseTrans.Length; i++) if (inGamePauseTrans[i] != (null)) {
 						activeFlag = ((i == 0));
-						inGamePauseTrans[(int) i].renderer.enabled = (activeFlag);
+						inGamePauseTrans[i].renderer.enabled = (activeFlag);
 					}
 				}
 			}
@@ -314,8 +314,8 @@ public partial class GlobalObj : MonoBehaviour {
 		Profile profile;
 		profile = SaveData.instance.CurrentProfile();
 		int starsCount;
-		SaveData.instance.CurrentProfile().AddStat(Profile.Stat.LEVELS_PLAYED, (int)(1));
-		if (win) SaveData.instance.CurrentProfile().AddStat(Profile.Stat.LEVEL_WON, (int)(1));
+		SaveData.instance.CurrentProfile().AddStat(Profile.Stat.LEVELS_PLAYED, 1);
+		if (win) SaveData.instance.CurrentProfile().AddStat(Profile.Stat.LEVEL_WON, 1);
 		bool enableBoosterBtn;
 		enableBoosterBtn = (false);
 		ShowBoosterMgr(enableBoosterBtn);
@@ -345,7 +345,7 @@ public partial class GlobalObj : MonoBehaviour {
                 UpsightMgr.SendContentRequest("challenge_complete", false);
 
                 if (OnChallengeSucceeded()) {
-					coinReward += ConstData.instance.challengeData[(int) currentChallenge].reward;
+					coinReward += ConstData.instance.challengeData[currentChallenge].reward;
 					StartPausedDropDownShow((coinReward <= 0 ? (MenuPlankData.MenuPlankMode.PLANK_CHALLENGE_SUCCESS) : (MenuPlankData.MenuPlankMode.PLANK_CHALLENGE_REWARD)));
 				} else StartPausedDropDownShow((MenuPlankData.MenuPlankMode.PLANK_CHALLENGE_SUCCESS));
 				waitForBlinkTime = (2.0f);
@@ -408,8 +408,8 @@ public partial class GlobalObj : MonoBehaviour {
 		// Coins are granted only after the analytics events, and the profile is saved last, so one
 		// save holds stats, coins and the level flag.
 		if (coinReward > 0) 
-			profile.AddCoins((int)(coinReward));
-		profile.SetProperty(Profile.Proper.LEVEL_PASSED, (int)(1));
+			profile.AddCoins(coinReward);
+		profile.SetProperty(Profile.Proper.LEVEL_PASSED, 1);
 		if (!win && !IsChallenge()) CreateLevelEndShopShortcut();
 			OnSave();
 	}
@@ -420,7 +420,7 @@ public partial class GlobalObj : MonoBehaviour {
 		i = (0);
 		// One star per goal met among goals 0 to 2, giving 0 to 3.
 		for (; i < 3; i++) if (CheckGoal(i)) count++;
-		return (int)(count);
+		return count;
 	}
     public virtual IEnumerator PlayVictoryMusic() {
 		// Picks either victory track with even odds.
@@ -723,7 +723,7 @@ public partial class GlobalObj : MonoBehaviour {
 		if (inGameHudLayerAlpha != alpha) 
 		{
 			inGameHudLayerAlpha = (alpha);
-			UpdateLayerAlpha(inGameRoot, (float)(inGameHudLayerAlpha));
+			UpdateLayerAlpha(inGameRoot, inGameHudLayerAlpha);
 		}
 	}
     public virtual void UpdateLayerAlpha(Transform layerRoot, float alpha) {
@@ -734,7 +734,7 @@ public partial class GlobalObj : MonoBehaviour {
 		for (; i < layerRoot.childCount; i++) {
 			Transform t;
 			t = (layerRoot.GetChild(i));
-			UpdateLayerAlpha(t, (float)(alpha));
+			UpdateLayerAlpha(t, alpha);
 			Renderer renderer;
 			renderer = (Renderer)(t.GetComponent(typeof(Renderer)));
 			if (renderer) {
@@ -785,7 +785,7 @@ public partial class GlobalObj : MonoBehaviour {
 			inGameHudLayerAlpha = (1.0f);
 			SetInGameHudLayerState(InGameHudLayerState.IN);
 		}
-		UpdateLayerAlpha(inGameRoot, (float)(inGameHudLayerAlpha));
+		UpdateLayerAlpha(inGameRoot, inGameHudLayerAlpha);
 	}
     public virtual void UpdateInGameHudLayerOut() {
 		float deltaTime;
@@ -796,7 +796,7 @@ public partial class GlobalObj : MonoBehaviour {
 			inGameHudLayerAlpha = (0);
 			SetInGameHudLayerState(InGameHudLayerState.OUT);
 		}
-		UpdateLayerAlpha(inGameRoot, (float)(inGameHudLayerAlpha));
+		UpdateLayerAlpha(inGameRoot, inGameHudLayerAlpha);
 	}
     public virtual void DoShowInGameHudLayer() {
 		// A layer already fully visible does not reenter the fade state.
