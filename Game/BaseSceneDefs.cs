@@ -30,16 +30,16 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 			// Horizontal field of view in radians, derived from the vertical one and the aspect
 			// ratio. Example: a vertical FOV of 60° at aspect 16/9 gives a horizontal FOV of about
 			// 91.5°.
-			float f2 = 2 * UnityEngine.Mathf.Atan(UnityEngine.Mathf.Tan(fieldOfView * 0.5f) * camera.aspect);
-			UnityEngine.Vector3 vector = camera.transform.position;
+			float horizontalFov = 2 * UnityEngine.Mathf.Atan(UnityEngine.Mathf.Tan(fieldOfView * 0.5f) * camera.aspect);
+			UnityEngine.Vector3 camPos = camera.transform.position;
 			// The camera's |z| is used as the distance to the z = 0 plane, so this assumes the
 			// camera sits on the z axis side of that plane and looks roughly along z.
-			float distance = UnityEngine.Mathf.Abs(vector.z);
+			float distance = UnityEngine.Mathf.Abs(camPos.z);
 			// Half-width of the view at that distance. Example: distance 20 with a 91.5°
 			// horizontal FOV gives about 20 * tan(45.75°) ≈ 20.5.
-			float maxScenewidth = distance * UnityEngine.Mathf.Tan(f2 * 0.5f);
+			float maxScenewidth = distance * UnityEngine.Mathf.Tan(horizontalFov * 0.5f);
 			float maxSceneHeight = distance * UnityEngine.Mathf.Tan(fieldOfView * 0.5f);
-			UnityEngine.Vector3 point = vector + camera.transform.forward * distance;
+			UnityEngine.Vector3 point = camPos + camera.transform.forward * distance;
 			UnityEngine.Vector3 maxScenePoint = point + camera.transform.up * maxSceneHeight;
 			UnityEngine.Vector3 minScenePoint = point - camera.transform.up * maxSceneHeight;
 			vMaxScene = maxScenePoint + camera.transform.right * maxScenewidth;
@@ -51,13 +51,13 @@ public class BaseSceneDefs : UnityEngine.MonoBehaviour {
 			// corners are projected onto the z = 0 scene plane.
 			UnityEngine.Plane plane = new UnityEngine.Plane(new UnityEngine.Vector3(0, 0, -1), new UnityEngine.Vector3(0, 0, 0));
 			UnityEngine.Ray ray = default(UnityEngine.Ray);
-			ray = new UnityEngine.Ray(vector, vMaxScene - vector);
+			ray = new UnityEngine.Ray(camPos, vMaxScene - camPos);
 			// The corner is replaced only when the ray hits the plane in front of the camera;
 			// otherwise the unprojected corner from above is kept.
 			if (plane.Raycast(ray, out distanceFromPlane)) {
 				vMaxScene = ray.GetPoint(distanceFromPlane);
 			}
-			ray = new UnityEngine.Ray(vector, vMinScene - vector);
+			ray = new UnityEngine.Ray(camPos, vMinScene - camPos);
 			if (plane.Raycast(ray, out distanceFromPlane)) {
 				vMinScene = ray.GetPoint(distanceFromPlane);
 			}

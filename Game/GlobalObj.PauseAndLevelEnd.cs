@@ -105,8 +105,8 @@ public partial class GlobalObj : MonoBehaviour {
 	    if (customButtonData.buttonData == null) return -1;
 		int i;
 		i = (0);
-		float f;
-		f = default(float);
+		float fadedFactor;
+		fadedFactor = default(float);
 		int selectedButtonIndex;
 		selectedButtonIndex = (ComputeSelectedButton(customButtonData, layer));
 		bool shouldbeInAction;
@@ -127,14 +127,14 @@ public partial class GlobalObj : MonoBehaviour {
 				} else if (customButtonData.buttonData[i].onFactor > 0) {
 					// Unselected buttons fade out linearly; with buttonCoolDownSpeed 2 a fully lit
 					// button (factor 1) goes dark in half a second.
-					f = (customButtonData.buttonData[i].onFactor) - deltaTime * buttonCoolDownSpeed;
-					if (f < 0) f = (0);
-					UpdateButtonMat(i, f, customButtonData.buttonData);
+					fadedFactor = (customButtonData.buttonData[i].onFactor) - deltaTime * buttonCoolDownSpeed;
+					if (fadedFactor < 0) fadedFactor = (0);
+					UpdateButtonMat(i, fadedFactor, customButtonData.buttonData);
 				}
 			} else if (customButtonData.buttonData[i].onFactor > 0) {
-				f = (customButtonData.buttonData[i].onFactor) - deltaTime * buttonCoolDownSpeed;
-				if (f < 0) f = (0);
-				UpdateButtonMat(i, f, customButtonData.buttonData);
+				fadedFactor = (customButtonData.buttonData[i].onFactor) - deltaTime * buttonCoolDownSpeed;
+				if (fadedFactor < 0) fadedFactor = (0);
+				UpdateButtonMat(i, fadedFactor, customButtonData.buttonData);
 			}
 		}
 		// The shared blink phase restarts only when no button is lit, so every lit button pulses

@@ -494,10 +494,10 @@ public partial class GlobalObj : MonoBehaviour
             // Packs x = start.x, y = midpoint of start.y and end.y raised by
             // shadowSegmentEndHeight, z = end.x, w = 0. Example: start.y 2, end.y 4, height 1
             // gives y = 4.
-            global::UnityEngine.Vector4 vector4 = new global::UnityEngine.Vector4(ss.shadowSegments[index].start.x, global::UnityEngine.Mathf.Lerp(ss.shadowSegments[index].start.y, ss.shadowSegments[index].end.y, 0.5f) + ss.shadowSegmentEndHeight, ss.shadowSegments[index].end.x, 0.0f);
+            global::UnityEngine.Vector4 shadowSegment = new global::UnityEngine.Vector4(ss.shadowSegments[index].start.x, global::UnityEngine.Mathf.Lerp(ss.shadowSegments[index].start.y, ss.shadowSegments[index].end.y, 0.5f) + ss.shadowSegmentEndHeight, ss.shadowSegments[index].end.x, 0.0f);
             // Property names run "_Shadow_0", "_Shadow_1" and so on. The shader variant for N
             // segments is expected to declare the first N of them.
-            mat.SetVector("_Shadow_" + index, vector4);
+            mat.SetVector("_Shadow_" + index, shadowSegment);
         }
         mat.SetFloat("_ShadowFactor", ss.shadowFactor);
     }

@@ -1460,12 +1460,12 @@ public class MenuPlankData
 		{
 			// points earned from the previous episode
 			SetMenuPlankText(MenuPlankText.LEVEL_UPDATE_CURRENT_POINTS, LocMgr.GetText("#LEVEL_POINTS"));
-			int value = (int)GlobalObj.instance.levelPoints;
+			int points = (int)GlobalObj.instance.levelPoints;
 			int starCount = GlobalObj.instance.ComputeStarCount();
 			// if three stars, we're the best score - change points back to normal
 			if (starCount >= 3)
-				value /= 2;
-			SetMenuPlankText(MenuPlankText.LEVEL_UPDATE_CURRENT_POINTS_COUNT, value.ToString());
+				points /= 2;
+			SetMenuPlankText(MenuPlankText.LEVEL_UPDATE_CURRENT_POINTS_COUNT, points.ToString());
 
 			// set text - "next level" basically says "Next Level:" - just localization
 			SetMenuPlankText(MenuPlankText.LEVEL_UPDATE_NEXT_LEVEL, LocMgr.GetText("#NEXT_LEVEL_POINTS"));
@@ -1484,11 +1484,11 @@ public class MenuPlankData
 			}
 			else
 			{
-				int levelFrom = ConstData.instance.Level2Points(levelAfter);
-				int levelTo = ConstData.instance.Level2Points(levelAfter + 1);
+				int levelStartPoints = ConstData.instance.Level2Points(levelAfter);
+				int nextLevelPoints = ConstData.instance.Level2Points(levelAfter + 1);
 				// This gives the fraction of the way from the current level's points to the next
 				// level's. For example, with from=100, to=200 and points=150, the factor is 0.5.
-				factor = Mathf.InverseLerp(levelFrom, levelTo, pointsAfter);
+				factor = Mathf.InverseLerp(levelStartPoints, nextLevelPoints, pointsAfter);
 			}
 			SetLevelBar(factor);	
 

@@ -667,15 +667,15 @@ public class ShopItemButton : PunchOnSelectButton
 		// Any running punch is stopped by name first, so rapid purchases do not stack scale
 		// changes on top of each other.
 		iTween.StopByName(gameObject, "PunchScale");
-		Vector3 vector = default(Vector3);
-		vector.x = UnityEngine.Random.Range(-0.66f, -1.33f);
-		vector.y = UnityEngine.Random.Range(-0.66f, -1.33f);
-		vector.z = 0f;
+		Vector3 punch = default(Vector3);
+		punch.x = UnityEngine.Random.Range(-0.66f, -1.33f);
+		punch.y = UnityEngine.Random.Range(-0.66f, -1.33f);
+		punch.z = 0f;
 		// The punch starts from a fixed scale rather than whatever scale the previous tween left.
 		gameObject.transform.localScale = new Vector3(-1f, 1f, 1f);
 		Hashtable hashtable = new Boo.Lang.Hash();
-		hashtable.Add("x", vector.x);
-		hashtable.Add("y", vector.x);
+		hashtable.Add("x", punch.x);
+		hashtable.Add("y", punch.x);
 		hashtable.Add("name", "PunchScale");
 		hashtable.Add("time", 0.5f);
 		iTween.PunchScale(gameObject, hashtable);
