@@ -134,7 +134,7 @@ public partial class GlobalObj : MonoBehaviour
                         Parameters.Add("Attempts", levelData.attempts.ToString());
                         Parameters.Add("BoosterCount", SceneDefs.instance.usedBoosterCount.ToString());
                         Parameters.Add("Level", profile.GetPlayerLevel().ToString());
-                        GenericEvent.LogEvent("OnLevelStar. Stage: " + (object)GlobalObj.instance.currentStageIndex + " Assault: " + (object)GlobalObj.instance.currentLevelIndex + " Star: " + (object)index, Parameters);
+                        GenericEvent.LogEvent("OnLevelStar. Stage: " + GlobalObj.instance.currentStageIndex + " Assault: " + GlobalObj.instance.currentLevelIndex + " Star: " + index, Parameters);
                     }
                 }
             }
@@ -230,7 +230,7 @@ public partial class GlobalObj : MonoBehaviour
             // Reading time is 0.3 s per word of the three goal texts, at least 2 s; 10 words give
             // 3 s. A touch skips the wait.
             float minWaitTime = Mathf.Max((float)wordCount * 0.3f, 2f);
-            Debug.Log((object)(wordCount.ToString() + " words = " + (object)minWaitTime + " seconds"));
+            Debug.Log(wordCount.ToString() + " words = " + minWaitTime + " seconds");
             yield return this.StartCoroutine(Util.WaitForSecondsOrTouch(minWaitTime));
         }
         else
@@ -294,7 +294,7 @@ public partial class GlobalObj : MonoBehaviour
                 this.shopShortcut.UpdateShopItemCounter(false);
             }
             this.menuPlankData.SetupMenuPlanks(MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE);
-            this.menuPlankData.SetTitleText(string.Format(LocMgr.GetText(MenuPlankData.menuPlankModeName[(int)MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE]), (object)(playerLevel + 1)));
+            this.menuPlankData.SetTitleText(string.Format(LocMgr.GetText(MenuPlankData.menuPlankModeName[(int)MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE]), playerLevel + 1));
             this.menuPlankData.OnMenuPlanksButtonHit();
             yield return new WaitForSeconds(0.33f);
             if (goalCount >= 3)
@@ -357,7 +357,7 @@ public partial class GlobalObj : MonoBehaviour
                         if (nextPlayerLevel >= ConstData.instance.GetMaxPlayerLevel())
                             this.menuPlankData.SetTitleText(LocMgr.GetText("#MAX_LEVEL"));
                         else
-                            this.menuPlankData.SetTitleText(string.Format(LocMgr.GetText(MenuPlankData.menuPlankModeName[(int)MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE]), (object)(nextPlayerLevel + 1)));
+                            this.menuPlankData.SetTitleText(string.Format(LocMgr.GetText(MenuPlankData.menuPlankModeName[(int)MenuPlankData.MenuPlankMode.PLANK_LEVEL_UPDATE]), nextPlayerLevel + 1));
                         this.menuPlankData.PunchPlankText(MenuPlankData.MenuPlankText.TITLE_TEXT);
                         if (ConstData.instance.levelAutoUpdate)
                         {
@@ -395,14 +395,14 @@ public partial class GlobalObj : MonoBehaviour
                         ++nextPlayerLevel;
                         playerLevelPoints = (float)ConstData.instance.Level2Points(playerLevel);
                         nextPlayerLevelPoints = (float)ConstData.instance.Level2Points(nextPlayerLevel);
-                        Debug.Log((object)"----------------------------------");
-                        Debug.Log((object)"LEVEL UP!");
-                        Debug.Log((object)"----------------------------------");
-                        Debug.Log((object)("playerLevel: " + (object)playerLevel));
-                        Debug.Log((object)("nextPlayerLevel: " + (object)nextPlayerLevel));
-                        Debug.Log((object)("2-playerLevelPoints: " + (object)(float)playerLevelPoints));
-                        Debug.Log((object)("2-nextPlayerLevelPoints: " + (object)(float)nextPlayerLevelPoints));
-                        Debug.Log((object)"----------------------------------");
+                        Debug.Log("----------------------------------");
+                        Debug.Log("LEVEL UP!");
+                        Debug.Log("----------------------------------");
+                        Debug.Log("playerLevel: " + playerLevel);
+                        Debug.Log("nextPlayerLevel: " + nextPlayerLevel);
+                        Debug.Log("2-playerLevelPoints: " + playerLevelPoints);
+                        Debug.Log("2-nextPlayerLevelPoints: " + nextPlayerLevelPoints);
+                        Debug.Log("----------------------------------");
                         // Skips this frame's bar update so the reset to empty is not overwritten.
                         levelBarProcessed = true;
                         this.menuPlankData.SetLevelBar(0.0f);
