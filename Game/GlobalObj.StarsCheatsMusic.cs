@@ -92,7 +92,7 @@ public partial class GlobalObj : MonoBehaviour
     public static string StarEquation2String(ConstData.CompareEquation equation)
     {
         // The equation name with a leading "#" is the localisation key, for example "#GET".
-        return LocMgr.GetText((new StringBuilder("#")).Append(((Enum) equation).ToString()).ToString());
+        return LocMgr.GetText((new StringBuilder("#")).Append(equation.ToString()).ToString());
     }
     
     /// <summary>
@@ -229,29 +229,29 @@ public partial class GlobalObj : MonoBehaviour
                     // Endless mode looks up text under an "#EA_" key prefix instead of plain "#".
                     if (endlessMode)
                     {
-                        text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(LocMgr.GetText(RuntimeServices.op_Addition("#EA_", ((Enum) starData.stat).ToString())), " "), StarEquation2String(starData.equation)), " "), ((object) starData.count).ToString());
+                        text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(LocMgr.GetText(RuntimeServices.op_Addition("#EA_", starData.stat.ToString())), " "), StarEquation2String(starData.equation)), " "), starData.count.ToString());
                     }
                     else
                     {
-                        text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(LocMgr.GetText(RuntimeServices.op_Addition("#", ((Enum) starData.stat).ToString())), " "), StarEquation2String(starData.equation)), " "), ((object) starData.count).ToString());
+                        text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(LocMgr.GetText(RuntimeServices.op_Addition("#", starData.stat.ToString())), " "), StarEquation2String(starData.equation)), " "), starData.count.ToString());
                     }
                 }
                 break;
                 case ConstData.StarType.TS:
                 {
-                    text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(LocMgr.GetText(RuntimeServices.op_Addition(endlessMode ? "#EA_" : "#", ((Enum) starData.transientStat).ToString())), " "), StarEquation2String(starData.equation)), " "), ((object) starData.count).ToString());
+                    text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(LocMgr.GetText(RuntimeServices.op_Addition(endlessMode ? "#EA_" : "#", starData.transientStat.ToString())), " "), StarEquation2String(starData.equation)), " "), starData.count.ToString());
                 }
                 break;
                 case ConstData.StarType.AREA_ACCESS:
                 {
                     // AREA_ACCESS text is keyed by data.stat, the same field STAT goals use.
-                    text = LocMgr.GetText(RuntimeServices.op_Addition(endlessMode ? "#EA_" : "#", ((Enum) starData.stat).ToString()));
+                    text = LocMgr.GetText(RuntimeServices.op_Addition(endlessMode ? "#EA_" : "#", starData.stat.ToString()));
                 }
                 break;
                 case ConstData.StarType.PRESTIGE:
                 {
                     // PRESTIGE uses the raw enum name instead of a localised key.
-                    text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(((Enum) starData.type).ToString(), " "), StarEquation2String(starData.equation)), " "), ((object) starData.count).ToString());
+                    text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(starData.type.ToString(), " "), StarEquation2String(starData.equation)), " "), starData.count.ToString());
                 }
                 break;
                 case ConstData.StarType.DIRECT:
@@ -276,11 +276,11 @@ public partial class GlobalObj : MonoBehaviour
         // A negative timeLeft means no time is shown, so the format gets only the count.
         if (timeLeft < 0)
         {
-            result = string.Format(LocMgr.GetText(starData.locID), (object) ((object) starData.count).ToString());
+            result = string.Format(LocMgr.GetText(starData.locID), starData.count.ToString());
         }
         else
         {
-            result = string.Format(LocMgr.GetText(starData.locID), (object) ((object) starData.count).ToString(), (object) timeLeft);
+            result = string.Format(LocMgr.GetText(starData.locID), starData.count.ToString(), timeLeft);
         }
         return result;
     }
@@ -742,7 +742,7 @@ public partial class GlobalObj : MonoBehaviour
         Profile profile = SaveData.instance.CurrentProfile();
         for (var i = 0; i<profile.stageData.Length; i++)
         {
-            if ((object)profile.stageData[i] != null)            {
+            if (profile.stageData[i] != null)            {
                 if (profile.stageData[i].StageComplete())                {
                     continue;
                 }
