@@ -113,11 +113,11 @@ public class ColSphereMgr : MonoBehaviour {
 
 			float sectorSpanX = sectorsRight-sectorsLeft;
 			int numSectorX = (int)(sectorSpanX/sectorWidth);
-			int dim0 = Mathf.Max(1, numSectorX);
+			int sectorCount = Mathf.Max(1, numSectorX);
 
-			sectors = new SectorData[dim0]; // create the horizontal sector array
+			sectors = new SectorData[sectorCount]; // create the horizontal sector array
 
-			for (int i=0;i<dim0;i++) {
+			for (int i=0;i<sectorCount;i++) {
 				sectors[i] = new SectorData ();
 				sectors[i].objIndex = new int[maxSpherePerSector]; // fix max objIndex entries
 				
@@ -223,22 +223,22 @@ public class ColSphereMgr : MonoBehaviour {
 				Vector3 d = position-rayStart;
 
 				// project position onto ray
-       			float dot1 = Vector3.Dot(d, rayDir);
+       			float rayProj = Vector3.Dot(d, rayDir);
 				
 				// get closest point ont ray
-				Vector3 closestPoint = rayStart + rayDir.normalized * Mathf.Clamp(dot1, 0, length);
+				Vector3 closestPoint = rayStart + rayDir.normalized * Mathf.Clamp(rayProj, 0, length);
 				
 				// get vector from sphere position to closest point
 				Vector2 ab = position - closestPoint;
 				
 				// ab was cut to a Vector2, so only x and y count and a difference in depth never
 				// stops a hit.
-				float dot2 = Vector2.Dot(ab, ab);
+				float distSq = Vector2.Dot(ab, ab);
 				float r = (radius + rayRadius);
 				
-				if (dot2 < r*r)
+				if (distSq < r*r)
 				{
-					Vector2 hitPos = position+(Vector3)ab.normalized * Mathf.Sqrt(dot2); // vector to point on sphere surface from position
+					Vector2 hitPos = position+(Vector3)ab.normalized * Mathf.Sqrt(distSq); // vector to point on sphere surface from position
 					hit.point = new Vector3(hitPos.x, hitPos.y, 0);
 					hit.transform = theSphere.transform;
 					hit.obj = theSphere.obj;
@@ -324,20 +324,20 @@ public class ColSphereMgr : MonoBehaviour {
 						Vector3 d = position-rayStart;
 
        					// project position onto ray
-	       				float dot1 = Vector3.Dot(d, rayDir);
+	       				float rayProj = Vector3.Dot(d, rayDir);
 
 						// get closest point on ray
-						Vector3 closestPoint = rayStart + rayDir.normalized * Mathf.Clamp(dot1, 0, length);
+						Vector3 closestPoint = rayStart + rayDir.normalized * Mathf.Clamp(rayProj, 0, length);
 						
 						// get vector from sphere position to closest point
 						Vector2 ab = position - closestPoint;
 						
-						float dot2 = Vector2.Dot(ab, ab);
+						float distSq = Vector2.Dot(ab, ab);
 						float r = (radius + rayRadius);
 						
-						if (dot2 < r*r)
+						if (distSq < r*r)
 						{
-							Vector2 hitPos = position+(Vector3)ab.normalized * Mathf.Sqrt(dot2); // vector to point on sphere surface from position
+							Vector2 hitPos = position+(Vector3)ab.normalized * Mathf.Sqrt(distSq); // vector to point on sphere surface from position
 							hit.point = new Vector3(hitPos.x, hitPos.y, 0);
 							hit.transform = theSphere.transform;
 							hit.obj = theSphere.obj;

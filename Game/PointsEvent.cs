@@ -174,10 +174,10 @@ public class PointsEvent : SwarmItem
         if (_obj != _data)
         {
             PointsEvent pem = _data as PointsEvent;
-            PointsEvent pem2 = _obj as PointsEvent;
+            PointsEvent otherPem = _obj as PointsEvent;
             
             // Separate items by pushing them in the necessary direction
-            Vector3 delta3D = pem.trans.position - pem2.trans.position;
+            Vector3 delta3D = pem.trans.position - otherPem.trans.position;
             float distance = delta3D.magnitude;
             // Popups are kept at least twice the text width apart; with textWidth 3 a pair 4 units
             // apart is pushed 2 more units along their separating direction.

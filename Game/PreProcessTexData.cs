@@ -27,13 +27,13 @@ public class PreProcessTexData : ProcessTexData {
 			Texture texture = ((!b) ? this.srcTexture : this.targetTexture);
 			if (this.materials!=null&&texture) {
 				
-				int num;
-				num = 0;
-				while (num < this.materials.Length) {
-					if (this.materials[num]) {
-						this.materials[num].mainTexture = texture;
+				int i;
+				i = 0;
+				while (i < this.materials.Length) {
+					if (this.materials[i]) {
+						this.materials[i].mainTexture = texture;
 					}
-					num++;
+					i++;
 				}
 			}
 		}
@@ -46,13 +46,13 @@ public class PreProcessTexData : ProcessTexData {
 	public virtual void  RestoreMaterials()  {
 		if (this.materials != null) {
 			
-			int num;
-			num = 0;
-			while (num < this.materials.Length) {
-				if (this.materials[num]) {
-					this.materials[num].mainTexture = this.srcTexture;
+			int i;
+			i = 0;
+			while (i < this.materials.Length) {
+				if (this.materials[i]) {
+					this.materials[i].mainTexture = this.srcTexture;
 				}
-				num++;
+				i++;
 			}
 			// Dropping the list makes later calls do nothing.
 			this.materials = null;
