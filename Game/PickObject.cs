@@ -295,10 +295,10 @@ public class PickObject : SimplePhysicObj
 		else if (velocity.y != 0f)
 		{
 			velocity.y -= SimplePhysicObj.g_SimplePhysicObjGravity * deltaTime;
-			float y2 = trans.position.y + velocity.y * deltaTime;
-			Vector3 position2 = trans.position;
-			position2.y = y2;
-			trans.position = position2;
+			float y = trans.position.y + velocity.y * deltaTime;
+			Vector3 position = trans.position;
+			position.y = y;
+			trans.position = position;
 			if (velocity.y <= 0f)
 			{
 				velocity.y = 0f;
@@ -312,10 +312,10 @@ public class PickObject : SimplePhysicObj
 		}
 		else
 		{
-			float y3 = readyHeight + readyAnimAmplitude * Mathf.Cos(readyAnimFrequency * readyAnimTime);
-			Vector3 position3 = trans.position;
-			position3.y = y3;
-			trans.position = position3;
+			float y = readyHeight + readyAnimAmplitude * Mathf.Cos(readyAnimFrequency * readyAnimTime);
+			Vector3 position = trans.position;
+			position.y = y;
+			trans.position = position;
 			readyAnimTime += deltaTime;
 			if (!infinite && readyAnimTime / readyAnimFrequency > (float)bounceCount)
 			{

@@ -98,14 +98,14 @@ public partial class Viking : Character
                 anim.animation["Shield_Tower_Jump_Viking_4"].speed = 0f;
 
                 float x = trans.position.x + meanVelocity.x * Time.smoothDeltaTime;
-                Vector3 position2 = trans.position;
-                position2.x = x;
-                trans.position = position2;
+                Vector3 position = trans.position;
+                position.x = x;
+                trans.position = position;
 
-                float y2 = trans.position.y + meanVelocity.y * Time.smoothDeltaTime;
-				Vector3 position3 = trans.position;
-                position3.y = y2;
-                trans.position = position3;
+                float y = trans.position.y + meanVelocity.y * Time.smoothDeltaTime;
+				position = trans.position;
+                position.y = y;
+                trans.position = position;
             }
             else if (bTowerClimbed)
             {
@@ -113,9 +113,9 @@ public partial class Viking : Character
                 // Within 0.2 of the floor counts as landed, snapping y so no gap or overlap stays.
                 if (Mathf.Abs(trans.position.y - floorHeight) < 0.2f)
                 {
-                    Vector3 position4 = trans.position;
-                    position4.y = floorHeight;
-                    trans.position = position4;
+                    Vector3 position = trans.position;
+                    position.y = floorHeight;
+                    trans.position = position;
                     OnEventShieldTowerJump4_End();
                 }
             }
