@@ -506,7 +506,7 @@ public class PickObject : SimplePhysicObj
 	public virtual bool OnPickObjNoLongerAvailable(object obj, object data)
 	{
 		PickObject pickObject = data as PickObject;
-		if ((bool)(obj as Runner))
+		if (obj as Runner)
 		{
 			(obj as Runner).OnPickObjKilled(pickObject);
 		}
@@ -553,7 +553,7 @@ public class PickObject : SimplePhysicObj
 	public virtual bool CheckHostilesNearby(ColObject colObj)
 	{
 		Character character = colObj as Character;
-		return (bool)character && character.IsAlive() && !(character as Airborne);
+		return character && character.IsAlive() && !(character as Airborne);
 	}
 
 	public virtual bool CheckSoldierRunning(object obj, object data)

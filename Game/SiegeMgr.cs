@@ -1210,8 +1210,7 @@ public class SiegeMgr : MonoBehaviour
 
 	public virtual object CheckVikingClimbingCandidate(Viking viking)
 	{
-		Viking viking2;
-		if ((viking2 = viking) && viking.towerIndex < 0 && viking.armor >= 0)
+		if (viking && viking.towerIndex < 0 && viking.armor >= 0)
 		{
 			return true;
 		}

@@ -50,7 +50,7 @@ public virtual void RecomputeNextObstacle() {
 
 public virtual bool IgnoreObstacles() {
     // Vikings on a ram, in a vehicle or airborne skip obstacle handling.
-    return ram ? true : (vehicle ? true : (bool)airborne);
+    return ram ? true : (vehicle ? true : airborne);
 }
 
 public virtual void OnObstacleArrived() {
