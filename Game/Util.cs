@@ -30,7 +30,6 @@ public class Util : MonoBehaviour
   public static void DestroyOffspring (GameObject obj)
   {
     for (int i = 0; i < obj.transform.childCount; i++) {
-      Transform child = obj.transform.GetChild(i);
       // A SwarmItem child is detached and handed to RequestKill instead of being destroyed here,
       // so it can be returned to its pool rather than lost with the parent.
       SwarmItem item = obj.transform.GetChild(i).GetComponent(typeof(SwarmItem)) as SwarmItem;
@@ -55,7 +54,6 @@ public class Util : MonoBehaviour
   public static void DestroyImmediateOffspring (GameObject obj)
   {
     for (int i = 0; i < obj.transform.childCount; i++) {
-      Transform child = obj.transform.GetChild(i);
       SwarmItem item = obj.transform.GetChild(i).GetComponent(typeof(SwarmItem)) as SwarmItem;
       if (item) {
         item.transform.parent = null;
@@ -90,7 +88,6 @@ public class Util : MonoBehaviour
   public static void SetActiveOffspring (GameObject obj, bool b)
   {
     for (int i = 0; i < obj.transform.childCount; i++) {
-      Transform child = obj.transform.GetChild(i);
       SetActiveOffspring(obj.transform.GetChild(i).gameObject, b);
     }
     obj.SetActive(b);
@@ -100,7 +97,6 @@ public class Util : MonoBehaviour
   public static void SetRenderOffspring (GameObject obj, bool b)
   {
     for (int i = 0; i < obj.transform.childCount; i++) {
-      Transform child = obj.transform.GetChild(i);
       SetRenderOffspring(obj.transform.GetChild(i).gameObject, b);
     }
     if (obj.renderer)

@@ -150,7 +150,7 @@ public class Wave : SwarmItem
 			&& (int)pickObj != (int)PickObjMgr.PickObjectPropType.PICK_OBJ_NONE)
 		{
 			// The enum value is shifted down by one to get the manager's item index.
-			item = (PickObjMgr.GetMgr().ActivateItem(UnityBuiltins.parseInt((int)pickObj) - 1) as PickObject);
+			item = (PickObjMgr.GetMgr().ActivateItem((int)pickObj - 1) as PickObject);
 			if (item)
 			{
 				item.Initialize(obj.transform.position);
@@ -190,7 +190,7 @@ public class Wave : SwarmItem
 	{
 		// Points come from the reward item, using the same minus-one shift as the drop; a wave
 		// with no reward is worth 0.
-		return (int)((pickObj == PickObjMgr.PickObjectPropType.PICK_OBJ_NONE) ? 0 : (PickObjMgr.GetPoints((PickObjMgr.PickObjectPropType)(UnityBuiltins.parseInt((int)pickObj) - 1))));
+		return (int)((pickObj == PickObjMgr.PickObjectPropType.PICK_OBJ_NONE) ? 0 : (PickObjMgr.GetPoints((PickObjMgr.PickObjectPropType)((int)pickObj - 1))));
 	}
 	public virtual int GetItemTypeCount()
 	{
