@@ -412,9 +412,9 @@ public class Catapult : Vehicle
 		position.x = x;
 		trans.position = position;
 		float floorHeight = SceneDefs.instance.GetFloorHeight(pos.x);
-		Vector3 position2 = trans.position;
-		position2.y = floorHeight;
-		trans.position = position2;
+		position = trans.position;
+		position.y = floorHeight;
+		trans.position = position;
 		if (vikingCatapult)
 		{
 			vikingCatapult.UpdateMoveToAttackPointAux();

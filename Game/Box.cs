@@ -201,23 +201,23 @@ public class Box : PickObject
 			boxRigidBody = GetComponent<Rigidbody>();
 			InitMatMgr();
 			closedBoxRenderer = GetComponent<Renderer>();
-			Transform transform = trans.Find("Box_Surprise");
-			if (transform)
+			Transform closedBoxTrans = trans.Find("Box_Surprise");
+			if (closedBoxTrans)
 			{
-				closedBox = transform.gameObject;
+				closedBox = closedBoxTrans.gameObject;
 			}
-			Transform transform2 = trans.Find("Box_Surprise_Open");
-			if (transform2)
+			Transform openBoxTrans = trans.Find("Box_Surprise_Open");
+			if (openBoxTrans)
 			{
-				Transform transform3 = transform2.Find("Box_Open_Base_Mesh");
-				if (transform3)
+				Transform openBaseTrans = openBoxTrans.Find("Box_Open_Base_Mesh");
+				if (openBaseTrans)
 				{
-					openBox = transform3.gameObject;
+					openBox = openBaseTrans.gameObject;
 				}
-				Transform transform4 = transform2.Find("Box_Open_Tape_Mesh");
-				if (transform4)
+				Transform openTapeTrans = openBoxTrans.Find("Box_Open_Tape_Mesh");
+				if (openTapeTrans)
 				{
-					openBoxCap = transform4.gameObject;
+					openBoxCap = openTapeTrans.gameObject;
 					openBoxCapSP = (SimplePhysicObj)openBoxCap.GetComponent(typeof(SimplePhysicObj));
 				}
 				SetOpen(b: false);

@@ -142,13 +142,13 @@ public class Coin : PickObject
 		// Two triangles (0,1,2) and (0,2,3) cover the quad spanning plus and minus coinSize, which
 		// is 1.5 units per side at 0.75.
 		coinMesh.SetTriangles(new int[6] { 0, 1, 2, 0, 2, 3 }, 0);
-		Component component = base.gameObject.AddComponent(typeof(MeshFilter));
-		if (component)
+		Component meshFilter = base.gameObject.AddComponent(typeof(MeshFilter));
+		if (meshFilter)
 		{
-			((MeshFilter)component).sharedMesh = coinMesh;
+			((MeshFilter)meshFilter).sharedMesh = coinMesh;
 		}
-		Component component2 = base.gameObject.AddComponent(typeof(MeshRenderer));
-		if (component2)
+		Component meshRenderer = base.gameObject.AddComponent(typeof(MeshRenderer));
+		if (meshRenderer)
 		{
 			// Materials are static and shared by every coin of a type; the first coin of that type
 			// builds them and later coins reuse them.
@@ -187,7 +187,7 @@ public class Coin : PickObject
 				PickObjMgr.coinCharLayerMaterial[(int)coinType].name = "coin_charLayer";
 				PickObjMgr.coinCharLayerMaterial[(int)coinType].SetTexture("_MainTex", texture2D);
 			}
-			((Renderer)component2).sharedMaterial = ((!fakePickObj) ? PickObjMgr.coinMaterial[(int)coinType] : PickObjMgr.coinFakeMaterial[(int)coinType]);
+			((Renderer)meshRenderer).sharedMaterial = ((!fakePickObj) ? PickObjMgr.coinMaterial[(int)coinType] : PickObjMgr.coinFakeMaterial[(int)coinType]);
 		}
 	}
 
@@ -208,8 +208,8 @@ public class Coin : PickObject
 		// The point display sits in HUD camera space; it is projected to the screen and then cast
 		// onto the z = 0 plane to get a world target.
 		Vector3 position = GlobalObj.instance.GetHudMsgGO(HUD_Message.POINTS).transform.position;
-		Vector3 position2 = GlobalObj.instance.currentHudCam.WorldToScreenPoint(position);
-		Ray ray = InputMgr.instance.currentCam.ScreenPointToRay(position2);
+		Vector3 screenPos = GlobalObj.instance.currentHudCam.WorldToScreenPoint(position);
+		Ray ray = InputMgr.instance.currentCam.ScreenPointToRay(screenPos);
 		Plane plane = new Plane(new Vector3(0f, 0f, -1f), new Vector3(0f, 0f, 0f));
 		// If the ray misses the plane, enter is not a useful distance, so the target point is
 		// unreliable.

@@ -379,23 +379,23 @@ public class Sheep : PickObject
         iTween.Stop(this.gameObject);
         this.sheepState = Sheep.SheepState.NONE;
         GameObject moveTarget = this.gameObject;
-        Hash hash = new Hash();
-        hash.Add("x", carryPos.x);
-        hash.Add("y", carryPos.y);
-        hash.Add("z", carryPos.z);
-        hash.Add("time", 1f);
-        hash.Add("easeType", "spring");
-        hash.Add("islocal", true);
-        iTween.MoveTo(moveTarget, hash);
+        Hash moveArgs = new Hash();
+        moveArgs.Add("x", carryPos.x);
+        moveArgs.Add("y", carryPos.y);
+        moveArgs.Add("z", carryPos.z);
+        moveArgs.Add("time", 1f);
+        moveArgs.Add("easeType", "spring");
+        moveArgs.Add("islocal", true);
+        iTween.MoveTo(moveTarget, moveArgs);
         GameObject rotateTarget = this.gameObject;
-        Hash hash2 = new Hash();
-        hash2.Add("x", carryRot.x);
-        hash2.Add("y", carryRot.y);
-        hash2.Add("z", carryRot.z);
-        hash2.Add("time", 1f);
-        hash2.Add("easeType", "spring");
-        hash2.Add("islocal", true);
-        iTween.RotateTo(rotateTarget, hash2);
+        Hash rotateArgs = new Hash();
+        rotateArgs.Add("x", carryRot.x);
+        rotateArgs.Add("y", carryRot.y);
+        rotateArgs.Add("z", carryRot.z);
+        rotateArgs.Add("time", 1f);
+        rotateArgs.Add("easeType", "spring");
+        rotateArgs.Add("islocal", true);
+        iTween.RotateTo(rotateTarget, rotateArgs);
     }
     public virtual void StartIdle()
     {
@@ -494,10 +494,10 @@ public class Sheep : PickObject
         }
         GroundHit floorHit = SceneDefs.instance.GetFloorHit(position.x, floorIndex);
         float height = floorHit.height;
-        UnityEngine.Vector3 position2 = this.trans.position;
+        position = this.trans.position;
         // Snaps to the ground height, which unlike MapToGround adds no sheepRadius.
-        position2.y = height;
-        this.trans.position = position2;
+        position.y = height;
+        this.trans.position = position;
         this.UpdateUpFromGroundNormal(floorHit.normal);
     }
     public virtual void UpdateUpFromGroundNormal(UnityEngine.Vector3 groundNormal)
