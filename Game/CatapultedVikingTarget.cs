@@ -24,7 +24,7 @@ public class CatapultedVikingTarget : CheckArea
         if ((Util.FindColObjNearby(projectedPos.x, this.radius, ColSphereMgr.ColLayer.PROJECTILE_LAYER, this.ValidObj) != null)) {
             SceneDefs.instance.OnCheckArea(this);
             SwarmItem item = GlobalObj.instance.mgr[(int)GlobalMgrType.FX_MGR].ActivateItem((int)FX_Type.POWER_UP);
-            if ((bool)item) item.transform.position = projectedPos;
+            if (item) item.transform.position = projectedPos;
             if (this.disableOnCheck) this.enabled = false;
         }
     }

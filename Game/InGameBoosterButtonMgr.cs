@@ -315,7 +315,7 @@ public class InGameBoosterButtonMgr : FanSpreadButtonMgr
 			case 9:
 				// The runner booster needs an existing runner that accepts it.
 				Runner runner = !Fortress.instance ? null : Fortress.instance.GetRunner();
-					condition = runner ? ((bool)runner.CheckRunnerBooster()) : false;
+					condition = runner ? runner.CheckRunnerBooster() : false;
 				break;
 			
 			default:

@@ -72,7 +72,7 @@ public class ReflectCamera : UnityEngine.MonoBehaviour
         }
         // The camera shake rotation is turned off and InputMgr is given the water height from this
         // camera's waterWorldPos.
-        if ((UnityEngine.Object)InputMgr.instance != (UnityEngine.Object)null)
+        if (InputMgr.instance != null)
         {
             InputMgr.instance.shakeCamRotEnabled = false;
             InputMgr.instance.waterHeight = this.waterWorldPos.y;
@@ -373,7 +373,7 @@ public class ReflectCamera : UnityEngine.MonoBehaviour
     
     public virtual void InitBlurMaterial()
     {
-        if ((UnityEngine.Object)this.blurMaterial == (UnityEngine.Object)null && (UnityEngine.Object)this.blurShader != (UnityEngine.Object)null)
+        if (this.blurMaterial == null && this.blurShader != null)
         {
             this.blurMaterial = new UnityEngine.Material(this.blurShader);
             // DontSave keeps the runtime material out of the scene, so OnDestroy frees it

@@ -35,11 +35,11 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     
     public virtual bool InitHudCamera()
     {
-        if ((UnityEngine.Object)this.hudCamera == (UnityEngine.Object)null && GlobalObj.instance.currentHudCam)
+        if (this.hudCamera == null && GlobalObj.instance.currentHudCam)
         {
             this.hudCamera = (GlobalObj.instance.currentHudCam.GetComponent("HUD_Camera") as HUD_Camera);
         }
-        return (UnityEngine.Object)this.hudCamera != (UnityEngine.Object)null;
+        return this.hudCamera != null;
     }
     
     public virtual void RequestGrab(FadeMode _fadeMode, Boo.Lang.ICallable inCallback, object inCbData, int _delay)
@@ -92,7 +92,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
         if (this.hudCamera.screenRT)
         {
             UnityEngine.RenderTexture.active = this.hudCamera.screenRT;
-            if ((UnityEngine.Object)this.hudCamera.screenTex2D == (UnityEngine.Object)null)
+            if (this.hudCamera.screenTex2D == null)
             {
                 this.hudCamera.screenTex2D = new UnityEngine.Texture2D(this.hudCamera.screenRT.width, this.hudCamera.screenRT.height, UnityEngine.TextureFormat.RGB24, false);
             }
@@ -106,7 +106,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     public virtual void SaveScreenshot()
     {
         this.RT2Tex();
-        if ((UnityEngine.Object)this.hudCamera.screenTex2D != (UnityEngine.Object)null)
+        if (this.hudCamera.screenTex2D != null)
         {
             byte[] bytes = this.hudCamera.screenTex2D.EncodeToPNG();
             int i = default(int);
@@ -152,7 +152,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     /// </summary>
     public static ScreenGrab FindGrabByObj(object cbData)
     {
-        return ((bool)ScreenGrab.instance && ScreenGrab.instance.fadeInCBData == cbData) ? ScreenGrab.instance : null;
+        return (ScreenGrab.instance && ScreenGrab.instance.fadeInCBData == cbData) ? ScreenGrab.instance : null;
     }
     
     /// <summary>
@@ -195,7 +195,7 @@ public class ScreenGrab : UnityEngine.MonoBehaviour
     public static UnityEngine.Camera RequestScreenGrab(FadeMode fadeMode, Boo.Lang.ICallable fadeInCB, object fadeInCBData, bool useRTT, int bgDelay, UnityEngine.GameObject currentCam)
     {
         UnityEngine.GameObject camObj = null;
-        if (currentCam != (UnityEngine.Object)null)
+        if (currentCam != null)
         {
             camObj = currentCam;
         }

@@ -89,7 +89,7 @@ public class ScreenGrab_RTT : ScreenGrab
     {
         // Once the capture is done, the camera stops rendering into screenRT so the frozen image
         // stays unchanged.
-        if (this.state >= ScreenGrabState.CAPTURED && (UnityEngine.Object)this.camera.targetTexture == (UnityEngine.Object)this.hudCamera.screenRT)
+        if (this.state >= ScreenGrabState.CAPTURED && this.camera.targetTexture == this.hudCamera.screenRT)
         {
             this.camera.targetTexture = null;
         }
@@ -98,7 +98,7 @@ public class ScreenGrab_RTT : ScreenGrab
     public override void OnScreenCaptured()
     {
         base.OnScreenCaptured();
-        if ((UnityEngine.Object)this.camera.targetTexture == (UnityEngine.Object)this.hudCamera.screenRT)
+        if (this.camera.targetTexture == this.hudCamera.screenRT)
         {
             this.camera.clearFlags = this.camFlags;
             this.camera.targetTexture = null;
@@ -108,7 +108,7 @@ public class ScreenGrab_RTT : ScreenGrab
     public virtual void InitBlur(int _blurDownScale, int _blurIterations, float _blurSpread, UnityEngine.Material blurTargetMat)
     {
         // Only the first call sets up the blur; later calls keep the existing settings.
-        if ((UnityEngine.Object)this.blurRt != (UnityEngine.Object)null)
+        if (this.blurRt != null)
         {
             return;
         }
@@ -126,7 +126,7 @@ public class ScreenGrab_RTT : ScreenGrab
     
     public virtual void InitBlurMaterial()
     {
-        if ((UnityEngine.Object)this.blurMaterial == (UnityEngine.Object)null)
+        if (this.blurMaterial == null)
         {
             UnityEngine.Shader foundShader;
             if ((foundShader = UnityEngine.Shader.Find("viking/PostProcess/BlurEffectConeTap")) != null)
