@@ -171,7 +171,7 @@ public class OneShotChallenge : ChallengeScene
         int targetKillCount = (2*airborneCount + 2*groundCount);
         int killedCount = 0;
 
-        int activeVikingCount = 0;
+        int activeRockCount = 0;
         CheckAirborneRockStateData checkAirborneRockStateData = new CheckAirborneRockStateData();
 
         yield return new WaitForSeconds(1.0f);
@@ -190,8 +190,8 @@ public class OneShotChallenge : ChallengeScene
             }
 
              // Fail if nothing is left active before the kill target is reached.
-             activeVikingCount = SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).GetActiveItemCount();
-             if (activeVikingCount <= 0)
+             activeRockCount = SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).GetActiveItemCount();
+             if (activeRockCount <= 0)
             {
                 challengeState = ChallengeState.FAIL;
                 break;
@@ -201,7 +201,7 @@ public class OneShotChallenge : ChallengeScene
             checkAirborneRockStateData.rockCount = 0;
             SceneDefs.instance.GetMgr((int)MgrType.ROCK_MGR).ForAllActiveItems(CheckAirborneRockStateCB, checkAirborneRockStateData, (int)Rock.RockType.AIRBORNE_ROCK);
             // Fail when every active item is an airborne rock in attack state.
-            if (checkAirborneRockStateData.rockCount == activeVikingCount)
+            if (checkAirborneRockStateData.rockCount == activeRockCount)
             {
                 challengeState = ChallengeState.FAIL;
                 break;
