@@ -25,7 +25,7 @@ public class LanguageFontOverrideData : MonoBehaviour {
 			// characterSize again.
 			if (data != null && (text.font != data.font)) {
 				text.font = data.font;
-				text.characterSize = text.characterSize * (float)data.fontScaleFactor;
+				text.characterSize = text.characterSize * data.fontScaleFactor;
 				// A negative lineSpacingOverride, the default -1, keeps the existing spacing.
 				if (data.lineSpacingOverride >= 0) {
 					text.lineSpacing = data.lineSpacingOverride;
