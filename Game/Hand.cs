@@ -61,10 +61,10 @@ public class Hand : UnityEngine.MonoBehaviour
 		this.transform.position = this.targetRigidbody.transform.position;
 		// Places the hand 0.5 units below the target before reconnecting with the current spring
 		// and damper.
-		float num = this.transform.position.y - 0.5f;
-		UnityEngine.Vector3 vector = this.transform.position;
-		vector.y = num;
-		this.transform.position = vector;
+		float y = this.transform.position.y - 0.5f;
+		UnityEngine.Vector3 position = this.transform.position;
+		position.y = y;
+		this.transform.position = position;
 		this.spJoint.spring = this.spring;
 		this.spJoint.damper = this.damper;
 		this.spJoint.connectedBody = this.targetRigidbody;

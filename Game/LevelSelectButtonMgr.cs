@@ -29,17 +29,16 @@ public class LevelSelectButtonMgr : ButtonExMgr
 		{
 			return;
 		}
-		bool flag = ButtonExMgr.OnPressedCommon(button);
-		if (!flag)
+		if (!ButtonExMgr.OnPressedCommon(button))
 		{
 			return;
 		}
-		string text = button.buttonTag;
-		if (text == "Return")
+		string buttonTag = button.buttonTag;
+		if (buttonTag == "Return")
 		{
 			this.OnBackPressed();
 		}
-		else if (text == "LevelSelect")
+		else if (buttonTag == "LevelSelect")
 		{
 			// Level buttons only respond while their y lies strictly between -230 and 50, so
 			// entries scrolled out of that band cannot start a level.
@@ -56,7 +55,7 @@ public class LevelSelectButtonMgr : ButtonExMgr
 			GlobalObj.instance.DestroyStarCount();
 			GlobalObj.instance.OnLevelSelect(button.param);
 		}
-		else if (text == "Scroll")
+		else if (buttonTag == "Scroll")
 		{
 			LevelSelect.instance.Scroll(button.param);
 		}
@@ -69,16 +68,16 @@ public class LevelSelectButtonMgr : ButtonExMgr
 		{
 			return null;
 		}
-		GameObject gameObject = null;
+		GameObject hitObj = null;
 		Ray ray = Camera.main.ScreenPointToRay(pos);
 		// The HUD_Handle layer is tried first, so its buttons win over Handles where both are hit.
-		gameObject = this.CheckHudCol(ray, "HUD_Handle", false);
-		if (gameObject)
+		hitObj = this.CheckHudCol(ray, "HUD_Handle", false);
+		if (hitObj)
 		{
-			return gameObject;
+			return hitObj;
 		}
-		gameObject = this.CheckHudCol(ray, "Handles", false);
-		return gameObject;
+		hitObj = this.CheckHudCol(ray, "Handles", false);
+		return hitObj;
 	}
 
 	public virtual GameObject CheckHudCol(Ray ray, string layer, bool checkAlpha)
