@@ -143,8 +143,8 @@ public class VikingCatapultTutorialScene : SpringScene
             InputMgr.instance.TweeningBoundsEnabled(true);
             string tutAnimName = null;
             tutAnimName = ((!GlobalObj.instance.GetPanoramicAspect()) ? "TutAnim_4_3" : "TutAnim_16_9");
-            AnimationState tutAnim = ((Component)InputMgr.instance.currentCam).animation[tutAnimName];
-            ((Component)InputMgr.instance.currentCam).animation.Play(tutAnimName);
+            AnimationState tutAnim = InputMgr.instance.currentCam.animation[tutAnimName];
+            InputMgr.instance.currentCam.animation.Play(tutAnimName);
             InputMgr.instance.boundsEnabled = false;
             InputMgr.instance.SetCinematicMode();
             InputMgr.instance.InputEnabled(false);
@@ -199,7 +199,7 @@ public class VikingCatapultTutorialScene : SpringScene
                                             savedSlingRangeLevel = SaveData.instance.CurrentProfile().GetLevel((int)Profile.Upgrade.SLING_RANGE);
                                             SaveData.instance.CurrentProfile().SetLevel((int)Profile.Upgrade.SLING_RANGE, 1);
                                             hand.Press(0f);
-                                            Vector3 slingShotPos = ((Component)SlingShot.instance.vSlingshotCenter).transform.position;
+                                            Vector3 slingShotPos = SlingShot.instance.vSlingshotCenter.transform.position;
                                             Hashtable moveArgs = new Boo.Lang.Hash();
                                             moveArgs.Add("x", slingShotPos.x + 1f);
                                             moveArgs.Add("y", slingShotPos.y);
@@ -227,7 +227,7 @@ public class VikingCatapultTutorialScene : SpringScene
                                                 GlobalObj.instance.SetPauseMode(PauseButtonMode.PAUSE_SKIP_DISABLED);
                                                 hand.Press(1f);
                                                 SlingShot.instance.StartKinematic(handGO.transform);
-                                                slingShotPos = ((Component)SlingShot.instance.vSlingshotCenter).transform.position;
+                                                slingShotPos = SlingShot.instance.vSlingshotCenter.transform.position;
                                                 // The aim is down and to the right at full pull. The
                                                 // normalized direction is about (0.707, -0.707), so
                                                 // a max length of 2 moves the hand to about (+1.41,
@@ -335,7 +335,7 @@ public class VikingCatapultTutorialScene : SpringScene
                                                                     if (assaultState == AssaultState.INTRO)
                                                                     {
                                                                         Fortress.instance.siegeMgr.siegeType = SiegeType.FORTRESS;
-                                                                        ((Component)InputMgr.instance.currentCam).animation.Stop();
+                                                                        InputMgr.instance.currentCam.animation.Stop();
                                                                         DestroyHand();
                                                                         InputMgr.instance.InputEnabled(true);
                                                                         currentTutorial = Profile.Tutorial.FIRST_BATTLE;
@@ -393,7 +393,7 @@ public class VikingCatapultTutorialScene : SpringScene
         RestoreStats();
         Fortress.instance.siegeMgr.DestroyTower(false);
         VikingBunchRetreat();
-        ((Component)InputMgr.instance.currentCam).animation.Stop();
+        InputMgr.instance.currentCam.animation.Stop();
         InputMgr.instance.SetGameMode();
         InputMgr.instance.InputEnabled(true);
         // If the hand still holds the sling, the rock is released as sticky instead of being left
