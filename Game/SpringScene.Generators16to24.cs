@@ -96,8 +96,8 @@ public partial class SpringScene : TutorialScene
 
 			public override bool MoveNext()
 			{
-				// Held as a float and passed as (int)num, which gives 1.
-				float num = 1f;
+				// Held as a float and passed as (int)maxSpawnCount, which gives 1.
+				float maxSpawnCount = 1f;
 				switch (_state)
 				{
 					default:
@@ -107,7 +107,7 @@ public partial class SpringScene : TutorialScene
 						scene.StartCoroutine(scene.AutoWarriorWave(20f, new WaveSpawner.WaveData[] { new WaveSpawner.WaveData(4, 0, 1, 0, 0, 0, 0, 0, PickObjMgr.PickObjectPropType.PICK_OBJ_NONE, -1f, 0f, 0.5f, 0f), new WaveSpawner.WaveData(4, 0, 1, 0, 0, 0, 0, 0, PickObjMgr.PickObjectPropType.PICK_OBJ_COIN_SILVER, -1f, 0f, 0.5f, 0f) }, new float[2] { 20f, 20f }, new float[2]));
 						// The vehicle spawn is set up once, apart from the per-prefab timing used
 						// for foot spawns.
-						VikingSpawnPoint.instance.SetupVehicleSpawn(VikingSpawnPoint.VehicleType.SHIELD, false, 35f, 35f, (int)num);
+						VikingSpawnPoint.instance.SetupVehicleSpawn(VikingSpawnPoint.VehicleType.SHIELD, false, 35f, 35f, (int)maxSpawnCount);
 						spawnTime = 50f;
 						VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[]
 						{
@@ -171,7 +171,7 @@ public partial class SpringScene : TutorialScene
 
 			public override bool MoveNext()
 			{
-				float num = 1f;
+				float maxSpawnCount = 1f;
 				switch (_state)
 				{
 					default:
@@ -183,7 +183,7 @@ public partial class SpringScene : TutorialScene
 						{
 							new VikingSpawnPoint.PrefabSetupData(3, 6, 55f, 0f, false),
 						});
-						VikingSpawnPoint.instance.SetupVehicleSpawn(VikingSpawnPoint.VehicleType.SHIELD, false, 35f, 35f, (int)num);
+						VikingSpawnPoint.instance.SetupVehicleSpawn(VikingSpawnPoint.VehicleType.SHIELD, false, 35f, 35f, (int)maxSpawnCount);
 						VikingSpawnPoint.instance.SetupPrefabsEx(new VikingSpawnPoint.PrefabSetupData[]
 						{
 							new VikingSpawnPoint.PrefabSetupData(14, 10, 65f, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(0, 5, 65f, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(8, 8, 65f, 1.5f, false), new VikingSpawnPoint.PrefabSetupData(9, 4, 65f, 1.5f, false),

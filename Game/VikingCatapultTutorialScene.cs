@@ -112,14 +112,14 @@ public class VikingCatapultTutorialScene : SpringScene
             // The first raider stands 26 units left of the fortress. Each later raider is 0.5 to
             // 1.25 units further left; for example, with the fortress at x=40 the raiders start at
             // 14, then about 13.1, and so on.
-            float num = Fortress.instance.GetPos().x - 26f;
+            float raiderX = Fortress.instance.GetPos().x - 26f;
             vikingBunch = new Viking[4];
             for (int i = 0; i < 4; i++)
             {
                 vikingBunch[i] = VikingSpawnPoint.instance.SpawnPrefab(0) as Viking;
                 vikingBunch[i].MovSpeed = 2.5f;
-                vikingBunch[i].trans.position = new Vector3(num, SceneDefs.instance.GetFloorHeight(num), vikingBunch[i].trans.position.z);
-                num -= UnityEngine.Random.Range(0.5f, 1.25f);
+                vikingBunch[i].trans.position = new Vector3(raiderX, SceneDefs.instance.GetFloorHeight(raiderX), vikingBunch[i].trans.position.z);
+                raiderX -= UnityEngine.Random.Range(0.5f, 1.25f);
             }
         }
     }
