@@ -675,11 +675,10 @@ public partial class AutumnScene : TutorialScene
 	/// <summary>
 	/// Assault32 execution.
 	/// </summary>
-	public virtual void Assault32()
+	public virtual IEnumerator Assault32()
 	{
-		// This method is not a coroutine, so it returns in the same frame. The spawner and prefab
-		// coroutines started below keep running on their own, and the final-wave state is set
-		// before any of them has acted.
+		// The spawner and prefab coroutines started below keep running on their own; the final
+		// wave waits for the bar's span and a clear field.
 		float remainingTime;
 		VikingSpawnPoint.instance.pusherPickObj = PickObjMgr.PickObjectPropType.PICK_OBJ_RUBY;
 		
@@ -703,6 +702,7 @@ public partial class AutumnScene : TutorialScene
 		// The bar spans the 50 passed to WaitSetupPrefabsEx above plus remainingTime, so 50 + 15 =
 		// 65 here. Change both numbers together to keep this sum matching those arguments.
 		SetProgressBarTime(50 + remainingTime, 1.0f);
+		yield return StartCoroutine(SceneDefs.instance.WaitForThreatLEqual(50 + remainingTime, 0.0f));
 		
 		assaultState = AssaultState.FINAL_WAVE;
 	}	

@@ -62,8 +62,8 @@ public partial class AutumnScene : TutorialScene
                 case 6:
                     StartCoroutine(Assault06());
                     break;
-                // Assault07 and Assault32 are plain methods rather than coroutines, so they are
-                // called directly. Passing them to StartCoroutine would not compile.
+                // Assault07 is a plain method rather than a coroutine, so it is called directly.
+                // Passing it to StartCoroutine would not compile.
                 case 7:
                     Assault07();
                     break;
@@ -140,7 +140,7 @@ public partial class AutumnScene : TutorialScene
                     StartCoroutine(Assault31());
                     break;
                 case 32:
-                    Assault32();
+                    StartCoroutine(Assault32());
                     break;
                 case 33:
                     StartCoroutine(Assault33());

@@ -76,4 +76,34 @@ public class LevelJobTests : GameTest
 		Assert.True(viking.trans.position.x < FortressX);
 		Assert.Empty(EngineHost.Errors);
 	}
+
+	// Autumn level 32: its towers come one at a time and its archers and axe men once the field is
+	// clear (50 s at most), over the bar's 65 s; the level reaches its final wave only after that,
+	// so a player who kills each warrior as he comes does not end it early.
+	[Fact]
+	public void Level32EndsOnlyAfterItsTimedAssault()
+	{
+		BuildGame(StartLevelGlobalObjPrefab(1, "Start"), Level, () =>
+		{
+			GameObject archer = VikingPrefab(VikingSpawnPoint.VikingType.REGULAR_AIRBORNE_WARRIOR);
+			GameObject axeMan = VikingPrefab(VikingSpawnPoint.VikingType.STRONG_AIRBORNE_WARRIOR);
+			Clips(archer, 1, "Die", "LastBreath");
+			Clips(axeMan, 1, "Die", "LastBreath");
+			CreateLevelScene<AutumnScene>(archer, axeMan);
+			// The towers' slots as serialized, empty: no tower comes.
+			GameObject.Find("VikingSpawnPoint").GetComponent<VikingSpawnPoint>().vehiclePrefab = new GameObject[(int)VikingSpawnPoint.VehicleType.VEHICLE_COUNT];
+		});
+		BootToMenu();
+		PlayLevel(Level, 0, 31);
+
+		for (int i = 0; i < 30; i++)
+		{
+			VikingSpawnPoint.instance.ForAllActiveItems(item => { Character unit = item as Character; if (unit && unit.IsAlive()) unit.OnHitCommon(unit.armor + 1, Vector3.up); return false; });
+			RunSeconds(1);
+		}
+		Assert.Equal(0, VikingSpawnPoint.instance.GetPooledCharsLeft());
+		Assert.Equal(AssaultState.RUN, SceneDefs.instance.assaultState);
+		RunUntil(() => SceneDefs.instance.assaultState == AssaultState.END, 40f);
+		Assert.Empty(EngineHost.Errors);
+	}
 }
