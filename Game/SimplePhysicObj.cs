@@ -37,7 +37,7 @@ public virtual void UpdateGravity()
 	UpdateGravity(Time.smoothDeltaTime);
 }
 
-// returns false if finished falling (land on floor) when checkFloorCol==true
+// returns true if finished falling (land on floor) when checkFloorCol==true
 public virtual bool UpdateGravity(float timeDelta)
 {
 	// Gravity is applied to velocity before the move, so this frame's step already includes this
@@ -63,15 +63,15 @@ public virtual bool UpdateGravity(float timeDelta)
 		if(floorHeight >= trans.position.y-simpleBodyRadius)
 		{
 			pos = trans.position;
-			// Snaps the centre, not the bottom, to the floor height; velocity is left unchanged
-			// for the caller to reset.
-			pos.y = floorHeight;
+			// Rests the body on the floor, its centre simpleBodyRadius above it; velocity is left
+			// unchanged for the caller to reset.
+			pos.y = floorHeight + simpleBodyRadius;
 			trans.position = pos;
-			return false;
+			return true;
 		}
 	}
 	
-	return true;
+	return false;
 }
 
 public virtual void UpdateAngularVelocity()

@@ -168,6 +168,17 @@ public class ScoreJobTests : GameTest
 		Assert.Single(trophies);
 		Assert.Equal(Trophy, trophies[0].trophyType);
 		Assert.Equal(1, SceneDefs.instance.pickItemCount);
+		// It flies up and lands on the ground (flat at y = 0), where its body of radius 0.5 rests.
+		PickObject dropped = trophies[0];
+		Assert.Equal(PickObject.PickObjState.FLY, dropped.state);
+		float maxY = dropped.trans.position.y;
+		for (int i = 0; i < 60 && (maxY < 2f || dropped.trans.position.y > 0.5f); i++)
+		{
+			EngineHost.RunFrames(1, dt);
+			maxY = Mathf.Max(maxY, dropped.trans.position.y);
+		}
+		Assert.True(maxY > 2f);
+		Assert.Equal(0.5f, dropped.trans.position.y, 3);
 
 		// The player taps the waiting runner, who fetches the trophy and brings it home: the trophy
 		// event's reward (the points of its type) and the trophy on the profile.
