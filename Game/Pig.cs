@@ -373,9 +373,9 @@ public class Pig : Rock {
 		// Guarded so repeated hits do not restart the death hop; the hop is thrown backwards
 		// against the running direction.
 		if (pigState != Pig.PigState.DEAD) {
+			StartJump(false);
 			pigState = PigState.DEAD;
 			ttl = 0.33f;
-			StartJump(false);
 			jumpVel = new Vector3(-0.75f * MovSpeed * speedMult * currentSpeed, 10, 0);
 		}
 	}

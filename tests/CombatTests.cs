@@ -108,6 +108,32 @@ public class CombatTests : GameTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
+	[Fact]
+	public void APigThatDiesOnTheRunFallsAndRunsNoMore()
+	{
+		// The rock pool holds the pig: its body's clips and a rigid body.
+		GameObject pigPrefab = EngineHost.CreatePrefab("Pig");
+		pigPrefab.AddComponent<Rigidbody>();
+		Clips(Child(pigPrefab, "Pig"), 1, "Hit", "Run", "Carried");
+		pigPrefab.AddComponent<Pig>();
+		SwarmItemManager rocks = new GameObject("RockMgr").AddComponent<SwarmItemManager>();
+		rocks.itemPrefabs = new[] { new SwarmItemManager.PrefabItem { prefab = pigPrefab } };
+		Pig pig = rocks.ActivateItem(0) as Pig;
+		pig.trans.position = new Vector3(-10, 0, 0);
+		pig.StartRun();
+
+		// Stopped (slowed down, or a vehicle in its way), it dies: a hop back, then it falls.
+		pig.StartDead();
+		Assert.Equal(Pig.PigState.DEAD, pig.pigState);
+		for (int i = 0; i < 60 && pig.pigState != Pig.PigState.RUN; i++)
+		{
+			EngineHost.RunFrames(1, 1f / 30f);
+			rocks.FrameUpdate();
+		}
+		Assert.NotEqual(Pig.PigState.RUN, pig.pigState);
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	static Character NewCharacter(float armor)
 	{
 		Character character = new GameObject("Character").AddComponent<Character>();
