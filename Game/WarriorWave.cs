@@ -297,13 +297,14 @@ public class WarriorWave : Wave
 		return speed;
 	}
 	/// <summary>
-	/// Each threshold is compared against the raw index, so the counts act as cumulative upper
-	/// bounds and the type returned sits one step behind the field name. Indices at or past
-	/// largeVikingCount become LARGE_VIKING.
+	/// WaveSpawner.InitializeWave fills the objects group by group in WarriorType order, so each
+	/// count bounds its group's indices after the groups before it. The indices past the bomb
+	/// groups are the large vikings.
 	/// </summary>
 	public override VikingSpawnPoint.VikingType GetObjItemType(int i)
 	{
-		return (i < fastVikingCount) ? VikingSpawnPoint.VikingType.REGULAR_WARRIOR : ((i < strongVikingCount) ? VikingSpawnPoint.VikingType.FAST_WARRIOR : ((i < rangeVikingCount) ? VikingSpawnPoint.VikingType.STRONG_WARRIOR : ((i < bombStrongVikingCount) ? VikingSpawnPoint.VikingType.RANGE_WARRIOR : ((i < bombRegularVikingCount) ? VikingSpawnPoint.VikingType.BOMB_STRONG_WARRIOR : ((i < largeVikingCount) ? VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR : VikingSpawnPoint.VikingType.LARGE_VIKING)))));
+		int bound = GetItemTypeObjCount((int)WarriorType.REGULAR_WARRIOR);
+		return (i < bound) ? VikingSpawnPoint.VikingType.REGULAR_WARRIOR : ((i < (bound += fastVikingCount)) ? VikingSpawnPoint.VikingType.FAST_WARRIOR : ((i < (bound += strongVikingCount)) ? VikingSpawnPoint.VikingType.STRONG_WARRIOR : ((i < (bound += rangeVikingCount)) ? VikingSpawnPoint.VikingType.RANGE_WARRIOR : ((i < (bound += bombStrongVikingCount)) ? VikingSpawnPoint.VikingType.BOMB_STRONG_WARRIOR : ((i < (bound += bombRegularVikingCount)) ? VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR : VikingSpawnPoint.VikingType.LARGE_VIKING)))));
 	}
 	public override int GetItemTypeCount()
 	{

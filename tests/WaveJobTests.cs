@@ -135,6 +135,9 @@ public class WaveJobTests : GameTest
 		Assert.Equal(VikingSpawnPoint.VikingType.REGULAR_WARRIOR, ((Viking)wave.objects[0]).vikingType);
 		Assert.Equal(VikingSpawnPoint.VikingType.REGULAR_WARRIOR, ((Viking)wave.objects[1]).vikingType);
 		Assert.Equal(VikingSpawnPoint.VikingType.BOMB_REGULAR_WARRIOR, ((Viking)wave.objects[2]).vikingType);
+		// The wave tells each member's type by his index.
+		for (int i = 0; i < wave.objects.Length; i++)
+			Assert.Equal(((Viking)wave.objects[i]).vikingType, wave.GetObjItemType(i));
 		Assert.Empty(EngineHost.Errors);
 	}
 
