@@ -24,6 +24,10 @@ public class GroundVColorTint  : MonoBehaviour
     /// object has not moved.
     /// </summary>
     int frameCount=120;
+    /// <summary>
+    /// The meshes ComputeVColor baked; a re-bake frees the one it replaces, never an imported mesh.
+    /// </summary>
+    System.Collections.Generic.HashSet<Mesh> bakedMeshes = new System.Collections.Generic.HashSet<Mesh>();
 
     public virtual  void  Awake ()
 	{
@@ -210,6 +214,9 @@ public class GroundVColorTint  : MonoBehaviour
                 }
                 newMesh.colors = colors;
                 meshFilter.sharedMesh = newMesh;
+                if (bakedMeshes.Remove(mesh))
+                    DestroyImmediate(mesh);
+                bakedMeshes.Add(newMesh);
             }
 		}
 		else if(updateTransform)
